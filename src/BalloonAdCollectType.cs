@@ -1,0 +1,9 @@
+namespace PELSALIA.AoK
+{
+	public enum BalloonAdCollectType
+	{
+		None,
+		Ad,
+		Double
+	}
+}

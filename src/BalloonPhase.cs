@@ -1,0 +1,10 @@
+namespace PELSALIA.AoK
+{
+	public enum BalloonPhase
+	{
+		Cooldown,
+		Idle,
+		Purchase,
+		PurchaseBuffer
+	}
+}

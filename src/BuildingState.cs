@@ -1,0 +1,11 @@
+namespace PELSALIA.AoK
+{
+	public enum BuildingState
+	{
+		None,
+		Idle,
+		Constructing,
+		Upgrading,
+		Demolishing
+	}
+}

@@ -1,0 +1,8 @@
+namespace PELSALIA.AoK
+{
+	public enum ConnectionType
+	{
+		Wifi,
+		Mobile3G
+	}
+}

@@ -1,0 +1,10 @@
+namespace PELSALIA.AoK
+{
+	public enum ContractsCartState
+	{
+		IdleForward,
+		Forward,
+		Backward,
+		IdleBackward
+	}
+}

@@ -1,0 +1,13 @@
+namespace PELSALIA.AoK
+{
+	public class DefaultLogConfiguration : LogConfiguration
+	{
+		/// <summary>
+		/// Every message type starts enabled.
+		/// </summary>
+		public DefaultLogConfiguration()
+		{
+			SetAll(true);
+		}
+	}
+}

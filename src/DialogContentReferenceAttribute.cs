@@ -1,0 +1,10 @@
+using System;
+using Object = UnityEngine.Object;
+
+namespace PELSALIA.AoK
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class DialogContentReferenceAttribute : UnityEngine.PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace PELSALIA.AoK
+{
+	public enum DialogState
+	{
+		None,
+		Scheduled,
+		Visible,
+		Closed
+	}
+}

@@ -1,0 +1,49 @@
+using PELSALIA.AoK.Generated.Balancing;
+using PELSALIA.AoK.Generated.Protobuf;
+
+namespace PELSALIA.AoK
+{
+    /// <summary>
+    /// Quest task for donating a resource. ShowMe casts ResourceId to ResourcesType and passes it
+    /// to the donate dialog, together with the sprite name, the target amount and the current
+    /// amount. Index sets the sort position through QuestTaskIndexComparer.
+    /// </summary>
+    public class DonateResourceTask : IQuestTask
+    {
+        public DonateResourceTask()
+        {
+        }
+
+        /// <summary>Farms Type</summary>
+        public PELSALIA.AoK.Generated.Balancing.FarmsType FarmType { get; set; }
+
+        /// <summary>Index of task</summary>
+        public int Index { get; set; }
+
+        /// <summary>Current progress</summary>
+        public int CurrentAmount { get; set; }
+
+        /// <summary>Target progress</summary>
+        public int TargetAmount { get; set; }
+
+        /// <summary>Resource icon asset name</summary>
+        public string ResourceSpriteName { get; set; }
+
+        /// <summary>Description shown in Adventure Quest Dialog</summary>
+        public string DescriptionText { get; set; }
+
+        /// <summary>Show if task can be executed for destination</summary>
+        public bool HasShowMe { get; set; }
+
+        /// <summary>Shows glowing warning to acknowledge updates</summary>
+        public QuestUpdateIndicatorState UpdateIndicatorState { get; set; }
+
+        /// <summary>Skip Cost</summary>
+        public int SkipCost { get; set; }
+
+        /// <summary>Id of Resource</summary>
+        public int ResourceId { get; set; }
+
+        public int QuestId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PELSALIA.AoK
+{
+	public enum FarmFormatterDurationType
+	{
+		LongTimeExact = 0,
+		LongTimeVague,
+		ShortTimeVague,
+	}
+}

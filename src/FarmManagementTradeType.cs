@@ -1,0 +1,11 @@
+using PELSALIA.AoK.Generated.Protobuf;
+
+namespace PELSALIA.AoK
+{
+	public enum FarmManagementTradeType
+	{
+		None,
+		Buy,
+		Sell
+	}
+}

@@ -1,0 +1,8 @@
+namespace PELSALIA.AoK
+{
+	public enum FarmSpaceType
+	{
+		Worldspace,
+		Screenspace,
+	}
+}

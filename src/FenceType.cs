@@ -1,0 +1,11 @@
+namespace PELSALIA.AoK
+{
+	public enum FenceType
+	{
+		Lane,
+		InnerPillar,
+		Pillar,
+		OuterPillar,
+		Gate
+	}
+}

@@ -1,0 +1,11 @@
+namespace PELSALIA.AoK
+{
+	public enum GameSettings
+	{
+		SettingsMusic,
+		SettingsInteractionSound,
+		SettingsAnimations,
+		SettingsNotifactions,
+		SettingsCoopInvites
+	}
+}

@@ -1,0 +1,3 @@
+namespace PELSALIA.AoK.Generated.Balancing
+{
+}

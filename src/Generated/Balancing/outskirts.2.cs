@@ -1,0 +1,5 @@
+using UnityEngine;
+
+namespace PELSALIA.AoK.Generated.Balancing
+{
+}

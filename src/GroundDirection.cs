@@ -1,0 +1,12 @@
+using PELSALIA.AoK.Generated.Balancing;
+
+namespace PELSALIA.AoK
+{
+	public enum GroundDirection
+	{
+		North,
+		East,
+		South,
+		West
+	}
+}

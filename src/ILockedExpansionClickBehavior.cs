@@ -1,0 +1,7 @@
+namespace PELSALIA.AoK
+{
+	public interface ILockedExpansionClickBehavior
+	{
+		void Execute(int expansionId);	
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PELSALIA.AoK
+{
+	public interface IProgressData
+	{
+		ProgressTime RemainingTime { get; }
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace PELSALIA.AoK
+{
+  public interface IRejectable
+  {
+      void Reject(Exception ex);
+  }
+}

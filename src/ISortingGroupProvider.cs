@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace PELSALIA.AoK
+{
+	public interface ISortingGroupProvider
+	{
+		SortingGroup GetRelevantSortingGroup();
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELSALIA.AoK
+{
+	public interface ITooltipVO
+	{
+		string TooltipText { get; }
+	}
+}

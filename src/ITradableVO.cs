@@ -1,0 +1,8 @@
+namespace PELSALIA.AoK
+{
+	public interface ITradableVO 
+	{
+		bool IsSellable { get; }
+		bool IsBuyable { get; }
+	}
+}

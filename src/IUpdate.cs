@@ -1,0 +1,7 @@
+namespace PELSALIA.AoK
+{
+	public interface IUpdate
+	{
+		void UpdateCall();
+	}
+}

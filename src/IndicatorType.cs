@@ -1,0 +1,11 @@
+namespace PELSALIA.AoK
+{
+	public enum IndicatorType
+	{
+		None,
+		Event,
+		ProgressIdle,
+		ProgressRunning,
+		ProgressCompleted,
+	}
+}

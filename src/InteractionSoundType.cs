@@ -1,0 +1,36 @@
+namespace PELSALIA.AoK
+{
+	public enum InteractionSoundType
+	{
+		None = 0,
+		ConfirmConstructionReady = 1,
+		PlacingBuilding = 2,
+		PickupBuilding = 3,
+		RotateBuilding = 4,
+		TapInteractableItem = 5,
+		ProductionIsReady = 6,
+		SellingItems = 7,
+		LevelUpDialog = 8,
+		DefaultProductionStarted = 12,
+		QuestCompleted = 13,
+		PageSwitch = 14,
+		SpendGold = 15,
+		PelletDrop = 16,
+		PelletFly = 17,
+		FulfillContract = 18,
+		DismissContract = 19,
+		BuildingCelebration = 20,
+		UseBlessing = 21,
+		CollectMana = 22,
+		WheelOfFortuneLoop = 23,
+		WheelOfFortuneWin = 24,
+		BattleCharge = 28,
+		BattleStart = 29,
+		BattleLoop = 30,
+		BattleHeroAbility = 31,
+		BattleVictory = 32,
+		ContractsCartStart = 33,
+		ContractsCartLoop = 34,
+		ContractsCartReturn = 35,
+	}
+}

@@ -1,0 +1,7 @@
+namespace PELSALIA.AoK
+{
+	public enum LayerType
+	{
+		UI = 4,
+	}
+}

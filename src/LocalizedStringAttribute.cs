@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace PELSALIA.AoK
+{
+    /// <summary>
+    /// Marker attribute with no members; it only tags fields.
+    /// </summary>
+    [System.AttributeUsage(System.AttributeTargets.Field)]
+    public class LocalizedStringAttribute : PropertyAttribute
+    {
+    }
+}

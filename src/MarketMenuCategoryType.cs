@@ -1,0 +1,8 @@
+namespace PELSALIA.AoK
+{
+    public enum MarketMenuCategoryType
+    {
+        MarketImprovement = 6,
+        MainMarket = 22
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PELSALIA.AoK
+{
+	public struct OutskirtAnimationData
+	{
+		public OutskirtBuildingController outskirtBuildingController;
+		public Vector3 startPosition;
+		public float animationOffset;
+	}
+}

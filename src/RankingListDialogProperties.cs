@@ -1,0 +1,11 @@
+using PELSALIA.PELSALIALib;
+
+namespace PELSALIA.AoK
+{
+    /// <summary>
+    /// Property type with no members of its own.
+    /// </summary>
+    public class RankingListDialogProperties : IUIProperties
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace PELSALIA.AoK
+{
+  /// <summary>
+  /// The update dialog takes no parameters.
+  /// </summary>
+  public class UpdateDialogProperties : IUIProperties
+  {
+  }
+}
