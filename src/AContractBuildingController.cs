@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 using PELSALIA.AoK.Generated;
-using ToggleButton = PELSALIA.AoK.ToggleButton;
 
 namespace PELSALIA.AoK
 {

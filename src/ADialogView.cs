@@ -1,5 +1,4 @@
 using System;
-using Core.Extensions;
 using Core.Localization;
 using DG.Tweening;
 using PELSALIA.AoK.Generated;

@@ -1,6 +1,5 @@
 namespace PELSALIA.AoK
 {
-    using Core.Debug;
     using EnhancedUI.EnhancedScroller;
     using System;
     using System.Collections.Generic;

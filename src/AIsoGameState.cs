@@ -10,13 +10,9 @@ using System.Linq;
 
 using System.Threading.Tasks;
 
-using Core.Promises;
 
-using Core.UI.Flux;
 
-using PELSALIA.AoK.Configurations;
 
-using PELSALIA.AoK.Data;
 
 using PELSALIA.AoK.Generated;
 

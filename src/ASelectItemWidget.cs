@@ -1,5 +1,4 @@
 using System;
-using PELSALIA.Core.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.Logic;
 using Google.Protobuf;
 using UnityEngine;
 

@@ -273,7 +273,7 @@ namespace PELSALIA.AoK {
             for (var i = 0; i < pendingItems.Count; i++) {
                 PendingInventoryItem item = pendingItems[i];
                 // Stops at the first NONE item, so any items after it in the list are not added.
-                if (item.Type == inventoryItemType.NONE) {
+                if (item.Type == PendingInventoryType.NONE) {
                     return;
                 }
 
@@ -311,7 +311,7 @@ namespace PELSALIA.AoK {
         }
 
         private static void OnPendingInventoryItemAdded(PendingInventoryItem pendingItem) {
-            if (pendingItem.Type == inventoryItemType.NONE) {
+            if (pendingItem.Type == PendingInventoryType.NONE) {
                 return;
             }
 
@@ -319,7 +319,7 @@ namespace PELSALIA.AoK {
         }
 
         private static void OnPendingInventoryItemRemoved(PendingInventoryItem pendingItem) {
-            if (pendingItem.Type == inventoryItemType.NONE) {
+            if (pendingItem.Type == PendingInventoryType.NONE) {
                 return;
             }
 

@@ -1,9 +1,7 @@
-using PELSALIA.AoK.Configurations;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.AoK.Services;
-using PELSALIA.Core.Localization;
+using Core.Localization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,5 +1,4 @@
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.Networking;
 using Google.Protobuf;
 
 namespace PELSALIA.AoK

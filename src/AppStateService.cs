@@ -1,4 +1,3 @@
-using Core.DependencyInjection;
 
 using PELSALIA.AoK.Generated.Balancing;
 
@@ -116,7 +115,7 @@ namespace PELSALIA.AoK
 
         {
 
-            var stateChangePromise = new Core.Promises.Promise();
+            var stateChangePromise = new Promise();
 
             Fsm.Advance(new BattleIntroGameState(stateChangePromise));
 
@@ -128,7 +127,7 @@ namespace PELSALIA.AoK
 
         {
 
-            var stateChangePromise = new Core.Promises.Promise();
+            var stateChangePromise = new Promise();
 
             Fsm.Advance(new ExplorationMapGameState(stateChangePromise));
 
@@ -140,7 +139,7 @@ namespace PELSALIA.AoK
 
         {
 
-            var promise = new Core.Promises.Promise();
+            var promise = new Promise();
 
 
 

@@ -1,7 +1,6 @@
-using PELSALIA.Core.Payment;
+using Core.Payment;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Configurations;
 using Firebase.Messaging;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Foundation.Tasks;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -97,7 +96,7 @@ namespace PELSALIA.AoK
             }
 
             var errorText = string.Format( "The requested asset {0} of type {1} is not assigned to an asset bundle.", assetName, typeof( T ).Name );
-            CyleNor.LogError( new AssetBundleLogVO( 5009, errorText, assetName, 0u, null ), LogMessageType.Assets );
+            GGLog.LogError( new AssetBundleLogVO( 5009, errorText, assetName, 0u, null ), LogMessageType.Assets );
             throw new ArgumentException( errorText );
         }
 

@@ -53,7 +53,7 @@ namespace PELSALIA.AoK
                     var splittedEntry = currentLine.Split( new char[] { ':' } );
                     if( splittedEntry.Length != 2 )
                     {
-                        CyleNor.LogError( new AssetBundleLogVO( 5001, "Config from file is malformed.", string.Empty, 0u, null ), LogMessageType.Assets );
+                        GGLog.LogError( new AssetBundleLogVO( 5001, "Config from file is malformed.", string.Empty, 0u, null ), LogMessageType.Assets );
                         throw new ArgumentException( "Config from file is malformed." );
                     }
 

@@ -1,5 +1,4 @@
 using PELSALIA.AoK.Generated.Balancing;
-using RSG;
 using UnityEngine;
 
 namespace PELSALIA.AoK

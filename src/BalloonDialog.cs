@@ -13,7 +13,6 @@ using Random = UnityEngine.Random;
 
 namespace PELSALIA.AoK
 {
-  using Core.Configurations;
 
   /// <summary>
   /// Popup for the current balloon offer. It is registered for per-frame updates while shown;

@@ -1,5 +1,4 @@
 using System;
-using PELSALIA.AoK.Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Core.Localization;
-using PELSALIA.AoK.Configurations;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;

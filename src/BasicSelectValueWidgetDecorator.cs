@@ -1,5 +1,4 @@
 using System;
-using PELSALIA.Core.Extensions;
 
 namespace PELSALIA.AoK
 {

@@ -1,4 +1,3 @@
-using Core.Configurations;
 using UnityEngine;
 
 namespace PELSALIA.AoK

@@ -1,4 +1,3 @@
-using Game.Assets.CompanionDialogueService.Scripts;
 using System;
 
 namespace PELSALIA.AoK

@@ -34,7 +34,7 @@ namespace PELSALIA.AoK
 
         protected override void DialogLoad()
         {
-            balancingData = BalancingDataService.GetBalancingData<uiElementType>((int)UIElementType.BuildingDialog);
+            balancingData = BalancingDataService.GetBalancingData<uiElementType>((int)UiDefinitionsType.BuildMenu);
             
             storageAmountText.gameObject.SetActive(false);
             
@@ -114,7 +114,7 @@ namespace PELSALIA.AoK
         {
             if (tabSetup == null)
             {
-                var element = BalancingDataService.GetBalancingData<uiElementType>((int)UIElementType.BuildingDialog);
+                var element = BalancingDataService.GetBalancingData<uiElementType>((int)UiDefinitionsType.BuildMenu);
 
                 var elements = element.category;
                 

@@ -4,7 +4,6 @@ using DG.Tweening;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using Sirenix.Utilities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -642,7 +641,7 @@ namespace PELSALIA.AoK
         {
             PlacementService.SetBuildingType(
                 BalancingDataService.GetBalancingData<buildingType>(selectedBuilding.Id), selectedBuilding.Level,
-                withGold ? ResourcesType.Premium : ResourcesType.Standard);
+                withGold ? ResourcesType.Rubies : ResourcesType.Coins);
 
             FarmStateService.GoToPlacementState();
         }

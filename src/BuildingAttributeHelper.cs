@@ -1,4 +1,3 @@
-using Configurations;
 
 using Core.Localization;
 

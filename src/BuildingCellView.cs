@@ -1,6 +1,5 @@
 using System;
 using Core.Localization;
-using PELSALIA.AoK.Configurations;
 using TMPro;
 using UnityEngine;
 

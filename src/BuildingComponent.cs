@@ -1,6 +1,4 @@
 using System;
-using PELSALIA.NewMoon.AssetValidator;
-using PELSALIA.Pooling;
 using UnityEngine;
 using UnityEngine.Rendering;
 

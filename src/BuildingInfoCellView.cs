@@ -1,6 +1,5 @@
 using System;
 using Core.Localization;
-using PELSALIA.AoK.Material;
 using UnityEngine;
 using UnityEngine.UI;
 

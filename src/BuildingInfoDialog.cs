@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PELSALIA.AoK.Generated.Balancing;
 using Core.Localization;
-using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

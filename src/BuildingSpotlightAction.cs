@@ -1,4 +1,4 @@
-using PELSALIA.IsoTools;
+using IsoTools;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using NodeCanvas.Framework;
-using NodeCanvas.Tasks.Actions;
 using ParadoxNotion.Design;
 
 namespace PELSALIA.AoK

@@ -1,7 +1,5 @@
 using System;
 using Core.Localization;
-using Gameplay.UserInterface;
-using ElroRia.Common;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

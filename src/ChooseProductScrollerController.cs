@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Core.Localization;
+using Core.Localization;
 using EnhancedUI.EnhancedScroller;
 
 namespace PELSALIA.AoK

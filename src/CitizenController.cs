@@ -1,7 +1,6 @@
 using DG.Tweening;
 using EpPathFinding.cs;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.NewMoon;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,3 @@
-using Alfatin;
-using PELSALIA.UISystem.Widgets;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

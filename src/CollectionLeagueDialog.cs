@@ -10,7 +10,7 @@ namespace PELSALIA.AoK
     /// Dialog with league, ranking and overview tabs. Its content is built only once the player's
     /// league level is known and up to date.
     /// </summary>
-    public class CollectionLeagueDialog : ADialogView<LeagueDialogProperties>, Core.IUpdate
+    public class CollectionLeagueDialog : ADialogView<LeagueDialogProperties>, IUpdate
     {
         [Header("Event timer")]
         [SerializeField]
@@ -51,7 +51,7 @@ namespace PELSALIA.AoK
         protected override void DialogHide()
         {
             CollectionLeagueService.LeagueEventEnd -= OnLeagueEventEnd;
-            Core.TimeService.RemoveUpdateCall(this, UpdateIntervall.EverySecond);
+            TimeService.RemoveUpdateCall(this, UpdateIntervall.EverySecond);
             isUpdateRunning = false;
         }
 
@@ -141,7 +141,7 @@ namespace PELSALIA.AoK
             // The timer text is filled right away so it does not stay empty until the first tick.
             if (!isUpdateRunning)
             {
-                Core.TimeService.AddUpdateCall(this, UpdateIntervall.EverySecond);
+                TimeService.AddUpdateCall(this, UpdateIntervall.EverySecond);
                 UpdateCall();
                 isUpdateRunning = true;
 

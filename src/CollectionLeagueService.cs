@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.Tools;
 using UnityEngine;
 
 namespace PELSALIA.AoK

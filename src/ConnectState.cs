@@ -1,11 +1,7 @@
 // Project includes
 
 using System;
-using Game.Configurations.FeatureConfiguration.Scripts.Dialogs;
-using Game.Frontier.FirebaseRemoteConfiguration;
-using Game.Generated.Scripts;
 using PELSALIA.AoK.Generated.Balancing;
-using Sirenix.Utilities;
 
 namespace PELSALIA.AoK
 {

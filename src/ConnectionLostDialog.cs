@@ -1,5 +1,4 @@
 using Core.Localization;
-using Core.UI;
 using TMPro;
 using Core.Net;
 using UnityEngine;

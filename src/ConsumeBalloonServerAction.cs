@@ -1,4 +1,3 @@
-using PELSALIA.AoK.Configurations;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 using UnityEngine;

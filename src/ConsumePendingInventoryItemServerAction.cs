@@ -2,7 +2,6 @@ using System;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;
-using Configurations;
 
 namespace PELSALIA.AoK
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.NewMoon.AssetValidator;
 using UnityEngine;
 using Component = UnityEngine.Component;
 

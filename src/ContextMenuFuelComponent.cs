@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.NewMoon.AssetValidator;
 using JetBrains.Annotations;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Core.Stack;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;

@@ -1,12 +1,9 @@
 using System;
 using Core.Localization;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.AoK.Generated.Server;
-using Hex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Core.Dialog;
 
 namespace PELSALIA.AoK
 {

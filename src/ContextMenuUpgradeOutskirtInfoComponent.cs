@@ -3,7 +3,6 @@ using Core.Localization;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using UI.MainDialog;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

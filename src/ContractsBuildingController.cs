@@ -1,4 +1,3 @@
-using Zenject;
 using PELSALIA.AoK;
 using UnityEngine;
 using UnityEngine.UI;

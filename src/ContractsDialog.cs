@@ -1,6 +1,5 @@
 using System;
 using Core.Localization;
-using Core.Meta;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 using TMPro;
@@ -41,11 +40,11 @@ namespace PELSALIA.AoK
         protected override void DialogLoad()
         {
             this.balancingData =
-                BalancingDataService.GetBalancingData<uiElementType>((int)UiElementProperty.ContractBuildings);
+                BalancingDataService.GetBalancingData<uiElementType>((int)UiDefinitionsType.MarketMenu);
             // The tooltip position is captured once at load, so it won't follow the hit area if it
             // moves later.
             this.xpTooltipPos = this.marketXpHitArea.transform.position;
-            this.balancingMarket = BalancingDataService.GetBalancingData<outsideBuildingType>((int)FarmOutsideBuildings.ContractsType);
+            this.balancingMarket = BalancingDataService.GetBalancingData<outsideBuildingType>((int)OutskirtsType.Market);
 
         }
 

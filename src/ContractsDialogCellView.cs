@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Assert = Core.Assertions.Assert;
 
 namespace PELSALIA.AoK
 {

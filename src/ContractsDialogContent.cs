@@ -7,7 +7,6 @@ using PELSALIA.AoK.Generated.Protobuf;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
-using Assert = Core.Assertions.Assert;
 
 namespace PELSALIA.AoK
 {

@@ -252,7 +252,7 @@ namespace PELSALIA.AoK
 
                 // The index of the preselected improvement is passed to the list as its unlockable
                 // index; -1 when none or not found.
-                if (newProperties.PreselectionImprovement != marketImprovement.none)
+                if (newProperties.PreselectionImprovement != MarketImprovementsType.None)
                 {
                     for (int i = 0; i < cachedData.Count; i++)
                     {
@@ -268,7 +268,7 @@ namespace PELSALIA.AoK
                 //Set new data
                 improvementsListController.SetData(cachedData, unlockableIndex);
 
-                if (newProperties.PreselectionImprovement != marketImprovement.none)
+                if (newProperties.PreselectionImprovement != MarketImprovementsType.None)
                 {
                     // SelectItem is given an improvement id here, not a list index.
                     improvementsListController.SelectItem((int) newProperties.PreselectionImprovement);

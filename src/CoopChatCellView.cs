@@ -181,15 +181,15 @@ namespace PELSALIA.AoK
 
             if ((int)timeSince.TotalDays > 0)
             {
-                return PELSALIA.AoK.Core.Localization.Localize.Text("timeDisplay_xDays", PELSALIA.AoK.Core.Localization.Localize.Number((int)timeSince.TotalDays));
+                return Core.Localization.Localize.Text("timeDisplay_xDays", Core.Localization.Localize.Number((int)timeSince.TotalDays));
             }
 
             if ((int)timeSince.TotalHours > 0)
             {
-                return PELSALIA.AoK.Core.Localization.Localize.Text("timeDisplay_xHours", PELSALIA.AoK.Core.Localization.Localize.Number((int) timeSince.TotalHours));
+                return Core.Localization.Localize.Text("timeDisplay_xHours", Core.Localization.Localize.Number((int) timeSince.TotalHours));
             }
 
-            return PELSALIA.AoK.Core.Localization.Localize.Text("timeDisplay_xMinutes", PELSALIA.AoK.Core.Localization.Localize.Number((int) timeSince.TotalMinutes));
+            return Core.Localization.Localize.Text("timeDisplay_xMinutes", Core.Localization.Localize.Number((int) timeSince.TotalMinutes));
         }
     }
 }

@@ -1,13 +1,11 @@
 using System;
 using Core.Localization;
 using DG.Tweening;
-using SRF.Service;
 using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
-using Core.Configuration;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Protobuf;
 

@@ -1,5 +1,5 @@
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.Core.Localization;
+using Core.Localization;
 using System;
 using TMPro;
 using UnityEngine;

@@ -118,7 +118,7 @@ namespace PELSALIA.AoK {
                     // A type missing locally is built from balancing data; a record built this way
                     // is not registered with CoopProjectsService here.
                     if(!CoopProjectsFactory.TryToCreateBalancingRaw(serverData.TypeId, out localData)) {
-                        CyleNor.LogWarning("Got server data for unknown project: " + serverData.TypeId, LogMessageType.Balancing);
+                        GGLog.LogWarning("Got server data for unknown project: " + serverData.TypeId, LogMessageType.Balancing);
                         // An unknown type stops the loop, so any server entries after it are not
                         // merged.
                         break;

@@ -689,22 +689,22 @@ namespace PELSALIA.AoK
             if (!playerToInvite.AcceptsCoopInvites)
             {
                 canInvite = false;
-                floatingText = PELSALIA.Core.Localization.Localize.Text("floatingText_coopInviteDisabled");
+                floatingText = Core.Localization.Localize.Text("floatingText_coopInviteDisabled");
             }
             else if (!HasPermission(MyCoopRole, coopPermissionType.canInvite))
             {
                 canInvite = false;
-                floatingText = PELSALIA.Core.Localization.Localize.Text("floatingText_onlyLeaderDeputies");
+                floatingText = Core.Localization.Localize.Text("floatingText_onlyLeaderDeputies");
             }
             else if (playerToInvite.Level < BalancingDataService.Constants.coopUnlockLevel)
             {
                 canInvite = false;
-                floatingText = PELSALIA.Core.Localization.Localize.Text("floatingText_coopInviteNotRequLevel", BalancingDataService.Constants.coopUnlockLevel);
+                floatingText = Core.Localization.Localize.Text("floatingText_coopInviteNotRequLevel", BalancingDataService.Constants.coopUnlockLevel);
             }
             else if (MyCoop.MemberCount >= MyCoop.MemberLimit)
             {
                 canInvite = false;
-                floatingText = PELSALIA.Core.Localization.Localize.Text("floatingText_coopFull");
+                floatingText = Core.Localization.Localize.Text("floatingText_coopFull");
             }
 
             return canInvite;

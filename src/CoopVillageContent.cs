@@ -1,3 +1,4 @@
+using PELSALIA.AoK.Generated;
 using Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;

@@ -72,7 +72,7 @@ namespace PELSALIA.AoK
 
         private void OnPrefabFailed(Exception ex)
         {
-            CyleNor.LogError("Could not load coop village prefab: " + currentAssetName + " with inner exception: " + ex, LogMessageType.CoopVillage);
+            GGLog.LogError("Could not load coop village prefab: " + currentAssetName + " with inner exception: " + ex, LogMessageType.CoopVillage);
         }
 
         private void OnPrefabLoaded(GameObject prefab)

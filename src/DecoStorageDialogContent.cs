@@ -1,11 +1,9 @@
 using UnityEngine;
-using Core.Asset;
 using PELSALIA.AoK.Generated;
 using TMPro;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using PELSALIA.AoK.Configurations;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 

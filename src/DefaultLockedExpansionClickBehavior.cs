@@ -29,7 +29,7 @@ namespace PELSALIA.AoK
 				// example from (10, 4) to (12, 6).
 				Vector3 expansionWorldPosition = IsoWorld.Instance.IsoToScreen(new Vector3(expansionPosition.x + 2, expansionPosition.y + 2));
 
-				TooltipService.DropTooltip(PELSALIA.Core.Localization.Localize.Text("floatingText_ExpansionUnavailable"), expansionWorldPosition, FarmSpaceType.Worldspace);
+				TooltipService.DropTooltip(Core.Localization.Localize.Text("floatingText_ExpansionUnavailable"), expansionWorldPosition, FarmSpaceType.Worldspace);
 			}
 		}
 	}

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.NewMoon.AssetValidator;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

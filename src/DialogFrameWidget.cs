@@ -1,8 +1,6 @@
 using System;
-using Alfatin;
 using Core;
 using TMPro;
-using UI.Sidebar;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
+using PELSALIA.AoK.Generated;
 using System.Collections;
 using System.Collections.Generic;
-using Configurations;
 using DG.Tweening;
 using JetBrains.Annotations;
 using Opencoding.CommandHandlerSystem;
@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using PELSALIA.AoK.Generated.Protobuf;
 using PELSALIA.AoK.Generated.Balancing;
-using Core.Configurations;
 using Core.Localization;
 using TMPro;
 

@@ -1,5 +1,4 @@
 using System;
-using Configurations;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;
 using UnityEngine;

@@ -1,7 +1,6 @@
 namespace PELSALIA.AoK {
     using System;
     using Core.Localization;
-    using DataService;
     using PELSALIA.AoK.Generated.Balancing;
     using UnityEngine;
     using UnityEngine.UI;

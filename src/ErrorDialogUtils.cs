@@ -1,5 +1,4 @@
 using UnityEngine;
-using PELSALIA.AoK.Core.Localization;
 using PELSALIA.AoK.Generated.Protobuf;
         
 namespace PELSALIA.AoK

@@ -41,7 +41,7 @@ namespace PELSALIA.AoK
                     GameBuff buff = GameBuff.Create(buffTypeData.factorMultiplication,
                                                     buffTypeData.factorAddition, buffTypeData.addition,
                                                     buffTypeData.onTop, buffTypeData.factorAdditionMultiplication,
-                                                    (buffAdditionTargetType)
+                                                    (double)
                                                     buffTypeData.factorAdditionMultiplicationTarget);
 
                     //Get the multiply and add variables so that we can return them and return our game buff object

@@ -1,5 +1,4 @@
 using System;
-using Game.Assets.CompanionDialogueService.Scripts;
 
 namespace PELSALIA.AoK
 {

@@ -3,8 +3,6 @@ namespace PELSALIA.AoK {
   using System.Text;
   using Thrift;
   using Thrift.Protocol;
-  using Thrift.Transport;
-  using Thrift.Collections;
 
   /// <summary>
   /// Thrift record of frame rate and memory figures; fields 1 to 8 are required on read and always

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AssetConfiguration =  Core.AssetManager.AssetConfiguration;
 
 namespace PELSALIA.AoK
 {

@@ -1,6 +1,6 @@
 using PELSALIA.AoK.Generated.Protobuf;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Core.Localization;
+using Core.Localization;
 
 namespace PELSALIA.AoK
 {

@@ -1,5 +1,4 @@
 using System;
-using Core.Logger;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using Core.Localization;
 using TMPro;
 using UnityEngine;
-using Extensions;
 
 namespace PELSALIA.AoK
 {

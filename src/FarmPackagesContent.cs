@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Core.Localization;
-using Extensions;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;

@@ -1,6 +1,5 @@
 using System;
 using Core.Localization;
-using Extensions;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;
 using UnityEngine;

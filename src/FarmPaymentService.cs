@@ -178,7 +178,7 @@ namespace PELSALIA.AoK
         retryInitializationTimer.UpdateEndTimeStamp(TimeUtil.RealTimeSinceStartup + kShopRetryDelay);
 
         // also let other managers initialize even when shop is not available, the rest of the app will handle this otherwise
-        if (initializePromise.State == PromiseState.Pending)
+        if (initializePromise.State == Statuses.Pending)
           initializePromise.Resolve();
       }
       else
@@ -198,7 +198,7 @@ namespace PELSALIA.AoK
 
     private static void RequestPackages(Action postPackageAction = null)
     {
-      if (productInfoPromise != null && productInfoPromise.State == PromiseState.Pending)
+      if (productInfoPromise != null && productInfoPromise.State == Statuses.Pending)
         return;
 
       postPackageReceivedAction = postPackageAction;
@@ -213,7 +213,7 @@ namespace PELSALIA.AoK
 
       productInfoPromise.Resolve();
 
-      if (initializePromise != null && initializePromise.State == PromiseState.Pending)
+      if (initializePromise != null && initializePromise.State == Statuses.Pending)
       {
         initializePromise.Resolve();
       }
@@ -229,7 +229,7 @@ namespace PELSALIA.AoK
 
     private static void PaymentService_OnProductInfosFailed(PaymentErrorVO error)
     {
-      if (productInfoPromise.State == PromiseState.Pending)
+      if (productInfoPromise.State == Statuses.Pending)
       {
         string errorMessage = "OnProductInfoFailed: " + error.ErrorCode + " --> " + error.Description;
         GGLog.LogError(errorMessage, LogMessageType.Payment);
@@ -244,7 +244,7 @@ namespace PELSALIA.AoK
       //we cancel any post package received action
       postPackageReceivedAction = null;
 
-      if (initializePromise != null && initializePromise.State == PromiseState.Pending)
+      if (initializePromise != null && initializePromise.State == Statuses.Pending)
       {
         initializePromise.Resolve();
       }

@@ -1,5 +1,4 @@
 using System;
-using PELSALIA.AoK.Extensions;
 using PELSALIA.AoK.Generated.Balancing;
 
 namespace PELSALIA.AoK

@@ -1,8 +1,6 @@
 using System;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.AoK.Core.Ugui;
-using PELSALIA.Framework.Assets;
 
 namespace PELSALIA.AoK
 {

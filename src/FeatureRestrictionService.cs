@@ -2,13 +2,9 @@ using System;
 
 using System.Collections.Generic;
 
-using Core.DependencyInjection;
 
-using Core.Extensions;
 
-using Core.Promises;
 
-using PELSALIA.AoK.Data;
 
 using PELSALIA.AoK.Generated.Balancing;
 
@@ -257,7 +253,7 @@ namespace PELSALIA.AoK
 
             restrictedFeatures[RestrictedFeature.CoopVillage]          = BalancingDataService.Constants.coopVillageUnlockLevel;
 
-            restrictedFeatures[RestrictedFeature.PurchasePointEvent]   = BalancingDataService.GetBalancingData<farmEventType>((int) EventType.PotionPointEvent).requPlayerLevel;
+            restrictedFeatures[RestrictedFeature.PurchasePointEvent]   = BalancingDataService.GetBalancingData<farmEventType>((int) FarmEventsType.PurchasePoints).requPlayerLevel;
 
             restrictedFeatures[RestrictedFeature.PlayerLeague]         = BalancingDataService.Constants.playerLeagueUnlockLevel;
 

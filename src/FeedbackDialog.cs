@@ -4,7 +4,6 @@ using System;
 
 using PELSALIA.AoK.Generated;
 
-using PELSALIA.AoK.Configurations;
 
 using TMPro;
 

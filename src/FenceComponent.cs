@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using IsoTools;
-using IsoTools.Internal;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;

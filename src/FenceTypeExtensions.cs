@@ -1,6 +1,4 @@
 using System;
-using PELSALIA.Core;
-using PELSALIA.Generated.Balancing;
 using UnityEngine;
 
 namespace PELSALIA.AoK

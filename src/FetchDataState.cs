@@ -1,8 +1,6 @@
 // Project includes
 
 using System;
-using Game.Services.BusinessTerms.Scripts;
-using Game.Services.Configuration;
 using UnityEngine;
 
 namespace PELSALIA.AoK

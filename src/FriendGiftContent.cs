@@ -1,6 +1,5 @@
 using Core.Localization;
 using Facebook.Unity;
-using PELSALIA.AoK.Configurations;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Core.Localization;
 using Facebook.Unity;
-using PELSALIA.AoK.Configurations;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,4 @@
-using CommandHandlers;
 using Core.Localization;
-using GameFoundationCoreUi.Services.UIService.Abstraction;
 using UnityEngine;
 using UnityEngine.UI;
 

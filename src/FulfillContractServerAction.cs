@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Core.Meta.VariableLibrary;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;

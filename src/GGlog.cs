@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
-using PELSALIA.Core.Protobuf;
 using UnityEngine;
 using UnityEngine.Networking;
 using Debug = UnityEngine.Debug;

@@ -2,7 +2,6 @@ using UnityEngine;
 using PELSALIA.AoK;
 using TMPro;
 using UnityEngine.UI;
-using PELSALIA.AoK.Configurations;
 namespace PELSALIA.AoK
 {
     /// <summary>

@@ -4,7 +4,6 @@ using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 
 namespace PELSALIA.AoK {
@@ -187,7 +186,7 @@ namespace PELSALIA.AoK {
 		public static IPromise ConnectToGoogle() {
 			// A pending promise is reused so repeated calls during one attempt all settle
 			// together; a settled one is replaced.
-			if (connectPromise == null || connectPromise.State != PromiseState.Pending) {
+			if (connectPromise == null || connectPromise.State != Statuses.Pending) {
 				connectPromise = new Promise();
 			}
 

@@ -1,10 +1,9 @@
+using PELSALIA.AoK.Generated;
 using System;
 using System.Collections.Generic;
 using Core;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.Balancing;
-using PELSALIA.Networking;
 using Google.Protobuf;
 
 namespace PELSALIA.AoK

@@ -1,6 +1,5 @@
 using System;
 using IsoTools;
-using IsoTools.Internal;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;

@@ -1,6 +1,3 @@
-using AoK.Console;
-using easyios;
-using PELSALIA.Analytics;
 using PELSALIA.AoK.Generated;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using PELSALIA.AoK;
-using PELSALIA.Unity.Core;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Game.Scripts.Services.Tutorial;
 using PELSALIA.AoK.Generated;
 
 namespace PELSALIA.AoK

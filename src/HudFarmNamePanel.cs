@@ -1,4 +1,3 @@
-using Core.AppManagement;
 using PELSALIA.AoK.Generated;
 using UnityEngine;
 using UnityEngine.UI;

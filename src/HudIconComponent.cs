@@ -1,5 +1,3 @@
-using Core.AppManagement;
-using Core.AppManagement.Attributes;
 using DG.Tweening;
 using PELSALIA.AoK.Generated;
 using Spine;

@@ -1,4 +1,3 @@
-using Core.AppManagement;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;

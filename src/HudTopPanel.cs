@@ -1,7 +1,6 @@
 using System;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Generated.Extensions;
 using PELSALIA.AoK.Generated.Protobuf;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System;
-using PELSALIA.AoK.Extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 namespace PELSALIA.AoK
 {
     using Core.Localization;
-    using Core.Sound;
-    using Core.Utils;
     using System;
     using TMPro;
     using UnityEngine;

@@ -1,6 +1,5 @@
 namespace PELSALIA.AoK
 {
-    using Configurations;
     using Core.Localization;
     using Generated.Balancing;
     using System;

@@ -1,8 +1,6 @@
 namespace PELSALIA.AoK
 {
-    using Logic;
     using System;
-    using UI.Windows;
     using UnityEngine;
 
     [Serializable]

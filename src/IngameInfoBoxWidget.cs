@@ -79,6 +79,25 @@ namespace PELSALIA.AoK
             }
         }
 
+        /// <summary>
+        /// Fades the box in from its current alpha; a running fade is stopped.
+        /// </summary>
+        public void Show()
+        {
+            if (IsPlaying) tween.Kill();
+            TextGameObject.SetActive(true);
+            tween = canvasGroup.DOFade(1f, fadeDuration);
+        }
+
+        /// <summary>
+        /// Fades the box out after delay seconds and then hides the text.
+        /// </summary>
+        public void Hide(float delay)
+        {
+            if (IsPlaying) tween.Kill();
+            tween = canvasGroup.DOFade(0f, fadeDuration).SetDelay(delay).OnComplete(() => TextGameObject.SetActive(false));
+        }
+
         public Vector2 Padding => PaddingPreset;
     }
 }

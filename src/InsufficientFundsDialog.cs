@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core.AssetManager.MaterialConfiguration;
 using Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;

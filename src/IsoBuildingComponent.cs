@@ -1,7 +1,4 @@
-using Core.AssetManager;
-using Core.Extensions;
 using Core.Localization;
-using Core.Sound;
 using DG.Tweening;
 using PELSALIA.AoK.Generated.Balancing;
 using IsoTools;

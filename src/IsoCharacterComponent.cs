@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
 using DG.Tweening;
-using PELSALIA.AoK.Configurations;
-using PELSALIA.NewMoon.AssetValidator;
 using Sirenix.OdinInspector;
 using Spine.Unity;
 using UnityEngine;

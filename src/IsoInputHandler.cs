@@ -1,4 +1,3 @@
-using Core.Extensions;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,6 +1,6 @@
+using PELSALIA.AoK.Generated.Balancing;
 using System;
 using System.Linq;
-using AoK.ScriptableObjects.Service;
 using Core.Localization;
 using TMPro;
 using UnityEngine;

@@ -3,7 +3,6 @@ using Core;
 using Core.Localization;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.Analytics;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -132,7 +131,7 @@ namespace PELSALIA.AoK
         /// </summary>
         protected override void PropertiesUpdated(LeagueDialogContentProperties newProperties)
         {
-            uiElementType uiDef = BalancingDataService.GetBalancingData<uiElementType>(ScreenIdentifierType.LeagueOverviewDialogIdentifier);
+            uiElementType uiDef = BalancingDataService.GetBalancingData<uiElementType>((int)UiDefinitionsType.TournamentMenu);
             CheckAndCreateCategoryDataProviders(uiDef);
 
             FarmEventsType type = newProperties.LeagueEventData?.Type ?? FarmEventsType.None;
@@ -158,7 +157,7 @@ namespace PELSALIA.AoK
         /// </summary>
         private void RefreshData(bool jumpToSelectedItem = false)
         {
-            uiElementType uiDef = BalancingDataService.GetBalancingData<uiElementType>(ScreenIdentifierType.LeagueOverviewDialogIdentifier);
+            uiElementType uiDef = BalancingDataService.GetBalancingData<uiElementType>((int)UiDefinitionsType.TournamentMenu);
             CheckAndCreateCategoryDataProviders(uiDef);
 
             int selectedLeagueIndex = GenerateData(uiDef);

@@ -1,6 +1,5 @@
 using Core.Localization;
 
-using Configurations;
 
 using UnityEngine;
 using UnityEngine.UI;

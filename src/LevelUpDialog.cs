@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PELSALIA.AoK.Configurations;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;
 using UnityEngine;

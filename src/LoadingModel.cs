@@ -1,4 +1,3 @@
-using ExternalPromises;
 using UnityEngine;
 
 namespace PELSALIA.AoK

@@ -1,9 +1,6 @@
 using System;
-using Core.Promises;
 using Facebook.Unity;
 using PELSALIA.AoK.Generated;
-using PELSALIA.AoK.Generated.UI;
-using PELSALIA.AoK.Generated.UI.Special;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,5 +1,4 @@
 using Core.Localization;
-using Core.Sessions;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;

@@ -1,11 +1,4 @@
-using Core.Evaluation;
 using Core.Localization;
-using Core.Popups;
-using Core.Popups.MVCS;
-using Core.Util;
-using PELSALIA.Core.Protobuf;
-using PELSALIA.Services;
-using PELSALIA.State.States;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -1,5 +1,4 @@
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.Logic;
 using UnityEngine;
 
 namespace PELSALIA.AoK

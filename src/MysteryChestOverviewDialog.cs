@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core.Localization;
-using Core.Popups;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;
 

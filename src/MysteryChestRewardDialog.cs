@@ -1,11 +1,6 @@
 using PELSALIA.AoK.Generated.Balancing;
 using System.Collections.Generic;
 using Core.Localization;
-using Core.Popups;
-using PELSALIA.AoK.Generated.UI;
-using PELSALIA.Logic;
-using PELSALIA.MenuPanel;
-using PELSALIA.Services;
 using UnityEngine;
 using UnityEngine.UI;
 

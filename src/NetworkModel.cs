@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
 using Core;
-using Core.Session;
 using PELSALIA.AoK.Generated.Protobuf;
 using Debug = UnityEngine.Debug;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net.NetworkInformation;
 using Core.Commons.Modularity;
-using Core.Modularity;
+using Core;
 using Core.Net;
 using PELSALIA.AoK.Generated;
 using Google.Protobuf;

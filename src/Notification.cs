@@ -93,7 +93,7 @@ namespace PELSALIA.AoK
 
 		private static void SetBalloonNotification()
 		{
-			if (BalloonService.Phase != BalloonServicePhases.Started || BalloonService.RemainingTime <= 0)
+			if (BalloonService.Phase != BalloonPhase.Cooldown || BalloonService.RemainingTime <= 0)
 			{
 				return;
 			}

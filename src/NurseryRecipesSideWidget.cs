@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Configurations;
 using PELSALIA.AoK.Generated.Balancing;
 using Core.Localization;
 using UnityEngine;

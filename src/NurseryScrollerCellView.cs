@@ -1,5 +1,4 @@
 using System;
-using Configurations;
 using Core.Localization;
 using EnhancedUI.EnhancedScroller;
 using UnityEngine;

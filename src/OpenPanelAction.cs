@@ -1,5 +1,4 @@
 using Core.Localization;
-using Core.SceneManagement;
 using PELSALIA.AoK.Generated;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Core;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Generated.Constants;
 using PELSALIA.AoK.Generated.Protobuf;
 using UnityEngine;
 using UnityEngine.EventSystems;

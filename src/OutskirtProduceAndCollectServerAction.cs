@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Generated.Constants;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;
 

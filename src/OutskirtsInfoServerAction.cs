@@ -1,5 +1,4 @@
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Generated.Constants;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Core;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;
-using PELSALIA.Networking;
 
 namespace PELSALIA.AoK
 {

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using Core;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.Balancing;
-using PELSALIA.Common;
-using PELSALIA.Networking;
 using Google.Protobuf;
 
 namespace PELSALIA.AoK

@@ -1,7 +1,5 @@
 namespace PELSALIA.AoK
 {
-    using Core.Sound;
-    using PELSALIA.Utils;
     using System.Collections.Generic;
     using UnityEngine;
     using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using Core;
-using Core.Grid;
 using Core.Localization;
 using IsoTools;
 using UnityEngine;

@@ -1,10 +1,8 @@
 using System;
 using Core.Localization;
 using Core.Payment;
-using Cysharp.Threading.Tasks;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;
-using UI.Labels;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using Core.Localization;
 using DG.Tweening;
 using JetBrains.Annotations;
-using UI.Labels;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -10,8 +9,6 @@ using UnityEngine.UI;
 
 using GGLog = PELSALIA.AoK.GGLog;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.Logic;
-using UI.Buttons;
 
 namespace PELSALIA.AoK
 {

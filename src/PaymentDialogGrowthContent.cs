@@ -1,14 +1,12 @@
+using PELSALIA.AoK.Generated;
 using System;
 using System.Collections.Generic;
 using Core.Localization;
 using Core.Payment;
-using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using PELSALIA.AoK.Generated.Balancing;
 using Sirenix.OdinInspector;
 using TMPro;
-using UI.Buttons;
-using UI.Labels;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Core.Localization;
 using DG.Tweening;
-using UI.Labels;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -9,8 +8,6 @@ using UnityEngine.UI;
 
 using GGLog = PELSALIA.AoK.GGLog;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.Logic;
-using UI.Buttons;
 
 namespace PELSALIA.AoK
 {

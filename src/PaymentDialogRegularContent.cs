@@ -1,12 +1,8 @@
 using DG.Tweening;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using Configurations;
 using Core.Localization;
 using Core.Payment;
-using Core.Utility.Extensions;
-using Core.Utility.InversionOfControl;
-using I2.Loc;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -2,7 +2,6 @@ using DG.Tweening;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using Core.Localization;
-using Core.Utility.Extensions;
 using System;
 using System.Collections.Generic;
 using TMPro;

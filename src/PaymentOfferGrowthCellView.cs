@@ -1,6 +1,5 @@
 using PELSALIA.AoK.Generated.Protobuf;
 using Core.Localization;
-using Screens;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Core.EnhancedScroller;
 using Core.Localization;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using PELSALIA.AoK.Configurations;
 using System;
 using UnityEngine;
 using Vector2 = UnityEngine.Vector2;

@@ -138,7 +138,7 @@ namespace PELSALIA.AoK
 
         private static bool IsInventoryItemValid(PendingInventoryParam inventoryParam)
         {
-            if ((int)InventoryItemType.Params == inventoryParam.TypeId && !DeviceInfoService.GetDeviceBrand().Contains("Sony"))
+            if ((int)PendingInventoryType.SonyGift == inventoryParam.TypeId && !DeviceInfoService.GetDeviceBrand().Contains("Sony"))
             {
                 return false;
             }

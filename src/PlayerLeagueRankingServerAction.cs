@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AoK.ScriptableObjects.Service;
-using CommandHandlers;
-using Core.NetworkService;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;
 using PELSALIA.AoK.Generated.Balancing;

@@ -4,11 +4,7 @@ using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
 using Core;
-using Core.FarmObject;
-using Core.Interaction;
 using Core.Localization;
-using Core.Log;
-using Core.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -487,13 +483,13 @@ namespace PELSALIA.AoK
 			{
 				var rankDataList = new List<RankDisplayData>();
 
-				var memberRankData = GetRankDisplayDataFor((int)coopMemberRoleType.Member, targetToChangeRank, coopPermissionType.canPromoteMember, Localize.Text("member"), "AllianceMemberIcn");
+				var memberRankData = GetRankDisplayDataFor((int)CoopRole.Member, targetToChangeRank, coopPermissionType.canPromoteMember, Localize.Text("member"), "AllianceMemberIcn");
 				rankDataList.Add(memberRankData);
 
-				var deputyRankData = GetRankDisplayDataFor((int)coopMemberRoleType.Deputy, targetToChangeRank, coopPermissionType.canPromoteDeputy, Localize.Text("deputy"), "AllianceDeputyIcn");
+				var deputyRankData = GetRankDisplayDataFor((int)CoopRole.Deputy, targetToChangeRank, coopPermissionType.canPromoteDeputy, Localize.Text("deputy"), "AllianceDeputyIcn");
 				rankDataList.Add(deputyRankData);
 
-				var leaderRankData = GetRankDisplayDataFor((int)coopMemberRoleType.Leader, targetToChangeRank, coopPermissionType.canPromoteLeader, Localize.Text("cooperativeLeader"), "AllianceLeaderIcn");
+				var leaderRankData = GetRankDisplayDataFor((int)CoopRole.Leader, targetToChangeRank, coopPermissionType.canPromoteLeader, Localize.Text("cooperativeLeader"), "AllianceLeaderIcn");
 				rankDataList.Add(leaderRankData);
 
 				UIService.OpenDialog(new OpenDialogVO(

@@ -1,3 +1,4 @@
+using PELSALIA.AoK.Generated;
 using System;
 using System.Collections.Generic;
 using PELSALIA.AoK.Generated.Balancing;

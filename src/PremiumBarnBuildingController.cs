@@ -1,4 +1,4 @@
-using PELSALIA.AoK.Core.Localization;
+using Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PELSALIA.Generated.Balancing;
 using UnityEngine;
 
 namespace PELSALIA.AoK

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.CoreLicensed.Settings;
 
 namespace PELSALIA.AoK
 {

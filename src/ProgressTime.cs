@@ -1,4 +1,3 @@
-using Core.Utils;
 using PELSALIA.AoK;
 
 namespace PELSALIA.AoK

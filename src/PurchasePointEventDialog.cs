@@ -1,5 +1,4 @@
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Generated.Server;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.AoK.UI.Farm;
 
 namespace PELSALIA.AoK
 {
@@ -19,7 +18,7 @@ namespace PELSALIA.AoK
         /// returns a new QuestData. The task list is rebuilt from balancing data on every call,
         /// even when it is then used only to copy progress values.
         /// </summary>
-        public static QuestData Build(QuestParam questParam, QuestData oldData)
+        public static QuestData Build(QuestParam questParam, QuestData oldData = null)
         {
             var balancingData = BalancingDataService.GetBalancingData<questType>(questParam.QuestId);
             var taskList = ConvertToTask(questParam, balancingData);

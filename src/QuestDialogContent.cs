@@ -91,7 +91,7 @@ namespace PELSALIA.AoK
         /// </summary>
         protected override void PropertiesUpdated(QuestDialogProperties newProperties)
         {
-            uiElementType questsUi = BalancingDataService.GetBalancingData<uiElementType>((int)InGameUIElementsType.Quests);
+            uiElementType questsUi = BalancingDataService.GetBalancingData<uiElementType>((int)UiDefinitionsType.QuestMenu);
             // TabIndex indexes the balancing category array directly. The default of -1 would
             // throw here.
             currentCategoryType = questsUi.category[newProperties.TabIndex];

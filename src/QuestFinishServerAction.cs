@@ -1,7 +1,6 @@
 using Google.Protobuf;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.AoK.Generated.Unity;
 using PELSALIA.AoK.Generated.Balancing;
 
 namespace PELSALIA.AoK

@@ -1,5 +1,4 @@
 using System;
-using PELSALIA.AoK.CommandHandlers;
 using UnityEngine;
 
 namespace PELSALIA.AoK

@@ -1,6 +1,5 @@
 using System;
 using Core.Localization;
-using PELSALIA.AoK.CommandHandlers;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;
@@ -122,7 +121,7 @@ namespace PELSALIA.AoK
             // comes from the service, not from SkipCost.
             if (task.SkipCost > 0 && !taskCompleted)
             {
-                this.skipCost.Setup(ResourcesType.Diamonds, QuestService.GetCurrentTaskSkipCosts(task));
+                this.skipCost.Setup(ResourcesType.Rubies, QuestService.GetCurrentTaskSkipCosts(task));
                 this.skipCost.ChangeButtonVisibility(true);
             }
             else
@@ -165,7 +164,7 @@ namespace PELSALIA.AoK
                 amountSpecified = true,
                 resourceIdSpecified = true,
                 amount = QuestService.GetCurrentTaskSkipCosts(Task),
-                resourceId = (int) ResourcesType.Diamonds
+                resourceId = (int) ResourcesType.Rubies
             };
             ResourceCheckerService.CheckResourceRequirements(new ResourceRequirementsParameters(
                 new[] {skipCost}, PlayerInventoryService.InventoryProvider).WithSuccessCallback(

@@ -2,7 +2,6 @@ using System;
 using Core.Localization;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Generated.ServerActions;
 using Opencoding.Console;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Spine.Unity;
-using PELSALIA.NewMoon.AssetValidator;
 
 namespace PELSALIA.AoK
 {

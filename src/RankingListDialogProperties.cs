@@ -1,4 +1,3 @@
-using PELSALIA.PELSALIALib;
 
 namespace PELSALIA.AoK
 {

@@ -1,3 +1,4 @@
+using PELSALIA.AoK.Generated;
 using UnityEngine;
 
 using UnityEngine.UI;

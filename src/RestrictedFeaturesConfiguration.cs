@@ -1,4 +1,3 @@
-using PELSALIA.AoK.Data;
 
 
 using Sirenix.OdinInspector;

@@ -1,4 +1,3 @@
-using PELSALIA.Core.Extensions;
 using TMPro;
 using UnityEngine;
 

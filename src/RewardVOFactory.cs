@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Configurations;
 using Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
 

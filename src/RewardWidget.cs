@@ -1,6 +1,4 @@
 using System;
-using Core.PELSALIAConsole;
-using PELSALIA.Core.Extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
-using GameFoundationCoreUi.Services.UIService.Abstraction;
 using UnityEngine.UI;
 using Core.Localization;
 using System;
-using CommandHandlers;
 using PELSALIA.AoK.Generated;
 using UnityEngine;
 

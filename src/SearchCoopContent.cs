@@ -1,10 +1,7 @@
-using PELSALIA.AoK.Configurations.Services;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
-using PELSALIA.AoK.Services;
-using PELSALIA.Core.Assets;
-using PELSALIA.Core.Localization;
+using Core.Localization;
 using System;
 using TMPro;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using PELSALIA.AoK.Extensions;
 
 namespace PELSALIA.AoK {
 [Serializable]

@@ -39,40 +39,40 @@ public class SettingsDialogSoundContent : ADialogContent {
     [UnityEngine.SerializeField]
     UnityEngine.UI.Image animationImage;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string musicOnText;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string musicOffText;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string interactionSoundOnText;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string interactionSoundOffText;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string notificationsOnText;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string notificationsOffText;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string animationsOnText;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string animationsOffText;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string privacyPolicyURL;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string termsAndConditionsURL;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string personalisedAdsLocaString;
     [UnityEngine.SerializeField]
-    [Core.Localization.LocalizedStringAttribute]
+    [LocalizedStringAttribute]
     string personalisedAdsDescLocaString;
     SettingsDialogDefinition definition;
     public override void Load() {

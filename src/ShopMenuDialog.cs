@@ -3,8 +3,6 @@ using System;
 using Core.Localization;
 using Generated;
 using Generated.Balancing;
-using Gameplay;
-using Services;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

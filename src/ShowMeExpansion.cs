@@ -1,6 +1,4 @@
 using Core.Localization;
-using Core.Restoration;
-using Gameplay;
 using PELSALIA.AoK.Generated.Balancing;
 using IsoTools;
 using UnityEngine;

@@ -1,6 +1,5 @@
 #region
 
-using FarmBattle;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;
 

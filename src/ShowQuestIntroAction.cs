@@ -1,8 +1,8 @@
-using PELSALIA.Core.Localization;
+using Core.Localization;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;
-using Localize = PELSALIA.Core.Localization.Localize;
+using Localize = Core.Localization.Localize;
 
 namespace PELSALIA.AoK
 {

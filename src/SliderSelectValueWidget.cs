@@ -1,4 +1,3 @@
-using PELSALIA.AoK.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

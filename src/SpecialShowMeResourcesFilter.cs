@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using UI.Dialogs.FarmMangementMenu;
-using UI.Dialogs.ShopMenu;
 
 namespace PELSALIA.AoK
 {

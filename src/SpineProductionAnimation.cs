@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PELSALIA.NewMoon.AssetValidator;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

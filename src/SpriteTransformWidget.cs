@@ -1,6 +1,5 @@
 using System;
 using Core;
-using Core.ServerCommands.CommandHandlers;
 using UnityEngine;
 
 namespace PELSALIA.AoK

@@ -1,6 +1,5 @@
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using General;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -11,7 +11,6 @@ namespace PELSALIA.AoK
 	using PELSALIA.AoK.Generated.Balancing;
 	using PELSALIA.AoK.Generated.Protobuf;
 	using Google.Protobuf;
-	using GGLog.Core;
 	using UnityEngine;
 
 	#endregion

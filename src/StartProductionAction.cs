@@ -1,4 +1,3 @@
-using General;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;

@@ -19,6 +19,10 @@ namespace PELSALIA.AoK {
             Debug.Log($"Timer completed: {message}");
         }
 
+        public void Cancel() {
+            TimeService.CancelTimer(this);
+        }
+
 
         public float EndTimeStamp { get; }
 

@@ -1,4 +1,4 @@
-using PELSALIA.Core.Localization;
+using Core.Localization;
 using TMPro;
 using UnityEngine;
 

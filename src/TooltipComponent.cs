@@ -1,10 +1,7 @@
 using PELSALIA.AoK;
 using UnityEngine;
 using TMPro;
-using Core.Pooling;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 namespace PELSALIA.AoK
 {

@@ -1,5 +1,5 @@
 using System;
-using PELSALIA.Core.Localization;
+using Core.Localization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

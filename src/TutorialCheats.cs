@@ -1,7 +1,5 @@
-using General;
+using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Generated.Balancing.Definitions;
-using PELSALIA.AoK.Generated.ServerMessage;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;

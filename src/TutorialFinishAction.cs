@@ -1,6 +1,5 @@
 using Core.Localization;
 using PELSALIA.AoK.Generated;
-using PELSALIA.AoK.Generated.ServerMessage;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,5 +1,4 @@
 using System;
-using General;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,6 +1,3 @@
-using AoK.ScriptableObjects.Service;
-using CommandHandlers;
-using Core.NetworkService;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;
 using PELSALIA.AoK.Generated.Balancing;

@@ -1,7 +1,4 @@
-using AoK.ScriptableObjects.Service;
-using CommandHandlers;
 using Core.Localization;
-using Core.NetworkService;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;
 using PELSALIA.AoK.Generated.Balancing;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Core.Dialog;
 using Core.Localization;
-using Core.Update;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
 using PELSALIA.AoK.Generated.Protobuf;
@@ -181,7 +179,7 @@ namespace PELSALIA.AoK
         /// </summary>
         private void ShowCosts()
         {
-            if (currentStandardCosts != null && currentStandardCosts.Count > 0 && currentStandardCosts[0].resourceId == (int)ResourcesType.Resource1)
+            if (currentStandardCosts != null && currentStandardCosts.Count > 0 && currentStandardCosts[0].resourceId == (int)ResourcesType.Coins)
             {
                 buyWithDollarsWidget.Setup((ResourcesType)currentStandardCosts[0].resourceId, currentStandardCosts[0].amount);
                 buyDollarView.SetActive(true);
@@ -191,7 +189,7 @@ namespace PELSALIA.AoK
                 buyDollarView.SetActive(false);
             }
 
-            if (currentPremiumCosts != null && currentPremiumCosts.Count > 0 && currentPremiumCosts[0].resourceId == (int)ResourcesType.Resource2)
+            if (currentPremiumCosts != null && currentPremiumCosts.Count > 0 && currentPremiumCosts[0].resourceId == (int)ResourcesType.Rubies)
             {
                 buyWithGoldWidget.Setup((ResourcesType)currentPremiumCosts[0].resourceId, currentPremiumCosts[0].amount);
                 buyGoldView.SetActive(true);
@@ -259,7 +257,7 @@ namespace PELSALIA.AoK
                 costType cost = currentStandardCosts[i];
                 // Costs are also skipped once every requirement slot is used, so the index below
                 // never passes the end of the array.
-                if (cost.resourceId == (int)ResourcesType.Resource2 || cost.resourceId == (int)ResourcesType.Resource1 || firstFreeRequirementSlot > requirements.Length - 1)
+                if (cost.resourceId == (int)ResourcesType.Rubies || cost.resourceId == (int)ResourcesType.Coins || firstFreeRequirementSlot > requirements.Length - 1)
                 {
                     // dollar and gold resources go onto the buy button, not onto requirement widgets.
                     continue;

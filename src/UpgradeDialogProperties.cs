@@ -3,7 +3,7 @@ namespace PELSALIA.AoK
     /// <summary>
     /// Carries the building to upgrade into UpgradeDialog.PropertiesUpdated.
     /// </summary>
-    public class UpgradeDialogProperties : Core.Dialog.IUIProperties
+    public class UpgradeDialogProperties : IUIProperties
     {
         public readonly BuildingData Building;
 

@@ -186,7 +186,7 @@ namespace PELSALIA.AoK
 				// XP and Magic show only the required amount, without the "have / need" ratio, but
 				// they still get the colour and checkmark from the inventory comparison.
 				if (newCost.resourceId == (int)ResourcesType.XPs ||
-				    newCost.resourceId ==  (int)ResourcesType.Magic)
+				    newCost.resourceId ==  (int)ResourcesType.Mana)
 				{
 					currentRequirement.SetCurrentAmount(Localize.Number(newCost.amount));
 				}

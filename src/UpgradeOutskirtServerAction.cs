@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using Core.Analytics;
 using Core.Localization;
-using Core.Notification;
 using PELSALIA.AoK.Generated.Balancing;
-using PELSALIA.AoK.Generated.Constants;
 using PELSALIA.AoK.Generated.Protobuf;
 using Google.Protobuf;
 

@@ -2,8 +2,6 @@ namespace PELSALIA.AoK
 {
     using PELSALIA.AoK.Generated;
     using PELSALIA.AoK.Generated.Balancing;
-    using PELSALIA.AoK.InAppPurchase;
-    using PELSALIA.NewMoon.AssetValidator;
 
     using TMPro;
 

@@ -1,4 +1,3 @@
-using PELSALIA.NewMoon.AssetValidator;
 using Spine.Unity;
 using System;
 using System.Threading.Tasks;

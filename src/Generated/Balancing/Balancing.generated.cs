@@ -85,6 +85,9 @@ namespace PELSALIA.AoK.Generated.Balancing
         OrcishArmor = 11,
         BeerBarrel = 12,
         Jewelry = 13,
+        XPs = 900,
+        Military = 901,
+        Worker = 902,
     }
 
     /// <summary>
