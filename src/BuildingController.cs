@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using PELSALIA.AoK.Generated.Balancing;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using Vector3 = UnityEngine.Vector3;
 

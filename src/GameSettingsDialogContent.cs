@@ -3,6 +3,7 @@ using PELSALIA.AoK.Generated;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Core.Localization;
 
 namespace PELSALIA.AoK
 {

@@ -6,7 +6,7 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;
-using SortingGroupExtensions = UnityEngine.Rendering.SortingGroupExtensions;
+using SortingGroupExtensions = PELSALIA.AoK.SortingGroupExtensions;
 
 namespace PELSALIA.AoK
 {

@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using System.Threading.Tasks;
 using DG.Tweening;
 using Sirenix.OdinInspector;

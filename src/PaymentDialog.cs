@@ -4,8 +4,8 @@ namespace PELSALIA.AoK
 	using UnityEngine.UI;
 	using DG.Tweening;
 	using System.Collections.Generic;
-	using UnityEngine.Assertions;
 	using PELSALIA.AoK.Generated.Balancing;
+	using Core.Payment;
 
 	public sealed class PaymentDialog : ADialogView<PaymentDialogProperties>, IUpdate
 	{

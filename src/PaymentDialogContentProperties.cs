@@ -3,7 +3,6 @@ using DG.Tweening;
 using JetBrains.Annotations;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Sirenix.OdinInspector;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using Core.Localization;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Sirenix.OdinInspector;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using Core.Localization;
 using PELSALIA.AoK.Generated.Balancing;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Image = UnityEngine.UI.Image;
 

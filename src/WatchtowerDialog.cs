@@ -1,5 +1,6 @@
 namespace PELSALIA.AoK
 {
+    using JetBrains.Annotations;
     using PELSALIA.AoK.Generated;
     using PELSALIA.AoK.Generated.Balancing;
 

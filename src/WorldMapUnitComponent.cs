@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using Spine.Unity;
 using System;
 using System.Threading.Tasks;

@@ -38,7 +38,7 @@ namespace DG.Tweening
         internal TweenCallback onStart, onUpdate, onComplete, onKill;
 
         /// <summary>Elapsed time of the tween, loops included, delay excluded.</summary>
-        public float fullPosition { get => position; set => Goto(value, playing); }
+        public float fullPosition { get => position; set => DoGoto(value, playing); }
 
         internal virtual float LoopDuration => duration;
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : LoopDuration * loops;
@@ -85,7 +85,7 @@ namespace DG.Tweening
             {
                 complete = true;
                 onComplete?.Invoke();
-                if (parent == null) Kill();
+                if (parent == null) DoKill();
             }
         }
 
@@ -98,36 +98,27 @@ namespace DG.Tweening
             ApplyAt(LoopDuration, 0);
             complete = true;
             onComplete?.Invoke();
-            if (parent == null) Kill();
+            if (parent == null) DoKill();
         }
 
-        public void Kill(bool complete = false)
+        internal void DoKill(bool complete = false)
         {
             if (!active) return;
             if (complete) GotoEnd();
             if (!active) return;
             active = false;
             DOTween.tweens.Remove(this);
-            if (this is Sequence s) foreach (Tween t in s.children) t.Kill();
+            if (this is Sequence s) foreach (Tween t in s.children) t.DoKill();
             onKill?.Invoke();
         }
 
-        public void Goto(float to, bool andPlay = false)
+        internal void DoGoto(float to, bool andPlay)
         {
             if (!active) return;
             delayElapsed = delay;
             GotoFull(to);
             playing = andPlay;
         }
-
-        public void Complete() => GotoEnd();
-        public bool IsActive() => active;
-        public bool IsPlaying() => active && playing && !complete;
-        public bool IsInitialized() => active && initialized;
-        public bool IsComplete() => active && complete;
-        public float Duration(bool includeLoops = true) => includeLoops ? FullDuration : LoopDuration;
-        public float Delay() => delay;
-        public float Elapsed(bool includeLoops = true) => includeLoops ? position : position - completedLoops * LoopDuration;
 
         internal static float Evaluate(Ease ease, float t)
         {
@@ -268,9 +259,9 @@ namespace DG.Tweening
             foreach (Tween t in tweens.ToArray())
             {
                 if (!t.active) continue;
-                if (t.target is UnityEngine.Object o && o == null) { t.Kill(); continue; }
+                if (t.target is UnityEngine.Object o && o == null) { t.DoKill(); continue; }
                 try { t.Tick(dt); }
-                catch (Exception e) { Debug.LogWarning("DOTween: tween killed after an error in it: " + e); t.Kill(); }
+                catch (Exception e) { Debug.LogWarning("DOTween: tween killed after an error in it: " + e); t.DoKill(); }
             }
         }
 
@@ -294,13 +285,13 @@ namespace DG.Tweening
         {
             int n = 0;
             foreach (Tween t in tweens.ToArray())
-                if (t.active && Equals(t.target, targetOrId)) { t.Kill(complete); n++; }
+                if (t.active && Equals(t.target, targetOrId)) { t.DoKill(complete); n++; }
             return n;
         }
 
         public static void KillAll(bool complete = false)
         {
-            foreach (Tween t in tweens.ToArray()) t.Kill(complete);
+            foreach (Tween t in tweens.ToArray()) t.DoKill(complete);
         }
     }
 
@@ -308,6 +299,21 @@ namespace DG.Tweening
     public class DOTweenComponent : MonoBehaviour
     {
         private void Update() => DOTween.Update(Time.deltaTime);
+    }
+
+    /// <summary>Control and queries; like DOTween's, they accept a null tween.</summary>
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false) => t?.DoKill(complete);
+        public static void Goto(this Tween t, float to, bool andPlay = false) => t?.DoGoto(to, andPlay);
+        public static void Complete(this Tween t) => t?.GotoEnd();
+        public static bool IsActive(this Tween t) => t != null && t.active;
+        public static bool IsPlaying(this Tween t) => t != null && t.active && t.playing && !t.complete;
+        public static bool IsInitialized(this Tween t) => t != null && t.active && t.initialized;
+        public static bool IsComplete(this Tween t) => t != null && t.active && t.complete;
+        public static float Duration(this Tween t, bool includeLoops = true) => t == null ? 0 : includeLoops ? t.FullDuration : t.LoopDuration;
+        public static float Delay(this Tween t) => t?.delay ?? 0;
+        public static float Elapsed(this Tween t, bool includeLoops = true) => t == null ? 0 : includeLoops ? t.position : t.position - t.completedLoops * t.LoopDuration;
     }
 
     public static class TweenSettingsExtensions

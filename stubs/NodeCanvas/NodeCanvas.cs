@@ -125,7 +125,7 @@ namespace NodeCanvas.Framework
     }
 
     /// <summary>
-    /// Runs its tasks one after another, starting when enabled (playOnAwake) or on Play: each action
+    /// Runs its tasks one after another, starting before its first frame (playOnAwake) or on Play: each action
     /// until it ends (a failed one stops the list), each condition until it is true.
     /// </summary>
     public class ActionListPlayer : MonoBehaviour
@@ -147,7 +147,7 @@ namespace NodeCanvas.Framework
 
         public void Stop() => current = -1;
 
-        private void OnEnable() { if (playOnAwake && current < 0) Play(); }
+        private void Start() { if (playOnAwake && current < 0) Play(); }
 
         private void Update() { if (current >= 0) Step(); }
 

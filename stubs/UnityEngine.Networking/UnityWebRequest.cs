@@ -27,10 +27,7 @@ namespace UnityEngine.Networking
         { this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Post(string uri, string postData)
-            => new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? ""))) { m_ContentType = "application/x-www-form-urlencoded" };
 
-        string m_ContentType;
         public string url { get; set; }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
@@ -43,17 +40,13 @@ namespace UnityEngine.Networking
         public bool isDone => result != Result.InProgress;
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
-        public float downloadProgress => isDone ? 1f : 0f;
-        public ulong downloadedBytes => (ulong)(m_Body?.Length ?? 0);
 
         public void SetRequestHeader(string name, string value) => m_RequestHeaders[name] = value;
-        public string GetRequestHeader(string name) => m_RequestHeaders.TryGetValue(name, out var v) ? v : null;
         public string GetResponseHeader(string name)
         {
             foreach (var kv in m_ResponseHeaders) if (string.Equals(kv.Key, name, StringComparison.OrdinalIgnoreCase)) return kv.Value;
             return null;
         }
-        public Dictionary<string, string> GetResponseHeaders() => m_ResponseHeaders;
 
         /// <summary>Starts the request; the operation completes on the loop once the response is in.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -87,7 +80,7 @@ namespace UnityEngine.Networking
             if (content != null)
             {
                 msg.Content = new ByteArrayContent(content);
-                msg.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? m_ContentType ?? "application/octet-stream");
+                msg.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
             }
             foreach (var h in m_RequestHeaders)
                 if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value)) msg.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
@@ -114,7 +107,6 @@ namespace UnityEngine.Networking
             downloadHandler?.ReceiveData(this, m_Body ?? new byte[0], error == null);
         }
 
-        public void Abort() { if (!isDone) { error = "Request aborted"; result = Result.ConnectionError; } }
         public void Dispose() { }
     }
 

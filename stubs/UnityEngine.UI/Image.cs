@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's Image, RawImage and Text: they hold sprite/texture/text and display settings; nothing is drawn.
+// Stand-in for Unity UI's Image and Text: they hold sprite/text and display settings; nothing is drawn.
 namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic, ICanvasRaycastFilter
@@ -40,16 +40,6 @@ namespace UnityEngine.UI
 
         // There are no pixels to alpha-test, so every point inside is valid.
         public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera) => true;
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] private Texture m_Texture;
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-
-        public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
-        public override Texture mainTexture => m_Texture;
     }
 
     public class Text : MaskableGraphic

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's layout components (LayoutGroup family, LayoutElement, ContentSizeFitter, CanvasScaler, LayoutRebuilder): they keep their settings; no layout is computed.
+// Stand-in for Unity UI's layout components (HorizontalLayoutGroup, LayoutElement, CanvasScaler, LayoutRebuilder): they keep their settings; no layout is computed.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -29,17 +29,6 @@ namespace UnityEngine.UI
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        [SerializeField] protected Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] protected Vector2 m_Spacing;
-
-        public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
-        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
-    }
-
     public class LayoutElement : UIBehaviour
     {
         [SerializeField] private bool m_IgnoreLayout;
@@ -52,15 +41,6 @@ namespace UnityEngine.UI
         public float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
         public float flexibleWidth { get => m_FlexibleWidth; set => m_FlexibleWidth = value; }
         public float flexibleHeight { get => m_FlexibleHeight; set => m_FlexibleHeight = value; }
-    }
-
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-
-        [SerializeField] private FitMode m_HorizontalFit, m_VerticalFit;
-        public FitMode horizontalFit { get => m_HorizontalFit; set => m_HorizontalFit = value; }
-        public FitMode verticalFit { get => m_VerticalFit; set => m_VerticalFit = value; }
     }
 
     public class CanvasScaler : UIBehaviour

@@ -35,22 +35,16 @@ namespace UnityEngine
         }
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "Assets", "StreamingAssets");
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Assets");
-        public static string temporaryCachePath => Path.GetTempPath();
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static bool isBatchMode => true;
-        public static bool isMobilePlatform => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "AoK";
         public static string identifier { get; set; } = "com.pelsalia.aok";
-        public static string unityVersion => "2019.4.0f1";
         public static int targetFrameRate { get; set; } = 60;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool runInBackground { get; set; }
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
         public static void Quit() => Engine.RequestQuit();
-        public static void Quit(int exitCode) => Engine.RequestQuit();
     }
 }

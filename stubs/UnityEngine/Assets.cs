@@ -48,11 +48,6 @@ namespace UnityEngine
         }
     }
 
-    public static class ImageConversion
-    {
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable) => tex.LoadImage(data);
-    }
-
     public sealed class Sprite : Object
     {
         [SerializeField] private Texture2D m_Texture;

@@ -247,8 +247,7 @@ namespace UnityEngine
         }
 
         // ------------------------------------------------------------------ state
-        internal static int s_BuildingAsset;   // >0 while a loaded asset is built (its objects never come alive)
-        internal static int s_Deferring;       // >0 while a clone/scene is built (Awake waits until it is done)
+        internal static int s_Deferring;       // >0 while a scene is built (Awake waits until it is done)
         static bool s_Inited, s_Quit;
         static Thread s_LoopThread;
         static readonly LoopContext s_Context = new LoopContext();
@@ -360,7 +359,7 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>Calls a method by name (any visibility, none or one parameter, as SendMessage/Invoke do); exceptions are logged.</summary>
+        /// <summary>Calls a method by name (any visibility, none or one parameter, as Invoke and StartCoroutine(string) do); exceptions are logged.</summary>
         internal static object CallByName(Object target, string name, object arg) => Invoke(target, FindMethod(target.GetType(), name, 1), arg);
 
         /// <summary>Sends a player-loop message (a parameterless method of that name).</summary>
@@ -423,7 +422,14 @@ namespace UnityEngine
             return null;
         }
 
-        static bool Dormant(GameObject go) => go.m_IsAsset || go.m_Destroyed || s_Deferring > 0;
+        static bool Dormant(GameObject go) => go.m_IsAsset || go.m_Destroyed || go.m_Building || s_Deferring > 0;
+
+        /// <summary>Ends the building of the objects under root and brings them to life (unless a scene is being built).</summary>
+        internal static void FinishBuilding(GameObject root)
+        {
+            foreach (var t in root.GetComponentsInChildren<Transform>(true)) t.m_GameObject.m_Building = false;
+            if (!root.m_IsAsset && s_Deferring == 0) ActivateTree(root);
+        }
 
         internal static Component AddComponent(GameObject go, Type type)
         {
@@ -700,11 +706,13 @@ namespace UnityEngine
             s_ActiveScene = s_SceneNames.IndexOf(name);
             var scene = new Scene(s_ActiveScene);
             s_Deferring++;
-            try { s_SceneActions[s_ActiveScene]?.Invoke(); }
+            try
+            {
+                s_SceneActions[s_ActiveScene]?.Invoke();
+                foreach (var r in s_Roots.Where(r => r.m_Scene == s_ActiveScene && !r.m_IsAsset).ToArray()) JsonAssets.FillPlaceholders(r);
+            }
             catch (Exception e) { Debug.LogException(e); }
             finally { s_Deferring--; }
-            var roots = s_Roots.Where(r => r.m_Scene == s_ActiveScene && !r.m_IsAsset).ToArray();
-            foreach (var r in roots) JsonAssets.FillPlaceholders(r);
             foreach (var r in s_Roots.ToArray()) if (!r.m_IsAsset && !r.m_Destroyed) ActivateTree(r);
             Safe(() => SceneManager.RaiseActiveChanged(old, scene));
             Safe(() => SceneManager.RaiseLoaded(scene, LoadSceneMode.Single));

@@ -12,6 +12,7 @@ namespace UnityEngine
         internal Transform m_Transform;
         internal bool m_ActiveSelf = true;
         internal bool m_IsAsset;        // part of a loaded prefab/asset: never comes alive
+        internal bool m_Building;       // being built (clone, spawn, placeholder): comes alive when done
         internal int m_Scene;           // scene handle of a root object
 
         public GameObject() : this("New Game Object") { }
@@ -19,7 +20,6 @@ namespace UnityEngine
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            m_IsAsset = Engine.s_BuildingAsset > 0;
             m_Transform = new Transform();
             m_Transform.m_GameObject = this;
             m_Components.Add(m_Transform);
@@ -31,7 +31,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
         public Scene scene => new Scene(transform.root.gameObject.m_Scene);
         public bool CompareTag(string t) => tag == t;
 
@@ -50,8 +49,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => m_Components.FirstOrDefault(c => type.IsInstanceOfType(c));
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(string type) => m_Components.FirstOrDefault(c => c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public Component[] GetComponents(Type type) => m_Components.Where(type.IsInstanceOfType).ToArray();
         public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(m_Components.OfType<T>()); }
@@ -92,17 +89,7 @@ namespace UnityEngine
         }
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null);
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (var c in m_Components.ToArray())
-                if (c is MonoBehaviour mb) Engine.CallByName(mb, methodName, value);
-        }
-
         /// <summary>Finds an active GameObject by name, or by path ("A/B/C") from a root.</summary>
         public static GameObject Find(string name) => Engine.FindByPath(name, false);
-        public static GameObject FindWithTag(string tag) => Engine.AllLiveGameObjects(false).FirstOrDefault(g => g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllLiveGameObjects(false).Where(g => g.tag == tag).ToArray();
     }
 }

@@ -75,20 +75,13 @@ namespace UnityEngine
             var ctx = new Ctx { Folder = Path.GetDirectoryName(file) };
             if (t == typeof(GameObject))
             {
-                Engine.s_BuildingAsset++;
-                try
-                {
-                    var go = BuildTree(json, null, ctx, stem, key);
-                    return go;
-                }
-                finally { Engine.s_BuildingAsset--; }
+                return BuildTree(json, null, ctx, stem, key, true);
             }
             var obj = (Object)NewInstance(t);
             obj.name = stem;
             s_Loaded[key] = obj;
             ReadFields(obj, json, ctx, null);
-            Engine.s_BuildingAsset++;
-            try { FillObject(obj, null, 0, 0); } finally { Engine.s_BuildingAsset--; }
+            FillObject(obj, null, 0, 0);
             if (obj is ScriptableObject so) Engine.AwakeScriptable(so);
             return obj;
         }
@@ -100,6 +93,7 @@ namespace UnityEngine
             using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
             var owner = (target as Component)?.gameObject;
             ReadFields(target, doc.RootElement, new Ctx { Folder = assetFolder, Root = owner?.transform.root.gameObject }, owner);
+            if (owner != null && !owner.m_Building) Engine.FinishBuilding(owner);
         }
 
         /// <summary>Builds the GameObject asset in the file as live objects (under parent, or as a root of the active scene).</summary>
@@ -107,29 +101,28 @@ namespace UnityEngine
         {
             file = Path.GetFullPath(file);
             using var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
-            Engine.s_Deferring++;
-            GameObject go;
-            try { go = BuildTree(doc.RootElement, parent, new Ctx { Folder = Path.GetDirectoryName(file) }, Path.GetFileNameWithoutExtension(file), null); }
-            finally { Engine.s_Deferring--; }
-            if (Engine.s_Deferring == 0) Engine.ActivateTree(go);
-            return go;
+            return BuildTree(doc.RootElement, parent, new Ctx { Folder = Path.GetDirectoryName(file) }, Path.GetFileNameWithoutExtension(file), null, false);
         }
 
-        static GameObject BuildTree(JsonElement json, Transform parent, Ctx ctx, string defaultName, string cacheKey)
+        static GameObject BuildTree(JsonElement json, Transform parent, Ctx ctx, string defaultName, string cacheKey, bool asset)
         {
             var pending = new List<(Component, JsonElement)>();
-            var root = BuildGameObject(json, parent, pending, defaultName);
+            var root = BuildGameObject(json, parent, pending, defaultName, asset);
             if (cacheKey != null) s_Loaded[cacheKey] = root;
             ctx.Root = root;
-            foreach (var (c, cj) in pending) ReadFields(c, cj, ctx, c.gameObject);
-            FillPlaceholders(root);
+            try
+            {
+                foreach (var (c, cj) in pending) ReadFields(c, cj, ctx, c.gameObject);
+                FillPlaceholders(root);
+            }
+            finally { Engine.FinishBuilding(root); }
             return root;
         }
 
-        static GameObject BuildGameObject(JsonElement json, Transform parent, List<(Component, JsonElement)> pending, string defaultName)
+        static GameObject BuildGameObject(JsonElement json, Transform parent, List<(Component, JsonElement)> pending, string defaultName, bool asset)
         {
-            var go = new GameObject(json.TryGetProperty("name", out var n) ? n.GetString() : defaultName);
-            if (parent != null) { go.m_IsAsset = parent.gameObject.m_IsAsset; go.transform.SetParent(parent, false); }
+            var go = new GameObject(json.TryGetProperty("name", out var n) ? n.GetString() : defaultName) { m_IsAsset = asset, m_Building = !asset };
+            if (parent != null) go.transform.SetParent(parent, false);
             if (json.TryGetProperty("active", out var a) && a.ValueKind == JsonValueKind.False) go.m_ActiveSelf = false;
             if (json.TryGetProperty("layer", out var l)) go.layer = l.GetInt32();
             if (json.TryGetProperty("tag", out var tg)) go.tag = tg.GetString();
@@ -146,7 +139,7 @@ namespace UnityEngine
                     pending.Add((c, cj));
                 }
             if (json.TryGetProperty("children", out var children))
-                foreach (var ch in children.EnumerateArray()) BuildGameObject(ch, go.transform, pending, "GameObject");
+                foreach (var ch in children.EnumerateArray()) BuildGameObject(ch, go.transform, pending, "GameObject", asset);
             return go;
         }
 
@@ -282,8 +275,7 @@ namespace UnityEngine
                 if (typeName == "GameObject")
                 {
                     var pending = new List<(Component, JsonElement)>();
-                    go = BuildGameObject(v, owner?.transform, pending, fieldName);
-                    if (owner == null) go.m_IsAsset = true;
+                    go = BuildGameObject(v, owner?.transform, pending, fieldName, owner == null || owner.m_IsAsset);
                     foreach (var (c, cj) in pending) ReadFields(c, cj, ctx, c.gameObject);
                     FillPlaceholders(go);
                     return Adapt(go, t);
@@ -317,13 +309,12 @@ namespace UnityEngine
         /// <summary>Gives every unset Object-typed serialized field of the game's components under root a blank one.</summary>
         public static void FillPlaceholders(GameObject root)
         {
-            Engine.s_Deferring++;
             try
             {
                 foreach (var go in root.GetComponentsInChildren<Transform>(true).Select(x => x.gameObject).ToList())
                     foreach (var c in go.m_Components.ToArray()) FillObject(c, go, 0, 0);
             }
-            finally { Engine.s_Deferring--; }
+            finally { if (!root.m_Building) Engine.FinishBuilding(root); }
         }
 
         static void FillObject(object target, GameObject owner, int depth, int plainDepth)
@@ -369,14 +360,12 @@ namespace UnityEngine
             {
                 var ct = isGo ? null : Concrete(t);
                 if (isComp && ct == null) return null;
-                var go = new GameObject(name);
+                var go = new GameObject(name) { m_IsAsset = owner == null || owner.m_IsAsset, m_Building = owner != null && !owner.m_IsAsset };
                 if (owner != null)
                 {
-                    go.m_IsAsset = owner.m_IsAsset;
                     go.transform.SetParent(owner.transform, false);
                     if (owner.transform is RectTransform) go.AddComponent<RectTransform>();
                 }
-                else go.m_IsAsset = true;
                 if (isGo) return go;
                 var c = ct == typeof(Transform) ? go.transform : go.AddComponent(ct);
                 foreach (var x in go.m_Components.ToArray()) FillObject(x, go, depth + 1, 0);
@@ -416,51 +405,12 @@ namespace UnityEngine
         }
 
         // ------------------------------------------------------------------ JsonUtility
-        internal static object FromJson(string json, Type type, object target = null)
+        internal static object FromJson(string json, Type type)
         {
             using var doc = JsonDocument.Parse(json);
-            target ??= NewInstance(type);
+            var target = NewInstance(type);
             ReadFields(target, doc.RootElement, null, null);
             return target;
-        }
-
-        internal static string ToJson(object obj, bool pretty)
-        {
-            using var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = pretty }))
-            {
-                if (obj == null) { w.WriteStartObject(); w.WriteEndObject(); }
-                else WriteValue(w, obj, 0);
-            }
-            return System.Text.Encoding.UTF8.GetString(ms.ToArray());
-        }
-
-        static void WriteValue(Utf8JsonWriter w, object v, int depth)
-        {
-            switch (v)
-            {
-                case null: w.WriteNullValue(); return;
-                case string s: w.WriteStringValue(s); return;
-                case bool b: w.WriteBooleanValue(b); return;
-                case Enum e: w.WriteNumberValue(Convert.ToInt64(e)); return;
-                case Object o: w.WriteStartObject(); w.WriteNumber("instanceID", o.GetInstanceID()); w.WriteEndObject(); return;
-                case float f: w.WriteNumberValue(f); return;
-                case double d: w.WriteNumberValue(d); return;
-                case IList list:
-                    w.WriteStartArray();
-                    foreach (var x in list) WriteValue(w, x, depth + 1);
-                    w.WriteEndArray();
-                    return;
-            }
-            if (v.GetType().IsPrimitive || v is decimal) { w.WriteNumberValue(Convert.ToDecimal(v)); return; }
-            w.WriteStartObject();
-            if (depth < 10)
-                foreach (var f in SerializedFields.Fields(v.GetType()))
-                {
-                    w.WritePropertyName(f.Name);
-                    WriteValue(w, f.GetValue(v), depth + 1);
-                }
-            w.WriteEndObject();
         }
     }
 

@@ -7,8 +7,5 @@ namespace UnityEngine
     {
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonAssets.FromJson(json, type);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonAssets.FromJson(json, objectToOverwrite.GetType(), objectToOverwrite);
-        public static string ToJson(object obj) => JsonAssets.ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => JsonAssets.ToJson(obj, prettyPrint);
     }
 }

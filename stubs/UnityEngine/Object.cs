@@ -102,10 +102,9 @@ namespace UnityEngine
             }
             var map = new Dictionary<object, object>();
             GameObject root;
-            Engine.s_Deferring++;
+            root = CreateTree(srcGo, map);
             try
             {
-                root = CreateTree(srcGo, map);
                 root.name = srcGo.name + "(Clone)";
                 if (parent != null) root.transform.SetParent(parent, false);
                 if (position.HasValue) { root.transform.position = position.Value; root.transform.rotation = rotation.Value; }
@@ -114,14 +113,13 @@ namespace UnityEngine
                     if (pair.Key is Component c && !(c is Transform)) SerializedFields.CopyFields(c, pair.Value, map, 0);
                     else if (pair.Key is RectTransform rt) SerializedFields.CopyFields(rt, pair.Value, map, 0);
             }
-            finally { Engine.s_Deferring--; }
-            if (Engine.s_Deferring == 0) Engine.ActivateTree(root);
+            finally { Engine.FinishBuilding(root); }
             return original is GameObject ? root : (Object)map[original];
         }
 
         static GameObject CreateTree(GameObject src, Dictionary<object, object> map)
         {
-            var go = new GameObject(src.name) { m_ActiveSelf = src.m_ActiveSelf, layer = src.layer, tag = src.tag };
+            var go = new GameObject(src.name) { m_Building = true, m_ActiveSelf = src.m_ActiveSelf, layer = src.layer, tag = src.tag };
             map[src] = go;
             if (src.m_Transform is RectTransform) go.AddComponent<RectTransform>();
             var t = go.m_Transform;

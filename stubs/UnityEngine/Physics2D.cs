@@ -31,12 +31,6 @@ namespace UnityEngine
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
     }
 
-    public sealed class BoxCollider2D : Collider2D
-    {
-        [SerializeField] private Vector2 m_Size = Vector2.one;
-        public Vector2 size { get => m_Size; set => m_Size = value; }
-    }
-
     public enum CapsuleDirection2D { Vertical = 0, Horizontal = 1 }
 
     public sealed class CapsuleCollider2D : Collider2D

@@ -8,9 +8,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime => Engine.s_DeltaTime;
         public static float unscaledTime => Engine.s_UnscaledTime;
         public static float realtimeSinceStartup => Engine.s_UnscaledTime;
-        public static float timeSinceLevelLoad => Engine.s_Time;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount => Engine.s_Frame;
     }

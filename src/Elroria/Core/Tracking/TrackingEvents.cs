@@ -34,14 +34,22 @@ namespace Elroria.Core.Tracking
         iOS
     }
 
+    /// <summary>
+    /// Shops are numbered across the studio's games; this game's farm shop is shop 3.
+    /// </summary>
     public enum ShopType
     {
-        FarmShop
+        Shop3 = 3,
+        FarmShop = Shop3
     }
 
+    /// <summary>
+    /// Who sent a feedback: the player, or a publisher by number.
+    /// </summary>
     public enum FeedbackSource
     {
-        Player
+        Player = 1,
+        Publisher5 = 5
     }
 
     public class ClientFunnel
