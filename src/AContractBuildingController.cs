@@ -54,7 +54,7 @@ namespace PELSALIA.AoK
 			}
 			else
 			{
-				TooltipService.DropTooltip(unlockString, spawnedOutSkirtBuilding != null ? spawnedOutSkirtBuilding.transform.position : transform.position);
+				TooltipService.DropTooltip(unlockString, spawnedOutSkirtBuilding != null ? spawnedOutSkirtBuilding.transform.position : transform.position, FarmSpaceType.Worldspace);
 			}
 		}
 

@@ -194,7 +194,7 @@ namespace PELSALIA.AoK
 
         {
 
-            if (FarmAssetConfiguration.TryGetSceneConfiguration(Scene, out var farmLoadingData))
+            if (Configurations.FarmAssetConfiguration.TryGetSceneConfiguration(Scene, out var farmLoadingData))
 
             {
 
@@ -241,7 +241,7 @@ namespace PELSALIA.AoK
 
 
 
-            if (FarmAssetConfiguration.TryGetSceneConfiguration(Scene, out var farmLoadingData))
+            if (Configurations.FarmAssetConfiguration.TryGetSceneConfiguration(Scene, out var farmLoadingData))
 
             {
 
@@ -254,7 +254,7 @@ namespace PELSALIA.AoK
 
 
             // Nothing is unloaded when the current scene has no configuration.
-            if (FarmAssetConfiguration.TryGetSceneConfiguration(LoadingService.CurrentScene, out var unloadingFarmData))
+            if (Configurations.FarmAssetConfiguration.TryGetSceneConfiguration(LoadingService.CurrentScene, out var unloadingFarmData))
 
             {
 
@@ -446,7 +446,7 @@ namespace PELSALIA.AoK
 
 
 
-            if (FarmAssetConfiguration.TryGetSceneConfiguration(Scene, out var farmLoadingData))
+            if (Configurations.FarmAssetConfiguration.TryGetSceneConfiguration(Scene, out var farmLoadingData))
 
             {
 
@@ -527,7 +527,7 @@ namespace PELSALIA.AoK
 
         {
 
-            if (FarmAssetConfiguration.TryGetSceneConfiguration(Scene, out var configuration))
+            if (Configurations.FarmAssetConfiguration.TryGetSceneConfiguration(Scene, out var configuration))
 
             {
 

@@ -170,7 +170,7 @@ namespace PELSALIA.AoK
 			//Cost attribute
 			costAttribute.Setup(((ResourcesType)currentBuffDurationType.resourceId).GetSpriteName(), Localize.Text("value_proportional_value", Localize.Number(CoopInventoryService.GetValue((ResourcesType)currentBuffDurationType.resourceId)), Localize.Number(currentBuffDurationType.amount)));
 			activateCheckmark.SetActive(isDonationPossible);
-			costAttribute.SetTextMaterial(isDonationPossible ? FarmAssetConfiguration.PositiveArialMaterial : FarmAssetConfiguration.NegativeArialMaterial);
+			costAttribute.SetTextMaterial(isDonationPossible ? Configurations.FarmAssetConfiguration.PositiveArialMaterial : Configurations.FarmAssetConfiguration.NegativeArialMaterial);
 
 			//Button greyout and progress bar
 			activateGreyOut.SetActive(isBuffActive);
@@ -178,7 +178,7 @@ namespace PELSALIA.AoK
 
 			//IsBuffActive
 			isBuffActiveTextfield.text = isBuffActive ? Localize.Text(activeTextId) : Localize.Text(inActiveTextId);
-			isBuffActiveTextfield.fontSharedMaterial = isBuffActive ? FarmAssetConfiguration.PositiveArialMaterial : FarmAssetConfiguration.NegativeArialMaterial;
+			isBuffActiveTextfield.fontSharedMaterial = isBuffActive ? Configurations.FarmAssetConfiguration.PositiveArialMaterial : Configurations.FarmAssetConfiguration.NegativeArialMaterial;
 		}
 
 		private void UpdateRemainingTime()

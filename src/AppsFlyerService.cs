@@ -41,7 +41,7 @@ namespace PELSALIA.AoK
 
                 // ShouldTrack stays false until this runs, so every Track call before the first
                 // login is dropped.
-                ShouldTrack = GameRuntimeConfiguration.AppsFlyerTrackingActive;
+                ShouldTrack = Configurations.GameRuntimeConfiguration.AppsFlyerTrackingActive;
             }
         }
 
@@ -108,7 +108,7 @@ namespace PELSALIA.AoK
         private static void OnPurchaseCompleteEvent(float price, IGamePaymentPackage gamePaymentPackage)
         {
             // Invariant culture keeps '.' as the decimal point. Example: 4.99 × 0.7 gives "3.493".
-            string revenue = (price * GameRuntimeConfiguration.RevenueSplit).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string revenue = (price * Configurations.GameRuntimeConfiguration.RevenueSplit).ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             var eventValue = new Dictionary<string, string>
             {

@@ -134,7 +134,7 @@ namespace PELSALIA.AoK
             }
         }
 
-        public static void PlayLoopSfx(InteractionSoundType interactionSoundType, float delay, bool withFade)
+        public static void PlayLoopSfx(InteractionSoundType interactionSoundType, float delay = 0f, bool withFade = false)
         {
             if (AudioModel.IsInteractionActive == false)
             {
@@ -151,7 +151,7 @@ namespace PELSALIA.AoK
             }
         }
 
-        public static void StopLoopSfx(bool withFade) => audioController.StopLoopSfx(withFade);
+        public static void StopLoopSfx(bool withFade = false) => audioController.StopLoopSfx(withFade);
 
         /// <summary>
         /// Switching collections unloads the old bundle first and clears the cached collection, so

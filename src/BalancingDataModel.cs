@@ -89,7 +89,7 @@ namespace PELSALIA.AoK
         }
 
         /// <summary>Only use the struct type declaring a cast operation into an array</summary>
-        public static void SetUnparsedBalancingData<T>(IBalancingID[] data) where T : IBalancingID
+        public static void SetUnparsedBalancingData<T>(T[] data) where T : class, IBalancingID
         {
             // The first registration for a type is kept; later ones are ignored with a warning.
             if (unCachedBalancingData.ContainsKey(typeof(T)))

@@ -289,7 +289,7 @@ namespace PELSALIA.AoK
                     TooltipText =
                         Localize.Text(
                             BalancingDataService.GetBalancingData<resourceType>(resourceReward.resourceId).descLocakey),
-                    Material = FarmAssetConfiguration.PositiveArialMaterial
+                    Material = Configurations.FarmAssetConfiguration.PositiveArialMaterial
                 });
             }
 
@@ -301,7 +301,7 @@ namespace PELSALIA.AoK
                 {
                     Description = string.Empty,
                     PicName = PlayerInventoryService.GetProfilePictureAssetName(pictureReward.pictureId),
-                    Material = FarmAssetConfiguration.DefaultTextArialMaterial
+                    Material = Configurations.FarmAssetConfiguration.DefaultTextArialMaterial
                 });
             }
 

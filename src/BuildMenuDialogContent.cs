@@ -7,6 +7,7 @@ using PELSALIA.AoK.Generated.Protobuf;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Core.Localization;
 
 namespace PELSALIA.AoK
 {

@@ -139,7 +139,7 @@ namespace PELSALIA.AoK
                 {
                     DisplayedValue = Localize.Duration(time),
                     IconAssetName = "ConstructionTimeIcn",
-                    TextColor = FarmAssetConfiguration.DefaultTextColor
+                    TextColor = Configurations.FarmAssetConfiguration.DefaultTextColor
                 });
             }
             if (currentStage.xp.amount > 0 && !fromStorage)
@@ -231,7 +231,7 @@ namespace PELSALIA.AoK
 
                 return new AttributeDisplayVO[]
                 {
-                    new AttributeDisplayVO { IconAssetName = "WorkersIcn", DisplayedValue = displayedValue, TextColor = requierementsMet ? FarmAssetConfiguration.DefaultTextColor : FarmAssetConfiguration.NegativeColor }
+                    new AttributeDisplayVO { IconAssetName = "WorkersIcn", DisplayedValue = displayedValue, TextColor = requierementsMet ? Configurations.FarmAssetConfiguration.DefaultTextColor : Configurations.FarmAssetConfiguration.NegativeColor }
                 };
             }
             else
@@ -239,7 +239,7 @@ namespace PELSALIA.AoK
                 requierementsMet = true;
                 return new AttributeDisplayVO[]
                 {
-                    new AttributeDisplayVO { IconAssetName = string.Empty, DisplayedValue = Localize.Text("none"), TextColor = FarmAssetConfiguration.DefaultTextColor }
+                    new AttributeDisplayVO { IconAssetName = string.Empty, DisplayedValue = Localize.Text("none"), TextColor = Configurations.FarmAssetConfiguration.DefaultTextColor }
                 };
             }
         }
@@ -252,7 +252,7 @@ namespace PELSALIA.AoK
         {
             List<AttributeDisplayVO> attributes = new List<AttributeDisplayVO>(3);
 
-            Color textColor = FarmAssetConfiguration.DefaultTextColor;
+            Color textColor = Configurations.FarmAssetConfiguration.DefaultTextColor;
             foreach (demolishRefundType refund in stage.demolishRefund)
             {
                 if (refund.resourceId > 0 && refund.amount > 0)

@@ -51,11 +51,11 @@ namespace PELSALIA.AoK
             }
 
             item.SetActive(true);
-            item.SetIcon(FarmAssetConfiguration.GetBuildingPreviewSprite(dataEntry.Id, dataEntry.Level));
+            item.SetIcon(Configurations.FarmAssetConfiguration.GetBuildingPreviewSprite(dataEntry.Id, dataEntry.Level));
             item.SetShineActive(dataEntry.IsPremium);
             item.SetDefaultBackgroundSprite(dataEntry.IsBackgroundColorDefined 
-                ? FarmAssetConfiguration.GetResourceBackgroundSprite(dataEntry.BackgroundColorName) 
-                : FarmAssetConfiguration.GetResourceBackgroundSprite(string.Empty));
+                ? Configurations.FarmAssetConfiguration.GetResourceBackgroundSprite(dataEntry.BackgroundColorName) 
+                : Configurations.FarmAssetConfiguration.GetResourceBackgroundSprite(string.Empty));
             item.SetBadgeIcon(dataEntry.BadgeName);
             item.SetBadgeDecorationActive(!string.IsNullOrEmpty(dataEntry.BadgeName));
             item.SetSelection(dataEntry.IsSelected);

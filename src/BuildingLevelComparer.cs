@@ -22,12 +22,12 @@ namespace PELSALIA.AoK
         {
             if (a.Level > b.Level)
             {
-                return sortOrder == SortOrderType.Asc ? 1 : -1;
+                return sortOrder == SortOrderType.Ascending ? 1 : -1;
             }
 
             if (a.Level < b.Level)
             {
-                return sortOrder == SortOrderType.Asc ? -1 : 1;
+                return sortOrder == SortOrderType.Ascending ? -1 : 1;
             }
 
             if (a.IsPremium && !b.IsPremium)
@@ -35,11 +35,11 @@ namespace PELSALIA.AoK
                 // Premium-first is applied as it stands in ascending order and flipped in
                 // descending order. For example, with Desc and premiumFirst the non-premium
                 // building comes first.
-                return sortOrder == SortOrderType.Asc ? premiumFirst ? -1 : 1 : premiumFirst ? 1 : -1;
+                return sortOrder == SortOrderType.Ascending ? premiumFirst ? -1 : 1 : premiumFirst ? 1 : -1;
             }
             if (!a.IsPremium && b.IsPremium)
             {
-                return sortOrder == SortOrderType.Asc ? premiumFirst ? 1 : -1 : premiumFirst ? -1 : 1;
+                return sortOrder == SortOrderType.Ascending ? premiumFirst ? 1 : -1 : premiumFirst ? -1 : 1;
             }
 
             return 0;

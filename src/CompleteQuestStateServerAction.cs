@@ -59,7 +59,7 @@ namespace PELSALIA.AoK
 		{}
 		
 		//Public static functions
-		public static void Send(int questId, Action successCallback, Action<StatusCode> failureCallback) {
+		public static void Send(int questId, Action successCallback = null, Action<StatusCode> failureCallback = null) {
 			NetworkService.Request(new CompleteQuestStateServerAction(questId, successCallback, failureCallback));
 		}
     }

@@ -55,7 +55,7 @@ namespace PELSALIA.AoK
         {
             GGLog.LogWarning("Could not get the contracts info: "+statusType, LogMessageType.Contracts);
         }
-        public static void Send(long playerId, int farmId, Action successCallback, Action<StatusCode> failureCallback)
+        public static void Send(long playerId, int farmId = (int)Generated.Balancing.FarmsType.MainFarm, Action successCallback = null, Action<StatusCode> failureCallback = null)
         {
             NetworkService.Request(new ContractsInfoServerAction(playerId, farmId, successCallback, failureCallback));
         }

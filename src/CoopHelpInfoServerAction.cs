@@ -89,7 +89,7 @@ namespace PELSALIA.AoK
             CoopService.SetPointRecords(null);
         }
 
-        public static void Send(System.Action successCallback, System.Action<StatusCode> failCallback)
+        public static void Send(System.Action successCallback = null, System.Action<StatusCode> failCallback = null)
         {
             NetworkService.Request(new CoopHelpInfoServerAction(successCallback, failCallback));
         }

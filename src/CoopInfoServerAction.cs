@@ -96,7 +96,7 @@ namespace PELSALIA.AoK
         {
         }
 
-        public static void Send(long coopId, Action successCallback)
+        public static void Send(long coopId, Action successCallback = null)
         {
             NetworkService.Request(new CoopInfoServerAction(coopId, successCallback));
         }

@@ -89,7 +89,7 @@ namespace PELSALIA.AoK
         {
         }
 
-        public static void Send(int eventId, bool saveLeagueLevel)
+        public static void Send(int eventId = 0, bool saveLeagueLevel = false)
         {
             CoopLeagueInfoServerAction action = new CoopLeagueInfoServerAction(eventId, saveLeagueLevel);
             NetworkService.Request(action, false);

@@ -109,7 +109,7 @@ namespace PELSALIA.AoK
         {
         }
 
-        public static void Send(long coopId, System.Action successAction)
+        public static void Send(long coopId, System.Action successAction = null)
         {
             NetworkService.Request(new CoopMemberInfoServerAction(coopId, successAction));
         }

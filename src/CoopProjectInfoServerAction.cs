@@ -74,7 +74,7 @@ namespace PELSALIA.AoK {
 
         protected override void HandleError(CoopProjectInfoResponse message, StatusCode statusType) { }
 
-        public static void Send(int projectId, Action successAction, Action<StatusCode> failAction) {
+        public static void Send(int projectId, Action successAction = null, Action<StatusCode> failAction = null) {
             NetworkService.Request(new CoopProjectInfoServerAction(projectId, successAction, failAction));
         }
     }

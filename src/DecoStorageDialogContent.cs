@@ -248,7 +248,7 @@ namespace PELSALIA.AoK
         private void ShowPreviewBuilding(BuildingVO buildingVO)
         {
             var buildingType = BalancingDataService.GetBalancingData<PELSALIA.AoK.Generated.Balancing.buildingType>(buildingVO.Id);
-            preview.Setup(FarmAssetConfiguration.GetBuildingPreviewSprite(buildingVO.Id, buildingVO.Level));
+            preview.Setup(Configurations.FarmAssetConfiguration.GetBuildingPreviewSprite(buildingVO.Id, buildingVO.Level));
             buildingName.text = Core.Localization.Localize.Text(buildingVO.LocaKey);
             sizeValue.text = $"{buildingType.xExtent}x{buildingType.yExtent}";
             shineOnInfoPanel.SetActive(buildingVO.IsPremium);

@@ -60,7 +60,7 @@ namespace PELSALIA.AoK
             ContractsInfoServerAction.Send(playerId, farmId, null, null);
         }
 
-        public static void Send(long playerId, int farmId, int contractId, Action successCallback, Action<StatusCode> failureCallback) {
+        public static void Send(long playerId, int farmId, int contractId, Action successCallback = null, Action<StatusCode> failureCallback = null) {
             NetworkService.Request(new DismissContractServerAction(playerId, farmId, contractId, successCallback, failureCallback));
         }
     }

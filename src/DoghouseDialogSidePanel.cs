@@ -76,7 +76,7 @@ namespace PELSALIA.AoK
         treatsText.text =
           "value_proportional_value".Localize(amount, treatsToSend);
         
-        treatsText.fontSharedMaterial = amount <= 0 ? FarmAssetConfiguration.NegativeArialMaterial : FarmAssetConfiguration.PositiveArialMaterial;
+        treatsText.fontSharedMaterial = amount <= 0 ? Configurations.FarmAssetConfiguration.NegativeArialMaterial : Configurations.FarmAssetConfiguration.PositiveArialMaterial;
       }
       else
       {
@@ -90,12 +90,12 @@ namespace PELSALIA.AoK
           treatsText.text =
             "value_proportional_value".Localize(amount, treatsToSend);
           
-          treatsText.fontSharedMaterial = amount == 0 ? FarmAssetConfiguration.NegativeArialMaterial : FarmAssetConfiguration.PositiveArialMaterial;
+          treatsText.fontSharedMaterial = amount == 0 ? Configurations.FarmAssetConfiguration.NegativeArialMaterial : Configurations.FarmAssetConfiguration.PositiveArialMaterial;
         }
         else
         {
           treatsText.text = "free".Localize();
-          treatsText.fontSharedMaterial = FarmAssetConfiguration.PositiveArialMaterial;
+          treatsText.fontSharedMaterial = Configurations.FarmAssetConfiguration.PositiveArialMaterial;
         }
       }
     }
@@ -112,7 +112,7 @@ namespace PELSALIA.AoK
         else
         {
           treatsText.text = "free".Localize();
-          treatsText.fontSharedMaterial = FarmAssetConfiguration.PositiveArialMaterial;
+          treatsText.fontSharedMaterial = Configurations.FarmAssetConfiguration.PositiveArialMaterial;
         }
       }
     }

@@ -62,7 +62,7 @@ namespace PELSALIA.AoK
 
         }
 
-        public new static void Send(int treatAmount, Action successCallback, Action<Protobuf.StatusCode> failureCallback)
+        public new static void Send(int treatAmount, Action successCallback = null, Action<Protobuf.StatusCode> failureCallback = null)
         {
             NetworkService.Request(new ExchangeFreeTreatServerAction(treatAmount, successCallback, failureCallback));
         }

@@ -189,7 +189,7 @@ namespace PELSALIA.AoK
 		/// The main farm fence skips the stage lookup. Otherwise the stage's visualLevel is used
 		/// when it is specified.
 		/// </summary>
-		public string GetBuildingPreviewSprite(buildingType building, int level)
+		public string GetBuildingPreviewSprite(buildingType building, int level = 1)
 		{
 			if (building.name == mainFarmFenceName)
 			{

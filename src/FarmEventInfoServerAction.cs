@@ -151,7 +151,7 @@ namespace PELSALIA.AoK
         /// <summary>
         /// Fire-and-forget entry point. The reply updates the event services in HandleResponse.
         /// </summary>
-        public static void Send(long playerId, Action successCallback, Action<StatusCode> failureCallback) {
+        public static void Send(long playerId, Action successCallback = null, Action<StatusCode> failureCallback = null) {
             NetworkService.Request(new FarmEventInfoServerAction(playerId, successCallback, failureCallback));
         }
     }

@@ -1001,7 +1001,7 @@ namespace PELSALIA.AoK
     public static int ShiftLevel => FarmPaymentModel.ShiftLevel;
     public static bool IsPayUser => FarmPaymentModel.ShiftLevel > 0;
 
-    public static void OpenPaymentDialog(ShopClickSource source, bool isInPresentingMode,
+    public static void OpenPaymentDialog(ShopClickSource source, bool isInPresentingMode = false,
       DialogPriority priority = DialogPriority.Enqueue, ResourcesType desiredResource = ResourcesType.None,
       int forcedCharacteristicId = -1)
     {

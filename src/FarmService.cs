@@ -221,8 +221,8 @@ namespace PELSALIA.AoK
         }
 
 
-        public static void Send(long playerId, FarmsType farmType, Action successCallacb,
-            Action<StatusCode> failureCallback)
+        public static void Send(long playerId, FarmsType farmType, Action successCallacb = null,
+            Action<StatusCode> failureCallback = null)
         {
             NetworkService.Request(new FarmInfoServerAction(playerId, farmType, successCallacb, failureCallback));
         }

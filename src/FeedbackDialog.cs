@@ -129,7 +129,7 @@ namespace PELSALIA.AoK
 
             sendButton.interactable    = false;
 
-            sendButtonTextfield.fontSharedMaterial = FarmAssetConfiguration.DeactivatedButtonTextMaterial;
+            sendButtonTextfield.fontSharedMaterial = Configurations.FarmAssetConfiguration.DeactivatedButtonTextMaterial;
 
             // Shows the count as current length over limit, for example 0 over
             // maxFeedbackCharacters, which starts at 0.
@@ -199,7 +199,7 @@ namespace PELSALIA.AoK
             // Interactability uses the trimmed text, but the counter shows the raw length
             // including spaces. For example, "  hi " counts as 5.
             sendButton.interactable        = !string.IsNullOrEmpty(text.Trim());
-            sendButtonTextfield.fontSharedMaterial = sendButton.interactable ? buttonOriginalMaterial : FarmAssetConfiguration.DeactivatedButtonTextMaterial;
+            sendButtonTextfield.fontSharedMaterial = sendButton.interactable ? buttonOriginalMaterial : Configurations.FarmAssetConfiguration.DeactivatedButtonTextMaterial;
             remainingCharactersText.text   = Localize.Text("value_proportional_value", text.Length, maxFeedbackCharacters);
 
         }

@@ -144,7 +144,7 @@ namespace PELSALIA.AoK
 
                 if (buildingData.BuildingState == BuildingState.Constructing || buildingData.BuildingState == BuildingState.Upgrading)
                 {
-                    prefabName = FarmAssetConfiguration.GetScaffolding(buildingData.XExtent, buildingData.YExtent, buildingData.StateRanOut);
+                    prefabName = Configurations.FarmAssetConfiguration.GetScaffolding(buildingData.XExtent, buildingData.YExtent, buildingData.StateRanOut);
                 }
                 else
                 {

@@ -8,7 +8,7 @@ namespace PELSALIA.AoK
       /// The failure callback receives the rejection exception; chained variants pass the inner
       /// promise's result on.
       /// </summary>
-      IPromise Then(Action successCallback, Action<Exception> failCallback);
+      IPromise Then(Action successCallback, Action<Exception> failCallback = null);
       IPromise Then(Func<IPromise> successCallback, Action<Exception> failCallback);
       IPromise<T> Then<T>(Func<IPromise<T>> successCallback, Action<Exception> failCallback);
   }
@@ -20,7 +20,7 @@ namespace PELSALIA.AoK
 
 	public interface IPromise<T> : IPromiseStatus
   {
-    IPromise<T> Then(Action<T> successCallback, Action<Exception> failCallback);
+    IPromise<T> Then(Action<T> successCallback, Action<Exception> failCallback = null);
     IPromise<T> Then(Func<IPromise<T>> successCallback, Action<Exception> failCallback);
     T Result { get; }
     /// <summary>

@@ -241,7 +241,7 @@ namespace PELSALIA.AoK
                             }
                             // The text colour and the checkmark both depend on whether the stock
                             // covers the cost.
-                            Material material = playerHasValue >= requirement.amount ? FarmAssetConfiguration.PositiveArialMaterial : FarmAssetConfiguration.NegativeArialMaterial;
+                            Material material = playerHasValue >= requirement.amount ? Configurations.FarmAssetConfiguration.PositiveArialMaterial : Configurations.FarmAssetConfiguration.NegativeArialMaterial;
                             string desc = Localize.Text(BalancingDataService.GetBalancingData<resourceType>(requirement.resourceId).descLocakey);
 
 

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace PELSALIA.AoK
 {
@@ -17,6 +18,21 @@ namespace PELSALIA.AoK
         {
             this.x = x;
             this.y = y;
+        }
+
+        public IntVector2(IntVector2 other) : this(other.x, other.y)
+        {
+        }
+
+        /// <summary>
+        /// The tile that contains the point: x and y rounded down.
+        /// </summary>
+        public IntVector2(float x, float y) : this(Mathf.FloorToInt(x), Mathf.FloorToInt(y))
+        {
+        }
+
+        public IntVector2(Vector3 position) : this(position.x, position.y)
+        {
         }
 
         public static IntVector2 operator +(IntVector2 a, IntVector2 b) => new IntVector2(a.x + b.x, a.y + b.y);

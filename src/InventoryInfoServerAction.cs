@@ -100,7 +100,7 @@ namespace PELSALIA.AoK
         {
         }
 
-        public static void Send(long playerId, Action sucessCallback, Action<StatusCode> failureCallback)
+        public static void Send(long playerId, Action sucessCallback = null, Action<StatusCode> failureCallback = null)
         {
             NetworkService.Request(new InventoryInfoServerAction(playerId, sucessCallback, failureCallback), false);
         }

@@ -226,14 +226,14 @@ namespace PELSALIA.AoK
                 if(dataEntry.IsCoopRanking)
                 {
                     XpIconImage.sprite = coopXpSprite;
-                    level.fontSharedMaterial = FarmAssetConfiguration.DefaultTextArialMaterial;
+                    level.fontSharedMaterial = Configurations.FarmAssetConfiguration.DefaultTextArialMaterial;
 
                     profilePictureButton.enabled = false;
                 }
                 else
                 {
                     XpIconImage.sprite = playerXpSprite;
-                    level.fontSharedMaterial = FarmAssetConfiguration.XpOutlinedTextArialMaterial;
+                    level.fontSharedMaterial = Configurations.FarmAssetConfiguration.XpOutlinedTextArialMaterial;
 
                     profilePictureButton.enabled = true;
                 }

@@ -48,7 +48,7 @@ namespace PELSALIA.AoK {
             CoopInfoServerAction.Send(coopId, null);
         }
 
-        public static void Send(Action successCallback, Action<StatusCode> failureCallback) {
+        public static void Send(Action successCallback = null, Action<StatusCode> failureCallback = null) {
             NetworkService.Request(new LeaveCoopServerAction(successCallback, failureCallback));
         }
     }

@@ -131,7 +131,7 @@ namespace PELSALIA.AoK
 
                 entries.Add(item: new RewardVO
                 {
-                    PicName = FarmAssetConfiguration.GetBuildingPreviewSprite(balancingData: buildingData,
+                    PicName = Configurations.FarmAssetConfiguration.GetBuildingPreviewSprite(building: buildingData,
                         level: entry.level),
                     Description = Core.Localization.Localize.Text(id: buildingLocaKey)
                 });

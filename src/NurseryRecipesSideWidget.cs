@@ -137,8 +137,8 @@ namespace PELSALIA.AoK
 				requirementWidget.SetTooltipText(Localize.Text(resourceType.descLocakey));
 
 				requirementWidget.SetTextMaterial(inventoryValue >= cost.amount
-					? FarmAssetConfiguration.PositiveArialMaterial
-					: FarmAssetConfiguration.NegativeArialMaterial);
+					? Configurations.FarmAssetConfiguration.PositiveArialMaterial
+					: Configurations.FarmAssetConfiguration.NegativeArialMaterial);
 
 				requirementsCellCheckmarkGameObjects[i].SetActive(inventoryValue >= cost.amount);
 			}

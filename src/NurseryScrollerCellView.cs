@@ -63,7 +63,7 @@ namespace PELSALIA.AoK
 			selectItem.SetIcon(dataEntry.IconName);
 			selectItem.SetShineActive(!string.IsNullOrEmpty(dataEntry.PremiumType));
 			selectItem.SetDefaultBackgroundSprite(
-				FarmAssetConfiguration.GetResourceBackgroundSprite(dataEntry.PremiumType));
+				Configurations.FarmAssetConfiguration.GetResourceBackgroundSprite(dataEntry.PremiumType));
 			selectItem.IsLocked(dataEntry.IsLocked);
 			selectItem.SetSelection(dataEntry.IsSelected);
 		}

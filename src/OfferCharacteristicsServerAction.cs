@@ -110,7 +110,7 @@ namespace PELSALIA.AoK
       FailureCallback.Dispatch(StatusCode.Undefined);
     }
 
-    public static void Send(long playerId, Action successCallback, Action<StatusCode> failureCallback)
+    public static void Send(long playerId, Action successCallback = null, Action<StatusCode> failureCallback = null)
     {
       NetworkService.Request(new OfferCharacteristicsServerAction(playerId, successCallback, failureCallback));
     }

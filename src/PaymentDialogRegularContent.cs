@@ -438,7 +438,7 @@ namespace PELSALIA.AoK
             // The subtraction assumes the timestamp is on the same clock as RealTimeSinceStartup.
             float remaining = Mathf.Max(0, offer.ExpirationTimestamp - TimeUtil.RealTimeSinceStartup);
             TimeTextField.text = Localize.Duration(remaining);
-            TimeTextField.color = remaining > AlmostTimeOver ? FarmAssetConfiguration.DefaultTextColor : FarmAssetConfiguration.NegativeColor;
+            TimeTextField.color = remaining > AlmostTimeOver ? Configurations.FarmAssetConfiguration.DefaultTextColor : Configurations.FarmAssetConfiguration.NegativeColor;
         }
         
         /// <summary>

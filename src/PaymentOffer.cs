@@ -9,7 +9,7 @@ namespace PELSALIA.AoK
     /// </summary>
     public class PaymentOffer
     {
-        public static PaymentOffer Create(uint characteristicId, float expirationTimestamp, purchaseOfferGroupType group, purchaseOfferType type, IGamePaymentPackage package)
+        public static PaymentOffer Create(uint characteristicId, float expirationTimestamp, purchaseOfferGroupType group, purchaseOfferType type, IGamePaymentPackage package = null)
         {
             return new PaymentOffer()
             {

@@ -70,7 +70,7 @@ namespace PELSALIA.AoK
 
         protected override void HandleError(PlayerLeagueInfoResponse message, StatusCode statusType) { }
 
-        public static void Send(int eventId, bool saveLeagueLevel) => NetworkService.Request(new PlayerLeagueInfoServerAction(eventId, saveLeagueLevel));
+        public static void Send(int eventId = 0, bool saveLeagueLevel = false) => NetworkService.Request(new PlayerLeagueInfoServerAction(eventId, saveLeagueLevel));
 
     }
 }

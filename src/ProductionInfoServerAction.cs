@@ -74,7 +74,7 @@ namespace PELSALIA.AoK
             //No prediction, nothing to do
         }
 
-        public static void Send(long playerId, Action successCallback, Action<StatusCode> failureCallback)
+        public static void Send(long playerId, Action successCallback = null, Action<StatusCode> failureCallback = null)
         {
             NetworkService.Request(new ProductionInfoServerAction(playerId, successCallback, failureCallback));
         }

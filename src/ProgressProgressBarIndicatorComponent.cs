@@ -38,7 +38,7 @@ namespace PELSALIA.AoK
             if (InProgress)
             {
                 // A total of 300 updates every frame; 1200 updates once a second.
-                usedUpdateInvervall = progressTime.TotalTime < kTimeThresholdToUseSecondUpdate ? UpdateIntervall.Frame : UpdateIntervall.Second;
+                usedUpdateInvervall = progressTime.TotalTime < kTimeThresholdToUseSecondUpdate ? UpdateIntervall.EveryUpdate : UpdateIntervall.EverySecond;
                 progressbar.SetProgress(progressTime.RemainingTime, progressTime.TotalTime);
                 TimeService.AddUpdateCall(this, usedUpdateInvervall);
             }

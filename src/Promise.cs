@@ -26,7 +26,7 @@ namespace PELSALIA.AoK
 
 		private Exception Error { get; set; }
 
-		public IPromise Then(Action successCallback, Action<Exception> failCallback)
+		public IPromise Then(Action successCallback, Action<Exception> failCallback = null)
 		{
 			lock (doneCallbacks)
 			{

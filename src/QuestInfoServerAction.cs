@@ -59,7 +59,7 @@ namespace PELSALIA.AoK
 		{}
 
 		//PUBLIC STATIC
-		public static void Send(long playerId, Action successCallback, Action<StatusCode> failireCallback) {
+		public static void Send(long playerId, Action successCallback = null, Action<StatusCode> failireCallback = null) {
 			NetworkService.Request(new QuestInfoServerAction (playerId, successCallback, failireCallback));
 		}
 	}

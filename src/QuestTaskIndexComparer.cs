@@ -25,12 +25,12 @@ namespace PELSALIA.AoK
         {
             if (a.Index > b.Index)
             {
-                return sortOrder == SortOrderType.ASCENDING ? 1 : -1;
+                return sortOrder == SortOrderType.Ascending ? 1 : -1;
             }
 
             if (a.Index < b.Index)
             {
-                return sortOrder == SortOrderType.ASCENDING ? -1 : 1;
+                return sortOrder == SortOrderType.Ascending ? -1 : 1;
             }
 
             return 0;

@@ -149,7 +149,7 @@ namespace PELSALIA.AoK {
 				GGLog.LogError("Trying to collect production from null building, id: " + production.BuildingId, LogMessageType.Building);
 			}
 			
-			ProductionService.CollectProducts(production, building, instantCollect: true, oldProperties.SuccessSkipAction);
+			ProductionService.CollectProducts(production, building, showDialogs: true, oldProperties.SuccessSkipAction);
 		}
 		
 		private void SkipConstruction()

@@ -20,12 +20,12 @@ namespace PELSALIA.AoK
         {
             if (b != null && a != null && a.sortOrder > b.sortOrder)
             {
-                return this.sortOrder == SortOrderType.ASC ? 1 : -1;
+                return this.sortOrder == SortOrderType.Ascending ? 1 : -1;
             }
 
             if (b != null && a != null && a.sortOrder < b.sortOrder)
             {
-                return this.sortOrder == SortOrderType.ASC ? -1 : 1;
+                return this.sortOrder == SortOrderType.Ascending ? -1 : 1;
             }
 
             return 0;

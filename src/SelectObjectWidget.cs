@@ -125,7 +125,7 @@ public class SelectObjectWidget : ASelectItemWidget {
 
     public void SetDefaultBackgroundSprite(string assetName)
         => SpriteService.ApplySprite(assetName, ref background, 
-            callback: () => this.defaultBackgroundSprite = background.sprite);
+            doneCallback: () => this.defaultBackgroundSprite = background.sprite);
     
     public void SetShineActive(bool shouldActivate) {
         if (shine != null) {

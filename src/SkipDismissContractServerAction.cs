@@ -80,7 +80,7 @@ namespace PELSALIA.AoK
             ContractsInfoServerAction.Send(playerId, farmId, null, null);
         }
 
-        public static void Send(long playerId, int farmId, int contractId, int goldAmount, Action successCallback, Action<StatusCode> failureCallback)
+        public static void Send(long playerId, int farmId, int contractId, int goldAmount, Action successCallback = null, Action<StatusCode> failureCallback = null)
         {
             NetworkService.Request(new SkipDismissContractServerAction(playerId, farmId, contractId, goldAmount, successCallback, failureCallback));
         }

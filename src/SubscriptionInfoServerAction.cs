@@ -76,7 +76,7 @@ namespace PELSALIA.AoK
 		{
 		}
 
-		public static void Send(long playerId, Action successCallback, Action<StatusCode> failureCallback)
+		public static void Send(long playerId, Action successCallback = null, Action<StatusCode> failureCallback = null)
 		{
 			NetworkService.Request(new SubscriptionInfoServerAction(playerId, successCallback, failureCallback), false);
 		}

@@ -99,7 +99,7 @@ namespace PELSALIA.AoK
         private Action<T> Callback;
         private T Parameter;
 
-        public GenericTimer(string name, float endTimeStamp, Action<T> callback, T parameter)
+        public GenericTimer(string name, float endTimeStamp, Action<T> callback, T parameter = default)
         {
             EndTimeStamp = endTimeStamp;
             Callback = callback;
@@ -277,7 +277,7 @@ namespace PELSALIA.AoK
             }
         }
 
-        public static void AddUpdateCall(IUpdate objectToUpdate, UpdateIntervall intervall)
+        public static void AddUpdateCall(IUpdate objectToUpdate, UpdateIntervall intervall = UpdateIntervall.EveryUpdate)
         {
             switch (intervall)
             {
@@ -295,7 +295,7 @@ namespace PELSALIA.AoK
             }
         }
 
-        public static void RemoveUpdateCall(IUpdate objectToUpdate, UpdateIntervall intervall)
+        public static void RemoveUpdateCall(IUpdate objectToUpdate, UpdateIntervall intervall = UpdateIntervall.EveryUpdate)
         {
             switch (intervall)
             {

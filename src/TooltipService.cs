@@ -16,7 +16,7 @@ namespace PELSALIA.AoK
         /// <summary>
         /// Null or empty text is ignored and no event fires.
         /// </summary>
-        public static void DropTooltip(string localizedText, Vector3 position, FarmSpaceType space, int heightOffset = 0)
+        public static void DropTooltip(string localizedText, Vector3 position, FarmSpaceType space = FarmSpaceType.Screenspace, int heightOffset = 0)
         {
             if (string.IsNullOrEmpty(localizedText))
                 return;

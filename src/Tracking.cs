@@ -90,7 +90,7 @@ namespace PELSALIA.AoK
         {
             // The loading state is set even on repeat calls, before the early return.
             LoadingService.SetCurrentState(InitializationStep.Tracking);
-            IPromise promise = new Promise();
+            Promise promise = new Promise();
 
             if (isInitialized)
             {
@@ -177,7 +177,7 @@ namespace PELSALIA.AoK
 
         public static IPromise TrackLoadingProcess(LoadingProcessSteps step)
         {
-            IPromise promise = new Promise();
+            Promise promise = new Promise();
 
             ClientFunnel(step.ToString());
 
@@ -224,7 +224,7 @@ namespace PELSALIA.AoK
 
         public static IPromise SendClientConnection()
         {
-            IPromise promise = new Promise();
+            Promise promise = new Promise();
 
             var con = trackingService.GetEvent<Connection>();
             con.GameId = (int) Environment.GameId;
@@ -268,7 +268,7 @@ namespace PELSALIA.AoK
 
         public static IPromise SendDeviceInformation()
         {
-            IPromise promise = new Promise();
+            Promise promise = new Promise();
 
             var udi = trackingService.GetEvent<UnityDeviceInformation>();
             udi.GameId = (int) Environment.GameId;

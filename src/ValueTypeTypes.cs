@@ -15,7 +15,7 @@ namespace PELSALIA.AoK
         /// Plain numbers equal to zero give an empty string. With addPlus set, any non-zero value
         /// is wrapped in the "value_nominal_add" format.
         /// </summary>
-        public static string GetLocalizedText(string valueType, double value, bool addPlus)
+        public static string GetLocalizedText(string valueType, double value, bool addPlus = false)
         {
             string result;
             switch (valueType)

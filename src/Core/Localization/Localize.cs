@@ -37,12 +37,12 @@ namespace Core.Localization
         }
 
         /// <summary>
-        /// Returns the translation of key, with {0}, {1}... filled from args. A missing key returns
-        /// the key itself; a translation whose placeholders do not fit args is returned unfilled.
+        /// Returns the translation of id, with {0}, {1}... filled from args. A missing id returns
+        /// the id itself; a translation whose placeholders do not fit args is returned unfilled.
         /// </summary>
-        public static string Text(string key, params object[] args)
+        public static string Text(string id, params object[] args)
         {
-            string text = Lookup(key);
+            string text = Lookup(id);
             if (args == null || args.Length == 0)
             {
                 return text;
@@ -61,9 +61,9 @@ namespace Core.Localization
         /// <summary>
         /// Named placeholders: each key of the table (e.g. "{amount}") is replaced by its value.
         /// </summary>
-        public static string Text(string key, Hashtable replacements)
+        public static string Text(string id, Hashtable replacements)
         {
-            string text = Lookup(key);
+            string text = Lookup(id);
             if (replacements == null)
             {
                 return text;
@@ -85,17 +85,17 @@ namespace Core.Localization
             return Lookup(key);
         }
 
-        public static string Number(int value)
+        public static string Number(int number)
         {
-            return value.ToString("#,0", culture);
+            return number.ToString("#,0", culture);
         }
 
         /// <summary>
         /// Automatic shows up to two decimals and none for whole values; WholeNumbers rounds.
         /// </summary>
-        public static string Number(double value, DecimalPrecision precision = DecimalPrecision.Automatic)
+        public static string Number(double number, DecimalPrecision precision = DecimalPrecision.Automatic)
         {
-            return value.ToString(NumberFormat(precision), culture);
+            return number.ToString(NumberFormat(precision), culture);
         }
 
         /// <summary>

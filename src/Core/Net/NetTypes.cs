@@ -73,11 +73,11 @@ namespace Core.Net
     {
         public BinaryServerCommand(int commandId, byte[] payload)
         {
-            CommandId = commandId;
+            CommandID = commandId;
             Payload = payload ?? Array.Empty<byte>();
         }
 
-        public int CommandId { get; }
+        public int CommandID { get; }
 
         public byte[] Payload { get; }
     }
@@ -102,8 +102,9 @@ namespace Core.Net
         event Action OnDisconnectedHandler;
         event Action<BinaryServerCommand> OnMessageReceivedHandler;
         /// <summary>
-        /// Commands that could not be written because there was no connection or the write
-        /// failed; they are dropped after the event.
+        /// Commands that could not be written because there was no connection, the connect
+        /// failed or the connection ended; they are dropped after the event. Commands sent while
+        /// connecting wait and go out first once connected.
         /// </summary>
         event Action<Queue<BinaryServerCommand>> OnUnsentMessagesHandler;
 

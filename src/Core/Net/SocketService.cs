@@ -28,6 +28,11 @@ namespace Core.Net
         public event Action<BinaryServerCommand> OnMessageReceivedHandler;
         public event Action<Queue<BinaryServerCommand>> OnUnsentMessagesHandler;
 
+        /// <summary>
+        /// Commands sent while connecting; they go out first once connected.
+        /// </summary>
+        private readonly Queue<BinaryServerCommand> pending = new Queue<BinaryServerCommand>();
+
         private TcpClient client;
         private NetworkStream stream;
         private SynchronizationContext loop;
@@ -90,7 +95,15 @@ namespace Core.Net
                 stream = connectedStream;
                 status = NetworkStatus.CONNECTED;
                 Task.Run(() => ReadLoop(connectedStream, id));
-                OnConnectedHandler?.Invoke();
+                while (pending.Count > 0 && status == NetworkStatus.CONNECTED)
+                {
+                    Send(pending.Dequeue());
+                }
+
+                if (status == NetworkStatus.CONNECTED)
+                {
+                    OnConnectedHandler?.Invoke();
+                }
             });
         }
 
@@ -123,15 +136,22 @@ namespace Core.Net
 
         public void Send(BinaryServerCommand command)
         {
+            if (status == NetworkStatus.CONNECTING)
+            {
+                pending.Enqueue(command);
+                return;
+            }
+
             if (status != NetworkStatus.CONNECTED)
             {
-                ReportUnsent(command);
+                pending.Enqueue(command);
+                ReportUnsent();
                 return;
             }
 
             var frame = new byte[kLengthSize + kCommandIdSize + command.Payload.Length];
             BinaryPrimitives.WriteInt32BigEndian(frame, kCommandIdSize + command.Payload.Length);
-            BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(kLengthSize), command.CommandId);
+            BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(kLengthSize), command.CommandID);
             command.Payload.CopyTo(frame, kLengthSize + kCommandIdSize);
 
             try
@@ -140,7 +160,7 @@ namespace Core.Net
             }
             catch (Exception)
             {
-                ReportUnsent(command);
+                pending.Enqueue(command);
                 Lost();
             }
         }
@@ -149,6 +169,7 @@ namespace Core.Net
         {
             bool wasOpen = status != NetworkStatus.DISCONNECTED;
             Close(terminateWithoutMercy);
+            ReportUnsent();
             if (wasOpen)
             {
                 OnDisconnectedHandler?.Invoke();
@@ -158,6 +179,7 @@ namespace Core.Net
         private void Fail(ConnectionError error)
         {
             Close(true);
+            ReportUnsent();
             OnConnectionFailedHandler?.Invoke(error);
         }
 
@@ -169,13 +191,22 @@ namespace Core.Net
             }
 
             Close(true);
+            ReportUnsent();
             OnConnectionLostHandler?.Invoke();
         }
 
-        private void ReportUnsent(BinaryServerCommand command)
+        /// <summary>
+        /// Hands the commands that were not written to the listeners and forgets them.
+        /// </summary>
+        private void ReportUnsent()
         {
-            var unsent = new Queue<BinaryServerCommand>();
-            unsent.Enqueue(command);
+            if (pending.Count == 0)
+            {
+                return;
+            }
+
+            var unsent = new Queue<BinaryServerCommand>(pending);
+            pending.Clear();
             OnUnsentMessagesHandler?.Invoke(unsent);
         }
 

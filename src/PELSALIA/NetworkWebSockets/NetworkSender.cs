@@ -148,7 +148,15 @@ namespace PELSALIA.NetworkWebSockets
                         return;
                     }
 
-                    Dispatch(frame);
+                    try
+                    {
+                        Dispatch(frame);
+                    }
+                    catch (Exception exception)
+                    {
+                        // A failing handler or a broken frame costs that message, not the connection.
+                        UnityEngine.Debug.LogException(exception);
+                    }
                 }
             }
             catch (Exception exception)
