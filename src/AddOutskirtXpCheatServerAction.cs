@@ -45,7 +45,7 @@ namespace PELSALIA.AoK
             // z is set to 100 for the pellet's start position.
             startPosition.z = 100;
             var spriteName = outskirtType == (int)OutskirtsType.Market ? "MarketXpIcn" : "XPFishingIcn";
-            RewardPelletsService.DropPellet(spriteName, xpAdded, startPosition, sfxEnd: null);
+            RewardPelletsService.DropPellet(spriteName, xpAdded, startPosition);
         }
 
         public override void HandleLostRequest() { }

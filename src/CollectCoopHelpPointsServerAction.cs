@@ -45,7 +45,7 @@ namespace PELSALIA.AoK
             // The pellet is dropped only for the predicted amount; the response handler drops one
             // more only for any extra.
             PlayerInventoryService.IncreaseValue(ResourcesType.LoyaltyPoints, grantedLP);
-            RewardPelletsService.DropPellet(FarmAssetConfiguration.GetResourceNameFromId((int)ResourcesType.LoyaltyPoints), grantedLP, caller: "CoopMenuDialog");
+            RewardPelletsService.DropPellet(FarmAssetConfiguration.GetResourceNameFromId((int)ResourcesType.LoyaltyPoints), grantedLP, identifier: "CoopMenuDialog");
         }
 
         protected override void RollbackPrediction()
@@ -92,7 +92,7 @@ namespace PELSALIA.AoK
                 {
                     var deltaAmount = message.Amount - grantedLP;
                     PlayerInventoryService.IncreaseValue(ResourcesType.LoyaltyPoints, deltaAmount);
-                    RewardPelletsService.DropPellet(FarmAssetConfiguration.GetResourceNameFromId((int)ResourcesType.LoyaltyPoints), deltaAmount, caller: "CoopMenuDialog");
+                    RewardPelletsService.DropPellet(FarmAssetConfiguration.GetResourceNameFromId((int)ResourcesType.LoyaltyPoints), deltaAmount, identifier: "CoopMenuDialog");
                 }
                 else
                 {

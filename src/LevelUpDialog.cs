@@ -97,7 +97,7 @@ namespace PELSALIA.AoK
             {
                 resourceRewardType entry = levelData.reward[i];
                 ResourcesType resourceType = (ResourcesType) entry.resourceId;
-                RewardPelletsService.DropPellet(resourceType.GetSpriteName(), amount: entry.amount);
+                RewardPelletsService.DropPellet(resourceType.GetSpriteName(), value: entry.amount);
             }
         }
 

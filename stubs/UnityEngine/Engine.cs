@@ -134,9 +134,10 @@ namespace UnityEngine
             var go = FindActive(path);
             if (go == null) return "not found: " + path;
             var data = Press(go);
+            bool handled = data.pointerPress != null;
             Release(go, data, true);
             ProcessDestroys();
-            return "clicked " + path;
+            return handled ? "clicked " + path : "no pointer handler at " + path;
         }
 
         /// <summary>Presses the object at the path, runs the loop that long, then releases it without a click.</summary>

@@ -3,9 +3,9 @@
 // ScriptableObject (or any Object type): {"$type": "<full type name>", <serialized fields>}
 // GameObject: {"$type": "GameObject", "name": .., "active": true, "layer": 0, "tag": "..",
 //              "components": [{"$type": "<type>", "enabled": true, <fields>}], "children": [<GameObject>...]}
-// A string for an Object-typed field is a path inside the asset ("Child/Sub", "." = root) or else the name of another
-// asset (same folder first, then StreamingAssets and Resources); a Sprite/Texture/... name that matches no asset gives a
-// blank one of that name. A JSON object for a component-typed field fills the placeholder child made for it.
+// A string for an Object-typed field is a path inside the asset ("Child/Sub", "." = root), for live (spawned) objects
+// also a path from a live root ("UI/HudLayer"), or else the name of another asset (same folder first, then
+// StreamingAssets, then all of Assets); a Sprite/Texture/... name that matches no asset gives a blank one of that name. A JSON object for a component-typed field fills the placeholder child made for it.
 // Any other file (not .json, or asked for as TextAsset) loads as a TextAsset.
 using System;
 using System.Collections;
@@ -261,6 +261,7 @@ namespace UnityEngine
                         return r;
                     }
                 }
+                if (ctx?.Root != null && !ctx.Root.m_IsAsset && Engine.FindByPath(s, true) is GameObject live && Adapt(live, t) is Object hit) return hit;
                 var asset = FindNamed(s, t, ctx?.Folder);
                 if (asset != null) return asset;
                 if (!typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject)) return Blank(t, s);
