@@ -163,7 +163,7 @@ namespace PELSALIA.AoK
 			{
 				//We have no current Buff, so take the next condition
 				coopImprovementLevelType nextCondition = currentImprovementType.GetLevelType(currentImprovementLevelType.level + 1);
-				currentBuffValue = BuffFormatUtil.GetBuffValueString(nextCondition.buffId, assertPositiveBuff: 0);
+				currentBuffValue = BuffFormatUtil.GetBuffValueString(nextCondition.buffId, specificValue: 0);
 			}
 			currentBuffAttribute.Setup(currentImprovementType.icon, currentBuffValue);
 

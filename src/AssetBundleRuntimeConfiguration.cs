@@ -9,6 +9,11 @@ namespace PELSALIA.AoK
     public sealed class AssetBundleRuntimeConfiguration : ScriptableObject
     {
         /// <summary>
+        /// Name of the manifest asset inside the platform's manifest bundle.
+        /// </summary>
+        public const string AssetBundleManifestName = "AssetBundleManifest";
+
+        /// <summary>
         /// Holds root plus platform name; empty until one of the SetUsedDownloadRootPath overloads
         /// runs, and every download path is built from it.
         /// </summary>

@@ -53,7 +53,7 @@ namespace PELSALIA.AoK
 				}
 			}
 			else {
-				GGLog.LogError($"{nameof(FriendGiftActionButtonElement)} doesn't exist!");
+				GGLog.LogError($"{nameof(FriendGiftActionButtonElement)} doesn't exist!", LogMessageType.Facebook);
 			}
 		}
 		#endregion

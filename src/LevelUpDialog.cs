@@ -138,7 +138,7 @@ namespace PELSALIA.AoK
             }
 
             //setup scroller
-            rewards.SetData(items: entries, unlockedPosition: 0);
+            rewards.SetData(data: entries, indexToFocus: 0);
         }
 
         private void SetupCoopLevelUp(int level)
