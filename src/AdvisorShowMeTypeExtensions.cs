@@ -89,7 +89,7 @@ namespace PELSALIA.AoK
         {
             CoopMenuDialogProperties properties = new CoopMenuDialogProperties()
             {
-                PreselectedTab = (CoopMenuDialogProperties.CoopMenuTab)(CoopService.PlayerHasCoop() ? CoopMenuDialogProperties.CoopMenuTab.MyCoop : CoopMenuDialogProperties.CoopMenuTab.Lobby)
+                PreselectedTab = (CoopMenuDialogProperties.CoopMenuTab)(CoopService.PlayerHasCoop() ? CoopMenuDialogProperties.CoopMenuTab.None : CoopMenuDialogProperties.CoopMenuTab.Search)
             };
             UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.CoopMenuDialogIdentifier, properties));
         }

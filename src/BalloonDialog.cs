@@ -498,7 +498,7 @@ namespace PELSALIA.AoK
 
     private void OnBalloonPhaseChanged(BalloonPhase balloonPhase, float remainingTime)
     {
-      if (balloonPhase == BalloonPhase.Stopped)
+      if (balloonPhase == BalloonPhase.PurchaseBuffer)
       {
         // The dialog is closed before the confirmation opens, so the ran-out notice replaces the
         // offer popup.

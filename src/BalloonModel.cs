@@ -86,11 +86,11 @@ namespace PELSALIA.AoK
             var currentTimestamp = TimeUtil.RealTimeSinceStartup;
             var remainingTime = endTimestamp - currentTimestamp;
 
-            // Id 0 has no content row, so it is never looked up. It goes straight to Cleanup once
+            // Id 0 has no content row, so it is never looked up. It goes straight to Idle once
             // time has run out.
             if (Id == 0)
             {
-                Phase = remainingTime <= 0 ? BalloonPhase.Cleanup : BalloonPhase.Purchase;
+                Phase = remainingTime <= 0 ? BalloonPhase.Idle : BalloonPhase.Purchase;
             }
             else if (remainingTime - BufferDuration > 0)
             {
@@ -98,10 +98,9 @@ namespace PELSALIA.AoK
             }
             else
             {
-                // Reached once the purchase window has ended. Type 2 goes to the Price phase and
-                // every other type goes to Content.
-                var balloonContent = BalancingDataService.GetBalancingData<balloonOfferContentType>(Id);
-                Phase = balloonContent.balloonOfferTypeId == 2 ? BalloonPhase.Price : BalloonPhase.Content;
+                // Reached once the purchase window has ended; the buffer runs until the next
+                // balloon is requested.
+                Phase = BalloonPhase.PurchaseBuffer;
             }
         }
     }

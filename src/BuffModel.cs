@@ -67,7 +67,7 @@ using PELSALIA.AoK.Generated.Protobuf;
                     continue;
                 }
 
-                if (data.Hierarchy == BuffHierarchyType.Coop && keepCoopHierarchy)
+                if (data.Hierarchy == BuffHierarchyType.Alliance && keepCoopHierarchy)
                 {
                     continue;
                 }
@@ -122,9 +122,9 @@ using PELSALIA.AoK.Generated.Protobuf;
             
             // The branches below must mirror RemoveBuff exactly. Otherwise a buff would be left
             // behind in, or missing from, some bucket.
-            if (buff.Context > BuffContextType.Any)
+            if (buff.Context > BuffContextType.AnyContext)
             {
-                if (buff.TargetEffect > BuffTargetType.Any)
+                if (buff.TargetEffect > BuffTargetType.AnyTarget)
                 {
                     int cacheId = (int)(buff.Context - 1) * targetEffectsAmount + (int)(buff.TargetEffect - 1);
                     List<BuffData> list = filteredBuffs[cacheId];
@@ -154,7 +154,7 @@ using PELSALIA.AoK.Generated.Protobuf;
             {
                 for (int c = 0; c < contextAmount; c++)
                 {
-                    if (buff.TargetEffect > BuffTargetType.Any)
+                    if (buff.TargetEffect > BuffTargetType.AnyTarget)
                     {
                         int cacheId = c * targetEffectsAmount + (int)(buff.TargetEffect - 1);
                         List<BuffData> list = filteredBuffs[cacheId];
@@ -246,9 +246,9 @@ using PELSALIA.AoK.Generated.Protobuf;
                 return;
             }
 
-            if (buff.Context > BuffContextType.Any)
+            if (buff.Context > BuffContextType.AnyContext)
             {
-                if (buff.TargetEffect > BuffTargetType.Any)
+                if (buff.TargetEffect > BuffTargetType.AnyTarget)
                 {
                     int cacheId = (int) (buff.Context - 1) * targetEffectsAmount + (int) (buff.TargetEffect - 1);
                     List<BuffData> list = filteredBuffs[cacheId];
@@ -276,7 +276,7 @@ using PELSALIA.AoK.Generated.Protobuf;
             {
                 for (int c = 0; c < contextAmount; c++)
                 {
-                    if (buff.TargetEffect > BuffTargetType.Any)
+                    if (buff.TargetEffect > BuffTargetType.AnyTarget)
                     {
                         int cacheId = c * targetEffectsAmount + (int) (buff.TargetEffect - 1);
                         List<BuffData> list = filteredBuffs[cacheId];
@@ -347,7 +347,7 @@ using PELSALIA.AoK.Generated.Protobuf;
         /// </summary>
         public static List<BuffData> GetBuffs(BuffContextType context, BuffTargetType buffTargetEffect)
         {
-            if (context == BuffContextType.Any || buffTargetEffect == BuffTargetType.Any)
+            if (context == BuffContextType.AnyContext || buffTargetEffect == BuffTargetType.AnyTarget)
             {
                 throw new ArgumentException("Do not use any context or any target for requesting a buff list. The system is taking care of that any buff is added to every list.");
             }

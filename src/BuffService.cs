@@ -283,7 +283,7 @@ namespace PELSALIA.AoK
                                            bool cachingOn)
         {
             // The None context or None target is rejected outright, as the exception text states.
-            if (context == BuffContextType.None || targetEffectType == BuffTargetType.None)
+            if (context == BuffContextType.AnyContext || targetEffectType == BuffTargetType.AnyTarget)
             {
                 throw new ArgumentException("Do not use any context or any target for requesting a buff list. The system is taking care of that any buff is added to every context.");
             }

@@ -45,7 +45,7 @@ namespace PELSALIA.AoK {
                     }
 
                     ChooseProductCellData.LockReason lockReason = RecipeCheckerService.IsLocked(recipe)
-                        ? ChooseProductCellData.LockReason.LockedByLevel
+                        ? ChooseProductCellData.LockReason.LockedByPlayerLevel
                         : ChooseProductCellData.LockReason.Unlocked;
 
                     products.Add(new ChooseProductCellData(

@@ -55,7 +55,7 @@ namespace PELSALIA.AoK
                     ResourcesType fuelType = fuels[index];
                     resourceType fuelResource = BalancingDataService.GetBalancingData<resourceType>((int)fuelType);
 
-                    products.Add(new ChooseProductCellData(FarmAssetConfiguration.GetResourceNameFromId((int)fuelType), Localize.Text(fuelResource.locaKey), (int)fuelType, index: index));
+                    products.Add(new ChooseProductCellData(FarmAssetConfiguration.GetResourceNameFromId((int)fuelType), Localize.Text(fuelResource.locaKey), (int)fuelType, 0, index, ChooseProductCellData.LockReason.Unlocked, string.Empty));
                 }
 
                 // The old selection is cleared before new data is set so no stale cell stays

@@ -121,7 +121,7 @@ namespace PELSALIA.AoK {
 
                 // Current recipes may still be locked by player level.
                 ChooseProductCellData.LockReason lockReason = RecipeCheckerService.IsLocked(recipe)
-                    ? ChooseProductCellData.LockReason.LockedByLevel
+                    ? ChooseProductCellData.LockReason.LockedByPlayerLevel
                     : ChooseProductCellData.LockReason.Unlocked;
 
                 products.Add(new ChooseProductCellData(

@@ -144,7 +144,7 @@ namespace PELSALIA.AoK
             currentFarmMachine = ((IFarmMachineContextMenuObject)ContextMenuService.GetClickedBuilding()).OutskirtsType;
 
             //Nothing selected. Error State
-            if (currentFarmMachine == OutskirtsType.She_None)
+            if (currentFarmMachine == OutskirtsType.None)
             {
                 return;
             }
@@ -157,7 +157,7 @@ namespace PELSALIA.AoK
             }
 
             //Nothing selected, no need to continue.
-            if (currentFuel == ResourcesType.res_None)
+            if (currentFuel == ResourcesType.None)
             {
                 return;
             }

@@ -285,8 +285,8 @@ namespace PELSALIA.AoK
 
         private void ResumeAnimations()
         {
-            // Idle states have nothing to resume; IdleForward is not in this check.
-            if (CurrentState == ContractsCartState.Idle || CurrentState == ContractsCartState.IdleBackward)
+            // Idle states have nothing to resume.
+            if (CurrentState == ContractsCartState.IdleForward || CurrentState == ContractsCartState.IdleBackward)
             {
                 return;
             }

@@ -7,15 +7,15 @@ using Shop = PELSALIA.AoK.Generated.Protobuf.Shop;
 namespace PELSALIA.AoK {
     public class FarmPaymentNetworkConnector : INetworkConnector {
         public void RequestPaymentPackageList(string store, string packageName) {
-            PaymentPackageListServerAction.Send(PlayerService.MyPlayerId, store);
+            PaymentPackageListServerAction.Send((ulong)PlayerService.MyPlayerId, store);
         }
 
         public void RequestFinishTransaction(string store, string transactionId) {
-            FinishTransactionServerAction.Send(PlayerService.MyPlayerId, store, transactionId);
+            FinishTransactionServerAction.Send((ulong)PlayerService.MyPlayerId, store, transactionId);
         }
 
         public void RequestOpenTransactionList(string store) {
-            OpenTransactionListServerAction.Send(PlayerService.MyPlayerId, store);
+            OpenTransactionListServerAction.Send((ulong)PlayerService.MyPlayerId, store);
         }
 
         public void RequestVerifyPaymentReceipt(string store, string receipt, string productIdentifier, string customData, string paymentId) {

@@ -1161,8 +1161,8 @@ namespace PELSALIA.AoK
       }
       
       return BalancingDataService.Constants.growingGoldOfferId == paymentOffer.CharacteristicId
-        ? PaymentOfferType.GrowingGold
-        : PaymentOfferType.CoinOffer;
+        ? PaymentOfferType.GrowthBasedOffer
+        : PaymentOfferType.BundledOffer;
     }
 
     private static bool AreAllPackagesPurchased(IEnumerable<packageType> packagesForGroupType)
@@ -1171,7 +1171,7 @@ namespace PELSALIA.AoK
       {
         GoldGrowthCollectPackageVO.CollectedStatus collectedStatus = GoldGrowthUtils.GetStatusForPackage(package);
 
-        if (collectedStatus != GoldGrowthCollectPackageVO.CollectedStatus.Missing)
+        if (collectedStatus != GoldGrowthCollectPackageVO.CollectedStatus.Collected)
           return false;
       }
 

@@ -54,6 +54,16 @@ namespace PELSALIA.AoK
 
         private int GridSize;
 
+        public void ComponentSetup(int gridSize, Action<IntVector2> clickCallback)
+        {
+            GridSize = gridSize;
+            this.clickCallback = clickCallback;
+            inputHandler = new IsoInputHandler(StartCoroutine, StopCoroutine)
+            {
+                TapAction = OnComponentClicked
+            };
+        }
+
         /// <summary>
         /// The transform and collider use the requested type before a Gate is downgraded to Lane,
         /// so only the sprites and the stored Type reflect the downgrade.
@@ -116,7 +126,7 @@ namespace PELSALIA.AoK
         /// </summary>
         private void SetupTransform(FenceType fenceType, GroundDirection direction, IntVector2 tilePositon)
         {
-            if (fenceType == FenceType.Fence || fenceType == FenceType.Gate)
+            if (fenceType == FenceType.Lane || fenceType == FenceType.Gate)
             {
                 SetupTranformFence(direction, tilePositon);
             }

@@ -176,11 +176,11 @@ namespace PELSALIA.AoK
             // Two pellets show the unbuffed and the buffed part apart. Example: base 10 buffed to
             // 12 gives pellets of 10 and 2.
             RewardPelletsService.DropPellet("XpIcn", predictedXp - xpBuffedSum);
-            RewardPelletsService.DropPellet("XpIcn", xpBuffedSum, null, true);
+            RewardPelletsService.DropPellet("XpIcn", xpBuffedSum, (string)null, true);
             PlayerService.AddMyPlayerXp(predictedXp, null);
             
             RewardPelletsService.DropPellet("MarketXpIcn", predictedMp - mpBuffedSum);
-            RewardPelletsService.DropPellet("MarketXpIcn", mpBuffedSum, null, true);
+            RewardPelletsService.DropPellet("MarketXpIcn", mpBuffedSum, (string)null, true);
             // Only the shown market XP is raised. MarketService.MarketXp is left alone, which is
             // why the response compares against it.
             OutskirtsModel.SetOutskirtsXp(PlayerService.MyPlayerId == playerId, OutskirtsType.Market, MarketService.MarketXp + predictedMp);
@@ -189,7 +189,7 @@ namespace PELSALIA.AoK
             {   
                 var buffedResPel = resourceBuffedSum[keyValuePair.Key];
                 RewardPelletsService.DropPellet(FarmAssetConfiguration.GetResourceNameFromId(keyValuePair.Key), keyValuePair.Value - buffedResPel);
-                RewardPelletsService.DropPellet(FarmAssetConfiguration.GetResourceNameFromId(keyValuePair.Key), buffedResPel, null, true);
+                RewardPelletsService.DropPellet(FarmAssetConfiguration.GetResourceNameFromId(keyValuePair.Key), buffedResPel, (string)null, true);
                 PlayerInventoryService.IncreaseValue((ResourcesType)keyValuePair.Key, keyValuePair.Value);
             }
 

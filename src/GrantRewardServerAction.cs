@@ -74,7 +74,7 @@ namespace PELSALIA.AoK
 
 			foreach (var reward in rewards)
 			{
-				RewardPelletsService.DropPellet(reward.PicName, reward.Amount, null);
+				RewardPelletsService.DropPellet(reward.PicName, reward.Amount, (string)null);
 			}
 		}
 

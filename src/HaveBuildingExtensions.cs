@@ -96,7 +96,7 @@ namespace PELSALIA.AoK {
             ProductionData productionData = ProductionService.GetProductionData(buildings[0].IsMyPlayer, task.FarmType, buildings[0].BuildingId);
             // When production exists, the menu opens only while it is running, not when it is
             // Done. For Done or NONE the method returns after focusing.
-            if (productionData != null && productionData.ProductionState != ProductionState.NONE) {
+            if (productionData != null && productionData.ProductionState != ProductionState.None) {
                 IsoBuildingComponent isoBuildingComponent;
                 if (buildingController != null && buildingController.TryGetIsoBuilding(buildings[0].BuildingId, out isoBuildingComponent)  && productionData.ProductionState != ProductionState.Done) {
                     ContextMenuService.OpenContextMenu(isoBuildingComponent);

@@ -56,6 +56,6 @@ namespace PELSALIA.AoK
         /// False only when Category is None and BuildingId is positive. For example, None with id 5
         /// gives false, None with id 0 gives true, and any other category gives true.
         /// </summary>
-        public bool hasCategory => !(Category == shopCategoryType.None && BuildingId > 0);
+        public bool hasCategory => !(Category == shopCategoryType.none && BuildingId > 0);
     }
 }

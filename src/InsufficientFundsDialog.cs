@@ -85,7 +85,7 @@ namespace PELSALIA.AoK
                 UIService.CloseAllDialogs();
 
                 FarmPaymentService.OpenPaymentDialog(
-                    dialogStatus == kDialogStatusGold ? ShopClickSource.InsufficientGold : ShopClickSource.InsufficientResourceGold,
+                    dialogStatus == kDialogStatusGold ? ShopClickSource.MissingGold : ShopClickSource.MissingOfferOnlyItem,
                     false,
                     DialogPriority.Foreground,
                     missingResource);

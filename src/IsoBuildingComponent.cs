@@ -62,8 +62,8 @@ namespace PELSALIA.AoK
         private static readonly Quaternion mirrorQuaternion = Quaternion.Euler(0, 180, 0);
 
         /// <summary>
-        /// This field is never assigned in this class. OnPointerDown and OnPointerUp depend on it
-        /// being set before any input arrives.
+        /// Set in Initialize. OnPointerDown and OnPointerUp depend on it being set before any input
+        /// arrives.
         /// </summary>
         private IsoInputHandler inputHandler;
 
@@ -210,6 +210,25 @@ namespace PELSALIA.AoK
         #endregion
 
         #region Updating
+
+        /// <summary>
+        /// Sets up input and places the footprint like UpdatePosition does, without the parts that
+        /// need the loaded building, then starts loading it.
+        /// </summary>
+        public void Initialize(BuildingData buildingData, ProductionData productionData)
+        {
+            this.inputHandler = new IsoInputHandler(StartCoroutine, StopCoroutine)
+            {
+                TapAction = OnTapped,
+                LongTapAction = OnLongTapped
+            };
+            this.ProductionData = productionData;
+
+            this.size = buildingData.IsRotated ? new Vector3(buildingData.YExtent, buildingData.XExtent, 3) : new Vector3(buildingData.XExtent, buildingData.YExtent, 3);
+            this.position = new Vector3(buildingData.GridPosition.x + 1, buildingData.GridPosition.y + 1, 0);
+
+            UpdateBuilding(buildingData);
+        }
 
         private static string GetBuildingName(BuildingData buildingData)
         {

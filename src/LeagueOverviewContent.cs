@@ -343,7 +343,7 @@ namespace PELSALIA.AoK
             LeagueOverviewRewardDialogProperties props = CreateRewardDialogPropertiesForPackages(packageId, packageLeagueLevel);
             // Treats the category index as a LeagueCategoryType value, so the balancing category
             // order must match that enum.
-            props.PackageRewardTitleTextId = currentDisplayedCategory == (int)LeagueCategoryType.Cooperative ? coopFundsPackageDescTextId : string.Empty;
+            props.PackageRewardTitleTextId = currentDisplayedCategory == (int)LeagueCategoryType.CoopLeague ? coopFundsPackageDescTextId : string.Empty;
             props.Mode = LeagueOverviewRewardDialogProperties.LeagueOverviewRewardDialogMode.GoldPackage;
             props.LeagueCategoryType = (LeagueCategoryType)currentDisplayedCategory;
 

@@ -145,7 +145,7 @@ namespace PELSALIA.AoK {
             // on the overview tab.
             FarmEventsType currentEventType = LeagueService.GetCurrentFarmEventsType();
             CloseDialog();
-            UIService.OpenDialog(currentEventType == FarmEventsType.PlayerLeague
+            UIService.OpenDialog(currentEventType == FarmEventsType.PlayerPoints
                                      ? new OpenDialogVO(ScreenIdentifierType.LeagueDialogIdentifier,
                                                         new LeagueDialogProperties(null, -1)
                                                         { OverrideWithOverviewTabActive = true })

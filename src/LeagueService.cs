@@ -121,7 +121,7 @@ namespace PELSALIA.AoK
             // for this type is restricted.
             return PlayerService.MyPlayer.Level < (leagueEventData?.RequiredLevel ?? 0) ||
                    leagueEventData == null ||
-                   FeatureRestrictionService.IsFeatureRestricted(leagueEventData.Type == FarmEventsType.CoopPoints ? RestrictedFeature.CoopLeague : RestrictedFeature.Leagues);
+                   FeatureRestrictionService.IsFeatureRestricted(leagueEventData.Type == FarmEventsType.CoopPoints ? RestrictedFeature.CoopLeague : RestrictedFeature.PlayerLeague);
         }
 
         public static pointRewardType[] GetRewards(FarmEventsType type)

@@ -14,6 +14,6 @@ namespace PELSALIA.AoK
     public static SceneType NextScene;
 
     // Bootstrapper
-    public static InitializationStep CurrentStep = InitializationStep.StartSocket;
+    public static InitializationStep CurrentStep = InitializationStep.None;
   }
 }

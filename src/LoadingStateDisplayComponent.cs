@@ -59,8 +59,8 @@ namespace PELSALIA.AoK
 		/// </summary>
 		private void OnStateChanged(InitializationStep currentStep, string addition)
 		{
-			if (currentStep == InitializationStep.Initial ||
-			    LocalizationService.Status == LocalizationService.LocalizationStatus.NotLoading)
+			if (currentStep == InitializationStep.None ||
+			    LocalizationService.Status == LocalizationService.LocalizationStatus.NoLoca)
 			{
 				stateDisplay.gameObject.SetActive(false);
 				return;

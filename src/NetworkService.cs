@@ -697,7 +697,7 @@ namespace PELSALIA.AoK
 
                         // These refreshes fetch state that may have changed on the server while
                         // the client was offline.
-                        FarmPaymentService.CheckForDataUpdate(force: true);
+                        FarmPaymentService.CheckForDataUpdate(forcedUpdate: true);
                         OfferTrackerService.RequestAllRelevantPaymentsMade();
                         
                         CloseReconnectDialog();

@@ -112,7 +112,7 @@ namespace PELSALIA.AoK
             IsoCharacterComponent.tilePosition = new Vector3(Position.x + 4.5f + SpawnPositionVariation, Position.y + 4.5f + SpawnPositionVariation, IsoCharacterComponent.tilePositionZ);
             
             // Faces the raider depending on which side of the world origin it stands.
-            var direction = (CitizenDirectionType) (WorldPosition.x > 0 ? CitizenDirectionType.Northeast : CitizenDirectionType.Northwest);
+            var direction = (CitizenDirectionType) (WorldPosition.x > 0 ? CitizenDirectionType.BackRight : CitizenDirectionType.BackLeft);
             
             IsoCharacterComponent.SetDirection(direction);
             IsoCharacterComponent.Show();

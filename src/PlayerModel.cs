@@ -109,7 +109,7 @@ namespace PELSALIA.AoK
             {
                 MyPlayer = new PlayerData() {PlayerId = playerId};
                 // Seconds derived from local DateTime.Now, cast down to int.
-                LastLogin = (int) DateTime.Now.TotalSeconds();
+                LastLogin = (int) TimeUtil.TimeStamp(DateTime.Now);
                 MyPlayerIdChanged.Dispatch(playerId);
             }
             else if (MyPlayer.PlayerId != playerId)

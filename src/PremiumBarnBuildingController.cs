@@ -44,7 +44,7 @@ namespace PELSALIA.AoK
                 int level = OutskirtsModel.GetLevel(FarmService.CurrentFarm.IsMyPlayer, OutskirtsType);
                 return level <= 1
                     ?
-                    IContextMenuNamedObjectSublineMode.Developing
+                    IContextMenuNamedObjectSublineMode.Plain
                     :
                     IContextMenuNamedObjectSublineMode.Level;
             }

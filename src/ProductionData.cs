@@ -35,7 +35,7 @@ namespace PELSALIA.AoK
                     return ProductionState.Done;
                 }
 
-                return RemainingTime.IsHalfTime ? ProductionState.InProductionSkippable : ProductionState.InProduction;
+                return RemainingTime.IsHalfTime ? ProductionState.Half : ProductionState.Started;
             }
         }
 

@@ -120,7 +120,7 @@ namespace PELSALIA.AoK {
                 // E.g. a cost of 40 with a multiplier of 3 requires 120.
                 int requiredAmount = cost.amount * multiplier;
 
-                if (cost.resourceId == (int)ResourcesType.gold) {
+                if (cost.resourceId == (int)ResourcesType.Rubies) {
                     // All gold costs are added up, paid or not, for the confirmation limit.
                     paidAmount += requiredAmount;
                 }
@@ -135,7 +135,7 @@ namespace PELSALIA.AoK {
                     missingResources = new ResourceCheckerResult();
                 }
 
-                if (cost.resourceId == (int)ResourcesType.gold) {
+                if (cost.resourceId == (int)ResourcesType.Rubies) {
                     // The first shortage of a type stores required minus held; a repeat entry adds
                     // its full required amount, because the stock is already counted.
                     if (missingResources.missingGold > 0) {
@@ -145,7 +145,7 @@ namespace PELSALIA.AoK {
                         missingResources.missingGold = requiredAmount - inventoryAmount;
                     }
                 }
-                else if (cost.resourceId == (int)ResourcesType.loyaltyPoints) {
+                else if (cost.resourceId == (int)ResourcesType.LoyaltyPoints) {
                     if (missingResources.missingLp > 0) {
                         missingResources.missingLp += requiredAmount;
                     }
@@ -153,7 +153,7 @@ namespace PELSALIA.AoK {
                         missingResources.missingLp = requiredAmount - inventoryAmount;
                     }
                 }
-                else if (cost.resourceId == (int)ResourcesType.tournamentCoins) {
+                else if (cost.resourceId == (int)ResourcesType.TournamentCoins) {
                     if (missingResources.missingTournamentCoints > 0) {
                         missingResources.missingTournamentCoints += requiredAmount;
                     }
@@ -161,7 +161,7 @@ namespace PELSALIA.AoK {
                         missingResources.missingTournamentCoints = requiredAmount - inventoryAmount;
                     }
                 }
-                else if (cost.resourceId == (int)ResourcesType.luckyCoins) {
+                else if (cost.resourceId == (int)ResourcesType.LuckyCoins) {
                     if (missingResources.missingPawPrints > 0) {
                         missingResources.missingPawPrints += requiredAmount;
                     }
@@ -169,7 +169,7 @@ namespace PELSALIA.AoK {
                         missingResources.missingPawPrints = requiredAmount - inventoryAmount;
                     }
                 }
-                else if (cost.resourceId == (int)ResourcesType.coopFunds) {
+                else if (cost.resourceId == (int)ResourcesType.CoopFunds) {
                     if (missingResources.missingCoopFunds > 0) {
                         missingResources.missingCoopFunds += requiredAmount;
                     }
@@ -277,7 +277,7 @@ namespace PELSALIA.AoK {
                     headerText = Localize.Text("help_notEnoughLoyaltyPoints_title");
                     contentText = Localize.Text("help_notEnoughLoyaltyPoints_desc");
                     // The shortcut is offered only to players in a coop.
-                    showMeType = CoopService.PlayerHasCoop() ? AdvisorShowMeType.CoopEliteShop : AdvisorShowMeType.None;
+                    showMeType = CoopService.PlayerHasCoop() ? AdvisorShowMeType.Loyalty : AdvisorShowMeType.None;
                 }
                 else if (result.missingTournamentCoints > 0) {
                     headerText = Localize.Text("help_notEnoughTournamentCoins_title");

@@ -104,7 +104,7 @@ namespace PELSALIA.AoK
         {
             NetworkService.Request(new StartFarmMachineServerAction(playerId,
                 farmMachineType, resourcesType, resourceAmount, successCallback, failureCallback),
-                shouldShowBlockingLoadingIndicator: false);
+                false);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace PELSALIA.AoK
                     );
             }
 
-            var costResourceVOs = buffedCostTypes.ToArray().ConvertToResources();
+            var costResourceVOs = ResourceChangeVOUtils.ConvertToResources(buffedCostTypes.ToArray());
 
             return new IRollbackServerAction[]
             {

@@ -34,7 +34,7 @@ namespace PELSALIA.AoK
 				return;
 			}
 
-			var stageData = building.XmlId.GetBalancingData<buildingType>().GetStageType(building.Level);
+			var stageData = BalancingDataService.GetBalancingData<buildingType>(building.XmlId).GetStageType(building.Level);
 
 			// Happiness is kept so RollbackPrediction can give it back.
 			happiness = stageData.happiness;

@@ -94,7 +94,7 @@ namespace PELSALIA.AoK
             // ActiveElements and the new tooltip would then be completed at once.
             VerifyUniqueness(id);
 
-            if (farmSpace == FarmSpaceType.World)
+            if (farmSpace == FarmSpaceType.Worldspace)
             {
                 var worldPellet = worldPool.GetElementFromPool();
                 // A null element means nothing is shown for this drop.
@@ -231,7 +231,7 @@ namespace PELSALIA.AoK
             // pool it was taken from.
             if (tooltip != null)
             {
-                if (tooltip.FarmSpace == FarmSpaceType.World)
+                if (tooltip.FarmSpace == FarmSpaceType.Worldspace)
                 {
                     worldPool.ReturnToPool(tooltip);
                 }

@@ -424,7 +424,7 @@ namespace PELSALIA.AoK
         public static void SendShopFunnel(ShopStep step, string parameter = "")
         {
             // Opening the popup starts the step count again from 0.
-            if (step == ShopStep.open_popup)
+            if (step == ShopStep.shop_click)
             {
                 shopCount = 0;
             }

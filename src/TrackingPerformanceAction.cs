@@ -5,7 +5,7 @@ namespace PELSALIA.AoK
     /// </summary>
     public class TrackingPerformanceAction : ATutorialAction
     {
-        [UnityEngine.SerializeField] private PerformanceMeasureTriggers performanceTrigger = PerformanceMeasureTriggers.None;
+        [UnityEngine.SerializeField] private PerformanceMeasureTriggers performanceTrigger = PerformanceMeasureTriggers.GAME_JOINED;
 
         protected override void Enter()
         {

@@ -37,7 +37,7 @@ namespace PELSALIA.AoK
 		{
 			BuildingStorageService.RemoveBuildingFromStorage(buildingId, stageId, 1);
 			
-			var stageData = buildingId.GetBalancingData<buildingType>().GetStageType(stageId);
+			var stageData = BalancingDataService.GetBalancingData<buildingType>(buildingId).GetStageType(stageId);
 			happiness = stageData.happiness;
 			if (happiness != 0)
 			{
