@@ -86,7 +86,7 @@ namespace PELSALIA.AoK
             var currentTimestamp = TimeUtil.RealTimeSinceStartup;
             var remainingTime = endTimestamp - currentTimestamp;
 
-            // Id 0 has no content row, so it is never looked up. It goes straight to Idle once
+            // Id 0 has no offer content. It goes straight to Idle once
             // time has run out.
             if (Id == 0)
             {

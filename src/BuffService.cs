@@ -279,8 +279,8 @@ namespace PELSALIA.AoK
                                            int hierarchyGroupId,
                                            int hierarchyTargetId,
                                            BuffTargetType targetEffectType,
-                                           int targetEffectId,
-                                           bool cachingOn)
+                                           int targetEffectId = 0,
+                                           bool cachingOn = true)
         {
             // The None context or None target is rejected outright, as the exception text states.
             if (context == BuffContextType.AnyContext || targetEffectType == BuffTargetType.AnyTarget)

@@ -46,11 +46,11 @@ namespace PELSALIA.AoK
             // Recalculating Happiness
             int happiness = FarmService.CurrentFarm.Happiness;
             GameBuff happinessGameBuff = BuffService.GetGameBuff(
-                contextType: BuffContextType.Production,
-                hierarchyType: BuffHierarchyType.Farm,
-                hierarchyContextId: FarmService.CurrentFarmType,
-                targetType: BuffTargetType.Happiness,
-                canUseCache: true
+                context: BuffContextType.Production,
+                hierarchy: BuffHierarchyType.Farm,
+                farmType: FarmService.CurrentFarmType,
+                targetEffectType: BuffTargetType.Happiness,
+                cachingOn: true
                 );
             // Applying the buff to 0 isolates its additive part; e.g. happiness 50 with a +20 buff
             // gives 70, bonus 20.
@@ -60,11 +60,11 @@ namespace PELSALIA.AoK
             // Recalculating production cost
 
             GameBuff costGameBuff = BuffService.GetGameBuff(
-                contextType: BuffContextType.Production,
-                hierarchyType: BuffHierarchyType.Farm,
-                hierarchyContextId: FarmService.CurrentFarmType,
-                targetType: BuffTargetType.Cost,
-                canUseCache: true
+                context: BuffContextType.Production,
+                hierarchy: BuffHierarchyType.Farm,
+                farmType: FarmService.CurrentFarmType,
+                targetEffectType: BuffTargetType.Cost,
+                cachingOn: true
                 );
             // Applying to 1 and subtracting 1 gives the relative change; a multiplier of 0.9
             // yields -0.1, a 10% reduction.

@@ -229,7 +229,7 @@ namespace PELSALIA.AoK
                             long playerHasValue = PlayerInventoryService.GetValue((ResourcesType)requirement.resourceId);
                             // Vegetables and wood show only the required amount; other resources
                             // show stock over cost, e.g. "120/300".
-                            if(requirement.resourceId == (int)ResourcesType.vegetables || requirement.resourceId == (int)ResourcesType.wood)
+                            if(requirement.resourceId == (int)ResourcesType.Flour || requirement.resourceId == (int)ResourcesType.Logs)
                             {
                                 plainValue = Localize.Number(requirement.amount);
 
