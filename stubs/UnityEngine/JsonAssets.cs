@@ -202,6 +202,7 @@ namespace UnityEngine
                 }
                 catch (Exception e) { Debug.LogError($"JsonAssets: cannot set {type.Name}.{p.Name}: {e.GetBaseException().Message}"); }
             }
+            if (target is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
         }
 
         static object ReadValue(JsonElement v, Type t, Ctx ctx, GameObject owner, string fieldName)
@@ -457,7 +458,10 @@ namespace UnityEngine
 
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
+            (src as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             foreach (var f in Fields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
+            (dst as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+            if (dst is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
         }
 
         static object CopyValue(object v, Dictionary<object, object> map, int depth)
