@@ -139,7 +139,6 @@ namespace PELSALIA.AoK
         /// </summary>
         private static void SplunkLog(AExtLogVO logVO)
         {
-            System.Console.WriteLine("[TMPLOG] " + logVO?.ErrorText); // TMPSTART
             if(Configurations.GameRuntimeConfiguration == null || Configurations.GameRuntimeConfiguration.IsSplunkActive)
             {
                 if(sendExtLogMesssageCallback == null)

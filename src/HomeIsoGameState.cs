@@ -31,6 +31,7 @@ namespace PELSALIA.AoK
         }
 
         protected override SceneType Scene => SceneType.MainFarm;
+        public override System.Type[] ValidTransitionStates => new[] { typeof(ExplorationMapGameState) };
 
         // --- Private Properties ---
 

@@ -19,7 +19,7 @@ using PELSALIA.AoK.Generated.Protobuf;
 
 namespace GameServer
 {
-    public class Server
+    public partial class Server
     {
         /// <summary>The text the gateway answers: production, approval, outdated, prodmaintenance, approvalmaintenance.</summary>
         public string GatewayStatus { get; set; } = "production";
@@ -45,6 +45,7 @@ namespace GameServer
         private static readonly JsonParser jsonParser = new JsonParser(JsonParser.Settings.Default.WithIgnoreUnknownFields(true));
 
         private readonly JsonElement state;
+        private int lastId = 1000;
         private readonly List<NetworkStream> clients = new List<NetworkStream>();
         private TcpListener listener;
         private HttpListener gateway;
@@ -142,7 +143,8 @@ namespace GameServer
                     await stream.ReadExactlyAsync(frame, 0, frame.Length);
                     int commandId = ReadInt(frame, 0);
                     var request = Request.Parser.ParseFrom(frame, 4, frame.Length - 4);
-                    Send(stream, commandId, new Response { SequenceNumber = request.SequenceNumber, StatusCode = StatusCode.Ok, Data = Answer(commandId, request.Data) });
+                    var data = Answer(commandId, request.Data, out var status);
+                    Send(stream, commandId, new Response { SequenceNumber = request.SequenceNumber, StatusCode = status, Data = data });
                 }
             }
             catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is EndOfStreamException)
@@ -156,8 +158,9 @@ namespace GameServer
             }
         }
 
-        private ByteString Answer(int commandId, ByteString data)
+        private ByteString Answer(int commandId, ByteString data, out StatusCode status)
         {
+            status = StatusCode.Ok;
             var code = (CommandCode)commandId;
             string name = Enum.IsDefined(code) ? code.ToString() : commandId.ToString();
             var (requestName, responseName) = renamed.TryGetValue(code, out var names) ? names : (name, name);
@@ -166,7 +169,7 @@ namespace GameServer
             Log($"<- {commandId} {name}");
             if (responseType == null) return ByteString.Empty;
             var request = requestType?.Parser.ParseFrom(data);
-            var response = FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
+            var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
             if (request != null) CopyMatchingFields(request, response);
             return response.ToByteString();
         }
@@ -187,15 +190,26 @@ namespace GameServer
             {
                 if (section.ValueKind == JsonValueKind.Array)
                 {
-                    var farmField = request?.Descriptor.FindFieldByName("farmId");
-                    int farmId = farmField == null ? 0 : (int)farmField.Accessor.GetValue(request);
-                    section = section.EnumerateArray().FirstOrDefault(e => e.TryGetProperty("farmId", out var f) && f.GetInt32() == farmId);
+                    var keyField = request?.Descriptor.FindFieldByName("farmId") ?? request?.Descriptor.FindFieldByName("playerId");
+                    string key = keyField?.Name ?? "farmId";
+                    long id = keyField == null ? 0 : Convert.ToInt64(keyField.Accessor.GetValue(request));
+                    section = section.EnumerateArray().FirstOrDefault(e => e.TryGetProperty(key, out var f) && f.GetInt64() == id);
                     if (section.ValueKind != JsonValueKind.Object) return null;
                 }
                 json = section.GetRawText();
             }
             else return null;
-            return jsonParser.Parse(json, responseType);
+            // A state answer that creates something (a building) takes a fresh id where it says "$newId".
+            if (json.Contains("\"$newId\"")) json = json.Replace("\"$newId\"", System.Threading.Interlocked.Increment(ref lastId).ToString());
+            var message = jsonParser.Parse(json, responseType);
+            // Facebook friends: only those the client asked about (by Facebook id).
+            if (request is FacebookFriendInfoRequest asked && message is FacebookFriendInfoResponse friends)
+            {
+                var known = friends.Friend.Where(f => asked.FriendId.Contains(f.FacebookId)).ToList();
+                friends.Friend.Clear();
+                friends.Friend.Add(known);
+            }
+            return message;
         }
 
         /// <summary>Fills each response field still at its default from the request field of the same name and type.</summary>
@@ -204,6 +218,13 @@ namespace GameServer
             foreach (var field in to.Descriptor.Fields.InDeclarationOrder())
             {
                 var source = from.Descriptor.FindFieldByName(field.Name);
+                // A sub-message the state already gives (e.g. the production a start answers with)
+                // takes the request's same-named fields too.
+                if (source == null && field.FieldType == FieldType.Message && !field.IsRepeated && field.Accessor.GetValue(to) is IMessage part)
+                {
+                    CopyMatchingFields(from, part);
+                    continue;
+                }
                 bool integers = IsInteger(source?.FieldType) && IsInteger(field.FieldType) && !field.IsRepeated;
                 if (source == null || source.FieldType != field.FieldType && !integers || source.IsRepeated != field.IsRepeated ||
                     source.FieldType == FieldType.Message && source.MessageType != field.MessageType ||
@@ -258,14 +279,41 @@ namespace GameServer
                 HttpListenerContext context;
                 try { context = await http.GetContextAsync(); }
                 catch (Exception) { return; }
-                bool isGateway = context.Request.Url.AbsolutePath.StartsWith("/clientgateway");
-                var body = Encoding.UTF8.GetBytes(isGateway ? GatewayStatus : "not found");
-                context.Response.StatusCode = isGateway ? 200 : 404;
-                context.Response.ContentType = "text/plain";
+                if (context.Request.Url.AbsolutePath == "/chat" && context.Request.IsWebSocketRequest) { _ = ServeChat(context); continue; }
+                string path = context.Request.Url.AbsolutePath;
+                bool isGateway = path.StartsWith("/clientgateway");
+                string text = isGateway ? GatewayStatus : path == "/blog" && state.TryGetProperty("blog", out var blog) ? blog.GetString()
+                    : path.StartsWith("/highscore/") ? Highscore(path.Substring(11), context.Request.QueryString, context.Response) : null;
+                var body = Encoding.UTF8.GetBytes(text ?? "not found");
+                context.Response.StatusCode = text != null ? 200 : 404;
+                context.Response.ContentType = isGateway ? "text/plain" : "application/json";
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
                 Log($"http {context.Request.Url.PathAndQuery} -> {context.Response.StatusCode}");
             }
+        }
+
+        /// <summary>
+        /// The highscore service from the state's "highscore" lists (one per type, e.g. "player/experience"):
+        /// "type?position=P&amp;pageSize=N" gives the entries from position P on (total count in the highscoreSize
+        /// header), "type/positionByName/NAME" the entry of that name. Null (404) when there is none.
+        /// </summary>
+        private string Highscore(string path, System.Collections.Specialized.NameValueCollection query, HttpListenerResponse response)
+        {
+            int byName = path.IndexOf("/positionByName/", StringComparison.Ordinal);
+            string type = byName < 0 ? path : path.Substring(0, byName);
+            if (!state.TryGetProperty("highscore", out var lists) || !lists.TryGetProperty(type, out var list)) return null;
+            var entries = list.EnumerateArray().ToList();
+            if (byName >= 0)
+            {
+                string name = Uri.UnescapeDataString(path.Substring(byName + 16));
+                var hit = entries.FirstOrDefault(e => e.GetProperty("name").GetString() == name);
+                return hit.ValueKind == JsonValueKind.Object ? hit.GetRawText() : null;
+            }
+            int.TryParse(query["position"], out int position);
+            if (!int.TryParse(query["pageSize"], out int pageSize)) pageSize = entries.Count;
+            response.AddHeader("highscoreSize", entries.Count.ToString());
+            return "[" + string.Join(",", entries.Where(e => e.GetProperty("position").GetInt32() >= position).Take(pageSize).Select(e => e.GetRawText())) + "]";
         }
 
         private static int ReadInt(byte[] bytes, int offset) =>

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's TMP_InputField: holds its text and settings and raises its events when the text is set or editing ends; there is no keyboard.
+// Stand-in for TextMesh Pro's TMP_InputField: holds its text and settings and raises its events when the text is set or editing ends; Type() stands in for the keyboard (the input stand-in's `type` command).
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -73,6 +73,22 @@ namespace TMPro
             m_Focused = false;
             onEndEdit.Invoke(m_Text);
             onDeselect.Invoke(m_Text);
+        }
+
+        /// <summary>
+        /// The keyboard of the input stand-in (`type`): replaces the text key by key (onValidateInput
+        /// may drop a key, the character limit cuts), then ends the edit.
+        /// </summary>
+        public void Type(string input)
+        {
+            ActivateInputField();
+            SetText("", true);
+            foreach (char key in input)
+            {
+                char c = onValidateInput != null ? onValidateInput(m_Text, m_Text.Length, key) : key;
+                if (c != '\0') SetText(m_Text + c, true);
+            }
+            DeactivateInputField();
         }
 
         public override void OnPointerDown(PointerEventData eventData)

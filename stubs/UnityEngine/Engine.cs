@@ -18,8 +18,10 @@
 //   builds a GameObject asset file as live objects; JsonAssets.Apply(target, json[, folder]) sets serialized (also private)
 //   fields from JSON, references by asset name; JsonAssets.FillPlaceholders(root). Scene objects made by the scene action
 //   get placeholders before Awake.
-// Commands: click <path> | hold <path> <seconds> | console <command line> | wait <seconds> | dump [path] | quit
+// Commands: click <path> | hold <path> <seconds> | type <path> <text or slider value> | console <command line> | wait <seconds> | dump [path] | quit
+//   `type` is the keyboard: it replaces the text of the input field at the path key by key, then ends the edit.
 //   <path> is the hierarchy path of an active object from its root, e.g. UI/HudLayer/HudTopPanel(Clone)/Button.
+//   A part "name#k" picks the k-th (from 1) active child of that name, e.g. .../scroller/BuildingCell(Clone)#2/clickArea.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -118,8 +120,23 @@ namespace UnityEngine
                     case "wait":
                         Step(float.Parse(arg.Length == 0 ? "1" : arg, CultureInfo.InvariantCulture)); output = ""; break;
                     case "dump": output = Dump(arg.Length == 0 ? null : arg); break;
+                    case "type":
+                        {
+                            int k = arg.IndexOf(' ');
+                            string at = k < 0 ? arg : arg.Substring(0, k);
+                            var field = FindActive(at)?.GetComponent<TMPro.TMP_InputField>();
+                            // A slider is dragged to the typed value.
+                            if (field == null && FindActive(at)?.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider slider && slider.IsInteractable()
+                                && float.TryParse(k < 0 ? "" : arg.Substring(k + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out var sliderValue))
+                            { slider.value = sliderValue; output = "slid " + at + " to " + slider.value.ToString(CultureInfo.InvariantCulture); break; }
+                            if (field == null || !field.IsInteractable()) { output = "no input field at " + at; break; }
+                            field.Type(k < 0 ? "" : arg.Substring(k + 1));
+                            ProcessDestroys();
+                            output = "typed into " + at;
+                            break;
+                        }
                     case "quit": Application.Quit(); output = ""; break;
-                    default: output = "unknown command: " + cmd + " (click, hold, console, wait, dump, quit)"; break;
+                    default: output = "unknown command: " + cmd + " (click, hold, type, console, wait, dump, quit)"; break;
                 }
             }
             catch (Exception e) { output = "error: " + e.Message; Debug.LogException(e); }
@@ -403,21 +420,27 @@ namespace UnityEngine
             path = path.Trim().TrimStart('/');
             var parts = path.Split('/');
             if (!fromRoot && parts.Length == 1) return AllLiveGameObjects(false).FirstOrDefault(g => g.name == path);
-            foreach (var root in s_Roots.ToArray())
-                if (!root.m_IsAsset && !root.m_Destroyed && root.m_ActiveSelf && root.name == parts[0])
-                {
-                    var hit = Match(root, parts, 1);
-                    if (hit != null) return hit;
-                }
-            return null;
+            return MatchAmong(s_Roots.Where(r => !r.m_IsAsset && !r.m_Destroyed && r.m_ActiveSelf).ToArray(), parts, 0);
         }
         static GameObject Match(GameObject go, string[] parts, int i)
         {
             if (i == parts.Length) return go;
-            foreach (var c in go.m_Transform.m_Children.ToArray())
-                if (c.m_GameObject.m_ActiveSelf && c.name == parts[i])
+            return MatchAmong(go.m_Transform.m_Children.Select(c => c.m_GameObject).Where(g => g.m_ActiveSelf).ToArray(), parts, i);
+        }
+        static GameObject MatchAmong(GameObject[] candidates, string[] parts, int i)
+        {
+            // "name#k": the k-th (from 1) active object of that name, for rows of same-named copies
+            // (unless one is literally named so).
+            int h = parts[i].LastIndexOf('#');
+            if (h > 0 && int.TryParse(parts[i].Substring(h + 1), out int k) && !candidates.Any(c => c.name == parts[i]))
+            {
+                var nth = candidates.Where(c => c.name == parts[i].Substring(0, h)).ElementAtOrDefault(k - 1);
+                return nth == null ? null : Match(nth, parts, i + 1);
+            }
+            foreach (var c in candidates)
+                if (c.name == parts[i])
                 {
-                    var hit = Match(c.m_GameObject, parts, i + 1);
+                    var hit = Match(c, parts, i + 1);
                     if (hit != null) return hit;
                 }
             return null;

@@ -282,8 +282,9 @@ namespace UnityEngine
                     FillPlaceholders(go);
                     return Adapt(go, t);
                 }
-                var made = Placeholder(t, fieldName, owner, 0);
-                if (made != null) ReadFields(made, v, ctx, (made as Component)?.gameObject ?? made as GameObject);
+                var made = Placeholder(t, fieldName, owner, 0, false);
+                var madeGo = (made as Component)?.gameObject ?? made as GameObject;
+                if (made != null) { ReadFields(made, v, ctx, madeGo); foreach (var x in madeGo.m_Components.ToArray()) FillObject(x, madeGo, 1, 0); }
                 return made;
             }
             var ot = typeName != null ? FindType(typeName) : Concrete(t);
@@ -354,7 +355,7 @@ namespace UnityEngine
             }
         }
 
-        static Object Placeholder(Type t, string name, GameObject owner, int depth)
+        static Object Placeholder(Type t, string name, GameObject owner, int depth, bool fill = true)
         {
             bool isGo = t == typeof(GameObject), isComp = typeof(Component).IsAssignableFrom(t);
             if ((isGo || isComp || typeof(ScriptableObject).IsAssignableFrom(t)) && depth >= PlaceholderDepth) return null;
@@ -370,7 +371,7 @@ namespace UnityEngine
                 }
                 if (isGo) return go;
                 var c = ct == typeof(Transform) ? go.transform : go.AddComponent(ct);
-                foreach (var x in go.m_Components.ToArray()) FillObject(x, go, depth + 1, 0);
+                if (fill) foreach (var x in go.m_Components.ToArray()) FillObject(x, go, depth + 1, 0);
                 return c;
             }
             return Blank(t, name, depth);

@@ -53,6 +53,14 @@ namespace Core.Payment
         /// </summary>
         private readonly Queue<GooglePurchase> verifying = new Queue<GooglePurchase>();
 
+        /// <summary>
+        /// Products whose receipts the server verified; their success is raised once the open
+        /// transactions the server lists after a verification are finished, so the game can
+        /// still show the payout of those transactions with the purchase's data.
+        /// </summary>
+        private readonly List<string> verified = new List<string>();
+
+        private int pendingFinishes;
         private string buyingProductIdentifier;
 
         public PaymentService(IPaymentPlatform platform, NetworkSettings settings)
@@ -237,20 +245,24 @@ namespace Core.Payment
             }
 
             platform.Consume(purchase);
-            OnPurchaseSuccess?.Invoke(purchase.ProductId);
+            verified.Add(purchase.ProductId);
             connector.RequestOpenTransactionList(platform.StoreName);
         }
 
         private void OnOpenTransactionListResponse(List<string> transactions)
         {
-            if (transactions == null)
+            if (transactions != null)
             {
-                return;
+                foreach (OpenTransactionVO transaction in OpenTransactionsParser.Parse(transactions, settings.TransactionIdKey, settings.PackageNameKey))
+                {
+                    pendingFinishes++;
+                    connector.RequestFinishTransaction(platform.StoreName, transaction.TransactionId);
+                }
             }
 
-            foreach (OpenTransactionVO transaction in OpenTransactionsParser.Parse(transactions, settings.TransactionIdKey, settings.PackageNameKey))
+            if (pendingFinishes == 0)
             {
-                connector.RequestFinishTransaction(platform.StoreName, transaction.TransactionId);
+                RaiseVerifiedSuccesses();
             }
         }
 
@@ -259,6 +271,21 @@ namespace Core.Payment
             if (!wasSuccessful)
             {
                 Debug.LogWarning("The game server could not finish a payment transaction");
+            }
+
+            if (pendingFinishes > 0 && --pendingFinishes == 0)
+            {
+                RaiseVerifiedSuccesses();
+            }
+        }
+
+        private void RaiseVerifiedSuccesses()
+        {
+            string[] products = verified.ToArray();
+            verified.Clear();
+            foreach (string productId in products)
+            {
+                OnPurchaseSuccess?.Invoke(productId);
             }
         }
     }

@@ -1,0 +1,249 @@
+// Part of the game server stand-in: the coops (alliances) and the coop chat.
+// Coops: a plain store of the state's "coops" list (CoopParam fields, plus "members" as CoopMemberParam
+// and "chat" as chat Messages). The coop commands read and change it: list, search by name, info,
+// members, found, edit, join, leave, kick, change rank; founding with a name another coop has answers
+// NameInUse. The player's coop id (state "player.coopId") follows found/join/leave.
+// Chat: a WebSocket at /chat on the gateway port. Each binary message is command id, message id, status
+// code (4-byte big-endian each), then the protobuf payload. Answers repeat the message id with status
+// 200; a post is pushed (message id 0) as NewMessageInChatRoomNotice 454 to every client in that room.
+using System;
+using System.Buffers.Binary;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using Google.Protobuf;
+using PELSALIA.AoK.Generated.Protobuf;
+using PELSALIA.Generated.Protobuf.Chat;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        private sealed class Coop
+        {
+            public CoopParam Param;
+            public List<CoopMemberParam> Members = new List<CoopMemberParam>();
+            public List<Message> Chat = new List<Message>();
+        }
+
+        private List<Coop> coops;
+        private long myCoopId;
+        private readonly List<(WebSocket socket, long[] room)> chatClients = new List<(WebSocket, long[])>();
+
+        private List<Coop> Coops
+        {
+            get
+            {
+                if (coops != null) return coops;
+                coops = new List<Coop>();
+                var player = state.GetProperty("player");
+                myCoopId = player.TryGetProperty("coopId", out var id) ? id.GetInt64() : 0;
+                if (state.TryGetProperty("coops", out var list))
+                    foreach (var entry in list.EnumerateArray())
+                    {
+                        var coop = new Coop { Param = jsonParser.Parse<CoopParam>(entry.GetRawText()) };
+                        if (entry.TryGetProperty("members", out var members))
+                            coop.Members.AddRange(members.EnumerateArray().Select(m => jsonParser.Parse<CoopMemberParam>(m.GetRawText())));
+                        if (entry.TryGetProperty("chat", out var chat))
+                            coop.Chat.AddRange(chat.EnumerateArray().Select(m => jsonParser.Parse<Message>(m.GetRawText())));
+                        coops.Add(coop);
+                    }
+                return coops;
+            }
+        }
+
+        private Coop FindCoop(long id) => Coops.FirstOrDefault(c => c.Param.Id == id);
+
+        private CoopMemberParam Me(int role)
+        {
+            var player = state.GetProperty("player");
+            return new CoopMemberParam
+            {
+                PlayerId = PlayerId, Name = player.GetProperty("name").GetString(), Role = role,
+                Xp = player.TryGetProperty("xp", out var xp) ? xp.GetInt64() : 0,
+            };
+        }
+
+        /// <summary>The answer of a coop command from the coop store; null for other commands.</summary>
+        private IMessage CoopAnswer(CommandCode code, IMessage request, ref StatusCode status)
+        {
+            switch (request)
+            {
+                case PlayerInfoRequest _ when code == CommandCode.PlayerInfo:
+                    _ = Coops;
+                    var info = jsonParser.Parse<PlayerInfoResponse>(state.GetProperty("player").GetRawText());
+                    info.CoopId = myCoopId;
+                    return info;
+                case JoinableCoopListRequest r:
+                    var list = new JoinableCoopListResponse();
+                    list.Coops.AddRange(Coops.Where(c => c.Param.JoinPolicy == r.JoinPolicy && c.Param.Language == r.Language).Select(c => c.Param));
+                    return list;
+                case SearchCoopRequest r:
+                    return new SearchCoopResponse { Coop = Coops.FirstOrDefault(c => string.Equals(c.Param.Name, r.Name.Trim(), StringComparison.OrdinalIgnoreCase))?.Param };
+                case CoopInfoRequest r:
+                    return new CoopInfoResponse { Coop = FindCoop(r.CoopId)?.Param };
+                case CoopMemberInfoRequest r:
+                    return WithMembers(new CoopMemberInfoResponse(), FindCoop(r.CoopId));
+                case CreateCoopRequest r:
+                    if (Coops.Any(c => string.Equals(c.Param.Name, r.Name.Trim(), StringComparison.OrdinalIgnoreCase)))
+                    {
+                        status = StatusCode.NameInUse;
+                        return new CreateCoopResponse();
+                    }
+                    var created = new Coop
+                    {
+                        Param = new CoopParam
+                        {
+                            Id = Coops.Select(c => c.Param.Id).DefaultIfEmpty(0).Max() + 1, Name = r.Name.Trim(), Description = r.Description,
+                            JoinPolicy = r.JoinPolicy, Language = r.Language, MinLevel = r.MinLevel, MemberCount = 1,
+                            MemberLimit = Coops.Select(c => c.Param.MemberLimit).DefaultIfEmpty(30).Max(),
+                        },
+                    };
+                    created.Members.Add(Me(0));
+                    Coops.Add(created);
+                    myCoopId = created.Param.Id;
+                    return new CreateCoopResponse { Coop = created.Param };
+                case UpdateCoopRequest r:
+                    var edited = FindCoop(r.CoopId);
+                    if (edited == null) { status = StatusCode.InvalidCoopId; return new UpdateCoopResponse(); }
+                    edited.Param.Description = r.Description;
+                    edited.Param.InternalNotice = r.InternalNotice;
+                    edited.Param.JoinPolicy = r.JoinPolicy;
+                    edited.Param.Language = r.Language;
+                    edited.Param.MinLevel = r.MinLevel;
+                    return new UpdateCoopResponse { Coop = edited.Param };
+                case JoinCoopRequest r:
+                    var joined = FindCoop(r.CoopId);
+                    if (joined == null) { status = StatusCode.InvalidCoopId; return new JoinCoopResponse(); }
+                    if (joined.Members.All(m => m.PlayerId != r.PlayerId)) joined.Members.Add(Me(2));
+                    joined.Param.MemberCount = joined.Members.Count;
+                    myCoopId = joined.Param.Id;
+                    return new JoinCoopResponse { Coop = joined.Param };
+                case LeaveCoopRequest r:
+                    var left = FindCoop(r.CoopId);
+                    left?.Members.RemoveAll(m => m.PlayerId == r.PlayerId);
+                    if (left != null) left.Param.MemberCount = left.Members.Count;
+                    if (myCoopId == r.CoopId) myCoopId = 0;
+                    return new LeaveCoopResponse { CoopId = r.CoopId };
+                case KickCoopMemberRequest r:
+                    var kicking = FindCoop(r.CoopId);
+                    kicking?.Members.RemoveAll(m => m.PlayerId == r.PlayerIdToKick);
+                    if (kicking != null) kicking.Param.MemberCount = kicking.Members.Count;
+                    return WithMembers(new KickCoopMemberResponse(), kicking);
+                case AssignCoopMemberRoleRequest r:
+                    var ranking = FindCoop(r.CoopId);
+                    var member = ranking?.Members.FirstOrDefault(m => m.PlayerId == r.PlayerIdToAssign);
+                    if (member != null) member.Role = r.RoleId;
+                    return WithMembers(new AssignCoopMemberRoleResponse(), ranking);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>Fills the response's "coop" and "member" fields from the coop.</summary>
+        private static IMessage WithMembers(IMessage response, Coop coop)
+        {
+            if (coop == null) return response;
+            var fields = response.Descriptor;
+            fields.FindFieldByName("coop").Accessor.SetValue(response, coop.Param);
+            var members = (System.Collections.IList)fields.FindFieldByName("member").Accessor.GetValue(response);
+            foreach (var m in coop.Members) members.Add(m);
+            return response;
+        }
+
+        // ------------------------------------------------------------------ chat
+
+        private async Task ServeChat(HttpListenerContext context)
+        {
+            WebSocket socket;
+            try { socket = (await context.AcceptWebSocketAsync(null)).WebSocket; }
+            catch (Exception) { return; }
+            var room = new long[] { -1 };
+            lock (chatClients) chatClients.Add((socket, room));
+            Log("chat client connected");
+            long playerId = 0;
+            var buffer = new byte[8192];
+            var frame = new System.IO.MemoryStream();
+            try
+            {
+                while (socket.State == WebSocketState.Open)
+                {
+                    var result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                    if (result.MessageType == WebSocketMessageType.Close) break;
+                    frame.Write(buffer, 0, result.Count);
+                    if (!result.EndOfMessage) continue;
+                    var bytes = frame.ToArray();
+                    frame.SetLength(0);
+                    if (bytes.Length < 12) continue;
+                    int command = BinaryPrimitives.ReadInt32BigEndian(bytes);
+                    int messageId = BinaryPrimitives.ReadInt32BigEndian(bytes.AsSpan(4));
+                    var payload = ByteString.CopyFrom(bytes, 12, bytes.Length - 12);
+                    Log($"chat <- {command}");
+                    IMessage answer;
+                    Message posted = null;
+                    long postRoom = 0;
+                    switch (command)
+                    {
+                        case 451:
+                            playerId = LoginChatServerRequest.Parser.ParseFrom(payload).PlayerId;
+                            answer = new LoginChatServerResponse();
+                            break;
+                        case 452:
+                            room[0] = GetChatRoomRequest.Parser.ParseFrom(payload).ChatRoomId;
+                            var chatRoom = new ChatRoom();
+                            lock (chatClients) chatRoom.ChatRoomMessages.AddRange(FindCoop(room[0])?.Chat ?? new List<Message>());
+                            answer = new GetChatRoomResponse { ChatRoom = chatRoom };
+                            break;
+                        case 453:
+                            var post = PostInChatRoomRequest.Parser.ParseFrom(payload);
+                            var me = Me(0);
+                            posted = new Message
+                            {
+                                PlayerId = playerId, PlayerName = playerId == PlayerId ? me.Name : "", OriginalMessage = post.ChatMessage,
+                                CreationTimestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Xp = playerId == PlayerId ? me.Xp : 0,
+                            };
+                            postRoom = post.ChatRoomId;
+                            lock (chatClients) FindCoop(postRoom)?.Chat.Add(posted);
+                            answer = new PostInChatRoomResponse();
+                            break;
+                        default:
+                            continue;
+                    }
+                    await SendChat(socket, command, messageId, answer);
+                    if (posted != null)
+                    {
+                        (WebSocket socket, long[] room)[] all;
+                        lock (chatClients) all = chatClients.Where(c => c.room[0] == postRoom).ToArray();
+                        foreach (var client in all) await SendChat(client.socket, 454, 0, new NewMessageInChatRoomNotice { Message = posted });
+                    }
+                }
+            }
+            catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException || e is InvalidOperationException) { }
+            finally
+            {
+                lock (chatClients) chatClients.RemoveAll(c => c.socket == socket);
+                socket.Dispose();
+                Log("chat client disconnected");
+            }
+        }
+
+        private static async Task SendChat(WebSocket socket, int command, int messageId, IMessage message)
+        {
+            var body = message.ToByteArray();
+            var frame = new byte[12 + body.Length];
+            BinaryPrimitives.WriteInt32BigEndian(frame, command);
+            BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(4), messageId);
+            BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(8), 200);
+            body.CopyTo(frame, 12);
+            try
+            {
+                await socket.SendAsync(new ArraySegment<byte>(frame), WebSocketMessageType.Binary, true, CancellationToken.None);
+            }
+            catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException || e is InvalidOperationException) { }
+        }
+    }
+}

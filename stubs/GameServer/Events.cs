@@ -1,0 +1,40 @@
+// Part of the game server stand-in: event packages. Sending the dog (BuyDogPackage 313) pushes the
+// GrantReward 340 the state's "GrantReward" list holds for that packageId with sourceId PACKAGE;
+// taking the doubled reward (ConsumeDogPackageBonus 314) pushes the ones with sourceId BONUS. The
+// rewards come from the state; the real server's draw is a game rule.
+using System.Text.Json;
+using System.Threading.Tasks;
+using Google.Protobuf;
+using PELSALIA.AoK.Generated.Protobuf;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        private IMessage EventAnswer(IMessage request)
+        {
+            switch (request)
+            {
+                case BuyDogPackageRequest r:
+                    PushGrant(r.PackageId, "PACKAGE");
+                    return null;
+                case ConsumeDogPackageBonusRequest _:
+                    PushGrant(null, "BONUS");
+                    return null;
+                default:
+                    return null;
+            }
+        }
+
+        private void PushGrant(int? packageId, string source)
+        {
+            if (!state.TryGetProperty("GrantReward", out var grants)) return;
+            foreach (var grant in grants.EnumerateArray())
+            {
+                if (packageId != null && grant.GetProperty("packageId").GetInt32() != packageId || grant.GetProperty("sourceId").GetString() != source) continue;
+                var push = new Response { StatusCode = StatusCode.Ok, Data = jsonParser.Parse<GrantRewardResponse>(grant.GetRawText()).ToByteString() };
+                _ = Task.Delay(100).ContinueWith(_ => PushResponse((int)CommandCode.GrantReward, push));
+            }
+        }
+    }
+}

@@ -1,0 +1,129 @@
+using System;
+using PELSALIA.AoK;
+using PELSALIA.AoK.Generated.Balancing;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace AoK.Tests
+{
+	// PlayerState.json: coops 1 "Green Acres" (Alice, Bob; one chat message) and 2 "Mill Valley" (Carol).
+	public class CoopTests
+	{
+		const string Menu = "UI/DialogLayer/CoopMenuDialog(Clone)/";
+		const string Content = Menu + "contentParent/";
+
+		static void Click(string path)
+		{
+			Assert.StartsWith("clicked", Engine.Click(path));
+			Engine.Step(0.5f);
+		}
+
+		static void Type(string path, string text) => Assert.StartsWith("typed", Engine.Execute($"type {path} {text}"));
+
+		static string Text(string path) => Engine.FindActive(path)?.GetComponent<TextMeshProUGUI>()?.text;
+
+		static void WaitFor(Func<bool> condition) => Assert.True(Engine.RunUntil(condition, 10));
+
+		static long CoopId => PlayerService.MyPlayer.CoopId;
+
+		static void OpenCoopMenu()
+		{
+			GameFixture.Start();
+			Click("UI/HudLayer/HudBottomMenu(Clone)/coopButton");
+			Engine.Step(1);
+		}
+
+		static void Join(long coopId)
+		{
+			GameFixture.Start();
+			JoinCoopServerAction.Send(coopId, null, null);
+			WaitFor(() => CoopId == coopId);
+		}
+
+		static void LeaveAndClose()
+		{
+			if (CoopId != 0) LeaveCoopServerAction.Send();
+			WaitFor(() => CoopId == 0);
+			if (Engine.FindActive(Menu) != null) Click(Menu + "closeButton");
+		}
+
+		[Fact]
+		public void SearchFindsACoopByNameAndJoinsIt()
+		{
+			OpenCoopMenu();
+			string search = Content + "SearchCoopContent(Clone)/";
+			WaitFor(() => Text(search + "scroller/prefab(Clone)#2/nameTextfield") == "Mill Valley");
+			Type(search + "searchInputField", "nobody");
+			Click(search + "searchButton");
+			Assert.Null(Engine.FindActive(Content + "CoopInfoContent(Clone)"));
+
+			Type(search + "searchInputField", "green acres");
+			Click(search + "searchButton");
+			WaitFor(() => Text(Content + "CoopInfoContent(Clone)/coopNameTextfield") == "Green Acres");
+			Click(Content + "CoopInfoContent(Clone)/joinButton");
+			WaitFor(() => CoopId == 1 && ChatService.ChatConnectionStatus == ChatStatus.Connected);
+			Assert.Equal(3, CoopService.MyCoop.MemberCount);
+			LeaveAndClose();
+		}
+
+		[Fact]
+		public void FoundingChecksTheNameThenFoundsAndEditsTheCoop()
+		{
+			OpenCoopMenu();
+			Click(Menu + "tabsParent/template(Clone)#1");
+			string found = Content + "CoopFoundContent(Clone)/";
+			Click(found + "foundButton");
+			Assert.Equal("coopError_atLeastOneLetter", Text(found + "errorMessageTextfield"));
+			Type(found + "coopNameInput", "Green Acres");
+			Click(found + "foundButton");
+			WaitFor(() => Text(found + "errorMessageTextfield") == "coopError_nameAlreadyExists");
+			Assert.Equal(0, CoopId);
+
+			long coins = PlayerInventoryService.GetValue(ResourcesType.Coins);
+			Type(found + "coopNameInput", "Sunny Fields");
+			Click(found + "foundButton");
+			WaitFor(() => CoopId > 0 && Text(Content + "CoopInfoContent(Clone)/coopNameTextfield") == "Sunny Fields");
+			Assert.Equal(coins - 100, PlayerInventoryService.GetValue(ResourcesType.Coins));
+
+			Click(Content + "CoopInfoContent(Clone)/editButton");
+			Type(Content + "CoopEditContent(Clone)/coopDescInput", "Sunflowers");
+			Click(Content + "CoopEditContent(Clone)/saveButton");
+			WaitFor(() => Text(Content + "CoopInfoContent(Clone)/coopDescTextfield") == "Sunflowers");
+			Assert.Equal("Sunflowers", CoopService.MyCoop.Description);
+			LeaveAndClose();
+		}
+
+		[Fact]
+		public void LeavingAfterConfirmingReturnsToTheSearch()
+		{
+			Join(2);
+			OpenCoopMenu();
+			Click(Menu + "tabsParent/template(Clone)#1");
+			WaitFor(() => Text(Content + "CoopInfoContent(Clone)/coopNameTextfield") == "Mill Valley");
+			Click(Content + "CoopInfoContent(Clone)/leaveButton");
+			Click("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton");
+			WaitFor(() => CoopId == 0 && CoopService.MyCoop == null);
+			WaitFor(() => Text(Menu + "tabsParent/template(Clone)#2/titleText") == "coopTab_search");
+			LeaveAndClose();
+		}
+
+		[Fact]
+		public void ChatShowsTheRoomAndPostsAMessage()
+		{
+			Join(1);
+			WaitFor(() => ChatService.ChatConnectionStatus == ChatStatus.Connected);
+			OpenCoopMenu();
+			string chat = Content + "CoopChatContent(Clone)/";
+			WaitFor(() => Text(chat + "scroller/prefab(Clone)#1/chatText") == "Welcome to Green Acres!");
+			Click(chat + "sendButton");
+			Assert.Null(Engine.FindActive(chat + "scroller/prefab(Clone)#2"));
+
+			Type(chat + "messageInput", "Hello coop");
+			Click(chat + "sendButton");
+			WaitFor(() => Text(chat + "scroller/prefab(Clone)#2/ownChatText") == "Hello coop");
+			Assert.Equal("Farmer", Text(chat + "scroller/prefab(Clone)#2/ownPlayerName"));
+			LeaveAndClose();
+		}
+	}
+}

@@ -1,0 +1,64 @@
+using Google.Play.Billing;
+using PELSALIA.AoK;
+using PELSALIA.AoK.Generated.Balancing;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace AoK.Tests
+{
+	public class ShopTests
+	{
+		const string Dialogs = "UI/DialogLayer/";
+		const string Sale = Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogRegularContent(Clone)/";
+
+		static GameObject Wait(string path, float seconds = 5)
+		{
+			Engine.RunUntil(() => Engine.FindActive(path) != null, seconds);
+			return Engine.FindActive(path);
+		}
+
+		static void Click(string path)
+		{
+			Assert.NotNull(Wait(path));
+			Engine.Click(path);
+			Engine.Step(0.5f);
+		}
+
+		static string Text(string path) => Wait(path).GetComponent<TMP_Text>().text;
+
+		static void CloseDialogs()
+		{
+			foreach (var name in new[] { "PaymentMoreDialog(Clone)", "PaymentDialog(Clone)", "ShopDialog(Clone)" })
+				if (Engine.FindActive(Dialogs + name) != null) Click(Dialogs + name + "/closeButton");
+		}
+
+		[Fact]
+		public void BuyGoldUnpaidCancelsAndApprovedShowsPayout()
+		{
+			GameFixture.Start();
+			long gold = PlayerInventoryService.GetValue(ResourcesType.Rubies);
+			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
+			Assert.Equal("$0.99", Text(Sale + "BuyButtonValueTextField"));
+
+			// The store stand-in answers unpaid: the cancel path enables the button again.
+			Click(Sale + "BuyButton");
+			Engine.Step(1);
+			Assert.True(Wait(Sale + "BuyButton").GetComponent<Button>().interactable);
+			Assert.Null(Engine.FindActive(Dialogs + "PaymentMoreDialog(Clone)"));
+			Assert.Equal(gold, PlayerInventoryService.GetValue(ResourcesType.Rubies));
+
+			// Paid: receipt verified (301), open transaction finished, payout dialog of the offer.
+			BillingClient.ApproveNextPurchase();
+			Click(Sale + "BuyButton");
+			var payout = Dialogs + "PaymentMoreDialog(Clone)/";
+			Assert.NotNull(Wait(payout + "confirmButton"));
+			Assert.Equal("200", Text(payout + "goldReward/valueText"));
+			Assert.Null(Engine.FindActive(Dialogs + "PaymentDialog(Clone)"));
+			Click(payout + "confirmButton");
+			Assert.Null(Engine.FindActive(Dialogs + "PaymentMoreDialog(Clone)"));
+			CloseDialogs();
+		}
+	}
+}

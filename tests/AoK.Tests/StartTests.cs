@@ -1,0 +1,32 @@
+using System.Linq;
+using PELSALIA.AoK;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace AoK.Tests
+{
+	public class StartTests
+	{
+		static string HudText(string name) =>
+			Engine.FindActive("UI/HudLayer/HudTopPanel(Clone)/" + name).GetComponent<TextMeshProUGUI>().text;
+
+		[Fact]
+		public void StartReachesHomeFarmWithThePlayersBuildingsAndHud()
+		{
+			GameFixture.Start();
+			Assert.IsType<HomeIsoGameState>(AppStateService.CurrentState());
+
+			// PlayerState.json: buildings 1..4 of types 187, 189, 16, 192.
+			Engine.RunUntil(() => Object.FindObjectsOfType<IsoBuildingComponent>().Length >= 4, 10);
+			var buildings = Object.FindObjectsOfType<IsoBuildingComponent>().Select(b => b.BuildingData).ToArray();
+			Assert.Equal(new[] { 1, 2, 3, 4 }, buildings.Select(b => b.BuildingId).OrderBy(x => x));
+			Assert.Equal(new[] { 16, 187, 189, 192 }, buildings.Select(b => b.XmlId).OrderBy(x => x));
+
+			Assert.Equal("Farmer", HudText("playerNameText"));
+			Assert.Equal("1", HudText("levelText"));
+			Assert.Equal("50", HudText("goldText"));
+			Assert.Equal("500", HudText("dollarText"));
+		}
+	}
+}
