@@ -153,6 +153,15 @@ namespace Facebook.Unity
             return new Result { Error = $"Unsupported get request. Object with ID '{path}' does not exist" };
         }
 
+        /// <summary>The picture of a user without a photo: a silhouette image (1x1 PNG) kept in the temp folder.</summary>
+        private static string SilhouetteUrl()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "aok-facebook-silhouette.png");
+            if (!System.IO.File.Exists(file))
+                System.IO.File.WriteAllBytes(file, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
+            return new Uri(file).AbsoluteUri;
+        }
+
         private static Dictionary<string, object> User(string name, string[] fields)
         {
             var all = new Dictionary<string, object>
@@ -164,7 +173,7 @@ namespace Facebook.Unity
                 ["locale"] = "en_US",
                 ["is_verified"] = false,
                 ["email"] = name.Replace(' ', '.').ToLowerInvariant() + "@localhost",
-                ["picture"] = new Dictionary<string, object> { ["data"] = new Dictionary<string, object> { ["url"] = "", ["is_silhouette"] = true } }
+                ["picture"] = new Dictionary<string, object> { ["data"] = new Dictionary<string, object> { ["url"] = SilhouetteUrl(), ["is_silhouette"] = true } }
             };
             var result = new Dictionary<string, object>();
             foreach (string f in fields)

@@ -177,7 +177,7 @@ namespace GameServer
         /// <summary>
         /// The state's part for this command: login and register get the player id and token,
         /// PlayerInfo the "player" section, other commands the section named after them (for a
-        /// list, the entry whose farmId matches the request's). Null when the state has none.
+        /// list, the entry whose fields match the request's, see Matches). Null when the state has none.
         /// </summary>
         private IMessage FromState(CommandCode code, MessageDescriptor responseType, IMessage request)
         {
@@ -190,10 +190,7 @@ namespace GameServer
             {
                 if (section.ValueKind == JsonValueKind.Array)
                 {
-                    var keyField = request?.Descriptor.FindFieldByName("farmId") ?? request?.Descriptor.FindFieldByName("playerId");
-                    string key = keyField?.Name ?? "farmId";
-                    long id = keyField == null ? 0 : Convert.ToInt64(keyField.Accessor.GetValue(request));
-                    section = section.EnumerateArray().FirstOrDefault(e => e.TryGetProperty(key, out var f) && f.GetInt64() == id);
+                    section = section.EnumerateArray().FirstOrDefault(e => Matches(e, request));
                     if (section.ValueKind != JsonValueKind.Object) return null;
                 }
                 json = section.GetRawText();
@@ -212,12 +209,32 @@ namespace GameServer
             return message;
         }
 
+        /// <summary>
+        /// True when each field of the entry that the request also has holds the request's value (farmId for
+        /// FarmInfo, playerId for PlayerProfileInfo, accessToken for FacebookConnectInfo, ...).
+        /// </summary>
+        private static bool Matches(JsonElement entry, IMessage request)
+        {
+            if (entry.ValueKind != JsonValueKind.Object) return false;
+            foreach (var property in entry.EnumerateObject())
+            {
+                var field = request?.Descriptor.FindFieldByName(property.Name);
+                if (field == null || field.IsRepeated || field.FieldType == FieldType.Message) continue;
+                if (!string.Equals(property.Value.ToString(), field.Accessor.GetValue(request)?.ToString(), StringComparison.OrdinalIgnoreCase)) return false;
+            }
+            return true;
+        }
+
+        // Response fields filled from a request field of another name: the account a connect links is the one asked for.
+        private static readonly Dictionary<string, string> sameAs = new Dictionary<string, string> { { "connectedPlayerId", "playerIdToConnect" } };
+
         /// <summary>Fills each response field still at its default from the request field of the same name and type.</summary>
         private static void CopyMatchingFields(IMessage from, IMessage to)
         {
             foreach (var field in to.Descriptor.Fields.InDeclarationOrder())
             {
-                var source = from.Descriptor.FindFieldByName(field.Name);
+                var source = from.Descriptor.FindFieldByName(field.Name) ??
+                             (sameAs.TryGetValue(field.Name, out var other) ? from.Descriptor.FindFieldByName(other) : null);
                 // A sub-message the state already gives (e.g. the production a start answers with)
                 // takes the request's same-named fields too.
                 if (source == null && field.FieldType == FieldType.Message && !field.IsRepeated && field.Accessor.GetValue(to) is IMessage part)

@@ -130,7 +130,7 @@ namespace NodeCanvas.Framework
     /// </summary>
     public class ActionListPlayer : MonoBehaviour
     {
-        public List<NodeTask> tasks = new List<NodeTask>();
+        [SerializeReference] public List<NodeTask> tasks = new List<NodeTask>();
         public bool playOnAwake = true;
         private int current = -1;
         private Action<bool> callback;

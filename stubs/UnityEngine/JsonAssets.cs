@@ -234,6 +234,8 @@ namespace UnityEngine
                 foreach (var item in v.EnumerateArray()) list.Add(ReadValue(item, et, ctx, owner, $"{fieldName}[{i++}]"));
                 return list;
             }
+            // A [SerializeReference] value names its own class.
+            if (v.ValueKind == JsonValueKind.Object && v.TryGetProperty("$type", out var rt) && FindType(rt.GetString()) is Type st && t.IsAssignableFrom(st)) t = st;
             var obj = NewInstance(t);
             if (v.ValueKind == JsonValueKind.Array && t.IsValueType)
             {
@@ -437,7 +439,7 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
                     bool stub = x.Assembly == StubAssembly && typeof(Object).IsAssignableFrom(x);
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true) || stub)) continue;
-                    if (!IsSerializable(f.FieldType)) continue;
+                    if (!IsSerializable(f.FieldType) && !f.IsDefined(typeof(SerializeReference), true)) continue;
                     list.Add(f);
                 }
             return s_Fields[type] = list.ToArray();
@@ -462,7 +464,6 @@ namespace UnityEngine
             (src as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             foreach (var f in Fields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
             (dst as ISerializationCallbackReceiver)?.OnAfterDeserialize();
-            if (dst is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
         }
 
         static object CopyValue(object v, Dictionary<object, object> map, int depth)

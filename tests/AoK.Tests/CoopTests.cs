@@ -114,7 +114,7 @@ namespace AoK.Tests
 			Join(1);
 			WaitFor(() => ChatService.ChatConnectionStatus == ChatStatus.Connected);
 			OpenCoopMenu();
-			string chat = Content + "CoopChatContent(Clone)/";
+			string chat = Content + "CoopChatContent(Clone)/";Engine.Step(2);System.Console.WriteLine("DBG "+Engine.Dump("UI/DialogLayer"));
 			WaitFor(() => Text(chat + "scroller/prefab(Clone)#1/chatText") == "Welcome to Green Acres!");
 			Click(chat + "sendButton");
 			Assert.Null(Engine.FindActive(chat + "scroller/prefab(Clone)#2"));

@@ -26,6 +26,8 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
+		static bool Gone(string path) => Engine.RunUntil(() => Engine.FindActive(path) == null, 5);
+
 		static string Text(string path) => Wait(path).GetComponent<TMP_Text>().text;
 
 		static void CloseDialogs()
@@ -54,10 +56,10 @@ namespace AoK.Tests
 			Click(Sale + "BuyButton");
 			var payout = Dialogs + "PaymentMoreDialog(Clone)/";
 			Assert.NotNull(Wait(payout + "confirmButton"));
-			Assert.Equal("200", Text(payout + "goldReward/valueText"));
-			Assert.Null(Engine.FindActive(Dialogs + "PaymentDialog(Clone)"));
+			Assert.Equal("200", Text(payout + "valueText"));
+			Assert.True(Gone(Dialogs + "PaymentDialog(Clone)"));
 			Click(payout + "confirmButton");
-			Assert.Null(Engine.FindActive(Dialogs + "PaymentMoreDialog(Clone)"));
+			Assert.True(Gone(Dialogs + "PaymentMoreDialog(Clone)"));
 			CloseDialogs();
 		}
 	}

@@ -38,7 +38,8 @@ namespace Core.Payment
 
     /// <summary>
     /// Purchase flow: the store takes the payment, the game server verifies the receipt (through
-    /// the game's INetworkConnector), then the purchase is consumed and reported as a success.
+    /// the game's INetworkConnector), then the purchase is consumed, the open transactions the
+    /// server then lists are finished, and the purchase is reported as a success.
     /// </summary>
     internal sealed class PaymentService : IPaymentService
     {

@@ -1,0 +1,83 @@
+using PELSALIA.AoK;
+using PELSALIA.AoK.Generated.Balancing;
+using UnityEngine;
+using Xunit;
+
+namespace AoK.Tests
+{
+	public class ProductionTests
+	{
+		const string Woodcutter = "BaseBuilding(Clone)/buildingTransform/woodcutter1(Clone)";
+		const string Menu = "UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/";
+		const string Market = "UI/DialogLayer/FarmManagementDialog(Clone)/contentParent/FarmManagementContent(Clone)/";
+		const string Contracts = "UI/DialogLayer/ContractsDialog(Clone)/";
+
+		static ProductionData Production => ProductionService.GetProductionData(true, FarmsType.MainFarm, 4);
+		static long Have(ResourcesType type) => PlayerInventoryService.GetValue(type);
+
+		static void Click(string path)
+		{
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(path) != null, 5), "not shown: " + path);
+			Engine.Click(path);
+			Engine.Step(0.5f);
+		}
+
+		/// <summary>Taps the idle woodcutter and starts its recipe (logs) from the context menu.</summary>
+		static void StartLogs()
+		{
+			GameFixture.Start();
+			if (Production != null) return;
+			Click(Woodcutter);
+			Click(Menu + "ContextMenuRecipeComponent(Clone)/startButton");
+		}
+
+		[Fact]
+		public void StartProductionFromContextMenu()
+		{
+			StartLogs();
+			Assert.Equal(5000, Production.RecipeId);
+			Assert.False(Engine.FindActive(Menu).GetComponent<CanvasGroup>().interactable);   // menu closed
+		}
+
+		[Fact]
+		public void CollectFinishedProductsByTap()
+		{
+			StartLogs();
+			Engine.RunUntil(() => Production.RemainingTime.IsComplete, 10);
+			long logs = Have(ResourcesType.Logs);
+			Click(Woodcutter);
+			Assert.Null(Production);
+			Assert.Equal(logs + 2, Have(ResourcesType.Logs));
+		}
+
+		[Fact]
+		public void SellAndBuyGoodsAtTheMarket()
+		{
+			GameFixture.Start();
+			long logs = Have(ResourcesType.Logs), coins = Have(ResourcesType.Coins);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/farmManagementButton");
+			Click(Market + "sellButton");   // sells every log at 2 coins
+			Assert.Equal(0, Have(ResourcesType.Logs));
+			Assert.Equal(coins + 2 * logs, Have(ResourcesType.Coins));
+			Click(Market + "buyModeButton");
+			Click(Market + "buyButton");    // buys one log for 4 coins
+			Assert.Equal(1, Have(ResourcesType.Logs));
+			Assert.Equal(coins + 2 * logs - 4, Have(ResourcesType.Coins));
+			Click("UI/DialogLayer/FarmManagementDialog(Clone)/closeButton");
+		}
+
+		[Fact]
+		public void FulfilContract()
+		{
+			GameFixture.Start();
+			PlayerInventoryService.IncreaseValue(ResourcesType.Logs, 4);
+			long logs = Have(ResourcesType.Logs), coins = Have(ResourcesType.Coins);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
+			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/sendButton");   // 4 logs for 1 coin
+			Engine.Step(1);
+			Assert.Equal(logs - 4, Have(ResourcesType.Logs));
+			Assert.Equal(coins + 1, Have(ResourcesType.Coins));
+			Click(Contracts + "closeButton");
+		}
+	}
+}
