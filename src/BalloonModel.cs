@@ -90,7 +90,7 @@ namespace PELSALIA.AoK
             // time has run out.
             if (Id == 0)
             {
-                Phase = remainingTime <= 0 ? BalloonPhase.Idle : BalloonPhase.Purchase;
+                Phase = remainingTime <= 0 ? BalloonPhase.Idle : BalloonPhase.Cooldown;
             }
             else if (remainingTime - BufferDuration > 0)
             {

@@ -112,8 +112,8 @@ namespace PELSALIA.AoK
         {
             BalloonPhase phase = BalloonModel.Phase;
             
-            // Idle and PurchaseBuffer are the only phases with no visible balloon here.
-            if (phase == BalloonPhase.Idle || phase == BalloonPhase.PurchaseBuffer) return false;
+            // Cooldown and PurchaseBuffer are the only phases with no visible balloon here.
+            if (phase == BalloonPhase.Cooldown || phase == BalloonPhase.PurchaseBuffer) return false;
             if (FeatureRestrictionService.IsFeatureRestricted(RestrictedFeature.Balloon)) return false;
             
             FarmData farmData = FarmService.CurrentFarm;

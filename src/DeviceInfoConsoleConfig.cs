@@ -14,7 +14,9 @@ namespace PELSALIA.AoK {
 
 
         [CommandHandler(Description = "Show device information provided by the DeviceInfoModel class")]
-        private static void PrintDeviceInfoModel() { }
+        private static void PrintDeviceInfoModel() {
+            Debug.Log(string.Join("\n", System.Linq.Enumerable.Select(typeof(DeviceInfoModel).GetFields(), f => f.Name + ": " + f.GetValue(null))));
+        }
 
 
         /// <summary>
@@ -56,6 +58,7 @@ namespace PELSALIA.AoK {
             information.AppendLine().AppendFormat("screenSizeY: {0:F2}.", DeviceInfoModel.ScreenSizeCm.y);
             information.AppendLine().AppendFormat("Screen Diagonal (physical): {0:F2}.",
                                                   DeviceInfoModel.ScreenDiagonalInches);
+            Debug.Log(information.ToString());
         }
 
 

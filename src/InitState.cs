@@ -59,6 +59,7 @@ namespace PELSALIA.AoK
 					Tracking.Initialize,
 					Tracking.SendDeviceInformation,
 					() => Tracking.TrackLoadingProcess(LoadingProcessSteps.APP_START),
+					TouchConsoleService.Initialize,
 					FacebookService.Initialize,
 					() => Tracking.TrackLoadingProcessStart(LoadingProcessSteps.NOTIFICATIONS),
 					Notification.Initialize,

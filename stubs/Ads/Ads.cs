@@ -43,10 +43,12 @@ namespace Heyzap
         private static NetworkCallbackListener networkListener;
         public static bool Started { get; private set; }
 
-        public static void Start(string publisherId, int options) => Started = true;
+        private static string publisherId;
+        public static void Start(string publisherId, int options) { HeyzapAds.publisherId = publisherId; Started = true; }
         public static void SetNetworkCallbackListener(NetworkCallbackListener listener) => networkListener = listener;
         public static void SetGdprConsent(bool gdprConsentGranted) { }
-        public static void ShowMediationTestSuite() { }
+        /// <summary>The SDK's test suite screen: here one log line with the publisher id and start state.</summary>
+        public static void ShowMediationTestSuite() => UnityEngine.Debug.Log($"Heyzap mediation test suite: publisher {publisherId}, started {Started}");
     }
 
     public static class HZIncentivizedAd

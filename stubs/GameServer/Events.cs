@@ -1,7 +1,8 @@
 // Part of the game server stand-in: event packages. Sending the dog (BuyDogPackage 313) pushes the
 // GrantReward 340 the state's "GrantReward" list holds for that packageId with sourceId PACKAGE;
-// taking the doubled reward (ConsumeDogPackageBonus 314) pushes the ones with sourceId BONUS. The
-// rewards come from the state; the real server's draw is a game rule.
+// taking the doubled reward (ConsumeDogPackageBonus 314) pushes the ones with sourceId BONUS, buying
+// a balloon offer (ConsumeBalloon 331) those with sourceId BALLOON. The rewards come from the
+// state; the real server's draw is a game rule.
 using System.Text.Json;
 using System.Threading.Tasks;
 using Google.Protobuf;
@@ -20,6 +21,9 @@ namespace GameServer
                     return null;
                 case ConsumeDogPackageBonusRequest _:
                     PushGrant(null, "BONUS");
+                    return null;
+                case ConsumeBalloonRequest _:
+                    PushGrant(null, "BALLOON");
                     return null;
                 default:
                     return null;

@@ -169,6 +169,7 @@ namespace GameServer
             Log($"<- {commandId} {name}");
             if (responseType == null) return ByteString.Empty;
             var request = requestType?.Parser.ParseFrom(data);
+            if (code == CommandCode.PlayerInfo) Log("J14DBG " + request);
             var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
             if (request != null) CopyMatchingFields(request, response);
             return response.ToByteString();
@@ -176,7 +177,7 @@ namespace GameServer
 
         /// <summary>
         /// The state's part for this command: login and register get the player id and token,
-        /// PlayerInfo the "player" section, other commands the section named after them (for a
+        /// PlayerInfo the "player" section (another player's: its PlayerProfileInfo entry), other commands the section named after them (for a
         /// list, the entry whose fields match the request's, see Matches). Null when the state has none.
         /// </summary>
         private IMessage FromState(CommandCode code, MessageDescriptor responseType, IMessage request)
@@ -185,7 +186,12 @@ namespace GameServer
             if (code == CommandCode.Login || code == CommandCode.Register)
                 json = JsonSerializer.Serialize(new { playerId = PlayerId, authToken = state.GetProperty("authToken").GetString() });
             else if (code == CommandCode.PlayerInfo)
-                json = state.GetProperty("player").GetRawText();
+            {
+                // Another account (after an account switch): its entry in the PlayerProfileInfo list.
+                var other = request is PlayerInfoRequest info && info.PlayerId != 0 && info.PlayerId != PlayerId && state.TryGetProperty("PlayerProfileInfo", out var profiles)
+                    ? profiles.EnumerateArray().FirstOrDefault(e => Matches(e, request)) : default;
+                json = other.ValueKind == JsonValueKind.Object ? other.GetRawText() : state.GetProperty("player").GetRawText();
+            }
             else if (state.TryGetProperty(code.ToString(), out var section))
             {
                 if (section.ValueKind == JsonValueKind.Array)

@@ -1,7 +1,8 @@
 // Stand-in for the Opencoding debug console (Opencoding.CommandHandlerSystem, Opencoding.Console):
 // [CommandHandler] methods are registered by name and run from a command line. The engine stand-in's
 // console hook (UnityEngine.Engine.ConsoleHandler) is pointed at DebugConsole.Execute, so a
-// `console <command line>` input line runs a command; `help` lists them.
+// `console <command line>` input line runs a command; `help` lists them. Like the console window,
+// DebugConsole keeps the log lines (Application.logMessageReceived) in Lines.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -151,9 +152,23 @@ namespace Opencoding.Console
         /// <summary>Whether the console window is open (nothing is drawn here).</summary>
         public static bool IsVisible { get; set; }
 
+        /// <summary>The log lines the console window shows, oldest first (the last 1000).</summary>
+        public static readonly List<string> Lines = new List<string>();
+
         /// <summary>Points the engine stand-in's console hook here as soon as this assembly loads.</summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Hook() => UnityEngine.Engine.ConsoleHandler = Execute;
+        internal static void Hook()
+        {
+            UnityEngine.Engine.ConsoleHandler = Execute;
+            UnityEngine.Application.logMessageReceived += (text, stackTrace, type) =>
+            {
+                lock (Lines)
+                {
+                    Lines.Add(type == UnityEngine.LogType.Log ? text : $"{type}: {text}");
+                    if (Lines.Count > 1000) Lines.RemoveAt(0);
+                }
+            };
+        }
 
         public static void Log(string message) => UnityEngine.Debug.Log(message);
         public static void LogWarning(string message) => UnityEngine.Debug.LogWarning(message);

@@ -45,7 +45,8 @@ namespace AoK.Tests
 		{
 			if (CoopId != 0) LeaveCoopServerAction.Send();
 			WaitFor(() => CoopId == 0);
-			if (Engine.FindActive(Menu) != null) Click(Menu + "closeButton");
+			Engine.Step(1);
+			if (Engine.FindActive(Menu + "closeButton") != null) Click(Menu + "closeButton");
 		}
 
 		[Fact]
@@ -114,7 +115,7 @@ namespace AoK.Tests
 			Join(1);
 			WaitFor(() => ChatService.ChatConnectionStatus == ChatStatus.Connected);
 			OpenCoopMenu();
-			string chat = Content + "CoopChatContent(Clone)/";Engine.Step(2);System.Console.WriteLine("DBG "+Engine.Dump("UI/DialogLayer"));
+			string chat = Content + "CoopChatContent(Clone)/";
 			WaitFor(() => Text(chat + "scroller/prefab(Clone)#1/chatText") == "Welcome to Green Acres!");
 			Click(chat + "sendButton");
 			Assert.Null(Engine.FindActive(chat + "scroller/prefab(Clone)#2"));

@@ -36,7 +36,7 @@ namespace AoK.Tests
 		{
 			StartLogs();
 			Assert.Equal(5000, Production.RecipeId);
-			Assert.False(Engine.FindActive(Menu).GetComponent<CanvasGroup>().interactable);   // menu closed
+			Assert.False(Engine.FindActive(Menu.TrimEnd('/')).GetComponent<CanvasGroup>().interactable);   // menu closed
 		}
 
 		[Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using Google.Play.Billing;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated.Balancing;
@@ -13,11 +14,12 @@ namespace AoK.Tests
 		const string Dialogs = "UI/DialogLayer/";
 		const string Sale = Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogRegularContent(Clone)/";
 
-		static GameObject Wait(string path, float seconds = 5)
-		{
-			Engine.RunUntil(() => Engine.FindActive(path) != null, seconds);
-			return Engine.FindActive(path);
-		}
+		/// <summary>Active and not in a hidden (closed, cached) view.</summary>
+		static bool Shown(string path) =>
+			Engine.FindActive(path) is GameObject go && go.GetComponentsInParent<CanvasGroup>().All(g => g.alpha > 0);
+
+		static GameObject Wait(string path, float seconds = 5) =>
+			Engine.RunUntil(() => Shown(path), seconds) ? Engine.FindActive(path) : null;
 
 		static void Click(string path)
 		{
@@ -26,14 +28,14 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
-		static bool Gone(string path) => Engine.RunUntil(() => Engine.FindActive(path) == null, 5);
+		static bool Gone(string path) => Engine.RunUntil(() => !Shown(path), 5);
 
 		static string Text(string path) => Wait(path).GetComponent<TMP_Text>().text;
 
 		static void CloseDialogs()
 		{
 			foreach (var name in new[] { "PaymentMoreDialog(Clone)", "PaymentDialog(Clone)", "ShopDialog(Clone)" })
-				if (Engine.FindActive(Dialogs + name) != null) Click(Dialogs + name + "/closeButton");
+				if (Shown(Dialogs + name)) Click(Dialogs + name + "/closeButton");
 		}
 
 		[Fact]
@@ -48,7 +50,7 @@ namespace AoK.Tests
 			Click(Sale + "BuyButton");
 			Engine.Step(1);
 			Assert.True(Wait(Sale + "BuyButton").GetComponent<Button>().interactable);
-			Assert.Null(Engine.FindActive(Dialogs + "PaymentMoreDialog(Clone)"));
+			Assert.False(Shown(Dialogs + "PaymentMoreDialog(Clone)"));
 			Assert.Equal(gold, PlayerInventoryService.GetValue(ResourcesType.Rubies));
 
 			// Paid: receipt verified (301), open transaction finished, payout dialog of the offer.

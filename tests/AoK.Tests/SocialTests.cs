@@ -41,7 +41,7 @@ namespace AoK.Tests
 
 			Click(rows + "Rows/Row1");
 			WaitFor(() => Text(Profile + "playerNameTextField") == "Bertha");
-			Assert.Equal("9", Text(Profile + "playerLevelTextfield"));
+			Assert.Equal("6", Text(Profile + "playerLevelTextfield"));
 			Click(Profile + "closeButton");
 			Click(Ranking + "closeButton");
 		}

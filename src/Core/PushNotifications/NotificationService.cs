@@ -17,7 +17,7 @@ namespace Core.PushNotifications
 
     /// <summary>
     /// Registers INotificationService. There is no device notification center here, so
-    /// notifications are accepted and dropped.
+    /// notifications are logged when scheduled and then dropped.
     /// </summary>
     public sealed class CoreNotificationsModule : IModule
     {
@@ -34,6 +34,7 @@ namespace Core.PushNotifications
 
             public void ScheduleDelayedLocalNotification(string message, long delaySeconds, string title, int badgeNumber, int id)
             {
+                UnityEngine.Debug.Log($"Local notification {id} in {delaySeconds} s: {title}: {message}");
             }
 
             public void CancelLocalNotification(int id)

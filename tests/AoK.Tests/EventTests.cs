@@ -1,0 +1,96 @@
+using PELSALIA.AoK;
+using PELSALIA.AoK.Generated.Balancing;
+using UnityEngine;
+using Xunit;
+
+namespace AoK.Tests
+{
+	public class EventTests
+	{
+		const string Dialogs = "UI/DialogLayer/";
+
+		static void Click(string path)
+		{
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(path) != null, 10), "not found: " + path);
+			Engine.Click(path);
+			Engine.Step(0.5f);
+		}
+
+		static long Coins => PlayerInventoryService.GetValue(ResourcesType.Coins);
+
+		/// <summary>Runs the job, checks it, then puts the inventory back for the other tests.</summary>
+		static void KeepingInventory(System.Action job)
+		{
+			long coins = Coins, gold = PlayerInventoryService.GetValue(ResourcesType.Rubies), logs = PlayerInventoryService.GetValue(ResourcesType.Logs);
+			try { job(); }
+			finally
+			{
+				PlayerInventoryService.SetValue(ResourcesType.Coins, coins);
+				PlayerInventoryService.SetValue(ResourcesType.Rubies, gold);
+				PlayerInventoryService.SetValue(ResourcesType.Logs, logs);
+			}
+		}
+
+		[Fact]
+		public void ExplorationMapFromWatchtowerAndBackHome()
+		{
+			GameFixture.Start();
+			const string visit = Dialogs + "WatchtowerDialog(Clone)/contentParent/WatchtowerDialogContent(Clone)/VisitButton";
+			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
+			Click(visit);
+			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is ExplorationMapGameState && LoadingModel.CurrentScene == SceneType.ExplorationMap, 20));
+			Assert.NotNull(Engine.FindActive("ExplorationMap"));
+
+			// In the map the same visit button leads back to the home farm.
+			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
+			Click(visit);
+			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is HomeIsoGameState && LoadingModel.CurrentScene == SceneType.MainFarm, 20));
+			Assert.NotNull(Engine.FindActive("Outskirts/Doghouse"));
+		}
+
+		[Fact]
+		public void DoghouseFreeTreatGivesRewardDoubledByAd() => KeepingInventory(() =>
+		{
+			GameFixture.Start();
+			long coins = Coins;
+			Click("Outskirts/Doghouse");
+			Click(Dialogs + "DoghouseMenuDialog(Clone)/contentParent/DoghouseDialogContent(Clone)/giveTreatButton");
+			// The free treat used up: the doghouse limit is reached, the reward dialog shows 50 coins.
+			const string reward = Dialogs + "DogRewardDialog(Clone)/";
+			Click(reward + "doubleRewardButton");
+			Assert.True(PlayerService.IsActionLimitReached(PELSALIA.AoK.Generated.Protobuf.LimitedActionType.Doghouse));
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(reward + "singleRewardText").GetComponent<TMPro.TMP_Text>().text == "50+50", 5));
+			Click(reward + "collectButton");
+			Assert.Equal(coins + 100, Coins);
+			Click(Dialogs + "DoghouseMenuDialog(Clone)/closeButton");
+		});
+
+		[Fact]
+		public void OrcHuntOnLockedPlotIsCollectedByTap() => KeepingInventory(() =>
+		{
+			GameFixture.Start();
+			Assert.True(Engine.RunUntil(() => OrcHuntService.HasActiveOrcHunt, 20));
+			int plot = OrcHuntService.GetRandomActiveOrcHunt;
+			long coins = Coins;
+			// Ground tiles are spawned in expansion order, so plot n is the (n+1)-th tile.
+			Click($"GroundTile(Clone)#{plot + 1}");
+			Assert.False(OrcHuntService.IsExpansionOccupiedByOrcHunt(plot));
+			Assert.True(Engine.RunUntil(() => Coins == coins + OrcHuntService.GetCollectionReward, 5));
+		});
+
+		[Fact]
+		public void BalloonPopsIntoOfferAndBuyPaysAndRewards() => KeepingInventory(() =>
+		{
+			GameFixture.Start();
+			long coins = Coins, gold = PlayerInventoryService.GetValue(ResourcesType.Rubies);
+			Assert.True(Engine.RunUntil(() => BalloonService.BalloonShouldBeSpawned(), 20));
+			Click("Farm/Balloon");
+			const string offer = Dialogs + "BalloonOfferDialog(Clone)/";
+			Assert.Equal("5", Engine.FindActive(offer + "costsTextfield").GetComponent<TMPro.TMP_Text>().text);
+			Click(offer + "buyButton");
+			Assert.Equal(gold - 5, PlayerInventoryService.GetValue(ResourcesType.Rubies));
+			Assert.True(Engine.RunUntil(() => Coins == coins + 100, 5));
+			Assert.False(BalloonService.BalloonShouldBeSpawned());
+		});
+	}
+}

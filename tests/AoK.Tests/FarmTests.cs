@@ -1,0 +1,137 @@
+using System.Linq;
+using PELSALIA.AoK;
+using PELSALIA.AoK.Generated.Balancing;
+using UnityEngine;
+using Xunit;
+
+namespace AoK.Tests
+{
+	public class FarmTests
+	{
+		const string Dialogs = "UI/DialogLayer/";
+		const string Menu = Dialogs + "BuildMenuDialog(Clone)/contentParent/BuildMenuDialogContent(Clone)/";
+		const string Context = "UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/";
+		const string Ok = "UI/HighlanderLayer/PlacementPanel(Clone)/okBtn";
+
+		static GameObject Wait(string path, float seconds = 5)
+		{
+			Engine.RunUntil(() => Engine.FindActive(path) != null, seconds);
+			return Engine.FindActive(path);
+		}
+
+		static void Click(string path)
+		{
+			Assert.NotNull(Wait(path));
+			Engine.Click(path);
+			Engine.Step(0.5f);
+		}
+
+		static long Coins => PlayerInventoryService.GetValue(ResourcesType.Coins);
+		static long Gold => PlayerInventoryService.GetValue(ResourcesType.Rubies);
+		static BuildingData[] Buildings => BuildingService.GetAllBuildings(true, FarmsType.MainFarm);
+		static BuildingData Building(int id) => BuildingService.GetBuilding(true, FarmsType.MainFarm, id);
+
+		/// <summary>The tap path of a building: the k-th "BaseBuilding(Clone)" root that shows it.</summary>
+		static string Tap(int id)
+		{
+			string path = null;
+			Engine.RunUntil(() =>
+			{
+				for (int k = 1; Engine.FindActive("BaseBuilding(Clone)#" + k) is GameObject go; k++)
+					if (go.GetComponent<IsoBuildingComponent>().BuildingData?.BuildingId == id) return (path = "BaseBuilding(Clone)#" + k) != null;
+				return false;
+			}, 5);
+			return path;
+		}
+
+		/// <summary>Buys the k-th building of the build menu's first tab and places it; returns its id.</summary>
+		static int Build(int cell, bool gold)
+		{
+			var before = Buildings.Select(b => b.BuildingId).ToArray();
+			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Menu + "scroller/BuildingCell(Clone)#" + cell + "/clickArea");
+			Click(Menu + (gold ? "buyWithGoldButton" : "buyWithDollarButton"));
+			Click(Ok);
+			Engine.RunUntil(() => Buildings.Length > before.Length, 5);
+			return Buildings.Select(b => b.BuildingId).Except(before).Single();
+		}
+
+		/// <summary>Waits out the construction or upgrade of a building, then taps it to finish.</summary>
+		static void Finish(int id)
+		{
+			Engine.RunUntil(() => BuildingService.GetConstructionData(true, FarmsType.MainFarm, id)?.RemainingTime.IsComplete != false, 8);
+			Click(Tap(id));
+			Engine.RunUntil(() => Building(id).BuildingState == BuildingState.Idle, 5);
+			Assert.Equal(BuildingState.Idle, Building(id).BuildingState);
+		}
+
+		[Fact]
+		public void PlaceBuildingWithDollarsAndGoldElseInsufficientFunds()
+		{
+			GameFixture.Start();
+			long coins = Coins, gold = Gold;
+			// The farm (4th) costs 100,000 dollars: the missing amount is offered for gold instead.
+			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Menu + "scroller/BuildingCell(Clone)#4/clickArea");
+			Click(Menu + "buyWithDollarButton");
+			Assert.NotNull(Wait(Dialogs + "InsufficientFundsDialog(Clone)/missingResourcesWidgets[0]"));
+			Assert.Equal(coins, Coins);
+			Click(Dialogs + "InsufficientFundsDialog(Clone)/closeButton");
+			Click(Dialogs + "BuildMenuDialog(Clone)/closeButton");
+
+			int dwelling = Build(1, false);
+			Assert.Equal(BuildingState.Constructing, Building(dwelling).BuildingState);
+			Assert.Equal(16, Building(dwelling).XmlId);
+			Assert.Equal(coins - 50, Coins);
+			Finish(dwelling);
+
+			int woodcutter = Build(2, true);
+			Assert.Equal(192, Building(woodcutter).XmlId);
+			Assert.Equal(gold - 5, Gold);
+			Finish(woodcutter);
+		}
+
+		[Fact]
+		public void FinishedConstructionTapGivesWorkersAndHappiness()
+		{
+			GameFixture.Start();
+			var farm = FarmService.CurrentFarm;
+			int workers = farm.FreeWorkers, happiness = farm.Happiness;
+			int id = Build(1, false);
+			Assert.NotNull(Wait(Tap(id) + "/buildingTransform/Scaffolding2x2(Clone)"));
+			Finish(id);
+			Assert.NotNull(Wait(Tap(id) + "/buildingTransform/dwelling1(Clone)"));
+			Assert.Equal(workers + 2, farm.FreeWorkers);
+			Assert.Equal(happiness - 1, farm.Happiness);
+		}
+
+		[Fact]
+		public void SkipConstructionWithGold()
+		{
+			GameFixture.Start();
+			int id = Build(1, false);
+			long gold = Gold;
+			Click(Tap(id));
+			Click(Context + "ContextMenuProgressComponent(Clone)/skipButton");
+			Engine.RunUntil(() => BuildingService.GetConstructionData(true, FarmsType.MainFarm, id).RemainingTime.IsComplete, 2);
+			Assert.True(BuildingService.GetConstructionData(true, FarmsType.MainFarm, id).RemainingTime.IsComplete);
+			Assert.Equal(gold - 1, Gold);
+			Finish(id);
+		}
+
+		[Fact]
+		public void UpgradeBuildingWithDollars()
+		{
+			GameFixture.Start();
+			// Dwelling 3 of the player state, stage 1 -> 2 for 100 dollars.
+			long coins = Coins;
+			Click(Tap(3));
+			Click(Context + "ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
+			Click(Dialogs + "UpgradeDialog(Clone)/buyWithDollarsButton");
+			Assert.Equal(BuildingState.Upgrading, Building(3).BuildingState);
+			Assert.Equal(coins - 100, Coins);
+			Finish(3);
+			Assert.Equal(2, Building(3).Level);
+		}
+	}
+}

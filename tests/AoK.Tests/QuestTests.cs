@@ -1,0 +1,116 @@
+using PELSALIA.AoK;
+using PELSALIA.AoK.Generated;
+using PELSALIA.AoK.Generated.Balancing;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace AoK.Tests
+{
+	public class QuestTests
+	{
+		const string Quests = "UI/DialogLayer/QuestDialog(Clone)/contentParent/QuestDialogContent(Clone)/";
+		const string Task = Quests + "pendingDisplay/taskContainer/container/task(Clone)/";
+		const string Name = "UI/DialogLayer/PlayerNameDialog(Clone)/";
+		const string Donate = "UI/DialogLayer/DonateDialog(Clone)/";
+
+		static long Have(ResourcesType type) => PlayerInventoryService.GetValue(type);
+		static string Text(string path) => Engine.FindActive(path).GetComponent<TMP_Text>().text;
+
+		static void Click(string path)
+		{
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(path) != null, 5), "not shown: " + path);
+			Engine.Click(path);
+			Engine.Step(0.5f);
+		}
+
+		/// <summary>Reloads quests and inventory from the server (PlayerState.json: quest 1 building 1/2,
+		/// 2 complete, 3 donate logs, 4 choose a name), opens the quest menu and taps the given entry.</summary>
+		static void OpenQuests(string entry = null)
+		{
+			GameFixture.Start();
+			UIService.CloseAllDialogs();
+			QuestInfoServerAction.Send(PlayerService.MyPlayerId);
+			InventoryInfoServerAction.Send(PlayerService.MyPlayerId);
+			Engine.Step(1);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/questMenuButton");
+			if (entry != null) Click(Quests + entry);
+		}
+
+		[Fact]
+		public void CollectFinishedQuestReward()
+		{
+			OpenQuests();   // the complete quest 2 is selected on opening
+			long coins = Have(ResourcesType.Coins), xp = PlayerService.MyPlayer.Xp;
+			Click(Quests + "completeDisplay/collectButton");
+			Assert.Equal(coins + 30, Have(ResourcesType.Coins));
+			Assert.Equal(xp + 20, PlayerService.MyPlayer.Xp);
+			UIService.CloseAllDialogs();
+		}
+
+		[Fact]
+		public void SkipQuestTaskWithGold()
+		{
+			OpenQuests("scroller/QuestCell(Clone)#1/widgets[0]/button");   // quest 1: 1 of 2 dwellings
+			long rubies = Have(ResourcesType.Rubies);
+			Assert.Equal("1/2", Text(Task + "progressText"));
+			Click(Task + "button");   // 5 rubies for the whole task, 3 for the open half
+			Assert.Equal(rubies - 3, Have(ResourcesType.Rubies));
+			UIService.CloseAllDialogs();
+		}
+
+		[Fact]
+		public void ShowMeOpensTheTaskDialog()
+		{
+			OpenQuests("highlightedQuestItemButton");   // quest 4: choose a name
+			Click(Task + "showMeButton");
+			Assert.False(UIService.IsDialogVisible(ScreenIdentifierType.QuestDialogIdentifier));
+			Assert.True(UIService.IsDialogVisible(ScreenIdentifierType.PlayerNameDialogIdentifier));
+			UIService.CloseAllDialogs();
+		}
+
+		[Fact]
+		public void DonateResourcesForQuest()
+		{
+			OpenQuests("scroller/QuestCell(Clone)#2/widgets[0]/button");   // quest 3: donate 2 logs
+			Click(Task + "showMeButton");
+			long logs = Have(ResourcesType.Logs);
+			Engine.Execute("type " + Donate + "selectionSlider 5");   // more than the task wants: held at 2
+			Click(Donate + "donateButton");
+			Assert.Equal(logs - 2, Have(ResourcesType.Logs));
+			Assert.False(UIService.IsDialogVisible(ScreenIdentifierType.DonateDialogIdentifier));   // target reached
+		}
+
+		[Fact]
+		public void ChoosePlayerNameForQuest()
+		{
+			OpenQuests("highlightedQuestItemButton");
+			Click(Task + "showMeButton");
+			string old = PlayerService.MyPlayer.PlayerName;
+			Click(Name + "confirmButton");   // no name yet
+			Assert.Equal("playerName_atLeastOneLetter", Text(Name + "errorDescription"));
+			Engine.Execute("type " + Name + "inputField Hilda");
+			Click(Name + "confirmButton");
+			Assert.Equal("Hilda", PlayerService.MyPlayer.PlayerName);
+			Assert.False(UIService.IsDialogVisible(ScreenIdentifierType.PlayerNameDialogIdentifier));
+			PlayerService.SetPlayerName(old);
+		}
+
+		[Fact]
+		public void BattleIntroOnFirstSessionThenHomeFarm()
+		{
+			GameFixture.Start();
+			var tests = Configurations.AbTestConfiguration.AbTests;
+			tests[0].TestGroupFactor = 1;   // puts player 1 in the intro group (ABTestConfiguration: every 2nd id)
+			PlayerPrefs.SetInt("BattleIntroFinished", 0);
+			try
+			{
+				AppStateService.GoToFetchDataState();   // the data fetch after login decides
+				Click("BattleIntro/Canvas/ContinueButton");
+				Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is HomeIsoGameState, 30));
+				Assert.Equal(1, PlayerPrefs.GetInt("BattleIntroFinished", 0));
+			}
+			finally { tests[0].TestGroupFactor = 2; }
+		}
+	}
+}
