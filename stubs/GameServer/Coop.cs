@@ -2,7 +2,8 @@
 // Coops: a plain store of the state's "coops" list (CoopParam fields, plus "members" as CoopMemberParam
 // and "chat" as chat Messages). The coop commands read and change it: list, search by name, info,
 // members, found, edit, join, leave, kick, change rank; founding with a name another coop has answers
-// NameInUse. The player's coop id (state "player.coopId") follows found/join/leave.
+// NameInUse. The player's coop id (state "player.coopId") follows found/join/leave; a player the coop's
+// "invited" list names joins with the rank given there (else as member, 2). Player profiles carry the coop.
 // Chat: a WebSocket at /chat on the gateway port. Each binary message is command id, message id, status
 // code (4-byte big-endian each), then the protobuf payload. Answers repeat the message id with status
 // 200; a post is pushed (message id 0) as NewMessageInChatRoomNotice 454 to every client in that room.
@@ -28,6 +29,7 @@ namespace GameServer
             public CoopParam Param;
             public List<CoopMemberParam> Members = new List<CoopMemberParam>();
             public List<Message> Chat = new List<Message>();
+            public List<CoopMemberParam> Invited = new List<CoopMemberParam>();
         }
 
         private List<Coop> coops;
@@ -48,6 +50,8 @@ namespace GameServer
                         var coop = new Coop { Param = jsonParser.Parse<CoopParam>(entry.GetRawText()) };
                         if (entry.TryGetProperty("members", out var members))
                             coop.Members.AddRange(members.EnumerateArray().Select(m => jsonParser.Parse<CoopMemberParam>(m.GetRawText())));
+                        if (entry.TryGetProperty("invited", out var invited))
+                            coop.Invited.AddRange(invited.EnumerateArray().Select(m => jsonParser.Parse<CoopMemberParam>(m.GetRawText())));
                         if (entry.TryGetProperty("chat", out var chat))
                             coop.Chat.AddRange(chat.EnumerateArray().Select(m => jsonParser.Parse<Message>(m.GetRawText())));
                         coops.Add(coop);
@@ -73,7 +77,7 @@ namespace GameServer
         {
             switch (request)
             {
-                case PlayerInfoRequest _ when code == CommandCode.PlayerInfo:
+                case PlayerInfoRequest own when code == CommandCode.PlayerInfo && (own.PlayerId == 0 || own.PlayerId == PlayerId):
                     _ = Coops;
                     var info = jsonParser.Parse<PlayerInfoResponse>(state.GetProperty("player").GetRawText());
                     info.CoopId = myCoopId;
@@ -84,6 +88,14 @@ namespace GameServer
                     return list;
                 case SearchCoopRequest r:
                     return new SearchCoopResponse { Coop = Coops.FirstOrDefault(c => string.Equals(c.Param.Name, r.Name.Trim(), StringComparison.OrdinalIgnoreCase))?.Param };
+                case PlayerProfileInfoRequest r:
+                    var profile = FromState(code, PlayerProfileInfoResponse.Descriptor, request) as PlayerProfileInfoResponse ?? new PlayerProfileInfoResponse { PlayerId = r.PlayerId };
+                    var home = Coops.FirstOrDefault(c => c.Members.Any(m => m.PlayerId == r.PlayerId));
+                    var seat = home?.Members.First(m => m.PlayerId == r.PlayerId);
+                    if (profile.Name.Length == 0 && seat != null) { profile.Name = seat.Name; profile.Xp = seat.Xp; }
+                    profile.CoopId = home?.Param.Id ?? 0;
+                    profile.CoopName = home?.Param.Name ?? "";
+                    return profile;
                 case CoopInfoRequest r:
                     return new CoopInfoResponse { Coop = FindCoop(r.CoopId)?.Param };
                 case CoopMemberInfoRequest r:
@@ -119,7 +131,8 @@ namespace GameServer
                 case JoinCoopRequest r:
                     var joined = FindCoop(r.CoopId);
                     if (joined == null) { status = StatusCode.InvalidCoopId; return new JoinCoopResponse(); }
-                    if (joined.Members.All(m => m.PlayerId != r.PlayerId)) joined.Members.Add(Me(2));
+                    if (joined.Members.All(m => m.PlayerId != r.PlayerId))
+                        joined.Members.Add(Me(joined.Invited.FirstOrDefault(m => m.PlayerId == r.PlayerId)?.Role ?? 2));
                     joined.Param.MemberCount = joined.Members.Count;
                     myCoopId = joined.Param.Id;
                     return new JoinCoopResponse { Coop = joined.Param };
@@ -145,13 +158,14 @@ namespace GameServer
         }
 
         /// <summary>Fills the response's "coop" and "member" fields from the coop.</summary>
-        private static IMessage WithMembers(IMessage response, Coop coop)
+        private IMessage WithMembers(IMessage response, Coop coop)
         {
             if (coop == null) return response;
             var fields = response.Descriptor;
             fields.FindFieldByName("coop").Accessor.SetValue(response, coop.Param);
             var members = (System.Collections.IList)fields.FindFieldByName("member").Accessor.GetValue(response);
-            foreach (var m in coop.Members) members.Add(m);
+            // The player comes first: the client only knows its own rank from the entries after its own.
+            foreach (var m in coop.Members.OrderBy(m => m.PlayerId == PlayerId ? 0 : 1)) members.Add(m);
             return response;
         }
 

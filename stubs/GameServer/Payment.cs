@@ -4,13 +4,12 @@
 // {"transactionId": orderId, "packageName": productId}. It credits nothing: that is the real
 // server's game rule.
 // Packages: consuming a package (ConsumePackage 311) pushes the GrantReward 340 the state's
-// "GrantReward" list holds for that packageId (e.g. a mystery chest's rewards), if any, after the
-// answer.
+// "GrantReward" list holds for that packageId with sourceId PACKAGE (e.g. a mystery chest's
+// rewards), if any, after the answer.
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text.Json;
-using System.Threading.Tasks;
 using Google.Protobuf;
 using PELSALIA.AoK.Generated.Protobuf;
 
@@ -49,13 +48,8 @@ namespace GameServer
                     case FinishTransactionRequest r:
                         if (openTransactions.RemoveAll(t => t.id == r.TransactionId) > 0) finishedTransactions++;
                         return new FinishTransactionResponse { NumberOfPaymentsYet = finishedTransactions };
-                    case ConsumePackageRequest r when state.TryGetProperty("GrantReward", out var grants):
-                        foreach (var grant in grants.EnumerateArray())
-                        {
-                            if (grant.GetProperty("packageId").GetInt32() != r.PackageId) continue;
-                            var push = new Response { StatusCode = StatusCode.Ok, Data = jsonParser.Parse<GrantRewardResponse>(grant.GetRawText()).ToByteString() };
-                            _ = Task.Delay(100).ContinueWith(_ => PushResponse((int)CommandCode.GrantReward, push));
-                        }
+                    case ConsumePackageRequest r:
+                        PushGrant(r.PackageId, "PACKAGE");
                         return null;
                     default:
                         return null;

@@ -169,7 +169,6 @@ namespace GameServer
             Log($"<- {commandId} {name}");
             if (responseType == null) return ByteString.Empty;
             var request = requestType?.Parser.ParseFrom(data);
-            if (code == CommandCode.PlayerInfo) Log("J14DBG " + request);
             var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
             if (request != null) CopyMatchingFields(request, response);
             return response.ToByteString();

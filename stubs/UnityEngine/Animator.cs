@@ -1,4 +1,7 @@
 // Stand-in for Unity's Animator, AnimatorStateInfo, StateMachineBehaviour and Animation: they hold parameters and the current state; nothing is animated.
+// The Animator runs its controller's state machine (RuntimeAnimatorController data) each frame after Update: it
+// enters the default state, takes a transition whose conditions hold (consuming its triggers), and calls the states'
+// behaviours on enter, update and exit.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,7 +31,21 @@ namespace UnityEngine
         private readonly Dictionary<int, int> m_LayerState = new Dictionary<int, int>();
         private readonly Dictionary<int, float> m_LayerStateStart = new Dictionary<int, float>();
 
-        public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set => m_Controller = value; }
+        private static readonly List<Animator> s_Running = new List<Animator>();
+        private readonly HashSet<int> m_Triggers = new HashSet<int>();
+        private AnimatorStateData m_State;
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => m_Controller;
+            set
+            {
+                if (m_Controller == value) return;
+                m_Controller = value;
+                m_State = null;
+                if (value != null && !s_Running.Contains(this)) s_Running.Add(this);
+            }
+        }
         public float speed { get => m_Speed; set => m_Speed = value; }
         public bool isInitialized => m_Controller != null;
         public bool keepAnimatorControllerStateOnDisable { get; set; }
@@ -48,9 +65,9 @@ namespace UnityEngine
         private T Get<T>(int id) => m_Parameters.TryGetValue(id, out var v) && v is T t ? t : default;
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id) => m_Parameters[id] = true;
+        public void SetTrigger(int id) { m_Parameters[id] = true; m_Triggers.Add(id); }
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => m_Parameters[id] = false;
+        public void ResetTrigger(int id) { m_Parameters[id] = false; m_Triggers.Remove(id); }
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => m_Parameters[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
@@ -79,8 +96,80 @@ namespace UnityEngine
             return new AnimatorStateInfo { m_Name = state, m_Path = state, m_Length = 1f, m_Speed = m_Speed, m_NormalizedTime = (Time.time - start) * m_Speed };
         }
 
-        public void Rebind() { m_Parameters.Clear(); m_LayerState.Clear(); m_LayerStateStart.Clear(); }
-        public void Update(float deltaTime) { }
+        public void Rebind() { m_Parameters.Clear(); m_Triggers.Clear(); m_LayerState.Clear(); m_LayerStateStart.Clear(); m_State = null; }
+        public void Update(float deltaTime) => Tick();
+
+        /// <summary>Runs the state machines of the enabled animators (called by the player loop after Update).</summary>
+        internal static void TickAll()
+        {
+            foreach (var a in s_Running.ToArray())
+            {
+                if (a == null) s_Running.Remove(a);
+                else if (a.isActiveAndEnabled) a.Tick();
+            }
+        }
+
+        private void Tick()
+        {
+            var states = m_Controller?.states;
+            if (states == null || states.Length == 0) return;
+            if (m_State == null) { Enter(states[0]); return; }
+            var next = Pick(m_Controller.anyStateTransitions) ?? Pick(m_State.transitions);
+            var info = GetCurrentAnimatorStateInfo(0);
+            if (next == null)
+            {
+                foreach (var b in m_State.behaviours) b?.OnStateUpdate(this, info, 0);
+                return;
+            }
+            foreach (var b in m_State.behaviours) b?.OnStateExit(this, info, 0);
+            AnimatorStateData target = null;
+            foreach (var st in states) if (st.name == next.destination) target = st;
+            if (target == null) Debug.LogError($"Animator: no state '{next.destination}'");
+            else Enter(target);
+        }
+
+        private void Enter(AnimatorStateData state)
+        {
+            m_State = state;
+            Play(state.name, 0);
+            var info = GetCurrentAnimatorStateInfo(0);
+            foreach (var b in state.behaviours) b?.OnStateEnter(this, info, 0);
+        }
+
+        /// <summary>The first transition whose conditions all hold; its triggers are consumed.</summary>
+        private AnimatorTransitionData Pick(AnimatorTransitionData[] transitions)
+        {
+            if (transitions == null) return null;
+            foreach (var t in transitions)
+            {
+                bool holds = true;
+                foreach (var c in t.conditions) holds &= Holds(c);
+                if (!holds) continue;
+                foreach (var c in t.conditions)
+                {
+                    int id = StringToHash(c.parameter);
+                    if (c.mode == "If" && m_Triggers.Contains(id)) ResetTrigger(id);
+                }
+                return t;
+            }
+            return null;
+        }
+
+        private bool Holds(AnimatorConditionData c)
+        {
+            m_Parameters.TryGetValue(StringToHash(c.parameter), out var v);
+            float n = v is int i ? i : v is float f ? f : 0f;
+            switch (c.mode)
+            {
+                case "If": return v is true;
+                case "IfNot": return !(v is true);
+                case "Greater": return n > c.threshold;
+                case "Less": return n < c.threshold;
+                case "Equals": return n == c.threshold;
+                case "NotEqual": return n != c.threshold;
+                default: return false;
+            }
+        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

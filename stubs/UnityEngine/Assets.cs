@@ -138,5 +138,39 @@ namespace UnityEngine
 
     public sealed class Font : Object { }
 
-    public class RuntimeAnimatorController : Object { }
+    /// <summary>
+    /// An animator controller asset. Its state machine is data here (Unity builds it in the editor):
+    /// the states, the first being the default one, each with its behaviours and transitions, and
+    /// the transitions from any state.
+    /// </summary>
+    public class RuntimeAnimatorController : Object
+    {
+        [SerializeField] internal AnimatorStateData[] states = new AnimatorStateData[0];
+        [SerializeField] internal AnimatorTransitionData[] anyStateTransitions = new AnimatorTransitionData[0];
+    }
+
+    [System.Serializable]
+    internal class AnimatorStateData
+    {
+        public string name;
+        public StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
+        public AnimatorTransitionData[] transitions = new AnimatorTransitionData[0];
+    }
+
+    /// <summary>Goes to the destination state once all conditions hold (none: on the next frame).</summary>
+    [System.Serializable]
+    internal class AnimatorTransitionData
+    {
+        public string destination;
+        public AnimatorConditionData[] conditions = new AnimatorConditionData[0];
+    }
+
+    /// <summary>mode: If / IfNot (bool or trigger), Greater, Less, Equals, NotEqual (number against threshold).</summary>
+    [System.Serializable]
+    internal class AnimatorConditionData
+    {
+        public string mode = "If";
+        public string parameter;
+        public float threshold;
+    }
 }

@@ -336,6 +336,8 @@ namespace UnityEngine
             RunStarts();
             foreach (var mb in s_Live.ToArray()) if (mb.m_Started && mb.isActiveAndEnabled) Call(mb, "Update");
             ProcessDestroys();
+            Animator.TickAll();
+            ProcessDestroys();
             RunInvokes();
             RunCoroutines(false);
             s_Context.RunAll();

@@ -55,9 +55,13 @@ namespace AoK.Tests
 			OpenCoopMenu();
 			string search = Content + "SearchCoopContent(Clone)/";
 			WaitFor(() => Text(search + "scroller/prefab(Clone)#2/nameTextfield") == "Mill Valley");
+			string tooltip = null;
+			Action<string, Vector3, FarmSpaceType, int> dropped = (text, _, __, ___) => tooltip = text;
+			TooltipService.TooltipDroped += dropped;
 			Type(search + "searchInputField", "nobody");
 			Click(search + "searchButton");
-			Assert.Null(Engine.FindActive(Content + "CoopInfoContent(Clone)"));
+			TooltipService.TooltipDroped -= dropped;
+			Assert.Equal("coopSearch_notFound", tooltip);
 
 			Type(search + "searchInputField", "green acres");
 			Click(search + "searchButton");

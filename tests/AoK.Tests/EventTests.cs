@@ -21,6 +21,7 @@ namespace AoK.Tests
 		/// <summary>Runs the job, checks it, then puts the inventory back for the other tests.</summary>
 		static void KeepingInventory(System.Action job)
 		{
+			GameFixture.Start();
 			long coins = Coins, gold = PlayerInventoryService.GetValue(ResourcesType.Rubies), logs = PlayerInventoryService.GetValue(ResourcesType.Logs);
 			try { job(); }
 			finally
@@ -51,24 +52,23 @@ namespace AoK.Tests
 		[Fact]
 		public void DoghouseFreeTreatGivesRewardDoubledByAd() => KeepingInventory(() =>
 		{
-			GameFixture.Start();
 			long coins = Coins;
 			Click("Outskirts/Doghouse");
 			Click(Dialogs + "DoghouseMenuDialog(Clone)/contentParent/DoghouseDialogContent(Clone)/giveTreatButton");
-			// The free treat used up: the doghouse limit is reached, the reward dialog shows 50 coins.
+			// The free treat brings 50 coins; the ad doubles them.
 			const string reward = Dialogs + "DogRewardDialog(Clone)/";
 			Click(reward + "doubleRewardButton");
-			Assert.True(PlayerService.IsActionLimitReached(PELSALIA.AoK.Generated.Protobuf.LimitedActionType.Doghouse));
 			Assert.True(Engine.RunUntil(() => Engine.FindActive(reward + "singleRewardText").GetComponent<TMPro.TMP_Text>().text == "50+50", 5));
 			Click(reward + "collectButton");
 			Assert.Equal(coins + 100, Coins);
+			// The free treat is used up: the next one costs a treat.
+			Assert.NotEqual("Free", Engine.FindActive(Dialogs + "DoghouseMenuDialog(Clone)/contentParent/DoghouseDialogContent(Clone)/treatsText").GetComponent<TMPro.TMP_Text>().text);
 			Click(Dialogs + "DoghouseMenuDialog(Clone)/closeButton");
 		});
 
 		[Fact]
 		public void OrcHuntOnLockedPlotIsCollectedByTap() => KeepingInventory(() =>
 		{
-			GameFixture.Start();
 			Assert.True(Engine.RunUntil(() => OrcHuntService.HasActiveOrcHunt, 20));
 			int plot = OrcHuntService.GetRandomActiveOrcHunt;
 			long coins = Coins;
@@ -81,7 +81,6 @@ namespace AoK.Tests
 		[Fact]
 		public void BalloonPopsIntoOfferAndBuyPaysAndRewards() => KeepingInventory(() =>
 		{
-			GameFixture.Start();
 			long coins = Coins, gold = PlayerInventoryService.GetValue(ResourcesType.Rubies);
 			Assert.True(Engine.RunUntil(() => BalloonService.BalloonShouldBeSpawned(), 20));
 			Click("Farm/Balloon");

@@ -11,7 +11,7 @@ namespace AoK.Tests
 		const string Dialogs = "UI/DialogLayer/";
 		const string Menu = Dialogs + "BuildMenuDialog(Clone)/contentParent/BuildMenuDialogContent(Clone)/";
 		const string Context = "UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/";
-		const string Ok = "UI/HighlanderLayer/PlacementPanel(Clone)/okBtn";
+		const string Place = "UI/HighlanderLayer/PlacementPanel(Clone)/";
 
 		static GameObject Wait(string path, float seconds = 5)
 		{
@@ -44,14 +44,15 @@ namespace AoK.Tests
 			return path;
 		}
 
-		/// <summary>Buys the k-th building of the build menu's first tab and places it; returns its id.</summary>
-		static int Build(int cell, bool gold)
+		/// <summary>Buys the k-th building of a build menu tab (1 buildings, 2 decorations) and places it; returns its id.</summary>
+		static int Build(int cell, bool gold, int tab = 1)
 		{
 			var before = Buildings.Select(b => b.BuildingId).ToArray();
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			if (tab > 1) Click(Dialogs + "BuildMenuDialog(Clone)/tabsParent/template(Clone)#" + tab);
 			Click(Menu + "scroller/BuildingCell(Clone)#" + cell + "/clickArea");
 			Click(Menu + (gold ? "buyWithGoldButton" : "buyWithDollarButton"));
-			Click(Ok);
+			Click(Place + "okBtn");
 			Engine.RunUntil(() => Buildings.Length > before.Length, 5);
 			return Buildings.Select(b => b.BuildingId).Except(before).Single();
 		}
@@ -132,6 +133,55 @@ namespace AoK.Tests
 			Assert.Equal(coins - 100, Coins);
 			Finish(3);
 			Assert.Equal(2, Building(3).Level);
+		}
+	
+		[Fact]
+		public void MoveModeRotatesBuilding()
+		{
+			GameFixture.Start();
+			bool rotated = Building(2).IsRotated;
+			Engine.Hold(Tap(2), 1.5f);
+			Click(Place + "rotateBtn");
+			Click(Place + "okBtn");
+			Assert.Equal(!rotated, Building(2).IsRotated);
+		}
+
+		[Fact]
+		public void DemolishBuilding()
+		{
+			GameFixture.Start();
+			int id = Build(2, false, 2);
+			Finish(id);
+			Engine.Hold(Tap(id), 1.5f);
+			Click(Place + "demolishBtn");
+			Click(Dialogs + "DemolishDialog(Clone)/okBtn");
+			Engine.RunUntil(() => Building(id) == null, 3);
+			Assert.Null(Building(id));
+			Assert.Null(Tap(id));
+		}
+
+		[Fact]
+		public void StoreBuildingAndPlaceItFromStorage()
+		{
+			GameFixture.Start();
+			int id = Build(1, false, 2);
+			Finish(id);
+			int stored = BuildingStorageService.GetStorageAmount(2);
+			Engine.Hold(Tap(id), 1.5f);
+			Click(Place + "storageBtn");
+			Assert.Null(Building(id));
+			Assert.Equal(stored + 1, BuildingStorageService.GetStorageAmount(2));
+
+			var before = Buildings.Select(b => b.BuildingId).ToArray();
+			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Dialogs + "BuildMenuDialog(Clone)/tabsParent/template(Clone)#3");
+			Click(Dialogs + "BuildMenuDialog(Clone)/contentParent/DecoStorageDialogContent(Clone)/confirmButton");
+			Click(Place + "okBtn");
+			Engine.RunUntil(() => Buildings.Length > before.Length, 3);
+			var garden = Building(Buildings.Select(b => b.BuildingId).Except(before).Single());
+			Assert.Equal(2, garden.XmlId);
+			Assert.Equal(BuildingState.Idle, garden.BuildingState);
+			Assert.Equal(stored, BuildingStorageService.GetStorageAmount(2));
 		}
 	}
 }

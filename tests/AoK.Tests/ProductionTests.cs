@@ -51,6 +51,20 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void FullStorageQuickSellsThenCollects()
+		{
+			StartLogs();
+			PlayerInventoryService.IncreaseValue(ResourcesType.Logs, 20 - Have(ResourcesType.Logs));   // logs store 20
+			long coins = Have(ResourcesType.Coins);
+			Engine.RunUntil(() => Production.RemainingTime.IsComplete, 10);
+			Click(Woodcutter);
+			Click("UI/DialogLayer/QuickSellDialog(Clone)/sellButton");   // sells the 2 logs that do not fit
+			Assert.Null(Production);
+			Assert.Equal(20, Have(ResourcesType.Logs));
+			Assert.Equal(coins + 4, Have(ResourcesType.Coins));
+		}
+
+		[Fact]
 		public void SellAndBuyGoodsAtTheMarket()
 		{
 			GameFixture.Start();
@@ -77,6 +91,23 @@ namespace AoK.Tests
 			Engine.Step(1);
 			Assert.Equal(logs - 4, Have(ResourcesType.Logs));
 			Assert.Equal(coins + 1, Have(ResourcesType.Coins));
+			Click(Contracts + "closeButton");
+		}
+
+		[Fact]
+		public void MissingPlanksAreBoughtWithGold()
+		{
+			GameFixture.Start();
+			long gold = Have(ResourcesType.Rubies), coins = Have(ResourcesType.Coins), planks = Have(ResourcesType.Planks);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
+			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/scroller/ContractCell(Clone)/slot1");   // 2 planks for 2 coins
+			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/sendButton");
+			Assert.Equal("2", Engine.FindActive("UI/DialogLayer/InsufficientFundsDialog(Clone)/goldCostText").GetComponent<TMPro.TMP_Text>().text);
+			Click("UI/DialogLayer/InsufficientFundsDialog(Clone)/goldButton");   // buys the planks, then sends
+			Engine.Step(1);
+			Assert.Equal(gold - 2, Have(ResourcesType.Rubies));
+			Assert.Equal(planks, Have(ResourcesType.Planks));
+			Assert.Equal(coins + 2, Have(ResourcesType.Coins));
 			Click(Contracts + "closeButton");
 		}
 	}

@@ -1,3 +1,4 @@
+using System;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated;
 using PELSALIA.AoK.Generated.Balancing;
@@ -7,7 +8,7 @@ using Xunit;
 
 namespace AoK.Tests
 {
-	public class QuestTests
+	public class QuestTests : IDisposable
 	{
 		const string Quests = "UI/DialogLayer/QuestDialog(Clone)/contentParent/QuestDialogContent(Clone)/";
 		const string Task = Quests + "pendingDisplay/taskContainer/container/task(Clone)/";
@@ -24,15 +25,24 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
-		/// <summary>Reloads quests and inventory from the server (PlayerState.json: quest 1 building 1/2,
-		/// 2 complete, 3 donate logs, 4 choose a name), opens the quest menu and taps the given entry.</summary>
-		static void OpenQuests(string entry = null)
+		/// <summary>Closes the dialogs and reloads player, quests and inventory from the server
+		/// (PlayerState.json: quest 1 building 1/2, 2 complete, 3 donate logs, 4 choose a name).</summary>
+		public void Dispose() => Reload();
+
+		static void Reload()
 		{
-			GameFixture.Start();
 			UIService.CloseAllDialogs();
+			PlayerInfoServerAction.Send(PlayerService.MyPlayerId);
 			QuestInfoServerAction.Send(PlayerService.MyPlayerId);
 			InventoryInfoServerAction.Send(PlayerService.MyPlayerId);
 			Engine.Step(1);
+		}
+
+		/// <summary>Opens the quest menu on the server's quests and taps the given entry.</summary>
+		static void OpenQuests(string entry = null)
+		{
+			GameFixture.Start();
+			Reload();
 			Click("UI/HudLayer/HudBottomMenu(Clone)/questMenuButton");
 			if (entry != null) Click(Quests + entry);
 		}
@@ -45,7 +55,6 @@ namespace AoK.Tests
 			Click(Quests + "completeDisplay/collectButton");
 			Assert.Equal(coins + 30, Have(ResourcesType.Coins));
 			Assert.Equal(xp + 20, PlayerService.MyPlayer.Xp);
-			UIService.CloseAllDialogs();
 		}
 
 		[Fact]
@@ -56,17 +65,26 @@ namespace AoK.Tests
 			Assert.Equal("1/2", Text(Task + "progressText"));
 			Click(Task + "button");   // 5 rubies for the whole task, 3 for the open half
 			Assert.Equal(rubies - 3, Have(ResourcesType.Rubies));
-			UIService.CloseAllDialogs();
 		}
 
 		[Fact]
-		public void ShowMeOpensTheTaskDialog()
+		public void ShowMeOnTaskAndAdvisorOpensTheirDialogs()
 		{
 			OpenQuests("highlightedQuestItemButton");   // quest 4: choose a name
 			Click(Task + "showMeButton");
 			Assert.False(UIService.IsDialogVisible(ScreenIdentifierType.QuestDialogIdentifier));
 			Assert.True(UIService.IsDialogVisible(ScreenIdentifierType.PlayerNameDialogIdentifier));
-			UIService.CloseAllDialogs();
+			Reload();
+
+			// Woodcutter 4 needs level 2 for stage 2: the advisor says so once the upgrade dialog closes.
+			int k = 1;
+			while (Engine.FindActive("BaseBuilding(Clone)#" + k).GetComponent<IsoBuildingComponent>().BuildingData.BuildingId != 4) k++;
+			Click("BaseBuilding(Clone)#" + k);
+			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
+			Click("UI/DialogLayer/UpgradeDialog(Clone)/buyWithDollarsButton");
+			Click("UI/DialogLayer/UpgradeDialog(Clone)/closeButton");
+			Click("UI/DialogLayer/AdvisorDialog(Clone)/showMeButton");
+			Assert.True(UIService.IsDialogVisible(ScreenIdentifierType.QuestDialogIdentifier));   // level help
 		}
 
 		[Fact]
@@ -86,14 +104,12 @@ namespace AoK.Tests
 		{
 			OpenQuests("highlightedQuestItemButton");
 			Click(Task + "showMeButton");
-			string old = PlayerService.MyPlayer.PlayerName;
 			Click(Name + "confirmButton");   // no name yet
 			Assert.Equal("playerName_atLeastOneLetter", Text(Name + "errorDescription"));
 			Engine.Execute("type " + Name + "inputField Hilda");
 			Click(Name + "confirmButton");
 			Assert.Equal("Hilda", PlayerService.MyPlayer.PlayerName);
 			Assert.False(UIService.IsDialogVisible(ScreenIdentifierType.PlayerNameDialogIdentifier));
-			PlayerService.SetPlayerName(old);
 		}
 
 		[Fact]

@@ -38,11 +38,56 @@ namespace AoK.Tests
 				if (Shown(Dialogs + name)) Click(Dialogs + name + "/closeButton");
 		}
 
+		const string Shop = Dialogs + "ShopDialog(Clone)/";
+		const string Packages = Shop + "contentParent/FarmPackagesContent(Clone)/";
+
+		static long Value(ResourcesType type) => PlayerInventoryService.GetValue(type);
+
+		[Fact]
+		public void ShopBuysCoinsWithGoldAndRefusesWhatGoldCannotPay()
+		{
+			GameFixture.Start();
+			long gold = Value(ResourcesType.Rubies), coins = Value(ResourcesType.Coins);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/shopMenuButton");
+			Click(Packages + "buyButton"); // CoinPackage1: 5 gold -> 100 coins (310, 311)
+			Assert.Equal(gold - 5, Value(ResourcesType.Rubies));
+			Assert.Equal(coins + 100, Value(ResourcesType.Coins));
+
+			// CoinPackage2 costs 500 gold: the check opens the insufficient funds dialog instead.
+			Click(Packages + "scroller/prefab(Clone)#2/clickArea");
+			Click(Packages + "buyButton");
+			Assert.NotNull(Wait(Dialogs + "InsufficientFundsDialog(Clone)"));
+			Assert.Equal(gold - 5, Value(ResourcesType.Rubies));
+			Click(Dialogs + "InsufficientFundsDialog(Clone)/closeButton");
+			CloseDialogs();
+		}
+
+		[Fact]
+		public void MysteryChestOpensWithTheGrantedRewardAndRepeats()
+		{
+			GameFixture.Start();
+			long gold = Value(ResourcesType.Rubies), coins = Value(ResourcesType.Coins);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/shopMenuButton");
+			Click(Shop + "tabsParent/template(Clone)#2");
+			Click(Packages + "buyButton"); // 10 gold; the server pushes GrantReward 340: 300 coins
+			var chest = Dialogs + "MysteryChestRewardDialog(Clone)/";
+			Assert.Equal("300", Text(chest + "valueText"));
+			Assert.Equal(gold - 10, Value(ResourcesType.Rubies));
+			Assert.True(Engine.RunUntil(() => Value(ResourcesType.Coins) == coins + 300, 5));
+
+			Click(chest + "repeatButton");
+			Assert.True(Engine.RunUntil(() => Value(ResourcesType.Coins) == coins + 600, 5));
+			Assert.Equal(gold - 20, Value(ResourcesType.Rubies));
+			Click(chest + "collectButton");
+			Assert.True(Gone(chest));
+			CloseDialogs();
+		}
+
 		[Fact]
 		public void BuyGoldUnpaidCancelsAndApprovedShowsPayout()
 		{
 			GameFixture.Start();
-			long gold = PlayerInventoryService.GetValue(ResourcesType.Rubies);
+			long gold = Value(ResourcesType.Rubies);
 			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
 			Assert.Equal("$0.99", Text(Sale + "BuyButtonValueTextField"));
 
@@ -51,7 +96,7 @@ namespace AoK.Tests
 			Engine.Step(1);
 			Assert.True(Wait(Sale + "BuyButton").GetComponent<Button>().interactable);
 			Assert.False(Shown(Dialogs + "PaymentMoreDialog(Clone)"));
-			Assert.Equal(gold, PlayerInventoryService.GetValue(ResourcesType.Rubies));
+			Assert.Equal(gold, Value(ResourcesType.Rubies));
 
 			// Paid: receipt verified (301), open transaction finished, payout dialog of the offer.
 			BillingClient.ApproveNextPurchase();

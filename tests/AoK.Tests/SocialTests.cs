@@ -84,5 +84,68 @@ namespace AoK.Tests
 			PlayerPrefs.SetInt("SettingsAnimations", 1);
 			SettingsService.Initialize();
 		}
+
+		[Fact]
+		public void FacebookFriendsAndFriendPointsThroughTheSignIn()
+		{
+			Start();
+			Environment.SetEnvironmentVariable("AOK_FACEBOOK_FRIENDS", "Bertha,Conrad");
+			string d = Dialogs + "FriendMenuDialog(Clone)/", list = d + "contentParent/FriendListContent(Clone)/";
+			Click("UI/HudLayer/HudBottomMenu(Clone)/friendsButton");
+			if (!FacebookService.PlayerIsConnectedToFacebook())
+				Click(list + "Invite"); // signs in with Facebook first, then invites
+			WaitFor(FacebookService.PlayerIsConnectedToFacebook);
+			Click(d + "closeButton");
+			Click("UI/HudLayer/HudBottomMenu(Clone)/friendsButton");
+			Click(d + "tabsParent/template(Clone)#1");
+			WaitFor(() => Text(list + "scroller/FriendCell(Clone)#2/playerNameTextField") == "Conrad");
+
+			Click(d + "tabsParent/template(Clone)#2");
+			string points = d + "contentParent/FriendPointsContent(Clone)/";
+			WaitFor(() => Text(points + "pointsToCollectTextfield") == "9/10");
+			long before = PlayerInventoryService.GetValue(PELSALIA.AoK.Generated.Balancing.ResourcesType.LoyaltyPoints);
+			Click(points + "SendAndCollect");
+			WaitFor(() => PlayerInventoryService.GetValue(PELSALIA.AoK.Generated.Balancing.ResourcesType.LoyaltyPoints) == before + 9);
+			Assert.Equal("0/10", Text(points + "pointsToCollectTextfield"));
+			Click(d + "closeButton");
+			Environment.SetEnvironmentVariable("AOK_FACEBOOK_FRIENDS", null);
+		}
+
+		[Fact]
+		public void AccountLinksFacebookEmailAndGoogleFromTheProfile()
+		{
+			Start();
+			string account = Settings + "contentParent/SettingsAccountContent(Clone)/", mail = Dialogs + "SaveEmailDialog(Clone)/";
+			Click("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton");
+			Click(Profile + "openPlayerSettingsButton");
+			if (FacebookService.PlayerIsConnectedToFacebook())
+				Click(account + "Facebook"); // signs out
+			// This Facebook user already has another game account: the player keeps the device's.
+			Environment.SetEnvironmentVariable("AOK_SIGNIN_USER", "Bertha");
+			Click(account + "Facebook");
+			WaitFor(() => Text(Dialogs + "ChooseAccountDialog(Clone)/playerName_ServerTextField") == "Bertha");
+			Click(Dialogs + "ChooseAccountDialog(Clone)/chooseDeviceBtn");
+			Click(Dialogs + "ConfirmationDialog(Clone)/confirmButton");
+			WaitFor(FacebookService.PlayerIsConnectedToFacebook);
+			Assert.Equal(1, PlayerService.MyPlayerId);
+			Environment.SetEnvironmentVariable("AOK_SIGNIN_USER", null);
+
+			Click(account + "Email");
+			Assert.StartsWith("typed", Engine.Execute("type " + mail + "emailInputField farmer-at-home"));
+			Engine.Execute("type " + mail + "passwordInputField secret1");
+			Click(mail + "confirmButton");
+			Assert.Equal("error_emailInvalid", Text(mail + "emailErrorText"));
+			Engine.Execute("type " + mail + "emailInputField farmer@example.org");
+			Click(mail + "confirmButton");
+			WaitFor(EmailService.PlayerIsConnectedWithEmail);
+
+			Click(account + "Google");
+			WaitFor(GooglePlayGamesService.PlayerIsConnectedToGoogle);
+			Assert.Equal("settings_connected", Text(account + "googleSettingsText"));
+			Click(Settings + "closeButton");
+			Click(Profile + "closeButton");
+			Engine.Step(1);
+			UIService.CloseAllDialogs(); // the queued "connected" confirmations
+		}
 	}
 }

@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using Opencoding.Console;
+using PELSALIA.AoK;
+using UnityEngine;
+using Xunit;
+
+namespace AoK.Tests
+{
+	// Debug-console commands, typed as `console <command> <args>` lines after the start.
+	public class ConsoleTests
+	{
+		static string LastLine;
+
+		// Runs the command; LastLine: what the console showed for it.
+		static void Console(string line)
+		{
+			GameFixture.Start();
+			int before = DebugConsole.Lines.Count;
+			Engine.Execute("console " + line);
+			LastLine = string.Join("\n", DebugConsole.Lines.Skip(before));
+			Engine.Step(0.5f);
+		}
+
+		static void WaitFor(Func<bool> condition) => Assert.True(Engine.RunUntil(condition, 10));
+
+		[Fact]
+		public void CoopCheatsChangeTheCoopAndLeaveIt()
+		{
+			GameFixture.Start();
+			JoinCoopServerAction.Send(1, null, null);
+			WaitFor(() => CoopService.MyCoop?.Id == 1);
+
+			Console("AddCoopXp 250");
+			WaitFor(() => CoopService.MyCoop.Xp == 250);
+			Console("AddCoopLevel 4");
+			WaitFor(() => CoopService.MyCoop.Level == 4);
+			float unlock = CoopService.GetSecondsUntilCoopProjectsUnlock();
+			Console("UpdateCoopMemberJoinTime 60");
+			WaitFor(() => CoopService.GetSecondsUntilCoopProjectsUnlock() <= Math.Max(0, unlock - 59));
+
+			Console("AddCoopXp lots");
+			Assert.Contains("'lots' is not a valid Int32", LastLine);
+			Console("LeaveCoop");
+			WaitFor(() => PlayerService.MyPlayer.CoopId == 0);
+		}
+
+		[Fact]
+		public void StoreBuildingAddsItToTheStorage()
+		{
+			int before = BuildingStorageService.GetStorageAmount(187, 1);
+			Console("StoreBuilding 187 1 2");
+			WaitFor(() => BuildingStorageService.GetStorageAmount(187, 1) == before + 2);
+			Console("StoreBuilding 187");
+			Assert.Contains("'StoreBuilding' takes", LastLine);
+			BuildingStorageService.RemoveBuildingFromStorage(187, 1, 2);
+		}
+
+		[Fact]
+		public void FinishTutorialEndsTheTutorial()
+		{
+			Console("FinishTutorial");
+			Assert.False(TutorialService.IsTutorialOrTeachingActive);
+			Console("TutorialAutoPlay");
+			Assert.True(TutorialService.AutoPlay);
+			TutorialService.AutoPlay = false;
+		}
+
+		[Fact]
+		public void NotificationCheatsScheduleALocalNotification()
+		{
+			Console("ScheduleNotification \"Cows are hungry\" Farm");
+			Assert.Contains("Local notification 1 in 10 s: Farm: Cows are hungry", LastLine);
+			Console("ScheduleDefinedNotification Html");
+			Assert.Contains("Local notification 1 in 10 s: Test: HTML codes", LastLine);
+			Console("ScheduleDefinedNotification Morse");
+			Assert.Contains("'Morse' is not a valid PredefinedNotification", LastLine);
+		}
+
+		[Fact]
+		public void DeviceLogAdAndHapticCommandsRun()
+		{
+			Console("DeviceInfoTracking");
+			Assert.Contains("screenResolutionX: 1920.", LastLine);
+			Console("DeviceSetupSetTargetFps 0");
+			Assert.Equal(1, Application.targetFrameRate);
+			Console("DeviceSetupSetTargetFps 60");
+			Console("DeviceSetupSetScreenSize 1280 720");
+			Assert.Equal(1280, Screen.width);
+			Console("DeviceSetupSetScreenSize 1920 1080");
+			Console("AdTest");
+			Assert.Contains("Heyzap mediation test suite", LastLine);
+			Console("LogDisableAll");
+			Console("LogEnableAll");
+			Console("HapticFeedback Success");
+			Assert.DoesNotContain("Error", LastLine);
+			Console("HapticFeedback Buzz");
+			Assert.Contains("'Buzz' is not a valid HapticFeedbackType", LastLine);
+		}
+	}
+}
