@@ -3,6 +3,7 @@
 // taking the doubled reward (ConsumeDogPackageBonus 314) pushes the ones with sourceId BONUS, buying
 // a balloon offer (ConsumeBalloon 331) those with sourceId BALLOON. The rewards come from the
 // state; the real server's draw is a game rule.
+using System;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Google.Protobuf;
@@ -28,6 +29,18 @@ namespace GameServer
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// Pushes the state's section named after a command (e.g. "UpdateLeagueEvent") as that
+        /// command's response, as the real server does when league points change. Console: pushstate NAME.
+        /// </summary>
+        public void PushFromState(string command)
+        {
+            var code = Enum.Parse<CommandCode>(command, true);
+            if (!state.TryGetProperty(code.ToString(), out var section) || !messageTypes.TryGetValue(code + "Response", out var type)) return;
+            var push = new Response { StatusCode = StatusCode.Ok, Data = jsonParser.Parse(section.GetRawText(), type).ToByteString() };
+            PushResponse((int)code, push);
         }
 
         private void PushGrant(int? packageId, string source)

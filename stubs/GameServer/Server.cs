@@ -101,6 +101,9 @@ namespace GameServer
             {
                 case "quit":
                     return false;
+                case "pushstate" when parts.Length > 1:
+                    PushFromState(parts[1]);
+                    break;
                 case "gateway" when parts.Length > 1:
                     GatewayStatus = parts[1];
                     Log("gateway status " + GatewayStatus);
@@ -111,7 +114,7 @@ namespace GameServer
                     Push(status, command);
                     break;
                 default:
-                    Log("commands: gateway <status> | push <StatusCode> [command] | quit");
+                    Log("commands: gateway <status> | push <StatusCode> [command] | pushstate <command> | quit");
                     break;
             }
             return true;

@@ -1,5 +1,6 @@
 using System;
 using PELSALIA.AoK;
+using PELSALIA.AoK.Generated;
 using UnityEngine;
 using Xunit;
 
@@ -14,7 +15,7 @@ namespace AoK.Tests
 
 		static void WaitFor(Func<bool> condition) => Assert.True(Engine.RunUntil(condition, 20));
 
-		static bool Shown(string dialog) => Engine.FindActive(Dialogs + dialog) != null;
+		static bool Shown(ScreenIdentifier dialog) => UIService.IsDialogVisible(dialog);
 
 		static void Click(string path)
 		{
@@ -23,22 +24,19 @@ namespace AoK.Tests
 		}
 
 		static bool BackOnFarm() => AppStateService.CurrentState() is HomeIsoGameState && !NetworkService.IsInConnectProcess &&
-		                            NetworkService.Status == Core.Net.NetworkStatus.CONNECTED && Engine.FindActive(Lost) == null;
+		                            NetworkService.Status == Core.Net.NetworkStatus.CONNECTED && !Shown(ScreenIdentifierType.ConnectionLostDialogIdentifier);
 
 		[Fact]
 		public void StoppedServerShowsConnectionLostAndRetryLogsInAgain()
 		{
 			GameFixture.Start();
 			GameFixture.Server.Stop();
-			WaitFor(() => Shown("ConnectionLostDialog(Clone)"));
+			WaitFor(() => Shown(ScreenIdentifierType.ConnectionLostDialogIdentifier));
 			GameFixture.Server.Start();
-			NetworkService.ConnectProcessSucceeded += () => System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"succeeded lost={Engine.FindActive(Lost) != null} {Environment.StackTrace}\n");
-			NetworkService.ConnectProcessFailed += () => System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"failed lost={Engine.FindActive(Lost) != null} {Environment.StackTrace}\n");
-			UIService.DialogClosed += id => System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"closed {id}\n");
-			UIService.DialogOpened += id => System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"opened {id}\n");
+			AppStateService.AddListenerToEnterState((a, b) => System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"enter {b} from {a} {(b is ConnectState ? Environment.StackTrace : "")}\n"));
 			Click(Lost + "/retryButton");
 			Engine.RunUntil(BackOnFarm, 20);
-			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"J1617 state={AppStateService.CurrentState()} connectProcess={NetworkService.IsInConnectProcess} status={NetworkService.Status} lost={Engine.FindActive(Lost) != null} scene={LoadingModel.CurrentScene}\n");
+			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"J1617 state={AppStateService.CurrentState()} connectProcess={NetworkService.IsInConnectProcess} status={NetworkService.Status} lost={Shown(ScreenIdentifierType.ConnectionLostDialogIdentifier)} scene={LoadingModel.CurrentScene}\n");
 			WaitFor(BackOnFarm);
 		}
 	}

@@ -27,16 +27,25 @@ namespace AoK.Tests
 
 		static long CoopId => PlayerService.MyPlayer.CoopId;
 
-		static void OpenCoopMenu()
+		// The coop menu waits behind the tutorial's advisor dialog; a player ends the tutorial first.
+		static void Start()
 		{
 			GameFixture.Start();
+			if (!TutorialService.IsTutorialOrTeachingActive) return;
+			Engine.Execute("console FinishTutorial");
+			WaitFor(() => !TutorialService.IsTutorialOrTeachingActive && Engine.FindActive("UI/DialogLayer/AdvisorDialog(Clone)") == null);
+		}
+
+		static void OpenCoopMenu()
+		{
+			Start();
 			Click("UI/HudLayer/HudBottomMenu(Clone)/coopButton");
 			Engine.Step(1);
 		}
 
 		static void Join(long coopId)
 		{
-			GameFixture.Start();
+			Start();
 			JoinCoopServerAction.Send(coopId, null, null);
 			WaitFor(() => CoopId == coopId);
 		}

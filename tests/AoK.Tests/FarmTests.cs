@@ -26,6 +26,15 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
+		/// <summary>Starts the game with the tutorial over, so its advisor does not cover the farm.</summary>
+		static void Begin()
+		{
+			GameFixture.Start();
+			if (!TutorialService.IsTutorialOrTeachingActive) return;
+			Engine.Execute("console FinishTutorial");
+			Engine.RunUntil(() => !TutorialService.IsTutorialOrTeachingActive && Engine.FindActive(Dialogs + "AdvisorDialog(Clone)") == null, 5);
+		}
+
 		static long Coins => PlayerInventoryService.GetValue(ResourcesType.Coins);
 		static long Gold => PlayerInventoryService.GetValue(ResourcesType.Rubies);
 		static BuildingData[] Buildings => BuildingService.GetAllBuildings(true, FarmsType.MainFarm);
@@ -69,7 +78,7 @@ namespace AoK.Tests
 		[Fact]
 		public void PlaceBuildingWithDollarsAndGoldElseInsufficientFunds()
 		{
-			GameFixture.Start();
+			Begin();
 			long coins = Coins, gold = Gold;
 			// The farm (4th) costs 100,000 dollars: the missing amount is offered for gold instead.
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
@@ -95,7 +104,7 @@ namespace AoK.Tests
 		[Fact]
 		public void FinishedConstructionTapGivesWorkersAndHappiness()
 		{
-			GameFixture.Start();
+			Begin();
 			var farm = FarmService.CurrentFarm;
 			int workers = farm.FreeWorkers, happiness = farm.Happiness;
 			int id = Build(1, false);
@@ -109,7 +118,7 @@ namespace AoK.Tests
 		[Fact]
 		public void SkipConstructionWithGold()
 		{
-			GameFixture.Start();
+			Begin();
 			int id = Build(1, false);
 			long gold = Gold;
 			Click(Tap(id));
@@ -123,7 +132,7 @@ namespace AoK.Tests
 		[Fact]
 		public void UpgradeBuildingWithDollars()
 		{
-			GameFixture.Start();
+			Begin();
 			// Dwelling 3 of the player state, stage 1 -> 2 for 100 dollars.
 			long coins = Coins;
 			Click(Tap(3));
@@ -138,7 +147,7 @@ namespace AoK.Tests
 		[Fact]
 		public void MoveModeRotatesBuilding()
 		{
-			GameFixture.Start();
+			Begin();
 			bool rotated = Building(2).IsRotated;
 			Engine.Hold(Tap(2), 1.5f);
 			Click(Place + "rotateBtn");
@@ -149,7 +158,7 @@ namespace AoK.Tests
 		[Fact]
 		public void DemolishBuilding()
 		{
-			GameFixture.Start();
+			Begin();
 			int id = Build(2, false, 2);
 			Finish(id);
 			Engine.Hold(Tap(id), 1.5f);
@@ -163,7 +172,7 @@ namespace AoK.Tests
 		[Fact]
 		public void StoreBuildingAndPlaceItFromStorage()
 		{
-			GameFixture.Start();
+			Begin();
 			int id = Build(1, false, 2);
 			Finish(id);
 			int stored = BuildingStorageService.GetStorageAmount(2);

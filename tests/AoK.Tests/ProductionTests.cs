@@ -22,10 +22,18 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
+		/// <summary>Starts the game with the tutorial over, so its advisor does not cover the farm.</summary>
+		static void Begin()
+		{
+			GameFixture.Start();
+			if (TutorialService.IsTutorialOrTeachingActive) Engine.Execute("console FinishTutorial");
+			Engine.Step(0.5f);
+		}
+
 		/// <summary>Taps the idle woodcutter and starts its recipe (logs) from the context menu.</summary>
 		static void StartLogs()
 		{
-			GameFixture.Start();
+			Begin();
 			if (Production != null) return;
 			Click(Woodcutter);
 			Click(Menu + "ContextMenuRecipeComponent(Clone)/startButton");
@@ -67,7 +75,7 @@ namespace AoK.Tests
 		[Fact]
 		public void SellAndBuyGoodsAtTheMarket()
 		{
-			GameFixture.Start();
+			Begin();
 			long logs = Have(ResourcesType.Logs), coins = Have(ResourcesType.Coins);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/farmManagementButton");
 			Click(Market + "sellButton");   // sells every log at 2 coins
@@ -83,7 +91,7 @@ namespace AoK.Tests
 		[Fact]
 		public void FulfilContract()
 		{
-			GameFixture.Start();
+			Begin();
 			PlayerInventoryService.IncreaseValue(ResourcesType.Logs, 4);
 			long logs = Have(ResourcesType.Logs), coins = Have(ResourcesType.Coins);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
@@ -97,7 +105,7 @@ namespace AoK.Tests
 		[Fact]
 		public void MissingPlanksAreBoughtWithGold()
 		{
-			GameFixture.Start();
+			Begin();
 			long gold = Have(ResourcesType.Rubies), coins = Have(ResourcesType.Coins), planks = Have(ResourcesType.Planks);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
 			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/scroller/ContractCell(Clone)/slot1");   // 2 planks for 2 coins

@@ -27,6 +27,8 @@ namespace AoK.Tests
 		{
 			GameFixture.Start();
 			WaitFor(() => Engine.FindActive("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton") != null);
+			UIService.CloseAllDialogs(); // offers and hints the start may show
+			Engine.Step(0.5f);
 		}
 
 		[Fact]
