@@ -613,10 +613,12 @@ namespace PELSALIA.AoK
             UnityEventHook.StartCoroutine(new ClientGatewayConnectionBuilder()
                 .SetOnNetworkError((string errorMessage) =>
                 {
+                    IsSilentReconnectRunning = false;
                     DisplayLostConnectionDialog();
                 })
                 .SetOnServerError((long errorCode, string errorMessage) =>
                 {
+                    IsSilentReconnectRunning = false;
                     DisplayLostConnectionDialog();
                 })
                 .SetOnResponse((ServerStatusEnum serverStatus) =>

@@ -2,7 +2,8 @@
 // earnings and costs the state's "prices" list for that item (per piece, {"sell": {typeId, amount},
 // "buy": {...}}) times the request's amount. Fulfilling a contract answers the earnings the state's
 // ContractInfo entry lists for it; fulfil, dismiss and skip answer the farm's contracts as
-// ContractInfo lists them and the market as OutskirtsInfo lists it. Nothing in the state changes.
+// ContractInfo lists them and the market as OutskirtsInfo lists it. A dismissed contract is
+// answered in its entry's "dismissed" form (waiting, no reward) until a skip; nothing else changes.
 using System.Linq;
 using System.Text.Json;
 using Google.Protobuf;
@@ -13,6 +14,7 @@ namespace GameServer
     public partial class Server
     {
         private const int MarketOutskirt = 2;
+        private readonly System.Collections.Generic.HashSet<int> dismissedContracts = new System.Collections.Generic.HashSet<int>();
 
         private IMessage MarketAnswer(IMessage request)
         {
@@ -34,10 +36,12 @@ namespace GameServer
                         fulfilled.Earnings.AddRange(c.GetProperty("earnings").EnumerateArray().Select(e => jsonParser.Parse<ItemParam>(e.GetRawText())));
                     return fulfilled;
                 case DismissContractRequest r:
+                    lock (dismissedContracts) dismissedContracts.Add(r.ContractId);
                     var dismissed = new DismissContractResponse { FarmId = r.FarmId };
                     dismissed.Contract.AddRange(Contracts(r.FarmId).Select(c => jsonParser.Parse<ContractParam>(c.GetRawText())));
                     return dismissed;
                 case SkipContractRequest r:
+                    lock (dismissedContracts) dismissedContracts.Remove(r.ContractId);
                     var skipped = new SkipContractResponse { FarmId = r.FarmId };
                     skipped.Contract.AddRange(Contracts(r.FarmId).Select(c => jsonParser.Parse<ContractParam>(c.GetRawText())));
                     return skipped;
@@ -56,7 +60,9 @@ namespace GameServer
         {
             if (!state.TryGetProperty("ContractInfo", out var farms)) return new JsonElement[0];
             var farm = farms.EnumerateArray().FirstOrDefault(f => f.GetProperty("farmId").GetInt32() == farmId);
-            return farm.ValueKind == JsonValueKind.Object && farm.TryGetProperty("contract", out var list) ? list.EnumerateArray().ToArray() : new JsonElement[0];
+            if (farm.ValueKind != JsonValueKind.Object || !farm.TryGetProperty("contract", out var list)) return new JsonElement[0];
+            lock (dismissedContracts)
+                return list.EnumerateArray().Select(c => dismissedContracts.Contains(c.GetProperty("contractId").GetInt32()) && c.TryGetProperty("dismissed", out var d) ? d : c).ToArray();
         }
 
         private OutskirtParam Market()

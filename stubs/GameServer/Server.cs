@@ -24,6 +24,9 @@ namespace GameServer
         /// <summary>The text the gateway answers: production, approval, outdated, prodmaintenance, approvalmaintenance.</summary>
         public string GatewayStatus { get; set; } = "production";
 
+        /// <summary>The asset version a login answers with (a client with an older one must restart).</summary>
+        public int AssetVersion { get; set; }
+
         private static readonly Dictionary<string, MessageDescriptor> messageTypes = typeof(Request).Assembly.GetTypes()
             .Where(t => t.Name.EndsWith("Reflection"))
             .Select(t => t.GetProperty("Descriptor")?.GetValue(null) as FileDescriptor)
@@ -108,13 +111,17 @@ namespace GameServer
                     GatewayStatus = parts[1];
                     Log("gateway status " + GatewayStatus);
                     break;
+                case "assetversion" when parts.Length > 1 && int.TryParse(parts[1], out int version):
+                    AssetVersion = version;
+                    Log("asset version " + AssetVersion);
+                    break;
                 case "push" when parts.Length > 1 && Enum.TryParse(parts[1], true, out StatusCode status):
                     int command = 0;
                     if (parts.Length > 2 && !int.TryParse(parts[2], out command) && Enum.TryParse(parts[2], true, out CommandCode code)) command = (int)code;
                     Push(status, command);
                     break;
                 default:
-                    Log("commands: gateway <status> | push <StatusCode> [command] | pushstate <command> | quit");
+                    Log("commands: gateway <status> | assetversion <n> | push <StatusCode> [command] | pushstate <command> | quit");
                     break;
             }
             return true;
@@ -186,7 +193,7 @@ namespace GameServer
         {
             string json;
             if (code == CommandCode.Login || code == CommandCode.Register)
-                json = JsonSerializer.Serialize(new { playerId = PlayerId, authToken = state.GetProperty("authToken").GetString() });
+                json = JsonSerializer.Serialize(new { playerId = PlayerId, authToken = state.GetProperty("authToken").GetString(), assetVersion = AssetVersion });
             else if (code == CommandCode.PlayerInfo)
             {
                 // Another account (after an account switch): its entry in the PlayerProfileInfo list.

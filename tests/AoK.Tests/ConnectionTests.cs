@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated;
 using UnityEngine;
@@ -7,37 +8,110 @@ using Xunit;
 namespace AoK.Tests
 {
 	// Connection loss, reconnect, maintenance and outdated client, with the fixture's in-process server.
-	// Each test ends with the game back on the home farm and no dialog open.
+	// Each test ends with the game back on the home farm and no connection dialog open.
 	public class ConnectionTests
 	{
 		const string Dialogs = "UI/DialogLayer/";
-		const string Lost = Dialogs + "ConnectionLostDialog(Clone)";
+		static readonly ScreenIdentifier Lost = ScreenIdentifierType.ConnectionLostDialogIdentifier;
+
+		static GameServer.Server Server => GameFixture.Server;
 
 		static void WaitFor(Func<bool> condition) => Assert.True(Engine.RunUntil(condition, 20));
 
 		static bool Shown(ScreenIdentifier dialog) => UIService.IsDialogVisible(dialog);
 
-		static void Click(string path)
+		// Taps the button of the visible dialog of that id.
+		static void Click(ScreenIdentifier dialog, string button)
 		{
-			Assert.StartsWith("clicked", Engine.Click(path));
+			var view = UnityEngine.Object.FindObjectsOfType<ADialogView>().First(d => d.ScreenId == dialog && d.IsVisible);
+			Assert.StartsWith("clicked", Engine.Click(Dialogs + view.name + "/" + button));
 			Engine.Step(0.5f);
 		}
 
 		static bool BackOnFarm() => AppStateService.CurrentState() is HomeIsoGameState && !NetworkService.IsInConnectProcess &&
-		                            NetworkService.Status == Core.Net.NetworkStatus.CONNECTED && !Shown(ScreenIdentifierType.ConnectionLostDialogIdentifier);
+		                            NetworkService.Status == Core.Net.NetworkStatus.CONNECTED && !Shown(Lost);
+
+		// Stops the server until the connection-lost dialog shows, starts it again (after whileDown) and taps retry.
+		static void LoseConnectionAndRetry(Action whileDown = null)
+		{
+			GameFixture.Start();
+			Server.Stop();
+			WaitFor(() => Shown(Lost));
+			whileDown?.Invoke();
+			Server.Start();
+			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"before retry state={AppStateService.CurrentState()} cp={NetworkService.IsInConnectProcess} st={NetworkService.Status}\n");
+			Click(Lost, "retryButton");
+			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"after retry state={AppStateService.CurrentState()} cp={NetworkService.IsInConnectProcess} st={NetworkService.Status}\n");
+		}
+
+		// Leaves a dialog that only a restart or the store would leave: closed, requests unblocked, connect again.
+		static void ConnectAgainClosing(ScreenIdentifier dialog)
+		{
+			UIService.CloseDialog(dialog);
+			NetworkService.ShouldBlockRequests = false;
+			AppStateService.GoToConnectState();
+			WaitFor(BackOnFarm);
+		}
 
 		[Fact]
 		public void StoppedServerShowsConnectionLostAndRetryLogsInAgain()
 		{
-			GameFixture.Start();
-			GameFixture.Server.Stop();
-			WaitFor(() => Shown(ScreenIdentifierType.ConnectionLostDialogIdentifier));
-			GameFixture.Server.Start();
-			AppStateService.AddListenerToEnterState((a, b) => System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"enter {b} from {a} {(b is ConnectState ? Environment.StackTrace : "")}\n"));
-			Click(Lost + "/retryButton");
-			Engine.RunUntil(BackOnFarm, 20);
-			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"J1617 state={AppStateService.CurrentState()} connectProcess={NetworkService.IsInConnectProcess} status={NetworkService.Status} lost={Shown(ScreenIdentifierType.ConnectionLostDialogIdentifier)} scene={LoadingModel.CurrentScene}\n");
+			long coins = PlayerInventoryService.GetValue(PELSALIA.AoK.Generated.Balancing.ResourcesType.Coins);
+			LoseConnectionAndRetry();
 			WaitFor(BackOnFarm);
+			Assert.Equal(coins, PlayerInventoryService.GetValue(PELSALIA.AoK.Generated.Balancing.ResourcesType.Coins));
+		}
+
+		[Fact]
+		public void DroppedConnectionReconnectsAndResendsTheQueuedRequest()
+		{
+			GameFixture.Start();
+			int stored = BuildingStorageService.GetStorageAmount(187, 1);
+			Server.Stop();
+			Server.Start();
+			WaitFor(() => NetworkService.Status != Core.Net.NetworkStatus.CONNECTED);
+			Engine.Execute("console StoreBuilding 187 1 1");
+			WaitFor(() => BuildingStorageService.GetStorageAmount(187, 1) == stored + 1 && BackOnFarm());
+			BuildingStorageService.RemoveBuildingFromStorage(187, 1, 1);
+		}
+
+		[Fact]
+		public void DisconnectByAnotherLoginShowsDialogAndConfirmReconnects()
+		{
+			GameFixture.Start();
+			var disconnected = new ScreenIdentifier("ConfirmationDialog", "Disconnected");
+			Server.Command("push DisconnectByLogin");
+			WaitFor(() => Shown(disconnected));
+			Assert.NotEqual(Core.Net.NetworkStatus.CONNECTED, NetworkService.Status);
+			Click(disconnected, "confirmButton");
+			WaitFor(BackOnFarm);
+		}
+
+		[Fact]
+		public void MaintenanceDialogRetriesUntilTheServerIsBack()
+		{
+			LoseConnectionAndRetry(() => Server.GatewayStatus = "prodmaintenance");
+			WaitFor(() => Shown(ScreenIdentifierType.MaintenanceDialogIdentifier));
+			Click(ScreenIdentifierType.MaintenanceDialogIdentifier, "retryButton");
+			WaitFor(() => Shown(ScreenIdentifierType.MaintenanceDialogIdentifier));
+			Server.GatewayStatus = "production";
+			Click(ScreenIdentifierType.MaintenanceDialogIdentifier, "retryButton");
+			WaitFor(BackOnFarm);
+		}
+
+		[Fact]
+		public void OutdatedClientShowsUpdateDialogAndNewerAssetsAskForARestart()
+		{
+			LoseConnectionAndRetry(() => Server.GatewayStatus = "outdated");
+			WaitFor(() => Shown(ScreenIdentifierType.UpdateDialogIdentifier));
+			Server.GatewayStatus = "production";
+			ConnectAgainClosing(ScreenIdentifierType.UpdateDialogIdentifier);
+
+			LoseConnectionAndRetry(() => Server.AssetVersion = 2);
+			WaitFor(() => Shown(ScreenIdentifierType.ConfirmationDialogIdentifier));
+			Assert.IsType<ConnectState>(AppStateService.CurrentState());
+			Server.AssetVersion = 0;
+			ConnectAgainClosing(ScreenIdentifierType.ConfirmationDialogIdentifier);
 		}
 	}
 }

@@ -27,13 +27,17 @@ namespace AoK.Tests
 
 		static long CoopId => PlayerService.MyPlayer.CoopId;
 
-		// The coop menu waits behind the tutorial's advisor dialog; a player ends the tutorial first.
+		// The coop menu waits behind the tutorial's advisor dialog: end the tutorial and close the advisor.
 		static void Start()
 		{
 			GameFixture.Start();
-			if (!TutorialService.IsTutorialOrTeachingActive) return;
-			Engine.Execute("console FinishTutorial");
-			WaitFor(() => !TutorialService.IsTutorialOrTeachingActive && Engine.FindActive("UI/DialogLayer/AdvisorDialog(Clone)") == null);
+			if (TutorialService.IsTutorialOrTeachingActive) Engine.Execute("console FinishTutorial");
+			const string advisor = "UI/DialogLayer/AdvisorDialog(Clone)";
+			for (int i = 0; i < 10 && Engine.FindActive(advisor)?.GetComponent<AdvisorDialog>().IsVisible == true; i++)
+			{
+				Engine.Click(advisor + "/button");
+				Engine.Step(1);
+			}
 		}
 
 		static void OpenCoopMenu()
@@ -41,6 +45,7 @@ namespace AoK.Tests
 			Start();
 			Click("UI/HudLayer/HudBottomMenu(Clone)/coopButton");
 			Engine.Step(1);
+			System.Console.WriteLine("DBG-OPEN " + Engine.Dump("UI/DialogLayer"));
 		}
 
 		static void Join(long coopId)

@@ -91,5 +91,25 @@ namespace AoK.Tests
 			Assert.True(Engine.RunUntil(() => Coins == coins + 100, 5));
 			Assert.False(BalloonService.BalloonShouldBeSpawned());
 		});
+	
+		static string Text(string path) => Engine.FindActive(path).GetComponent<TMPro.TMP_Text>().text;
+
+		[Fact]
+		public void PlayerLeagueShowsRankingAndTakesPushedPoints()
+		{
+			GameFixture.Start();
+			Click("Outskirts/League");
+			// 120 points pass the ranking threshold: the ranking tab opens with the server's rows.
+			const string me = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#2/";
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(me + "name") != null, 5));
+			Assert.Equal("Farmer", Text(me + "name"));
+			Assert.Equal("120", Text(me + "points"));
+			Assert.Equal(120, LeagueService.GetLeagueEvent(1).Points);
+
+			// UpdateLeagueEvent 432 pushed by the server moves the event's points.
+			GameFixture.Server.PushFromState("UpdateLeagueEvent");
+			Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(1).Points == 150, 5));
+			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
+		}
 	}
 }

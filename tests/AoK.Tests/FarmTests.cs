@@ -30,9 +30,16 @@ namespace AoK.Tests
 		static void Begin()
 		{
 			GameFixture.Start();
-			if (!TutorialService.IsTutorialOrTeachingActive) return;
-			Engine.Execute("console FinishTutorial");
-			Engine.RunUntil(() => !TutorialService.IsTutorialOrTeachingActive && Engine.FindActive(Dialogs + "AdvisorDialog(Clone)") == null, 5);
+			if (TutorialService.IsTutorialOrTeachingActive) Engine.Execute("console FinishTutorial");
+			// Offers and advisors that open on their own are closed as a player would.
+			for (int i = 0; i < 10; i++)
+			{
+				Engine.Step(0.5f);
+				var open = Engine.FindActive("UI/DialogLayer").GetComponentsInChildren<CanvasGroup>()
+					.FirstOrDefault(g => g.transform.parent?.name == "DialogLayer" && g.interactable && g.transform.Find("closeButton") != null);
+				if (open == null) return;
+				Engine.Click(Dialogs + open.name + "/closeButton");
+			}
 		}
 
 		static long Coins => PlayerInventoryService.GetValue(ResourcesType.Coins);
@@ -191,6 +198,21 @@ namespace AoK.Tests
 			Assert.Equal(2, garden.XmlId);
 			Assert.Equal(BuildingState.Idle, garden.BuildingState);
 			Assert.Equal(stored, BuildingStorageService.GetStorageAmount(2));
+		}
+	
+		[Fact]
+		public void ExpandFarmOnALockedPlotWithDollars()
+		{
+			Begin();
+			// The second ground tile borders the unlocked plot of the player state.
+			string tile = "GroundTile(Clone)#2";
+			Assert.True(Wait(tile).GetComponent<GroundComponent>().IsLocked);
+			long coins = Coins;
+			Click(tile);
+			Click(Dialogs + "ExpansionDialog(Clone)/buyWithDollarsButton");
+			Engine.RunUntil(() => !Engine.FindActive(tile).GetComponent<GroundComponent>().IsLocked, 3);
+			Assert.False(Engine.FindActive(tile).GetComponent<GroundComponent>().IsLocked);
+			Assert.Equal(coins - 100, Coins);
 		}
 	}
 }

@@ -27,7 +27,17 @@ namespace AoK.Tests
 		{
 			GameFixture.Start();
 			if (TutorialService.IsTutorialOrTeachingActive) Engine.Execute("console FinishTutorial");
-			Engine.Step(0.5f);
+			Engine.Step(1);
+			CloseDialogs();
+		}
+
+		/// <summary>Closes the dialogs on screen (e.g. the sale offer the start opens).</summary>
+		static void CloseDialogs()
+		{
+			for (int i = 0; i < 5; i++)
+				foreach (Transform dialog in Engine.FindActive("UI/DialogLayer").transform)
+					if (dialog.gameObject.activeSelf && dialog.GetComponent<CanvasGroup>().interactable && dialog.Find("closeButton") != null)
+						Click("UI/DialogLayer/" + dialog.name + "/closeButton");
 		}
 
 		/// <summary>Taps the idle woodcutter and starts its recipe (logs) from the context menu.</summary>

@@ -25,6 +25,14 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
+		/// <summary>The tap path of woodcutter 4 of the player state.</summary>
+		static string Woodcutter()
+		{
+			int k = 1;
+			while (Engine.FindActive("BaseBuilding(Clone)#" + k).GetComponent<IsoBuildingComponent>().BuildingData.BuildingId != 4) k++;
+			return "BaseBuilding(Clone)#" + k;
+		}
+
 		/// <summary>Closes the dialogs and reloads player, quests and inventory from the server
 		/// (PlayerState.json: quest 1 building 1/2, 2 complete, 3 donate logs, 4 choose a name).</summary>
 		public void Dispose() => Reload();
@@ -77,9 +85,7 @@ namespace AoK.Tests
 			Reload();
 
 			// Woodcutter 4 needs level 2 for stage 2: the advisor says so once the upgrade dialog closes.
-			int k = 1;
-			while (Engine.FindActive("BaseBuilding(Clone)#" + k).GetComponent<IsoBuildingComponent>().BuildingData.BuildingId != 4) k++;
-			Click("BaseBuilding(Clone)#" + k);
+			Click(Woodcutter());
 			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
 			Click("UI/DialogLayer/UpgradeDialog(Clone)/buyWithDollarsButton");
 			Click("UI/DialogLayer/UpgradeDialog(Clone)/closeButton");
@@ -127,6 +133,29 @@ namespace AoK.Tests
 				Assert.Equal(1, PlayerPrefs.GetInt("BattleIntroFinished", 0));
 			}
 			finally { tests[0].TestGroupFactor = 2; }
+		}
+
+		[Fact]
+		public void TutorialFromWelcomeToFinish()
+		{
+			GameFixture.Start();
+			// The Init scene's tutorial controller ships switched off (a returning player's session).
+			Engine.FindActive("Tutorial").GetComponent<TutorialController>().enabled = true;
+			PlayerPrefs.SetInt("TutorialFinished", 0);
+			TutorialService.SetTutorialType(TutorialType.None);
+			TutorialService.SetTutorialType(TutorialType.Tutorial);   // as on entering the farm
+			Click("UI/DialogLayer/AdvisorDialog(Clone)/button");   // welcome
+			Click("UI/DialogLayer/BuildMenuDialog(Clone)/closeButton");
+			if (ProductionService.GetProductionData(true, FarmsType.MainFarm, 4) == null)
+			{
+				Click(Woodcutter());
+				Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuRecipeComponent(Clone)/startButton");
+			}
+			Click("UI/DialogLayer/QuestDialog(Clone)/closeButton");
+			Click("UI/DialogLayer/TutorialFinishDialog(Clone)/confirmButton");
+			Assert.True(TutorialModel.IsTutorialFinished);
+			Assert.Equal(TutorialType.None, TutorialModel.TutorialType);
+			Engine.FindActive("Tutorial").GetComponent<TutorialController>().enabled = false;
 		}
 	}
 }

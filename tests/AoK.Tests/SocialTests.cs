@@ -15,6 +15,7 @@ namespace AoK.Tests
 
 		static void Click(string path)
 		{
+			Engine.RunUntil(() => Engine.FindActive(path) != null, 10);
 			Assert.StartsWith("clicked", Engine.Click(path));
 			Engine.Step(0.5f);
 		}
@@ -148,6 +149,35 @@ namespace AoK.Tests
 			Click(Profile + "closeButton");
 			Engine.Step(1);
 			UIService.CloseAllDialogs(); // the queued "connected" confirmations
+		}
+
+		[Fact]
+		public void GameSettingsGoldConfirmationInvitesAndFeedback()
+		{
+			Start();
+			string game = Settings + "contentParent/SettingsGameContent(Clone)/", gold = Dialogs + "GoldConfirmationSettingDialog(Clone)/";
+			string feedback = Dialogs + "FeedbackDialog(Clone)/";
+			int goldLimit = BalancingDataService.GoldConfirmationValue;
+			Click("UI/HudLayer/HudBottomMenu(Clone)/settingsButton");
+			Click(Settings + "tabsParent/template(Clone)#4");
+			foreach (bool accepts in new[] { false, true })
+			{
+				Click(game + "AcceptInvites");
+				WaitFor(() => PlayerService.MyPlayer.AcceptsCoopInvites == accepts);
+			}
+			foreach (string choice in new[] { "offButtonArea", "onButtonArea" })
+			{
+				Click(game + "GoldConfirmation");
+				Click(gold + choice);
+				Click(gold + "confirmButton");
+				Assert.Equal(choice == "onButtonArea" ? goldLimit : int.MaxValue, BalancingDataService.GoldConfirmationValue);
+			}
+			Click(game + "Feedback");
+			Assert.False(Engine.FindActive(feedback + "sendButton").GetComponent<UnityEngine.UI.Button>().interactable); // nothing typed yet
+			Engine.Execute("type " + feedback + "inputText More flowers please");
+			Click(feedback + "sendButton");
+			Assert.Equal(0f, Engine.FindActive(feedback.TrimEnd('/')).GetComponent<CanvasGroup>().alpha); // sent and closed
+			Click(Settings + "closeButton");
 		}
 	}
 }
