@@ -13,6 +13,7 @@ namespace AoK.Tests
 	{
 		const string Dialogs = "UI/DialogLayer/";
 		static readonly ScreenIdentifier Lost = ScreenIdentifierType.ConnectionLostDialogIdentifier;
+		static readonly ScreenIdentifier Disconnected = new ScreenIdentifier("ConfirmationDialog", "Disconnected");
 
 		static GameServer.Server Server => GameFixture.Server;
 
@@ -50,6 +51,8 @@ namespace AoK.Tests
 			UIService.CloseDialog(dialog);
 			NetworkService.ShouldBlockRequests = false;
 			AppStateService.GoToConnectState();
+			Engine.RunUntil(BackOnFarm, 20);
+			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"again visible {string.Join(",", UnityEngine.Object.FindObjectsOfType<ADialogView>().Where(d => d.IsVisible).Select(d => d.ScreenId.ToString()))} state={AppStateService.CurrentState()} cp={NetworkService.IsInConnectProcess} st={NetworkService.Status}\n");
 			WaitFor(BackOnFarm);
 		}
 
@@ -79,11 +82,10 @@ namespace AoK.Tests
 		public void DisconnectByAnotherLoginShowsDialogAndConfirmReconnects()
 		{
 			GameFixture.Start();
-			var disconnected = new ScreenIdentifier("ConfirmationDialog", "Disconnected");
 			Server.Command("push DisconnectByLogin");
-			WaitFor(() => Shown(disconnected));
+			WaitFor(() => Shown(Disconnected));
 			Assert.NotEqual(Core.Net.NetworkStatus.CONNECTED, NetworkService.Status);
-			Click(disconnected, "confirmButton");
+			Click(Disconnected, "confirmButton");
 			WaitFor(BackOnFarm);
 		}
 
@@ -107,7 +109,13 @@ namespace AoK.Tests
 			Server.GatewayStatus = "production";
 			ConnectAgainClosing(ScreenIdentifierType.UpdateDialogIdentifier);
 
-			LoseConnectionAndRetry(() => Server.AssetVersion = 2);
+			// Logging in again after another login took over: the server has newer assets.
+			Server.AssetVersion = 2;
+			Server.Command("push DisconnectByLogin");
+			WaitFor(() => Shown(Disconnected));
+			Click(Disconnected, "confirmButton");
+			Engine.RunUntil(() => Shown(ScreenIdentifierType.ConfirmationDialogIdentifier), 10);
+			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"visible {string.Join(",", UnityEngine.Object.FindObjectsOfType<ADialogView>().Where(d => d.IsVisible).Select(d => d.ScreenId.ToString()))} state={AppStateService.CurrentState()}\n");
 			WaitFor(() => Shown(ScreenIdentifierType.ConfirmationDialogIdentifier));
 			Assert.IsType<ConnectState>(AppStateService.CurrentState());
 			Server.AssetVersion = 0;

@@ -27,7 +27,7 @@ namespace AoK.Tests
 
 		static long CoopId => PlayerService.MyPlayer.CoopId;
 
-		// The coop menu waits behind the tutorial's advisor dialog: end the tutorial and close the advisor.
+		// The coop menu waits behind other dialogs: end the tutorial, close its advisor and any offer shown.
 		static void Start()
 		{
 			GameFixture.Start();
@@ -38,6 +38,13 @@ namespace AoK.Tests
 				Engine.Click(advisor + "/button");
 				Engine.Step(1);
 			}
+			CloseDialogs();
+		}
+
+		static void CloseDialogs()
+		{
+			foreach (var dialog in UnityEngine.Object.FindObjectsOfType<ADialogView>())
+				if (dialog.IsVisible) Click("UI/DialogLayer/" + dialog.name + "/closeButton");
 		}
 
 		static void OpenCoopMenu()
@@ -45,7 +52,6 @@ namespace AoK.Tests
 			Start();
 			Click("UI/HudLayer/HudBottomMenu(Clone)/coopButton");
 			Engine.Step(1);
-			System.Console.WriteLine("DBG-OPEN " + Engine.Dump("UI/DialogLayer"));
 		}
 
 		static void Join(long coopId)
@@ -60,7 +66,7 @@ namespace AoK.Tests
 			if (CoopId != 0) LeaveCoopServerAction.Send();
 			WaitFor(() => CoopId == 0);
 			Engine.Step(1);
-			if (Engine.FindActive(Menu + "closeButton") != null) Click(Menu + "closeButton");
+			CloseDialogs();
 		}
 
 		[Fact]
@@ -124,6 +130,31 @@ namespace AoK.Tests
 			Click("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton");
 			WaitFor(() => CoopId == 0 && CoopService.MyCoop == null);
 			WaitFor(() => Text(Menu + "tabsParent/template(Clone)#2/titleText") == "coopTab_search");
+			LeaveAndClose();
+		}
+
+		[Fact]
+		public void LeaderPromotesAMemberAndKicksACandidate()
+		{
+			Join(3); // the state invites the player to Oak Hollow as its leader
+			OpenCoopMenu();
+			Click(Menu + "tabsParent/template(Clone)#1");
+			string members = Content + "CoopInfoContent(Clone)/scroller/prefab(Clone)#";
+			string profile = "UI/DialogLayer/PlayerProfileDialog(Clone)/";
+			WaitFor(() => Text(members + "2/nameTextfield") == "Dora");
+			Click(members + "2/playerProfileButton");
+			WaitFor(() => Text(profile + "playerNameTextField") == "Dora");
+			Click(profile + "changeRankButton");
+			Click("UI/DialogLayer/ChangeRankDialog(Clone)/rankButtons[1]");
+			WaitFor(() => CoopService.GetMemberById(10).Role.roleId == 1);
+			Click(profile + "closeButton");
+
+			Click(members + "3/playerProfileButton");
+			WaitFor(() => Text(profile + "playerNameTextField") == "Finn");
+			Click(profile + "kickPlayerButton");
+			Click("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton");
+			WaitFor(() => CoopService.GetMemberById(11) == null);
+			Assert.Equal(2, CoopService.MyCoop.MemberCount);
 			LeaveAndClose();
 		}
 

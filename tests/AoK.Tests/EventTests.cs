@@ -16,12 +16,22 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
+		/// <summary>Closes dialogs other jobs' timers opened (e.g. an offer), so the HUD is free.</summary>
+		static void CloseOpenDialogs()
+		{
+			foreach (Transform dialog in Engine.FindActive("UI/DialogLayer").transform)
+				if (dialog.GetComponent<CanvasGroup>().interactable && dialog.Find("closeButton") != null)
+					Engine.Click("UI/DialogLayer/" + dialog.name + "/closeButton");
+			Engine.Step(0.5f);
+		}
+
 		static long Coins => PlayerInventoryService.GetValue(ResourcesType.Coins);
 
 		/// <summary>Runs the job, checks it, then puts the inventory back for the other tests.</summary>
 		static void KeepingInventory(System.Action job)
 		{
 			GameFixture.Start();
+			CloseOpenDialogs();
 			long coins = Coins, gold = PlayerInventoryService.GetValue(ResourcesType.Rubies), logs = PlayerInventoryService.GetValue(ResourcesType.Logs);
 			try { job(); }
 			finally
@@ -36,6 +46,7 @@ namespace AoK.Tests
 		public void ExplorationMapFromWatchtowerAndBackHome()
 		{
 			GameFixture.Start();
+			CloseOpenDialogs();
 			const string visit = Dialogs + "WatchtowerDialog(Clone)/contentParent/WatchtowerDialogContent(Clone)/VisitButton";
 			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
 			Click(visit);
@@ -98,6 +109,7 @@ namespace AoK.Tests
 		public void PlayerLeagueShowsRankingAndTakesPushedPoints()
 		{
 			GameFixture.Start();
+			CloseOpenDialogs();
 			Click("Outskirts/League");
 			// 120 points pass the ranking threshold: the ranking tab opens with the server's rows.
 			const string me = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#2/";

@@ -208,11 +208,31 @@ namespace AoK.Tests
 			string tile = "GroundTile(Clone)#2";
 			Assert.True(Wait(tile).GetComponent<GroundComponent>().IsLocked);
 			long coins = Coins;
+			int plots = ExpansionService.GetExpansionCount(true, FarmsType.MainFarm);
 			Click(tile);
 			Click(Dialogs + "ExpansionDialog(Clone)/buyWithDollarsButton");
 			Engine.RunUntil(() => !Engine.FindActive(tile).GetComponent<GroundComponent>().IsLocked, 3);
 			Assert.False(Engine.FindActive(tile).GetComponent<GroundComponent>().IsLocked);
-			Assert.Equal(coins - 100, Coins);
+			Assert.Equal(plots + 1, ExpansionService.GetExpansionCount(true, FarmsType.MainFarm));
+			// 100 dollars; a coin or so may fly in meanwhile (an orc hunt's reward).
+			Assert.InRange(coins - Coins, 95, 100);
+		}
+	
+		[Fact]
+		public void BuildingInfoAndHappinessDialogs()
+		{
+			Begin();
+			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Menu + "infoBtn");
+			// The info dialog (default priority) waits in the queue until the build menu closes.
+			Click(Dialogs + "BuildMenuDialog(Clone)/closeButton");
+			var info = Dialogs + "BuildingInfoDialog(Clone)/";
+			Assert.Equal("Dwelling", Wait(info + "recipeTitle").GetComponent<TMPro.TMP_Text>().text);
+			Click(info + "closeButton");
+
+			Click("UI/HudLayer/HudTopPanel(Clone)/happinessInteractableButton");
+			Assert.NotNull(Wait(Dialogs + "HappinessDialog(Clone)/closeButton"));
+			Click(Dialogs + "HappinessDialog(Clone)/closeButton");
 		}
 	}
 }

@@ -113,6 +113,22 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void DismissContractThenSkipTheWaitWithGold()
+		{
+			Begin();
+			const string Side = Contracts + "contentParent/ContractsDialogContent(Clone)/";
+			long gold = Have(ResourcesType.Rubies);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
+			Click(Side + "trashButton");
+			Assert.Equal(0, MarketService.GetContract(1, 1).RewardId);   // waiting for a new order
+			Assert.NotNull(Engine.FindActive(Side + "dismissContractHolder"));
+			Click(Side + "skipButton");
+			Assert.Equal(1, MarketService.GetContract(1, 1).RewardId);
+			Assert.Equal(gold - 1, Have(ResourcesType.Rubies));
+			Click(Contracts + "closeButton");
+		}
+
+		[Fact]
 		public void MissingPlanksAreBoughtWithGold()
 		{
 			Begin();

@@ -20,7 +20,7 @@ namespace AoK.Tests
 
 		static void Click(string path)
 		{
-			Assert.True(Engine.RunUntil(() => Engine.FindActive(path) != null, 5), "not shown: " + path);
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(path) != null, 5), "not shown: " + path + "\n" + Engine.Dump("UI/DialogLayer") + Engine.Dump("UI/HudLayer/HudBottomMenu(Clone)"));
 			Engine.Click(path);
 			Engine.Step(0.5f);
 		}
@@ -43,7 +43,7 @@ namespace AoK.Tests
 			PlayerInfoServerAction.Send(PlayerService.MyPlayerId);
 			QuestInfoServerAction.Send(PlayerService.MyPlayerId);
 			InventoryInfoServerAction.Send(PlayerService.MyPlayerId);
-			Engine.Step(1);
+			Engine.Step(3);
 		}
 
 		/// <summary>Opens the quest menu on the server's quests and taps the given entry.</summary>

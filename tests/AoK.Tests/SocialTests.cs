@@ -22,13 +22,15 @@ namespace AoK.Tests
 
 		static string Text(string path) => Engine.FindActive(path)?.GetComponent<TextMeshProUGUI>()?.text;
 
-		static void WaitFor(Func<bool> condition) => Assert.True(Engine.RunUntil(condition, 10));
+		static void WaitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) =>
+			Assert.True(Engine.RunUntil(condition, 10), "waited in vain at line " + line);
 
 		static void Start()
 		{
 			GameFixture.Start();
 			WaitFor(() => Engine.FindActive("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton") != null);
-			UIService.CloseAllDialogs(); // offers and hints the start may show
+			Engine.RunUntil(() => Engine.FindActive(Dialogs + "PaymentDialog(Clone)") != null, 5);
+			UIService.CloseAllDialogs(); // the offer the start shows
 			Engine.Step(0.5f);
 		}
 
