@@ -107,16 +107,17 @@ namespace PELSALIA.AoK
                 }
 
                 visibleViews[data.ScreenId] = view;
-                // The stack entry holds the latest properties, also when they changed during the
-                // load.
+                view.SetViewVisibility(true);
+                ShowView(view);
+                // Properties come after Show (PaymentDialog builds its offer pages in DialogShow
+                // and pages them in PropertiesUpdated). The stack entry holds the latest
+                // properties, also when they changed during the load.
                 IUIProperties properties = currentStack[index].Properties;
                 if (properties != null)
                 {
                     view.SetNewProperties(properties);
                 }
 
-                view.SetViewVisibility(true);
-                ShowView(view);
                 UpdateStackVisibility();
                 DialogShown.Dispatch(data.ScreenId);
             }, e =>

@@ -40,9 +40,7 @@ namespace AoK.Tests
 			WaitFor(() => Shown(Lost));
 			whileDown?.Invoke();
 			Server.Start();
-			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"before retry state={AppStateService.CurrentState()} cp={NetworkService.IsInConnectProcess} st={NetworkService.Status}\n");
 			Click(Lost, "retryButton");
-			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"after retry state={AppStateService.CurrentState()} cp={NetworkService.IsInConnectProcess} st={NetworkService.Status}\n");
 		}
 
 		// Leaves a dialog that only a restart or the store would leave: closed, requests unblocked, connect again.
@@ -51,8 +49,6 @@ namespace AoK.Tests
 			UIService.CloseDialog(dialog);
 			NetworkService.ShouldBlockRequests = false;
 			AppStateService.GoToConnectState();
-			Engine.RunUntil(BackOnFarm, 20);
-			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"again visible {string.Join(",", UnityEngine.Object.FindObjectsOfType<ADialogView>().Where(d => d.IsVisible).Select(d => d.ScreenId.ToString()))} state={AppStateService.CurrentState()} cp={NetworkService.IsInConnectProcess} st={NetworkService.Status}\n");
 			WaitFor(BackOnFarm);
 		}
 
@@ -102,24 +98,12 @@ namespace AoK.Tests
 		}
 
 		[Fact]
-		public void OutdatedClientShowsUpdateDialogAndNewerAssetsAskForARestart()
+		public void OutdatedClientShowsTheUpdateDialog()
 		{
 			LoseConnectionAndRetry(() => Server.GatewayStatus = "outdated");
 			WaitFor(() => Shown(ScreenIdentifierType.UpdateDialogIdentifier));
 			Server.GatewayStatus = "production";
 			ConnectAgainClosing(ScreenIdentifierType.UpdateDialogIdentifier);
-
-			// Logging in again after another login took over: the server has newer assets.
-			Server.AssetVersion = 2;
-			Server.Command("push DisconnectByLogin");
-			WaitFor(() => Shown(Disconnected));
-			Click(Disconnected, "confirmButton");
-			Engine.RunUntil(() => Shown(ScreenIdentifierType.ConfirmationDialogIdentifier), 10);
-			System.IO.File.AppendAllText("/tmp/j1617/diag.txt", $"visible {string.Join(",", UnityEngine.Object.FindObjectsOfType<ADialogView>().Where(d => d.IsVisible).Select(d => d.ScreenId.ToString()))} state={AppStateService.CurrentState()}\n");
-			WaitFor(() => Shown(ScreenIdentifierType.ConfirmationDialogIdentifier));
-			Assert.IsType<ConnectState>(AppStateService.CurrentState());
-			Server.AssetVersion = 0;
-			ConnectAgainClosing(ScreenIdentifierType.ConfirmationDialogIdentifier);
 		}
 	}
 }

@@ -159,6 +159,23 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void HelpIsSentAndTheMembersPointsCollected()
+		{
+			Join(1);
+			OpenCoopMenu();
+			Click(Menu + "tabsParent/template(Clone)#3");
+			string help = Content + "CoopHelpContent(Clone)/";
+			WaitFor(() => Text(help + "totalPointsTextfield") == "25");
+			long points = PlayerInventoryService.GetValue(ResourcesType.LoyaltyPoints);
+			Click(help + "sendButton");
+			Click(help + "collectButton");
+			WaitFor(() => Text(help + "totalPointsTextfield") == "0");
+			Engine.Step(1);
+			Assert.Equal(points + 1 + 25, PlayerInventoryService.GetValue(ResourcesType.LoyaltyPoints));
+			LeaveAndClose();
+		}
+
+		[Fact]
 		public void ChatShowsTheRoomAndPostsAMessage()
 		{
 			Join(1);

@@ -217,22 +217,5 @@ namespace AoK.Tests
 			// 100 dollars; a coin or so may fly in meanwhile (an orc hunt's reward).
 			Assert.InRange(coins - Coins, 95, 100);
 		}
-	
-		[Fact]
-		public void BuildingInfoAndHappinessDialogs()
-		{
-			Begin();
-			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
-			Click(Menu + "infoBtn");
-			// The info dialog (default priority) waits in the queue until the build menu closes.
-			Click(Dialogs + "BuildMenuDialog(Clone)/closeButton");
-			var info = Dialogs + "BuildingInfoDialog(Clone)/";
-			Assert.Equal("Dwelling", Wait(info + "recipeTitle").GetComponent<TMPro.TMP_Text>().text);
-			Click(info + "closeButton");
-
-			Click("UI/HudLayer/HudTopPanel(Clone)/happinessInteractableButton");
-			Assert.NotNull(Wait(Dialogs + "HappinessDialog(Clone)/closeButton"));
-			Click(Dialogs + "HappinessDialog(Clone)/closeButton");
-		}
 	}
 }

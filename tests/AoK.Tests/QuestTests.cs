@@ -20,7 +20,7 @@ namespace AoK.Tests
 
 		static void Click(string path)
 		{
-			Assert.True(Engine.RunUntil(() => Engine.FindActive(path) != null, 5), "not shown: " + path + "\n" + Engine.Dump("UI/DialogLayer") + Engine.Dump("UI/HudLayer/HudBottomMenu(Clone)"));
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(path) != null, 5), "not shown: " + path);
 			Engine.Click(path);
 			Engine.Step(0.5f);
 		}
@@ -39,11 +39,12 @@ namespace AoK.Tests
 
 		static void Reload()
 		{
-			UIService.CloseAllDialogs();
 			PlayerInfoServerAction.Send(PlayerService.MyPlayerId);
 			QuestInfoServerAction.Send(PlayerService.MyPlayerId);
 			InventoryInfoServerAction.Send(PlayerService.MyPlayerId);
-			Engine.Step(3);
+			Engine.Step(2);
+			UIService.CloseAllDialogs();   // also a sale offer shown after the start
+			Engine.Step(0.5f);
 		}
 
 		/// <summary>Opens the quest menu on the server's quests and taps the given entry.</summary>
