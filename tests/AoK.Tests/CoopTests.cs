@@ -38,6 +38,7 @@ namespace AoK.Tests
 				Engine.Click(advisor + "/button");
 				Engine.Step(1);
 			}
+			Engine.Step(2);
 			CloseDialogs();
 		}
 

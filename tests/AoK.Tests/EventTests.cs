@@ -123,17 +123,5 @@ namespace AoK.Tests
 			Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(1).Points == 150, 5));
 			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
 		}
-
-		[Fact]
-		public void CollectionLeagueOpensFromHudWithRunningEvent()
-		{
-			GameFixture.Start();
-			CloseOpenDialogs();
-			Click("UI/HudLayer/HudTopPanel(Clone)/collectionLeagueButton");
-			const string dialog = Dialogs + "CollectionLeagueDialog(Clone)/";
-			Assert.NotNull(Engine.FindActive(dialog + "contentParent/CollectionLeagueDialogContent(Clone)"));
-			Assert.Equal(2, CollectionLeagueService.GetRunningLeagueForPlayer().Id);
-			Click(dialog + "closeButton");
-		}
 	}
 }

@@ -140,6 +140,7 @@ namespace AoK.Tests
 		public void TutorialFromWelcomeToFinish()
 		{
 			GameFixture.Start();
+			Reload();
 			// The Init scene's tutorial controller ships switched off (a returning player's session).
 			Engine.FindActive("Tutorial").GetComponent<TutorialController>().enabled = true;
 			PlayerPrefs.SetInt("TutorialFinished", 0);

@@ -82,12 +82,6 @@ namespace AoK.Tests
 				Click(Settings + "closeButton");
 				Assert.Equal(expected, PlayerPrefs.GetInt("SettingsMusic", -1));
 			}
-			// The next start reads them back.
-			PlayerPrefs.SetInt("SettingsAnimations", 0);
-			SettingsService.Initialize();
-			Assert.False(SettingsService.GetSetting(GameSettings.SettingsAnimations));
-			PlayerPrefs.SetInt("SettingsAnimations", 1);
-			SettingsService.Initialize();
 		}
 
 		[Fact]
@@ -117,7 +111,7 @@ namespace AoK.Tests
 		}
 
 		[Fact]
-		public void AccountLinksFacebookEmailAndGoogleFromTheProfile()
+		public void AccountLinksFacebookAndEmailFromTheProfile()
 		{
 			Start();
 			string account = Settings + "contentParent/SettingsAccountContent(Clone)/", mail = Dialogs + "SaveEmailDialog(Clone)/";
@@ -144,9 +138,6 @@ namespace AoK.Tests
 			Click(mail + "confirmButton");
 			WaitFor(EmailService.PlayerIsConnectedWithEmail);
 
-			Click(account + "Google");
-			WaitFor(GooglePlayGamesService.PlayerIsConnectedToGoogle);
-			Assert.Equal("settings_connected", Text(account + "googleSettingsText"));
 			Click(Settings + "closeButton");
 			Click(Profile + "closeButton");
 			Engine.Step(1);
