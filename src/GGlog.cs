@@ -246,28 +246,28 @@ namespace PELSALIA.AoK
             return hex;
         }
 
-        /// <summary>
-        /// These overloads have empty bodies, so plain-string logs produce no output. Only the
-        /// ext-VO, LogError and LogWarning paths forward anything.
-        /// </summary>
         [Conditional("FORCE_LOGS")]
         public static void Log(LogType unityType, string message, LogMessageType messageType)
         {
+            UnityLog(unityType, message, messageType);
         }
 
         [Conditional("FORCE_LOGS")]
         public static void Log(LogType unityType, StringBuilder stringBuilder, LogMessageType messageType)
         {
+            UnityLog(unityType, stringBuilder.ToString(), messageType);
         }
 
         [Conditional("FORCE_LOGS")]
         public static void Log(string message, LogMessageType messageType)
         {
+            UnityLog(LogType.Log, message, messageType);
         }
 
         [Conditional("FORCE_LOGS")]
         public static void Log(StringBuilder message, LogMessageType messageType)
         {
+            UnityLog(LogType.Log, message.ToString(), messageType);
         }
 
         /// <summary>
