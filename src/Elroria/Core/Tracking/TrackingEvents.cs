@@ -52,13 +52,20 @@ namespace Elroria.Core.Tracking
         Publisher5 = 5
     }
 
-    public class ClientFunnel
+    /// <summary>
+    /// The fields every event carries: which game, network, instance and zone, and which player.
+    /// </summary>
+    public abstract class TrackingEvent
     {
         public int GameId { get; set; }
         public int NetworkId { get; set; }
         public int InstanceId { get; set; }
         public int ZoneId { get; set; }
         public string PlayerId { get; set; }
+    }
+
+    public class ClientFunnel : TrackingEvent
+    {
         public int Client_timestamp { get; set; }
         public int Session_length_ms { get; set; }
         public string Gamestate_name { get; set; }
@@ -75,13 +82,8 @@ namespace Elroria.Core.Tracking
         public string Connection_type_name { get; set; }
     }
 
-    public class Connection
+    public class Connection : TrackingEvent
     {
-        public int GameId { get; set; }
-        public int NetworkId { get; set; }
-        public int InstanceId { get; set; }
-        public int ZoneId { get; set; }
-        public string PlayerId { get; set; }
         public int Client_timestamp { get; set; }
         public int ClientTimeZone { get; set; }
         public string AccountHash { get; set; }
@@ -108,13 +110,8 @@ namespace Elroria.Core.Tracking
         public string Tid { get; set; }
     }
 
-    public class UnityDeviceInformation
+    public class UnityDeviceInformation : TrackingEvent
     {
-        public int GameId { get; set; }
-        public int NetworkId { get; set; }
-        public int InstanceId { get; set; }
-        public int ZoneId { get; set; }
-        public string PlayerId { get; set; }
         public string Account_hash { get; set; }
         public DeviceType Device_id { get; set; }
         public string Device_language { get; set; }
@@ -144,13 +141,8 @@ namespace Elroria.Core.Tracking
         public string Advertiser_vendor { get; set; }
     }
 
-    public class UserData
+    public class UserData : TrackingEvent
     {
-        public int GameId { get; set; }
-        public int NetworkId { get; set; }
-        public int InstanceId { get; set; }
-        public int ZoneId { get; set; }
-        public string PlayerId { get; set; }
         public int Timestamp { get; set; }
         public string Facebook_id { get; set; }
         public string Full_name { get; set; }
@@ -161,13 +153,8 @@ namespace Elroria.Core.Tracking
         public string Email { get; set; }
     }
 
-    public class GamePaymentshopClick
+    public class GamePaymentshopClick : TrackingEvent
     {
-        public int GameId { get; set; }
-        public int NetworkId { get; set; }
-        public int InstanceId { get; set; }
-        public int ZoneId { get; set; }
-        public string PlayerId { get; set; }
         public string ConnectionType { get; set; }
         public int Client_timestamp { get; set; }
         public string SessionId { get; set; }
@@ -176,13 +163,8 @@ namespace Elroria.Core.Tracking
         public int ClickSourceId { get; set; }
     }
 
-    public class ShopLoaded
+    public class ShopLoaded : TrackingEvent
     {
-        public int GameId { get; set; }
-        public int NetworkId { get; set; }
-        public int InstanceId { get; set; }
-        public int ZoneId { get; set; }
-        public string PlayerId { get; set; }
         public string SessionId { get; set; }
         public int Client_timestamp { get; set; }
         public string Microtime { get; set; }
@@ -193,13 +175,8 @@ namespace Elroria.Core.Tracking
         public string ConnectionType { get; set; }
     }
 
-    public class CheckOut
+    public class CheckOut : TrackingEvent
     {
-        public int GameId { get; set; }
-        public int NetworkId { get; set; }
-        public int InstanceId { get; set; }
-        public int ZoneId { get; set; }
-        public string PlayerId { get; set; }
         public string Microtime { get; set; }
         public int Client_timestamp { get; set; }
         public ShopType ShopId { get; set; }
@@ -208,13 +185,8 @@ namespace Elroria.Core.Tracking
         public string SessionId { get; set; }
     }
 
-    public class ShopClick
+    public class ShopClick : TrackingEvent
     {
-        public int GameId { get; set; }
-        public int NetworkId { get; set; }
-        public int InstanceId { get; set; }
-        public int ZoneId { get; set; }
-        public string PlayerId { get; set; }
         public string SessionId { get; set; }
         public string Microtime { get; set; }
         public ShopType ShopId { get; set; }
@@ -224,13 +196,8 @@ namespace Elroria.Core.Tracking
         public int Date { get; set; }
     }
 
-    public class Feedback
+    public class Feedback : TrackingEvent
     {
-        public int GameId { get; set; }
-        public int NetworkId { get; set; }
-        public int InstanceId { get; set; }
-        public int ZoneId { get; set; }
-        public string PlayerId { get; set; }
         public int Client_timestamp { get; set; }
         public int Date { get; set; }
         public string Feedback_source_language_code { get; set; }
