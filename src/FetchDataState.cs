@@ -76,7 +76,8 @@ namespace PELSALIA.AoK
                 RequestInventory,
                 () => RequestFarmInfo(farmToRequest),
                 RequestProductionInfo,
-                RequestQuestInfo
+                RequestQuestInfo,
+                RequestSubscriptionData
             ).Then(() =>
             {
                 GoToNextState(farmToRequest);

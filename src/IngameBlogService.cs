@@ -21,6 +21,11 @@ namespace PELSALIA.AoK
         /// </summary>
         private static string currentBlogVersion;
 
+        /// <summary>
+        /// The page last fetched; null until a fetch succeeded.
+        /// </summary>
+        public static string BlogText { get; private set; }
+
         public static void Initialize()
         {
             CheckBlogVersion(isInitialCheck: true);
@@ -77,6 +82,7 @@ namespace PELSALIA.AoK
                     version = Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(request.downloadHandler.text ?? string.Empty)));
                 }
 
+                BlogText = request.downloadHandler.text;
                 if (version != currentBlogVersion)
                 {
                     currentBlogVersion = version;

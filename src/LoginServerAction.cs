@@ -113,7 +113,7 @@ namespace PELSALIA.AoK
                 IsConfirmButtonClosingDialog = false
             };
 
-            var dialogData = new OpenDialogVO(Generated.ScreenIdentifierType.ConfirmationDialogIdentifier, confirmationData);
+            var dialogData = new OpenDialogVO(Generated.ScreenIdentifierType.ConfirmationDialogIdentifier, confirmationData, DialogPriority.Foreground);
             UIService.OpenDialog(dialogData);
         }
     }

@@ -4,6 +4,9 @@
 // members, found, edit, join, leave, kick, change rank; founding with a name another coop has answers
 // NameInUse. The player's coop id (state "player.coopId") follows found/join/leave; a player the coop's
 // "invited" list names joins with the rank given there (else as member, 2). Player profiles carry the coop.
+// Invitations of the player: none at the start; `invite <coopId> <hostName>` (another player invites now)
+// stores one and pushes PlayerInviteInfo 198; rejecting (PlayerCancelInvite) or joining that coop drops it,
+// a reject pushes the emptied PlayerInviteInfo (the client's only way to learn it is gone).
 // Chat: a WebSocket at /chat on the gateway port. Each binary message is command id, message id, status
 // code (4-byte big-endian each), then the protobuf payload. Answers repeat the message id with status
 // 200; a post is pushed (message id 0) as NewMessageInChatRoomNotice 454 to every client in that room.
@@ -34,6 +37,7 @@ namespace GameServer
 
         private List<Coop> coops;
         private long myCoopId;
+        private readonly List<CoopInviteParam> invites = new List<CoopInviteParam>();
         private readonly List<(WebSocket socket, long[] room)> chatClients = new List<(WebSocket, long[])>();
 
         private List<Coop> Coops
@@ -135,6 +139,7 @@ namespace GameServer
                         joined.Members.Add(Me(joined.Invited.FirstOrDefault(m => m.PlayerId == r.PlayerId)?.Role ?? 2));
                     joined.Param.MemberCount = joined.Members.Count;
                     myCoopId = joined.Param.Id;
+                    invites.RemoveAll(i => i.CoopId == joined.Param.Id);
                     return new JoinCoopResponse { Coop = joined.Param };
                 case LeaveCoopRequest r:
                     var left = FindCoop(r.CoopId);
@@ -152,9 +157,29 @@ namespace GameServer
                     var member = ranking?.Members.FirstOrDefault(m => m.PlayerId == r.PlayerIdToAssign);
                     if (member != null) member.Role = r.RoleId;
                     return WithMembers(new AssignCoopMemberRoleResponse(), ranking);
+                case PlayerInviteInfoRequest _:
+                    return InviteInfo();
+                case PlayerCancelInviteRequest _:
+                    invites.Clear();
+                    PushResponse((int)CommandCode.PlayerInviteInfo, new Response { StatusCode = StatusCode.Ok, Data = InviteInfo().ToByteString() });
+                    return new PlayerCancelInviteResponse();
                 default:
                     return null;
             }
+        }
+
+        private PlayerInviteInfoResponse InviteInfo()
+        {
+            var info = new PlayerInviteInfoResponse();
+            info.ActiveInvite.AddRange(invites);
+            return info;
+        }
+
+        /// <summary>Another player (hostName) invites the player to a coop: stored and pushed as PlayerInviteInfo. Console: invite COOPID HOSTNAME.</summary>
+        public void Invite(long coopId, string hostName)
+        {
+            invites.Add(new CoopInviteParam { CoopId = coopId, HostName = hostName, PlayerId = PlayerId });
+            PushResponse((int)CommandCode.PlayerInviteInfo, new Response { StatusCode = StatusCode.Ok, Data = InviteInfo().ToByteString() });
         }
 
         /// <summary>Fills the response's "coop" and "member" fields from the coop.</summary>

@@ -2,7 +2,8 @@
 // GrantReward 340 the state's "GrantReward" list holds for that packageId with sourceId PACKAGE;
 // taking the doubled reward (ConsumeDogPackageBonus 314) pushes the ones with sourceId BONUS, buying
 // a balloon offer (ConsumeBalloon 331) those with sourceId BALLOON. The rewards come from the
-// state; the real server's draw is a game rule.
+// state; the real server's draw is a game rule. Consuming pending items (ConsumePendingInventory
+// 312) answers the totals of the state's entries for those transfer ids.
 using System;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -26,6 +27,12 @@ namespace GameServer
                 case ConsumeBalloonRequest _:
                     PushGrant(null, "BALLOON");
                     return null;
+                case ConsumePendingInventoryRequest r when state.TryGetProperty("ConsumePendingInventory", out var consumed):
+                    // The totals the state's entries give for the consumed transfers.
+                    var totals = new ConsumePendingInventoryResponse();
+                    foreach (var entry in consumed.EnumerateArray())
+                        if (r.TransferId.Contains(entry.GetProperty("transferId").GetInt64())) totals.MergeFrom(jsonParser.Parse<ConsumePendingInventoryResponse>(entry.GetRawText()));
+                    return totals;
                 default:
                     return null;
             }

@@ -107,6 +107,9 @@ namespace GameServer
                 case "pushstate" when parts.Length > 1:
                     PushFromState(parts[1]);
                     break;
+                case "invite" when parts.Length > 2 && long.TryParse(parts[1], out long coopId):
+                    Invite(coopId, parts[2]);
+                    break;
                 case "gateway" when parts.Length > 1:
                     GatewayStatus = parts[1];
                     Log("gateway status " + GatewayStatus);
@@ -121,7 +124,7 @@ namespace GameServer
                     Push(status, command);
                     break;
                 default:
-                    Log("commands: gateway <status> | assetversion <n> | push <StatusCode> [command] | pushstate <command> | quit");
+                    Log("commands: gateway <status> | assetversion <n> | push <StatusCode> [command] | pushstate <command> | invite <coopId> <hostName> | quit");
                     break;
             }
             return true;

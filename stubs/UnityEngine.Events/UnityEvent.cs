@@ -1,6 +1,10 @@
-// Stand-in for Unity's UnityEvent and UnityAction: listeners added at run time are kept and invoked in order (no persistent calls).
+// Stand-in for Unity's UnityEvent and UnityAction: listeners added at run time are kept and invoked in order. A no-argument
+// UnityEvent also runs its persistent calls (set in the editor; in a view's JSON:
+// "m_OnClick": {"m_PersistentCalls": {"m_Calls": [{"m_Target": "<path>", "m_MethodName": "OnRetryClicked"}]}}),
+// before the run-time listeners, as Unity does. A GameObject target calls the method on its first component that has it.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -13,6 +17,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] private List<Delegate> m_Calls;
+        [SerializeField] private PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
 
         private List<Delegate> Calls => m_Calls ??= new List<Delegate>();
         protected void Add(Delegate call) { if (call != null) Calls.Add(call); }
@@ -21,7 +26,13 @@ namespace UnityEngine.Events
         protected Delegate[] Snapshot() => Calls.ToArray();
 
         public void RemoveAllListeners() => Calls.Clear();
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => m_PersistentCalls?.m_Calls?.Count ?? 0;
+
+        protected void InvokePersistent()
+        {
+            if (m_PersistentCalls?.m_Calls == null) return;
+            foreach (var call in m_PersistentCalls.m_Calls.ToArray()) call.Invoke();
+        }
         internal int ListenerCount => Calls.Count;
     }
 
@@ -30,7 +41,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => Add(call);
         public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() { foreach (var d in Snapshot()) ((UnityAction)d)(); }
+        public void Invoke() { InvokePersistent(); foreach (var d in Snapshot()) ((UnityAction)d)(); }
     }
 
     [Serializable]
@@ -47,5 +58,33 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1) { foreach (var d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
+    }
+
+    [Serializable]
+    internal class PersistentCallGroup
+    {
+        [SerializeField] internal List<PersistentCall> m_Calls = new List<PersistentCall>();
+    }
+
+    [Serializable]
+    internal class PersistentCall
+    {
+        [SerializeField] internal Object m_Target;
+        [SerializeField] internal string m_MethodName;
+
+        internal void Invoke()
+        {
+            if (m_Target == null || string.IsNullOrEmpty(m_MethodName)) return;
+            const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance;
+            IEnumerable<Object> targets = m_Target is GameObject go ? go.GetComponents<Component>() : new[] { m_Target };
+            foreach (var target in targets)
+            {
+                var method = target.GetType().GetMethod(m_MethodName, flags, null, Type.EmptyTypes, null);
+                if (method == null) continue;
+                method.Invoke(target, null);
+                return;
+            }
+            Debug.LogError($"UnityEvent: no method {m_MethodName}() on {m_Target.name}");
+        }
     }
 }

@@ -13,12 +13,13 @@
 //   Engine.FrameTime (1/60 s simulated per frame), Engine.FrameSleepMs (real sleep per frame, default 2),
 //   Engine.RealTime (default true: simulated time never runs ahead of the wall clock, as the game's timers use
 //                                  DateTime.UtcNow; false: run as fast as the frames go).
-//   Engine.FindActive(path), Engine.Dump(path), Engine.Click(path), Engine.Hold(path, s) helpers.
+//   Engine.FindActive(path), Engine.Dump(path), Engine.Click(path), Engine.Hold(path, s), Engine.Drag(path, dx, dy) helpers.
 // Assets (JsonAssets.cs): JsonAssets.Load(file[, type]) reads one asset file (cached); JsonAssets.Spawn(file[, parent])
 //   builds a GameObject asset file as live objects; JsonAssets.Apply(target, json[, folder]) sets serialized (also private)
 //   fields from JSON, references by asset name; JsonAssets.FillPlaceholders(root). Scene objects made by the scene action
 //   get placeholders before Awake.
-// Commands: click <path> | hold <path> <seconds> | type <path> <text or slider value> | console <command line> | wait <seconds> | dump [path] | quit
+// Commands: click <path> | hold <path> <seconds> | drag <path> <dx> <dy> | type <path> <text or slider value> | console <command line> | wait <seconds> | dump [path] | quit
+//   `drag` presses the object and moves the finger by dx, dy screen pixels over a few frames (drag handlers), then lifts it.
 //   `type` is the keyboard: it replaces the text of the input field at the path key by key, then ends the edit.
 //   <path> is the hierarchy path of an active object from its root, e.g. UI/HudLayer/HudTopPanel(Clone)/Button.
 //   A part "name#k" picks the k-th (from 1) active child of that name, e.g. .../scroller/BuildingCell(Clone)#2/clickArea.
@@ -113,6 +114,14 @@ namespace UnityEngine
                             output = Hold(arg.Substring(0, k).Trim(), secs);
                             break;
                         }
+                    case "drag":
+                        {
+                            var a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                            if (a.Length < 3 || !float.TryParse(a[a.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out var dx)
+                                || !float.TryParse(a[a.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out var dy)) { output = "usage: drag <path> <dx> <dy>"; break; }
+                            output = Drag(string.Join(" ", a, 0, a.Length - 2), dx, dy);
+                            break;
+                        }
                     case "console":
                         if (ConsoleHandler == null) output = "no console handler";
                         else { ConsoleHandler(arg); output = ""; }
@@ -136,7 +145,7 @@ namespace UnityEngine
                             break;
                         }
                     case "quit": Application.Quit(); output = ""; break;
-                    default: output = "unknown command: " + cmd + " (click, hold, type, console, wait, dump, quit)"; break;
+                    default: output = "unknown command: " + cmd + " (click, hold, drag, type, console, wait, dump, quit)"; break;
                 }
             }
             catch (Exception e) { output = "error: " + e.Message; Debug.LogException(e); }
@@ -167,6 +176,32 @@ namespace UnityEngine
             Release(go, data, false);
             ProcessDestroys();
             return "held " + path;
+        }
+
+        /// <summary>Presses the object at the path, drags the pointer by (dx, dy) screen pixels in ten frames, then releases it.</summary>
+        public static string Drag(string path, float dx, float dy)
+        {
+            var go = FindActive(path);
+            if (go == null) return "not found: " + path;
+            var data = Press(go);
+            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+            if (data.pointerDrag == null) { Release(go, data, false); return "no drag handler at " + path; }
+            data.dragging = true;
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+            var start = data.position;
+            for (int i = 1; i <= 10; i++)
+            {
+                Step(FrameTime);
+                var next = start + new Vector2(dx, dy) * (i / 10f);
+                data.delta = next - data.position;
+                data.position = next;
+                ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            }
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            data.dragging = false; data.pointerDrag = null;
+            Release(go, data, false);
+            ProcessDestroys();
+            return "dragged " + path;
         }
 
         static PointerEventData Press(GameObject go)

@@ -452,7 +452,6 @@ namespace UnityEngine
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsPointer || t.IsInterface) return false;
             if (t.IsArray) return t.GetArrayRank() == 1 && !IsCollection(t.GetElementType()) && IsSerializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) { var e = t.GetGenericArguments()[0]; return !IsCollection(e) && IsSerializable(e); }
-            for (var x = t; x != null; x = x.BaseType) if (x.Namespace == "UnityEngine.Events") return false;
             if (t.IsValueType) return t.Namespace == "UnityEngine" || t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System");
             if (t.IsAbstract || (t.Namespace ?? "").StartsWith("System")) return false;
             return t.IsDefined(typeof(SerializableAttribute), false);

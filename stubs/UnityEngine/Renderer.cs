@@ -22,7 +22,9 @@ namespace UnityEngine
         {
             get
             {
-                if (!m_OwnMaterial && m_Material != null) { m_Material = new Material(m_Material); m_OwnMaterial = true; }
+                // A renderer with none gets a blank one (its art is never written).
+                if (m_Material == null) { m_Material = new Material((Shader)null); m_OwnMaterial = true; }
+                if (!m_OwnMaterial) { m_Material = new Material(m_Material); m_OwnMaterial = true; }
                 return m_Material;
             }
             set { m_Material = value; m_OwnMaterial = true; }

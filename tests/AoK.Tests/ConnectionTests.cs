@@ -98,6 +98,15 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void NewerAssetsOnLoginAskForARestart()
+		{
+			LoseConnectionAndRetry(() => Server.AssetVersion = 5);
+			WaitFor(() => Shown(ScreenIdentifierType.ConfirmationDialogIdentifier));
+			Server.AssetVersion = 0;
+			ConnectAgainClosing(ScreenIdentifierType.ConfirmationDialogIdentifier);
+		}
+
+		[Fact]
 		public void OutdatedClientShowsTheUpdateDialog()
 		{
 			LoseConnectionAndRetry(() => Server.GatewayStatus = "outdated");

@@ -176,6 +176,45 @@ namespace AoK.Tests
 			LeaveAndClose();
 		}
 
+		static string TooltipOf(string path)
+		{
+			string tooltip = null;
+			Action<string, Vector3, FarmSpaceType, int> dropped = (text, _, __, ___) => tooltip = text;
+			TooltipService.TooltipDroped += dropped;
+			Click(path);
+			TooltipService.TooltipDroped -= dropped;
+			return tooltip;
+		}
+
+		[Fact]
+		public void AnInvitationIsRejectedThenAcceptedAndTheLeaderInvitesAPlayer()
+		{
+			Start();
+			string dialog = "UI/DialogLayer/PendingCoopInvitationDialog(Clone)/", icon = "UI/HudLayer/HudTopPanel(Clone)/iconImage";
+			for (int accept = 0; accept < 2; accept++)
+			{
+				GameFixture.Server.Command("invite 3 Dora");
+				WaitFor(() => Engine.FindActive(icon)?.GetComponent<UnityEngine.UI.Image>().sprite?.name == "CoopInvitationActionIcn");
+				Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
+				WaitFor(() => Text(dialog + "coopNameTextfield") == "Oak Hollow");
+				Click(dialog + (accept == 0 ? "rejectButton" : "acceptButton"));
+				WaitFor(() => CoopService.GetPendingCoopInvitation() == null);
+			}
+			WaitFor(() => CoopId == 3);
+
+			Click("UI/HudLayer/HudBottomMenu(Clone)/rankingButton");
+			string rows = "UI/DialogLayer/RankingListDialog(Clone)/contentParent/RankingListDialogContent(Clone)/Rows/Row", profile = "UI/DialogLayer/PlayerProfileDialog(Clone)/";
+			Click(rows + "2");
+			WaitFor(() => Text(profile + "playerNameTextField") == "Conrad");
+			Assert.Equal("floatingText_coopInviteDisabled", TooltipOf(profile + "inviteButton"));
+			Click(profile + "closeButton");
+			Click(rows + "1");
+			WaitFor(() => Text(profile + "playerNameTextField") == "Bertha");
+			Click(profile + "inviteButton");
+			Assert.Equal("floatingText_coopInviteSuccessful", TooltipOf("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton"));
+			LeaveAndClose();
+		}
+
 		[Fact]
 		public void ChatShowsTheRoomAndPostsAMessage()
 		{

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated.Balancing;
@@ -137,6 +138,25 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void BuilderBusyQuickSkipThenPlace()
+		{
+			Begin();
+			int first = Build(1, false);
+			long gold = Gold;
+			// A second building while the first is under construction: the builder is busy.
+			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Menu + "scroller/BuildingCell(Clone)#1/clickArea");
+			Click(Menu + "buyWithDollarButton");
+			Click(Dialogs + "QuickSkipDialog(Clone)/button");
+			Engine.RunUntil(() => Building(first).BuildingState == BuildingState.Idle, 3);
+			Assert.Equal(gold - 1, Gold);
+			var before = Buildings.Select(b => b.BuildingId).ToArray();
+			Click(Place + "okBtn");
+			Engine.RunUntil(() => Buildings.Length > before.Length, 3);
+			Finish(Buildings.Select(b => b.BuildingId).Except(before).Single());
+		}
+
+		[Fact]
 		public void UpgradeBuildingWithDollars()
 		{
 			Begin();
@@ -160,6 +180,35 @@ namespace AoK.Tests
 			Click(Place + "rotateBtn");
 			Click(Place + "okBtn");
 			Assert.Equal(!rotated, Building(2).IsRotated);
+		}
+
+		/// <summary>Drags the ghost of the building in move mode by some tiles along x (half a tile more: the grab point sits on a tile corner).</summary>
+		static void DragGhost(float tiles)
+		{
+			Engine.Step(1);
+			var cam = Camera.main;
+			var from = cam.WorldToScreenPoint(IsoTools.IsoWorld.Instance.IsoToScreen(Vector3.zero));
+			var to = cam.WorldToScreenPoint(IsoTools.IsoWorld.Instance.IsoToScreen(new Vector3(tiles + 0.5f, 0, 0)));
+			Engine.Execute(FormattableString.Invariant($"drag Farm/GhostBuilding/ghostBuilding {to.x - from.x} {to.y - from.y}"));
+		}
+
+		[Fact]
+		public void MoveBuildingByDragNotOntoAnother()
+		{
+			Begin();
+			var at = Building(2).GridPosition;
+			Engine.Hold(Tap(2), 1.5f);
+			// Onto the keep beside it: not placeable, OK is off.
+			DragGhost(-3);
+			Assert.False(Wait(Place + "okBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+			DragGhost(2);
+			Click(Place + "okBtn");
+			Assert.Equal(at.x - 1, Building(2).GridPosition.x);
+			// And back.
+			Engine.Hold(Tap(2), 1.5f);
+			DragGhost(1);
+			Click(Place + "okBtn");
+			Assert.Equal(at.x, Building(2).GridPosition.x);
 		}
 
 		[Fact]

@@ -1,6 +1,8 @@
 // Starts the game-server stand-in in-process and the game through example/'s scene setup, once per
-// test run, and runs the engine until the home farm is entered. All tests share this one game.
+// test run, and runs the engine until the home farm is entered. All tests share this one game, on a
+// new device (own PlayerPrefs): the player starts in the tutorial, which TutorialTests plays first.
 using System;
+using System.IO;
 using PELSALIA.AoK;
 using UnityEngine;
 using Xunit;
@@ -16,10 +18,23 @@ namespace AoK.Tests
 		/// <summary>The running server stand-in; the first use starts server and game.</summary>
 		public static GameServer.Server Server => server.Value;
 
-		public static void Start() => _ = server.Value;
+		/// <summary>Starts the game; a tutorial still running (e.g. when TutorialTests did not run) is
+		/// skipped with the console command and the dialogs it left are closed.</summary>
+		public static void Start()
+		{
+			_ = server.Value;
+			if (TutorialModel.IsTutorialFinished) return;
+			Engine.Execute("console FinishTutorial");
+			UIService.CloseAllDialogs();
+			Engine.Step(0.5f);
+		}
+
+		/// <summary>Starts the game as a new player sees it, with the tutorial where it stands.</summary>
+		public static void StartAsNewPlayer() => _ = server.Value;
 
 		static GameServer.Server Boot()
 		{
+			Environment.SetEnvironmentVariable("AOK_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("aok-prefs-").FullName);
 			var s = new GameServer.Server();
 			s.Start();
 			PELSALIA.AoK.Example.Scenes.Start();

@@ -18,7 +18,7 @@ namespace AoK.Tests
 		static long Have(ResourcesType type) => PlayerInventoryService.GetValue(type);
 		static string Text(string path) => Engine.FindActive(path).GetComponent<TMP_Text>().text;
 
-		static void Click(string path)
+		internal static void Click(string path)
 		{
 			Assert.True(Engine.RunUntil(() => Engine.FindActive(path) != null, 5), "not shown: " + path);
 			Engine.Click(path);
@@ -26,7 +26,7 @@ namespace AoK.Tests
 		}
 
 		/// <summary>The tap path of woodcutter 4 of the player state.</summary>
-		static string Woodcutter()
+		internal static string Woodcutter()
 		{
 			int k = 1;
 			while (Engine.FindActive("BaseBuilding(Clone)#" + k).GetComponent<IsoBuildingComponent>().BuildingData.BuildingId != 4) k++;
@@ -86,6 +86,11 @@ namespace AoK.Tests
 			Reload();
 
 			// Woodcutter 4 needs level 2 for stage 2: the advisor says so once the upgrade dialog closes.
+			if (ProductionService.GetProductionData(true, FarmsType.MainFarm, 4) is ProductionData logs)
+			{
+				Engine.RunUntil(() => logs.RemainingTime.IsComplete, 10);
+				Click(Woodcutter());   // collects e.g. the tutorial's logs first
+			}
 			Click(Woodcutter());
 			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
 			Click("UI/DialogLayer/UpgradeDialog(Clone)/buyWithDollarsButton");
@@ -134,30 +139,6 @@ namespace AoK.Tests
 				Assert.Equal(1, PlayerPrefs.GetInt("BattleIntroFinished", 0));
 			}
 			finally { tests[0].TestGroupFactor = 2; }
-		}
-
-		[Fact(Skip = "Fails in the shared game after the other test classes: the build menu's close button does not appear; see issue 11")]
-		public void TutorialFromWelcomeToFinish()
-		{
-			GameFixture.Start();
-			Reload();
-			// The Init scene's tutorial controller ships switched off (a returning player's session).
-			Engine.FindActive("Tutorial").GetComponent<TutorialController>().enabled = true;
-			PlayerPrefs.SetInt("TutorialFinished", 0);
-			TutorialService.SetTutorialType(TutorialType.None);
-			TutorialService.SetTutorialType(TutorialType.Tutorial);   // as on entering the farm
-			Click("UI/DialogLayer/AdvisorDialog(Clone)/button");   // welcome
-			Click("UI/DialogLayer/BuildMenuDialog(Clone)/closeButton");
-			if (ProductionService.GetProductionData(true, FarmsType.MainFarm, 4) == null)
-			{
-				Click(Woodcutter());
-				Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuRecipeComponent(Clone)/startButton");
-			}
-			Click("UI/DialogLayer/QuestDialog(Clone)/closeButton");
-			Click("UI/DialogLayer/TutorialFinishDialog(Clone)/confirmButton");
-			Assert.True(TutorialModel.IsTutorialFinished);
-			Assert.Equal(TutorialType.None, TutorialModel.TutorialType);
-			Engine.FindActive("Tutorial").GetComponent<TutorialController>().enabled = false;
 		}
 	}
 }

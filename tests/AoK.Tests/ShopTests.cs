@@ -109,5 +109,21 @@ namespace AoK.Tests
 			Assert.True(Gone(Dialogs + "PaymentMoreDialog(Clone)"));
 			CloseDialogs();
 		}
+
+		[Fact]
+		public void SaleOfferOpensAtTheStartOnceTheTutorialIsDone()
+		{
+			GameFixture.Start();
+			Engine.Step(3);
+			Assert.True(false, TutorialModel.TutorialType + " " + UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.PaymentDialogIdentifier)+ " " + PlayerPrefs.GetInt("TutorialFinished", -5) + " " + System.Environment.GetEnvironmentVariable("AOK_PERSISTENT_DATA_PATH") + " " + Application.persistentDataPath);
+			if (TutorialService.IsTutorialOrTeachingActive) Engine.Execute("console FinishTutorial");
+			CloseDialogs();
+			// A new login runs the start's fetch again: ShiftLevelInfo, OfferCharacteristicsList, ShowSaleOffer.
+			GameFixture.Server.Command("push DisconnectByLogin");
+			Click(Dialogs + "ConfirmationDialog(Clone)/confirmButton");
+			Assert.True(Engine.RunUntil(() => Shown(Sale + "TitleTextField"), 20), string.Join(",", Engine.FindActive(Sale + "TitleTextField").GetComponentsInParent<CanvasGroup>().Select(g => g.name + g.alpha)) + UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.PaymentDialogIdentifier));
+			Assert.Equal("purchaseOffer_StarterSale_title", Text(Sale + "TitleTextField"));
+			CloseDialogs();
+		}
 	}
 }

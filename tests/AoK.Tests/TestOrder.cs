@@ -1,5 +1,7 @@
-// Runs the test classes in a fixed order: they share one game, and the start's test must see the
-// player state as the server stand-in starts it; the connection tests, which stop the server, run last.
+// Runs the test classes in a fixed order: they share one game. The tutorial test plays the new
+// player's tutorial first (GameFixture.Start skips it when that test did not run); the start's test
+// must see the player state as the server stand-in starts it; the connection tests, which stop the
+// server, run last.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +16,7 @@ namespace AoK.Tests
 	{
 		static readonly string[] Order =
 		{
-			"PromiseTests", "StartTests", "FarmTests", "ProductionTests", "QuestTests", "CoopTests",
+			"PromiseTests", "TutorialTests", "StartTests", "FarmTests", "ProductionTests", "QuestTests", "CoopTests",
 			"EventTests", "SocialTests", "ShopTests", "ConsoleTests", "ConnectionTests"
 		};
 

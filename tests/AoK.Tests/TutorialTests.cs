@@ -1,0 +1,27 @@
+using PELSALIA.AoK;
+using PELSALIA.AoK.Generated;
+using Xunit;
+using static AoK.Tests.QuestTests;
+
+namespace AoK.Tests
+{
+	/// <summary>Runs first (TestOrder): the game as a new player starts it, in the tutorial.</summary>
+	public class TutorialTests
+	{
+		[Fact]
+		public void NewPlayerPlaysTutorialFromWelcomeToFinish()
+		{
+			GameFixture.StartAsNewPlayer();
+			Assert.Equal(TutorialType.Tutorial, TutorialModel.TutorialType);
+			Click("UI/DialogLayer/AdvisorDialog(Clone)/button");   // welcome
+			Click("UI/DialogLayer/BuildMenuDialog(Clone)/closeButton");
+			Click(Woodcutter());
+			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuRecipeComponent(Clone)/startButton");
+			Click("UI/DialogLayer/QuestDialog(Clone)/closeButton");
+			Click("UI/DialogLayer/TutorialFinishDialog(Clone)/confirmButton");
+			Assert.True(TutorialModel.IsTutorialFinished);
+			Assert.Equal(TutorialType.None, TutorialModel.TutorialType);
+			Assert.False(UIService.IsDialogVisible(ScreenIdentifierType.TutorialFinishDialogIdentifier));
+		}
+	}
+}
