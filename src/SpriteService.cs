@@ -29,6 +29,7 @@ namespace PELSALIA.AoK
             if (isInitialized)
             {
                 initPromise.Resolve();
+                return initPromise;
             }
 
             isInitialized = true;

@@ -5,17 +5,20 @@ using PELSALIA.AoK.Generated.Protobuf;
 namespace PELSALIA.AoK
 {
     /// <summary>
-    /// Visits another player's farm: stores that player and its outskirts, loads the farm with
-    /// FarmInfoServerAction and then enters the visiting state.
+    /// Fetches another player's data for a visit of one of their farms: the player and outskirts
+    /// come with this answer, then the farm and its productions are asked for, and the visit state
+    /// is entered once all of it is there.
     /// </summary>
     public class VisitOtherFarmInfoServerAction : AServerAction<VisitOtherFarmInfoRequest, VisitOtherFarmInfoResponse>
     {
         private readonly long playerId;
         private readonly FarmsType farmType;
 
-        public VisitOtherFarmInfoServerAction() { }
+        public VisitOtherFarmInfoServerAction()
+        {
+        }
 
-        private VisitOtherFarmInfoServerAction(long playerId, FarmsType farmType)
+        private VisitOtherFarmInfoServerAction(long playerId, FarmsType farmType) : base(() => OnVisitDataReceived(playerId, farmType))
         {
             this.playerId = playerId;
             this.farmType = farmType;
@@ -28,11 +31,17 @@ namespace PELSALIA.AoK
             return new VisitOtherFarmInfoRequest { PlayerId = playerId, FarmId = (int) farmType };
         }
 
-        protected override void PredictClient() { }
+        protected override void PredictClient()
+        {
+        }
 
-        protected override void RollbackPrediction() { }
+        protected override void RollbackPrediction()
+        {
+        }
 
-        protected override void HandleError(VisitOtherFarmInfoResponse message, StatusCode statusType) { }
+        protected override void HandleError(VisitOtherFarmInfoResponse message, StatusCode statusType)
+        {
+        }
 
         protected override void HandleResponse(VisitOtherFarmInfoResponse message)
         {
@@ -50,11 +59,24 @@ namespace PELSALIA.AoK
             {
                 OutskirtsModel.SetOutskirt(false, (OutskirtsType) outskirt.TypeId, outskirt.Stage);
             }
-
-            FarmInfoServerAction.Send(message.PlayerId, farmType, FarmStateService.GoToOtherPlayerFarmState, null);
         }
 
-        public override void HandleLostRequest() { }
+        public override void HandleLostRequest()
+        {
+        }
+
+        /// <summary>
+        /// The farm (ground, buildings, constructions) and then its productions are loaded before
+        /// the open dialogs close and the visit state shows the farm.
+        /// </summary>
+        private static void OnVisitDataReceived(long playerId, FarmsType farmType)
+        {
+            FarmInfoServerAction.Send(playerId, farmType, () => ProductionInfoServerAction.Send(playerId, () =>
+            {
+                UIService.CloseAllDialogs();
+                FarmStateService.GoToOtherPlayerFarmState();
+            }));
+        }
 
         public static void Send(long playerId, FarmsType farmType)
         {

@@ -10,6 +10,7 @@
 // Chat: a WebSocket at /chat on the gateway port. Each binary message is command id, message id, status
 // code (4-byte big-endian each), then the protobuf payload. Answers repeat the message id with status
 // 200; a post is pushed (message id 0) as NewMessageInChatRoomNotice 454 to every client in that room.
+// `chat <coopId> <playerId> <text>` posts as that member (another player writing now).
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -253,12 +254,7 @@ namespace GameServer
                             continue;
                     }
                     await SendChat(socket, command, messageId, answer);
-                    if (posted != null)
-                    {
-                        (WebSocket socket, long[] room)[] all;
-                        lock (chatClients) all = chatClients.Where(c => c.room[0] == postRoom).ToArray();
-                        foreach (var client in all) await SendChat(client.socket, 454, 0, new NewMessageInChatRoomNotice { Message = posted });
-                    }
+                    if (posted != null) await PushChat(postRoom, posted);
                 }
             }
             catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException || e is InvalidOperationException) { }
@@ -268,6 +264,27 @@ namespace GameServer
                 socket.Dispose();
                 Log("chat client disconnected");
             }
+        }
+
+        private async Task PushChat(long room, Message posted)
+        {
+            (WebSocket socket, long[] room)[] all;
+            lock (chatClients) all = chatClients.Where(c => c.room[0] == room).ToArray();
+            foreach (var client in all) await SendChat(client.socket, 454, 0, new NewMessageInChatRoomNotice { Message = posted });
+        }
+
+        /// <summary>A member of the coop posts in its chat room: stored and pushed. Console: chat COOPID PLAYERID TEXT.</summary>
+        public void PostChat(long coopId, long playerId, string text)
+        {
+            var member = FindCoop(coopId)?.Members.FirstOrDefault(m => m.PlayerId == playerId);
+            var posted = new Message
+            {
+                PlayerId = playerId, PlayerName = member?.Name ?? "", OriginalMessage = text,
+                CreationTimestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Xp = member?.Xp ?? 0,
+            };
+            lock (chatClients) FindCoop(coopId)?.Chat.Add(posted);
+            PushChat(coopId, posted).Wait();
+            Log($"chat -> 454 in room {coopId}");
         }
 
         private static async Task SendChat(WebSocket socket, int command, int messageId, IMessage message)

@@ -110,6 +110,9 @@ namespace GameServer
                 case "invite" when parts.Length > 2 && long.TryParse(parts[1], out long coopId):
                     Invite(coopId, parts[2]);
                     break;
+                case "chat" when parts.Length > 3 && long.TryParse(parts[1], out long room) && long.TryParse(parts[2], out long member):
+                    PostChat(room, member, string.Join(" ", parts.Skip(3)));
+                    break;
                 case "gateway" when parts.Length > 1:
                     GatewayStatus = parts[1];
                     Log("gateway status " + GatewayStatus);
@@ -124,7 +127,7 @@ namespace GameServer
                     Push(status, command);
                     break;
                 default:
-                    Log("commands: gateway <status> | assetversion <n> | push <StatusCode> [command] | pushstate <command> | invite <coopId> <hostName> | quit");
+                    Log("commands: gateway <status> | assetversion <n> | push <StatusCode> [command] | pushstate <command> | invite <coopId> <hostName> | chat <coopId> <playerId> <text> | quit");
                     break;
             }
             return true;

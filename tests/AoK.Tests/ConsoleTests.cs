@@ -46,6 +46,18 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void KickAllMembersLeavesTheLeaderAlone()
+		{
+			GameFixture.Start();
+			JoinCoopServerAction.Send(3, null, null); // the state invites the player to Oak Hollow as its leader
+			WaitFor(() => CoopService.MyCoop?.Id == 3);
+			Console("KickAllMembers");
+			WaitFor(() => CoopService.MyCoop.Members?.Count == 1 && CoopService.MyCoop.MemberCount == 1);
+			Console("LeaveCoop");
+			WaitFor(() => PlayerService.MyPlayer.CoopId == 0);
+		}
+
+		[Fact]
 		public void StoreBuildingAddsItToTheStorage()
 		{
 			int before = BuildingStorageService.GetStorageAmount(187, 1);

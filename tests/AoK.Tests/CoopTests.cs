@@ -176,6 +176,27 @@ namespace AoK.Tests
 			LeaveAndClose();
 		}
 
+		[Fact]
+		public void OnlyTheLeaderEditsTheNoticeBoard()
+		{
+			string board = Content + "CoopNoticeBoardContent(Clone)/";
+			for (long coop = 1; coop <= 3; coop += 2) // a member of Green Acres, then the leader of Oak Hollow
+			{
+				Join(coop);
+				OpenCoopMenu();
+				Click(Menu + "tabsParent/template(Clone)#6");
+				WaitFor(() => Engine.FindActive(board + "coopXpText") != null);
+				Assert.Equal(coop == 3, Engine.FindActive(board + "editButton") != null);
+				if (coop == 1) LeaveAndClose();
+			}
+			Click(board + "editButton");
+			Type(board + "coopNoticeInputField", "Harvest at noon");
+			Click(board + "saveButton");
+			WaitFor(() => Text(board + "coopNoticeTextfield") == "Harvest at noon");
+			Assert.Equal("Harvest at noon", CoopService.MyCoop.InternalNotice);
+			LeaveAndClose();
+		}
+
 		static string TooltipOf(string path)
 		{
 			string tooltip = null;
@@ -220,16 +241,21 @@ namespace AoK.Tests
 		{
 			Join(1);
 			WaitFor(() => ChatService.ChatConnectionStatus == ChatStatus.Connected);
+			string badge = "UI/HudLayer/HudBottomMenu(Clone)/chatIndicator";
+			GameFixture.Server.Command("chat 1 8 Hi all"); // Bob writes: the HUD coop button shows the chat badge
+			WaitFor(() => Engine.FindActive(badge) != null);
 			OpenCoopMenu();
 			string chat = Content + "CoopChatContent(Clone)/";
-			WaitFor(() => Text(chat + "scroller/prefab(Clone)#1/chatText") == "Welcome to Green Acres!");
+			WaitFor(() => Text(chat + "scroller/prefab(Clone)#2/chatText") == "Hi all");
+			Assert.Equal("Welcome to Green Acres!", Text(chat + "scroller/prefab(Clone)#1/chatText"));
+			Assert.Null(Engine.FindActive(badge));
 			Click(chat + "sendButton");
-			Assert.Null(Engine.FindActive(chat + "scroller/prefab(Clone)#2"));
+			Assert.Null(Engine.FindActive(chat + "scroller/prefab(Clone)#3"));
 
 			Type(chat + "messageInput", "Hello coop");
 			Click(chat + "sendButton");
-			WaitFor(() => Text(chat + "scroller/prefab(Clone)#2/ownChatText") == "Hello coop");
-			Assert.Equal("Farmer", Text(chat + "scroller/prefab(Clone)#2/ownPlayerName"));
+			WaitFor(() => Text(chat + "scroller/prefab(Clone)#3/ownChatText") == "Hello coop");
+			Assert.Equal("Farmer", Text(chat + "scroller/prefab(Clone)#3/ownPlayerName"));
 			LeaveAndClose();
 		}
 	}

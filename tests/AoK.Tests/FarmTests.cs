@@ -266,5 +266,65 @@ namespace AoK.Tests
 			// 100 dollars; a coin or so may fly in meanwhile (an orc hunt's reward).
 			Assert.InRange(coins - Coins, 95, 100);
 		}
+
+		static string Text(string path) => Wait(path)?.GetComponent<TMPro.TMP_Text>().text;
+
+		[Fact]
+		public void InfoDialogsAndXpTooltip()
+		{
+			Begin();
+			const string Top = "UI/HudLayer/HudTopPanel(Clone)/";
+			Click(Tap(3));
+			Click(Context + "ContextMenuUpgradeInfoComponent(Clone)/infoButton");
+			Assert.Equal("Dwelling", Text(Dialogs + "BuildingInfoDialog(Clone)/recipeTitle"));
+			Click(Dialogs + "BuildingInfoDialog(Clone)/closeButton");
+			Click(Top + "happinessInteractableButton");
+			Assert.Equal(FarmService.CurrentFarm.Happiness.ToString(), Text(Dialogs + "HappinessDialog(Clone)/happinessValueText"));
+			Click(Dialogs + "HappinessDialog(Clone)/closeButton");
+			Click(Top + "workersInteractableButton");
+			Assert.Equal(FarmService.CurrentFarm.FreeWorkers.ToString(), Text(Dialogs + "WorkersDialog(Clone)/freeWorkersText"));
+			Click(Dialogs + "WorkersDialog(Clone)/closeButton");
+			Engine.Click(Top + "xpInteractableButton");
+			Assert.EndsWith("XP to the next level", Text("Farm/Tooltips/screenPool/prefab(Clone)/text"));
+		}
+
+		[Fact]
+		public void PlotNotYetAvailableShowsTooltip()
+		{
+			Begin();
+			// Locked plots without the expansion sign do not border the farm's land (an orc on one is collected instead).
+			for (int k = 1; Engine.FindActive("GroundTile(Clone)#" + k) is GameObject tile; k++)
+				if (tile.GetComponent<GroundComponent>().IsLocked && !tile.transform.Find("gridRenderer").GetComponent<SpriteRenderer>().sprite)
+					Engine.Click("GroundTile(Clone)#" + k);
+			Assert.Equal("This area cannot be unlocked yet.", Text("Farm/Tooltips/worldPool/prefab(Clone)/text"));
+			Assert.Null(Engine.FindActive(Dialogs + "ExpansionDialog(Clone)"));
+		}
+
+		[Fact]
+		public void VisitAnotherFarmFromAProfileAndReturn()
+		{
+			Begin();
+			const string Profile = Dialogs + "PlayerProfileDialog(Clone)/";
+			// The own profile offers no visit.
+			Click("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton");
+			Engine.RunUntil(() => Text(Profile + "playerNameTextField") == "Farmer", 5);
+			Assert.Null(Engine.FindActive(Profile + "visitButton"));
+			Click(Profile + "closeButton");
+
+			string rows = Dialogs + "RankingListDialog(Clone)/contentParent/RankingListDialogContent(Clone)/Rows/";
+			Click("UI/HudLayer/HudBottomMenu(Clone)/rankingButton");
+			Engine.RunUntil(() => Text(rows + "Row1/Name") == "Bertha", 5);
+			Click(rows + "Row1");
+			Click(Profile + "visitButton");
+			Engine.RunUntil(() => !FarmService.CurrentFarm.IsMyPlayer, 5);
+			Assert.Equal("Bertha", Text("UI/HudLayer/HudOtherPlayerFarmTopPanel(Clone)/playerNameText"));
+			Assert.Equal(12, FarmService.CurrentFarm.Happiness);
+			Assert.False(Wait("BaseBuilding(Clone)#1").GetComponent<IsoBuildingComponent>().BuildingData.IsMyPlayer);
+
+			Click("UI/HudLayer/HudOtherPlayerFarmTopPanel(Clone)/returnToFarmButton");
+			Engine.RunUntil(() => FarmService.CurrentFarm.IsMyPlayer, 5);
+			Assert.Equal("Farmer", Text("UI/HudLayer/HudTopPanel(Clone)/playerNameText"));
+			Assert.NotNull(Tap(4));
+		}
 	}
 }

@@ -111,17 +111,30 @@ namespace AoK.Tests
 		}
 
 		[Fact]
-		public void SaleOfferOpensAtTheStartOnceTheTutorialIsDone()
+		public void DismissedContractWaitIsSkippedByWatchingAnAd()
 		{
 			GameFixture.Start();
-			Engine.Step(3);
-			Assert.True(false, TutorialModel.TutorialType + " " + UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.PaymentDialogIdentifier)+ " " + PlayerPrefs.GetInt("TutorialFinished", -5) + " " + System.Environment.GetEnvironmentVariable("AOK_PERSISTENT_DATA_PATH") + " " + Application.persistentDataPath);
-			if (TutorialService.IsTutorialOrTeachingActive) Engine.Execute("console FinishTutorial");
+			CloseDialogs();
+			const string Contracts = Dialogs + "ContractsDialog(Clone)/", Side = Contracts + "contentParent/ContractsDialogContent(Clone)/";
+			long gold = Value(ResourcesType.Rubies);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
+			Click(Side + "trashButton");
+			Assert.Equal(0, MarketService.GetContract(1, 1).RewardId);   // waiting for a new order
+			Click(Side + "adButton");   // the ad stand-in plays the video to its end: skip (277) for free
+			Assert.True(Engine.RunUntil(() => MarketService.GetContract(1, 1).RewardId == 1, 5));
+			Assert.Equal(gold, Value(ResourcesType.Rubies));
+			Click(Contracts + "closeButton");
+		}
+
+		[Fact]
+		public void SaleOfferOpensAtLoginOnceTheTutorialIsDone()
+		{
+			GameFixture.Start();
 			CloseDialogs();
 			// A new login runs the start's fetch again: ShiftLevelInfo, OfferCharacteristicsList, ShowSaleOffer.
 			GameFixture.Server.Command("push DisconnectByLogin");
 			Click(Dialogs + "ConfirmationDialog(Clone)/confirmButton");
-			Assert.True(Engine.RunUntil(() => Shown(Sale + "TitleTextField"), 20), string.Join(",", Engine.FindActive(Sale + "TitleTextField").GetComponentsInParent<CanvasGroup>().Select(g => g.name + g.alpha)) + UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.PaymentDialogIdentifier));
+			Assert.True(Engine.RunUntil(() => Shown(Sale + "TitleTextField"), 20));
 			Assert.Equal("purchaseOffer_StarterSale_title", Text(Sale + "TitleTextField"));
 			CloseDialogs();
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using PELSALIA.AoK;
 using TMPro;
 using UnityEngine;
@@ -24,6 +25,27 @@ namespace AoK.Tests
 
 		static void WaitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) =>
 			Assert.True(Engine.RunUntil(condition, 10), "waited in vain at line " + line);
+
+		/// <summary>Taps the HUD's action button until it opens this dialog; what the elements before it open is closed.</summary>
+		static void TapActionButtonUntil(ScreenIdentifier dialog)
+		{
+			for (int i = 0; i < 10 && !UIService.IsDialogVisible(dialog); i++)
+			{
+				UIService.CloseAllDialogs();
+				Engine.Step(0.5f);
+				Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
+			}
+			Assert.True(UIService.IsDialogVisible(dialog), dialog + " did not open");
+		}
+
+		/// <summary>Opens the account tab of the settings and signs out of Facebook when signed in.</summary>
+		static void SignOutOfFacebook()
+		{
+			Click("UI/HudLayer/HudBottomMenu(Clone)/settingsButton");
+			Click(Settings + "tabsParent/template(Clone)#2");
+			if (FacebookService.PlayerIsConnectedToFacebook())
+				Click(Settings + "contentParent/SettingsAccountContent(Clone)/Facebook");
+		}
 
 		static void Start()
 		{
@@ -170,6 +192,72 @@ namespace AoK.Tests
 			Engine.Execute("type " + feedback + "inputText More flowers please");
 			Click(feedback + "sendButton");
 			Assert.Equal(0f, Engine.FindActive(feedback.TrimEnd('/')).GetComponent<CanvasGroup>().alpha); // sent and closed
+			Click(Settings + "closeButton");
+		}
+
+		[Fact]
+		public void InvitingFacebookFriendsCompletesTheInviteQuest()
+		{
+			Start();
+			QuestInfoServerAction.Send(PlayerService.MyPlayerId); // quest 46 in progress again
+			Engine.Step(2); Console.WriteLine("DBG46 " + QuestService.GetQuest(46)?.State + " n=" + QuestService.GetAllMainQuests()?.Count());
+			WaitFor(() => QuestService.GetQuest(46)?.State.ToString() == "Progress");
+			string d = Dialogs + "FriendMenuDialog(Clone)/", invite = d + "contentParent/FriendListContent(Clone)/Invite";
+			Click("UI/HudLayer/HudBottomMenu(Clone)/friendsButton");
+			Click(invite); // signs in first when needed; no friends to ask: the request is cancelled
+			WaitFor(FacebookService.PlayerIsConnectedToFacebook);
+			Engine.Step(1);
+			Assert.Equal("Progress", QuestService.GetQuest(46).State.ToString());
+			Environment.SetEnvironmentVariable("AOK_FACEBOOK_FRIENDS", "Bertha,Conrad");
+			Click(invite);
+			Engine.Step(2); Console.WriteLine("DBG2 " + Engine.FindActive(invite).GetComponent<UnityEngine.UI.Button>().interactable + " " + Facebook.Unity.FB.IsLoggedIn + " " + QuestService.GetQuest(46).State + Engine.Dump(d + "contentParent"));
+			WaitFor(() => QuestService.GetQuest(46).State.ToString() == "Complete");
+			Click(d + "closeButton");
+			Environment.SetEnvironmentVariable("AOK_FACEBOOK_FRIENDS", null);
+		}
+
+		[Fact]
+		public void GiftOfTwoInvitingFriendsIsCollectedFromTheActionButton()
+		{
+			Start();
+			string reward = Dialogs + "FriendRewardDialog(Clone)/";
+			SignOutOfFacebook();
+			// Edda was invited by two friends: signing in with her brings their gift.
+			Environment.SetEnvironmentVariable("AOK_SIGNIN_USER", "Edda");
+			Click(Settings + "contentParent/SettingsAccountContent(Clone)/Facebook");
+			WaitFor(FacebookService.PlayerIsConnectedToFacebook);
+			Environment.SetEnvironmentVariable("AOK_SIGNIN_USER", null);
+			long rubies = PlayerInventoryService.GetValue(PELSALIA.AoK.Generated.Balancing.ResourcesType.Rubies);
+			TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.FriendRewardDialogIdentifier);
+			Assert.Equal("10", Text(reward + "goldAmountTextfield"));
+			Click(reward + "confirmButton");
+			Assert.Equal(rubies + 10, PlayerInventoryService.GetValue(PELSALIA.AoK.Generated.Balancing.ResourcesType.Rubies));
+			Assert.Null(FacebookService.GetPendingGift());
+		}
+
+		[Fact]
+		public void SaveAccountReminderSignsInWithFacebook()
+		{
+			Start();
+			SignOutOfFacebook();
+			Click(Settings + "closeButton");
+			PlayerPrefs.DeleteKey("SaveAccountReminder"); // as on a device that never saved the account,
+			ActionButtonService.Initialize();             // at its next start
+			TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.SaveAccountDialogIdentifier);
+			Click(Dialogs + "SaveAccountDialog(Clone)/facebookButton");
+			WaitFor(FacebookService.PlayerIsConnectedToFacebook);
+			WaitFor(() => Text(Dialogs + "ConfirmationDialog(Clone)/textFieldShort") == "settings_facebookConnectSuccess");
+			Assert.Equal(1, PlayerPrefs.GetInt("SaveAccountReminder", 0));
+			UIService.CloseAllDialogs();
+		}
+
+		[Fact]
+		public void UnreadBlogOpensTheSettingsBlogTab()
+		{
+			Start();
+			TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.SettingsDialogIdentifier);
+			WaitFor(() => Text(Settings + "contentParent/SettingsBlogContent(Clone)/blogTextfield")?.Contains("The harvest festival starts soon.") == true);
+			Assert.False(IngameBlogService.IsBlogUnread());
 			Click(Settings + "closeButton");
 		}
 	}
