@@ -24,6 +24,15 @@ namespace PELSALIA.AoK
             }
         }
 
+        /// <summary>
+        /// Level of a book, 0 when the player has none.
+        /// </summary>
+        public static int GetLevelOfBook(int improvementId)
+        {
+            books.TryGetValue(improvementId, out int level);
+            return level;
+        }
+
         public static void AddBook(int improvementId, int level, bool notify)
         {
             books[improvementId] = level;

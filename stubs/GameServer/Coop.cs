@@ -7,6 +7,10 @@
 // Invitations of the player: none at the start; `invite <coopId> <hostName>` (another player invites now)
 // stores one and pushes PlayerInviteInfo 198; rejecting (PlayerCancelInvite) or joining that coop drops it,
 // a reject pushes the emptied PlayerInviteInfo (the client's only way to learn it is gone).
+// Village: each coop's "funds" (coop funds, resource 74) and "improvements" (improvement id -> level) answer
+// CoopInventoryInfo and CoopImprovementInfo. A donation adds the stacks times the state's "coopFundsPerStack"
+// (soft, hard). Buying an improvement takes the state's "BuyCoopImprovement" entry for its next level, a buff the
+// "BuyCoopBuff" entry for the improvement; both take their cost from the funds (too few: NotEnoughResources).
 // Chat: a WebSocket at /chat on the gateway port. Each binary message is command id, message id, status
 // code (4-byte big-endian each), then the protobuf payload. Answers repeat the message id with status
 // 200; a post is pushed (message id 0) as NewMessageInChatRoomNotice 454 to every client in that room.
@@ -34,6 +38,8 @@ namespace GameServer
             public List<CoopMemberParam> Members = new List<CoopMemberParam>();
             public List<Message> Chat = new List<Message>();
             public List<CoopMemberParam> Invited = new List<CoopMemberParam>();
+            public long Funds;
+            public Dictionary<int, int> Improvements = new Dictionary<int, int>();
         }
 
         private List<Coop> coops;
@@ -57,6 +63,9 @@ namespace GameServer
                             coop.Members.AddRange(members.EnumerateArray().Select(m => jsonParser.Parse<CoopMemberParam>(m.GetRawText())));
                         if (entry.TryGetProperty("invited", out var invited))
                             coop.Invited.AddRange(invited.EnumerateArray().Select(m => jsonParser.Parse<CoopMemberParam>(m.GetRawText())));
+                        if (entry.TryGetProperty("funds", out var funds)) coop.Funds = funds.GetInt64();
+                        if (entry.TryGetProperty("improvements", out var levels))
+                            foreach (var level in levels.EnumerateObject()) coop.Improvements[int.Parse(level.Name)] = level.Value.GetInt32();
                         if (entry.TryGetProperty("chat", out var chat))
                             coop.Chat.AddRange(chat.EnumerateArray().Select(m => jsonParser.Parse<Message>(m.GetRawText())));
                         coops.Add(coop);
@@ -158,6 +167,34 @@ namespace GameServer
                     var member = ranking?.Members.FirstOrDefault(m => m.PlayerId == r.PlayerIdToAssign);
                     if (member != null) member.Role = r.RoleId;
                     return WithMembers(new AssignCoopMemberRoleResponse(), ranking);
+                case CoopInventoryInfoRequest r:
+                    var inventory = new CoopInventoryInfoResponse();
+                    inventory.Resource.Add(new ItemParam { TypeId = CoopFunds, Amount = FindCoop(r.CoopId)?.Funds ?? 0 });
+                    return inventory;
+                case CoopImprovementInfoRequest r:
+                    var improvements = new CoopImprovementInfoResponse();
+                    improvements.Improvement.AddRange((FindCoop(r.CoopId)?.Improvements ?? new Dictionary<int, int>()).Select(i => new ImprovementParam { ImprovementId = i.Key, Level = i.Value }));
+                    return improvements;
+                case DonateToCoopRequest r:
+                    var perStack = state.GetProperty("coopFundsPerStack");
+                    long granted = r.SoftCurrencyStack * perStack.GetProperty("soft").GetInt64() + r.HardCurrencyStack * perStack.GetProperty("hard").GetInt64();
+                    if (FindCoop(r.CoopId) is Coop donated) donated.Funds += granted;
+                    return new DonateToCoopResponse { FundsGranted = granted };
+                case BuyCoopImprovementRequest r:
+                    var improved = FindCoop(r.CoopId);
+                    int next = (improved?.Improvements.GetValueOrDefault(r.ImprovementId) ?? 0) + 1;
+                    var bought = state.GetProperty("BuyCoopImprovement").EnumerateArray()
+                        .Where(e => Matches(e, request)).Select(e => jsonParser.Parse<BuyCoopImprovementResponse>(e.GetRawText()))
+                        .FirstOrDefault(e => e.Improvement?.Level == next);
+                    if (improved == null || bought == null || !Pay(improved, bought.Cost, ref status)) return new BuyCoopImprovementResponse();
+                    improved.Improvements[r.ImprovementId] = next;
+                    bought.CoopId = r.CoopId;
+                    return bought;
+                case BuyCoopBuffRequest r:
+                    var buff = FromState(code, BuyCoopBuffResponse.Descriptor, request) as BuyCoopBuffResponse;
+                    var buffing = FindCoop(r.CoopId);
+                    if (buffing == null || buff == null || !Pay(buffing, buff.Cost, ref status)) return new BuyCoopBuffResponse();
+                    return buff;
                 case PlayerInviteInfoRequest _:
                     return InviteInfo();
                 case PlayerCancelInviteRequest _:
@@ -167,6 +204,17 @@ namespace GameServer
                 default:
                     return null;
             }
+        }
+
+        private const int CoopFunds = 74;
+
+        /// <summary>Takes the coop funds of the cost from the coop; false (NotEnoughResources) when it has too few.</summary>
+        private static bool Pay(Coop coop, IEnumerable<ItemParam> cost, ref StatusCode status)
+        {
+            long amount = cost.Where(c => c.TypeId == CoopFunds).Sum(c => c.Amount);
+            if (coop.Funds < amount) { status = StatusCode.NotEnoughResources; return false; }
+            coop.Funds -= amount;
+            return true;
         }
 
         private PlayerInviteInfoResponse InviteInfo()

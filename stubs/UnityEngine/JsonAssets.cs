@@ -1,7 +1,7 @@
 // Stand-in for Unity's serialized asset data: reads the JSON asset format of DESIGN.md "Assets" and fills blank placeholders.
 //
 // ScriptableObject (or any Object type): {"$type": "<full type name>", <serialized fields>}
-// GameObject: {"$type": "GameObject", "name": .., "active": true, "layer": 0, "tag": "..",
+// GameObject: {"$type": "GameObject", "name": .., "active": true, "layer": 0, "tag": "..", "localPosition": [x, y, z],
 //              "components": [{"$type": "<type>", "enabled": true, <fields>}], "children": [<GameObject>...]}
 // A string for an Object-typed field is a path inside the asset ("Child/Sub", "." = root), for live (spawned) objects
 // also a path from a live root ("UI/HudLayer"), or else the name of another asset (same folder first, then
@@ -126,6 +126,7 @@ namespace UnityEngine
             if (json.TryGetProperty("active", out var a) && a.ValueKind == JsonValueKind.False) go.m_ActiveSelf = false;
             if (json.TryGetProperty("layer", out var l)) go.layer = l.GetInt32();
             if (json.TryGetProperty("tag", out var tg)) go.tag = tg.GetString();
+            if (json.TryGetProperty("localPosition", out var lp)) go.transform.localPosition = new Vector3(lp[0].GetSingle(), lp[1].GetSingle(), lp[2].GetSingle());
             var claimed = new HashSet<Component>();
             if (json.TryGetProperty("components", out var comps))
                 foreach (var cj in comps.EnumerateArray())

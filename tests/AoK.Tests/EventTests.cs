@@ -1,10 +1,22 @@
+using System.Collections.Generic;
+using System.Linq;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 namespace AoK.Tests
 {
+	/// <summary>Runs a class's tests in the order they are declared (the HUD's one action button shows one element at a time).</summary>
+	public class DeclarationOrderer : ITestCaseOrderer
+	{
+		public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase =>
+			testCases.OrderBy(c => ((IReflectionMethodInfo)c.TestMethod.Method).MethodInfo.MetadataToken);
+	}
+
+	[TestCaseOrderer("AoK.Tests.DeclarationOrderer", "AoK.Tests")]
 	public class EventTests
 	{
 		const string Dialogs = "UI/DialogLayer/";
@@ -122,6 +134,99 @@ namespace AoK.Tests
 			GameFixture.Server.PushFromState("UpdateLeagueEvent");
 			Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(1).Points == 150, 5));
 			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
+		}
+
+		[Fact]
+		public void CollectionLeagueOpensFromHudWithItsTimer()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			Click("UI/HudLayer/HudTopPanel(Clone)/collectionLeagueButton");
+			const string dialog = Dialogs + "CollectionLeagueDialog(Clone)/";
+			Assert.NotNull(Engine.FindActive(dialog + "contentParent/CollectionLeagueDialogContent(Clone)"));
+			Assert.Matches(@"^\d\d:\d\d$", Text(dialog + "timerText"));
+			Click(dialog + "closeButton");
+		}
+
+		/// <summary>Taps the HUD action button, which must show this icon (elements come in ActionButtonDefinition's order).</summary>
+		static void ActionButton(string icon)
+		{
+			Assert.True(Engine.RunUntil(() => ActionButtonService.GetCurrentActionIcon() == icon, 5), "action button shows " + ActionButtonService.GetCurrentActionIcon());
+			Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
+		}
+
+		[Fact]
+		public void PendingRewardsAreClaimedFromTheActionButton() => KeepingInventory(() =>
+		{
+			PlayerInventoryService.SetValue(ResourcesType.Rubies, 50);
+			PlayerInventoryService.SetValue(ResourcesType.Coins, 500);
+			// Compensation 501 opens the league reward dialog; the server's total is 60 gold.
+			ActionButton("RewardActionIcn");
+			Assert.Equal("compensationDialog_title", Text(Dialogs + "LeagueRewardDialog(Clone)/titleTextfield"));
+			Click(Dialogs + "LeagueRewardDialog(Clone)/collectButton");
+			Assert.True(Engine.RunUntil(() => PlayerInventoryService.GetValue(ResourcesType.Rubies) == 60, 5));
+			Assert.Null(PendingInventoryService.GetPendingItem(501));
+			// Birthday gift 502 opens the claim dialog; the server's total is 600 coins.
+			ActionButton("GiftActionIcn");
+			Click(Dialogs + "ClaimRewardDialog(Clone)/collectButton");
+			Assert.True(Engine.RunUntil(() => Coins == 600, 5));
+		});
+
+		[Fact]
+		public void PurchasePointEventShowsPointsAndLeadsToTheShop()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			Click("UI/HudLayer/HudTopPanel(Clone)/rightSidePanel/PurchasePointHudIcon(Clone)/button");
+			// PurchasePointInfo 437 brings 40 points: threshold 20 is reached, 100 not yet.
+			Assert.Equal(40, PurchasePointEventService.GetCurrentPurchasePointEvent(FarmEventsType.PurchasePoints).Points);
+			const string dialog = Dialogs + "PurchasePointEventDialog(Clone)/";
+			Assert.Equal("purchasePointEvent_bonusAvailable", Text(dialog + "eventDescriptionTextfield"));
+			Click(dialog + "showMeButton");
+			Assert.True(UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.PaymentDialogIdentifier));
+			Click(Dialogs + "PaymentDialog(Clone)/closeButton");
+		}
+
+		[Fact]
+		public void DiscountEventsShowTheirInfoFromTheActionButton()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			const string info = Dialogs + "ExpansionDiscountInfoDialog(Clone)/";
+			ActionButton("ExpansionSaleIcn");
+			Assert.Equal("25%", Text(info + "discountValueDisplay"));
+			Click(info + "closeButton");
+			ActionButton("PrimeSaleIcn");
+			Assert.Equal("30%", Text(info + "discountValueDisplay"));
+			Click(info + "closeButton");
+		}
+
+		static bool CameraOn(string path)
+		{
+			Vector3 camera = CameraService.MainCamera.CameraPosition, target = Engine.FindActive(path).transform.position;
+			return Mathf.Abs(camera.x - target.x) < 0.1f && Mathf.Abs(camera.y - target.y) < 0.1f;
+		}
+
+		[Fact]
+		public void DogActionButtonFocusesTheDoghouse()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			Assert.False(CameraOn("Outskirts/Doghouse"));
+			ActionButton("DogActionIcn");
+			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/Doghouse"), 5));
+		}
+
+		[Fact]
+		public void WaterTowerActionButtonFocusesItAndTapOpensItsDialog()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			ActionButton("WaterTowerActionIcn");
+			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/WaterTower"), 5));
+			Click("Outskirts/WaterTower");
+			Assert.NotNull(Engine.FindActive(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)"));
+			Click(Dialogs + "WaterTowerDialog(Clone)/closeButton");
 		}
 	}
 }

@@ -259,12 +259,15 @@ namespace AoK.Tests
 			long coins = Coins;
 			int plots = ExpansionService.GetExpansionCount(true, FarmsType.MainFarm);
 			Click(tile);
+			// The dollar price shown, reduced while an expansion discount runs.
+			string cost = Dialogs + "ExpansionDialog(Clone)/" + (Wait(Dialogs + "ExpansionDialog(Clone)/discountBadgeContainer", 1) != null ? "reducedDollarValueDisplay" : "dollarCostText");
+			long price = long.Parse(Engine.FindActive(cost).GetComponent<TMPro.TMP_Text>().text);
 			Click(Dialogs + "ExpansionDialog(Clone)/buyWithDollarsButton");
 			Engine.RunUntil(() => !Engine.FindActive(tile).GetComponent<GroundComponent>().IsLocked, 3);
 			Assert.False(Engine.FindActive(tile).GetComponent<GroundComponent>().IsLocked);
 			Assert.Equal(plots + 1, ExpansionService.GetExpansionCount(true, FarmsType.MainFarm));
-			// 100 dollars; a coin or so may fly in meanwhile (an orc hunt's reward).
-			Assert.InRange(coins - Coins, 95, 100);
+			// A coin or so may fly in meanwhile (an orc hunt's reward).
+			Assert.InRange(coins - Coins, price - 5, price);
 		}
 
 		static string Text(string path) => Wait(path)?.GetComponent<TMPro.TMP_Text>().text;
@@ -278,6 +281,7 @@ namespace AoK.Tests
 			Click(Context + "ContextMenuUpgradeInfoComponent(Clone)/infoButton");
 			Assert.Equal("Dwelling", Text(Dialogs + "BuildingInfoDialog(Clone)/recipeTitle"));
 			Click(Dialogs + "BuildingInfoDialog(Clone)/closeButton");
+			Click(Context + "FreespaceClickArea");
 			Click(Top + "happinessInteractableButton");
 			Assert.Equal(FarmService.CurrentFarm.Happiness.ToString(), Text(Dialogs + "HappinessDialog(Clone)/happinessValueText"));
 			Click(Dialogs + "HappinessDialog(Clone)/closeButton");

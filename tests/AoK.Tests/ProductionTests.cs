@@ -132,6 +132,7 @@ namespace AoK.Tests
 		public void MissingPlanksAreBoughtWithGold()
 		{
 			Begin();
+			Engine.RunUntil(() => MarketService.GetTimeStamp(FarmsType.MainFarm) is not { IsComplete: false }, 30);   // an earlier delivery first
 			long gold = Have(ResourcesType.Rubies), coins = Have(ResourcesType.Coins), planks = Have(ResourcesType.Planks);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
 			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/scroller/ContractCell(Clone)/slot1");   // 2 planks for 2 coins
@@ -143,6 +144,119 @@ namespace AoK.Tests
 			Assert.Equal(planks, Have(ResourcesType.Planks));
 			Assert.Equal(coins + 2, Have(ResourcesType.Coins));
 			Click(Contracts + "closeButton");
+		}
+
+		[Fact]
+		public void ContractWaitIsSkippedByWatchingAnAd()
+		{
+			Begin();
+			const string Side = Contracts + "contentParent/ContractsDialogContent(Clone)/";
+			long gold = Have(ResourcesType.Rubies);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
+			Click(Side + "trashButton");
+			Click(Side + "adButton");   // the ad stand-in reports the video watched
+			Assert.Equal(1, MarketService.GetContract(1, 1).RewardId);
+			Assert.Equal(gold, Have(ResourcesType.Rubies));
+			Click(Contracts + "closeButton");
+		}
+
+		[Fact]
+		public void FuelTheFarmMachineWithLogs()
+		{
+			Begin();
+			PlayerInventoryService.IncreaseValue(ResourcesType.Logs, 1);
+			long logs = Have(ResourcesType.Logs);
+			Click("Outskirts/FarmMachinePlayerXp");
+			Click(Menu + "ContextMenuChooseFuelComponent(Clone)/scroller/FuelCell(Clone)#1/clickArea");
+			Click(Menu + "ContextMenuFuelComponent(Clone)/startButton");
+			Assert.Equal(logs - 1, Have(ResourcesType.Logs));
+			Assert.True(BuffService.GetBuffDataByTypeId(8).RemainingTime > 0);   // the player XP buff runs
+		}
+
+		[Fact]
+		public void BoostTheRunningProductionWithABlessing()
+		{
+			StartLogs();
+			PlayerInventoryService.IncreaseValue(ResourcesType.Blessing, 1);
+			long blessings = Have(ResourcesType.Blessing);
+			Click(Woodcutter);
+			Click(Menu + "ContextMenuChooseBoostComponent(Clone)/scroller/BoostCell(Clone)/clickArea");
+			Click(Menu + "ContextMenuBoostComponent(Clone)/startButton");
+			Assert.Equal(141, Production.BoosterId);
+			Assert.Equal(blessings - 1, Have(ResourcesType.Blessing));
+			Engine.RunUntil(() => Production.RemainingTime.IsComplete, 10);
+			PlayerInventoryService.DecreaseValue(ResourcesType.Logs, Have(ResourcesType.Logs));
+			Click(Woodcutter);   // collect, so the next test starts idle
+			Assert.Null(Production);
+		}
+
+		[Fact]
+		public void NurseryTurnsLogsAndManaIntoEnchantedLogs()
+		{
+			Begin();
+			PlayerInventoryService.IncreaseValue(ResourcesType.Logs, 2);
+			PlayerInventoryService.IncreaseValue(ResourcesType.Mana, 1);
+			long logs = Have(ResourcesType.Logs), mana = Have(ResourcesType.Mana), enchanted = Have(ResourcesType.EnchantedLogs);
+			Click("Outskirts/Nursery");
+			Click("UI/DialogLayer/NurseryDialog(Clone)/contentParent/NurseryDialogContent(Clone)/produceButton");
+			Assert.Equal(enchanted + 1, Have(ResourcesType.EnchantedLogs));
+			Assert.Equal(logs - 2, Have(ResourcesType.Logs));
+			Assert.Equal(mana - 1, Have(ResourcesType.Mana));
+			Click("UI/DialogLayer/NurseryDialog(Clone)/closeButton");
+		}
+
+		[Fact]
+		public void UpgradeTheFarmMachineAfterReadingItsInfo()
+		{
+			Begin();
+			const string Upgrade = "UI/DialogLayer/GeneralMainDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)/";
+			long coins = Have(ResourcesType.Coins);
+			Click("Outskirts/FarmMachinePlayerXp");
+			Click(Menu + "ContextMenuUpgradeOutskirtInfoComponent(Clone)/upgradeButton");
+			Click(Upgrade + "infoButton");
+			Assert.True(UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.FarmMachineInfoDialogIdentifier));
+			Click("UI/DialogLayer/FarmMachineInfoDialog(Clone)/closeButton");
+			Click(Upgrade + "upgradeButton");
+			Assert.Equal(2, OutskirtsModel.GetLevel(true, OutskirtsType.FarmMachinePlayerXp));
+			Assert.Equal(coins - 100, Have(ResourcesType.Coins));
+		}
+
+		[Fact]
+		public void BuyAMarketImprovement()
+		{
+			Begin();
+			long coins = Have(ResourcesType.Coins);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
+			Click(Contracts + "tabsParent/template(Clone)#2");
+			Click(Contracts + "contentParent/ContractsImprovementsContent(Clone)/buyButton");
+			Assert.Equal(1, MarketService.GetLevelOfImprovement(2));
+			Assert.Equal(coins - 50, Have(ResourcesType.Coins));
+			Click(Contracts + "closeButton");
+		}
+
+		[Fact]
+		public void BuyALibraryBook()
+		{
+			Begin();
+			long coins = Have(ResourcesType.Coins);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/boosterButton");
+			Click("UI/DialogLayer/LibraryDialog(Clone)/buyButton");
+			Assert.Equal(1, LibraryService.GetLevelOfBook(1));
+			Assert.Equal(coins - 30, Have(ResourcesType.Coins));
+			Click("UI/DialogLayer/LibraryDialog(Clone)/closeButton");
+		}
+
+		[Fact]
+		public void BuyATraderOffer()
+		{
+			Begin();
+			PlayerInventoryService.DecreaseValue(ResourcesType.Logs, Have(ResourcesType.Logs));
+			long gold = Have(ResourcesType.Rubies);
+			Click("UI/HudLayer/HudTopPanel(Clone)/rightSidePanel/TraderHudIcon(Clone)/button");
+			Click("UI/DialogLayer/TraderDialog(Clone)/scroller/TraderCell(Clone)/buyButton0");   // 5 logs for 2 gold
+			Assert.Equal(gold - 2, Have(ResourcesType.Rubies));
+			Assert.Equal(5, Have(ResourcesType.Logs));
+			Click("UI/DialogLayer/TraderDialog(Clone)/closeButton");
 		}
 	}
 }

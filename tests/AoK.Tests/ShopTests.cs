@@ -127,6 +127,23 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void GrowthOfferCollectsThePackagesOfTheReachedLevel()
+		{
+			GameFixture.Start();
+			CloseDialogs();
+			long gold = Value(ResourcesType.Rubies);
+			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
+			Click(Dialogs + "PaymentDialog(Clone)/leftArrow");   // the last page: the growth offer the player owns
+			const string Cells = Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogGrowthContent(Clone)/scroller/prefab(Clone)#";
+			Click(Cells + "2/collectUnavailableObject");   // level 5 not reached: a hint, nothing sent
+			Assert.Equal(gold, Value(ResourcesType.Rubies));
+			Click(Cells + "1/collectAvailableButton");   // level 1: 310, then the instant grant (311) of 20 gold
+			Assert.True(Engine.RunUntil(() => Value(ResourcesType.Rubies) == gold + 20, 5));
+			Assert.True(Gone(Cells + "1/collectAvailableButton"));
+			CloseDialogs();
+		}
+
+		[Fact]
 		public void SaleOfferOpensAtLoginOnceTheTutorialIsDone()
 		{
 			GameFixture.Start();

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using PELSALIA.AoK;
 using TMPro;
 using UnityEngine;
@@ -200,17 +199,16 @@ namespace AoK.Tests
 		{
 			Start();
 			QuestInfoServerAction.Send(PlayerService.MyPlayerId); // quest 46 in progress again
-			Engine.Step(2); Console.WriteLine("DBG46 " + QuestService.GetQuest(46)?.State + " n=" + QuestService.GetAllMainQuests()?.Count());
 			WaitFor(() => QuestService.GetQuest(46)?.State.ToString() == "Progress");
 			string d = Dialogs + "FriendMenuDialog(Clone)/", invite = d + "contentParent/FriendListContent(Clone)/Invite";
 			Click("UI/HudLayer/HudBottomMenu(Clone)/friendsButton");
+			Click(d + "tabsParent/template(Clone)#1");
 			Click(invite); // signs in first when needed; no friends to ask: the request is cancelled
 			WaitFor(FacebookService.PlayerIsConnectedToFacebook);
 			Engine.Step(1);
 			Assert.Equal("Progress", QuestService.GetQuest(46).State.ToString());
 			Environment.SetEnvironmentVariable("AOK_FACEBOOK_FRIENDS", "Bertha,Conrad");
 			Click(invite);
-			Engine.Step(2); Console.WriteLine("DBG2 " + Engine.FindActive(invite).GetComponent<UnityEngine.UI.Button>().interactable + " " + Facebook.Unity.FB.IsLoggedIn + " " + QuestService.GetQuest(46).State + Engine.Dump(d + "contentParent"));
 			WaitFor(() => QuestService.GetQuest(46).State.ToString() == "Complete");
 			Click(d + "closeButton");
 			Environment.SetEnvironmentVariable("AOK_FACEBOOK_FRIENDS", null);
