@@ -63,7 +63,7 @@ namespace PELSALIA.AoK
 			// only open profile if real data is available
 			if (playerId > -1)
 			{
-				UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.PlayerProfileDialogIdentifier, new PlayerProfileDialogProperties(playerId), DialogPriority.Foreground));
+				UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.PlayerProfileDialogIdentifier, new PlayerProfileDialogProperties(playerId)));
 			}
 		}
 

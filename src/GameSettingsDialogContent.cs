@@ -147,7 +147,7 @@ namespace PELSALIA.AoK
 
         private static void OnFeedbackButtonClicked()
         {
-            UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.FeedbackDialogIdentifier, DialogPriority.Foreground));
+            UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.FeedbackDialogIdentifier));
         }
 
         private void ChangeButtonState(Selectable button, Image buttonIconImage, TMP_Text text, Sprite image, string textId, bool isOn, bool forceUpdate)
@@ -195,7 +195,7 @@ namespace PELSALIA.AoK
 
         private static void OnGoldConfirmationClicked()
         {
-            UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.GoldConfirmationSettingDialogIdentifier, DialogPriority.Foreground));
+            UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.GoldConfirmationSettingDialogIdentifier));
         }
 
         private void OnAcceptInvitesButtonClicked()

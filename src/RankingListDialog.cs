@@ -101,7 +101,7 @@ namespace PELSALIA.AoK
 
 		private static void OpenPlayerProfileDialog(long playerId)
 		{
-			UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.PlayerProfileDialogIdentifier, new PlayerProfileDialogProperties(playerId), DialogPriority.Foreground));
+			UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.PlayerProfileDialogIdentifier, new PlayerProfileDialogProperties(playerId)));
 		}
 
 		private void UpdateTabRestriction(int tabIndex, RestrictedFeature feature)

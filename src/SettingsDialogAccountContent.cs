@@ -132,7 +132,7 @@ namespace PELSALIA.AoK
         {
             // The e-mail dialog receives the result callbacks; the e-mail button is never disabled
             // here, so re-enabling it in them has no effect on this path.
-            UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.SaveEmailDialogIdentifier, new SaveEmailDialogProperties(OnEmailActionsResolved, OnEmailActionsRejected), DialogPriority.Foreground));
+            UIService.OpenDialog(new OpenDialogVO(ScreenIdentifierType.SaveEmailDialogIdentifier, new SaveEmailDialogProperties(OnEmailActionsResolved, OnEmailActionsRejected)));
         }
 
         private void OnFacebookActionsResolved()

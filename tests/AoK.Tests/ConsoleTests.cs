@@ -51,7 +51,7 @@ namespace AoK.Tests
 			GameFixture.Start();
 			JoinCoopServerAction.Send(3, null, null); // the state invites the player to Oak Hollow as its leader
 			WaitFor(() => CoopService.MyCoop?.Id == 3);
-			CoopInfoServerAction.Send(3, null); // as the coop menu loads the members and the player's rank
+			CoopMemberInfoServerAction.Send(3, null); // as the coop menu loads the members and the player's rank
 			WaitFor(() => CoopService.MyCoopRole?.roleId == 0);
 			Console("KickAllMembers");
 			WaitFor(() => CoopService.MyCoop.Members?.Count == 1 && CoopService.MyCoop.MemberCount == 1);

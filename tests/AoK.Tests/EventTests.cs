@@ -54,6 +54,41 @@ namespace AoK.Tests
 			}
 		}
 
+		/// <summary>Taps the HUD action button, which must show this icon (elements come in ActionButtonDefinition's order).</summary>
+		static void ActionButton(string icon)
+		{
+			Assert.True(Engine.RunUntil(() => ActionButtonService.GetCurrentActionIcon() == icon, 5), "action button shows " + ActionButtonService.GetCurrentActionIcon());
+			Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
+		}
+
+		static bool CameraOn(string path)
+		{
+			Vector3 camera = CameraService.MainCamera.CameraPosition, target = Engine.FindActive(path).transform.position;
+			return Mathf.Abs(camera.x - target.x) < 0.1f && Mathf.Abs(camera.y - target.y) < 0.1f;
+		}
+
+		[Fact]
+		public void DogActionButtonFocusesTheDoghouse()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			Assert.False(CameraOn("Outskirts/Doghouse"));
+			ActionButton("DogActionIcn");
+			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/Doghouse"), 5));
+		}
+
+		[Fact]
+		public void WaterTowerActionButtonFocusesItAndTapOpensItsDialog()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			ActionButton("WaterTowerActionIcn");
+			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/WaterTower"), 5), CameraService.MainCamera.CameraPosition + " " + Engine.FindActive("Outskirts/WaterTower").transform.position);
+			Click("Outskirts/WaterTower");
+			Assert.NotNull(Engine.FindActive(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)"));
+			Click(Dialogs + "WaterTowerDialog(Clone)/closeButton");
+		}
+
 		[Fact]
 		public void ExplorationMapFromWatchtowerAndBackHome()
 		{
@@ -148,13 +183,6 @@ namespace AoK.Tests
 			Click(dialog + "closeButton");
 		}
 
-		/// <summary>Taps the HUD action button, which must show this icon (elements come in ActionButtonDefinition's order).</summary>
-		static void ActionButton(string icon)
-		{
-			Assert.True(Engine.RunUntil(() => ActionButtonService.GetCurrentActionIcon() == icon, 5), "action button shows " + ActionButtonService.GetCurrentActionIcon());
-			Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
-		}
-
 		[Fact]
 		public void PendingRewardsAreClaimedFromTheActionButton() => KeepingInventory(() =>
 		{
@@ -201,32 +229,5 @@ namespace AoK.Tests
 			Click(info + "closeButton");
 		}
 
-		static bool CameraOn(string path)
-		{
-			Vector3 camera = CameraService.MainCamera.CameraPosition, target = Engine.FindActive(path).transform.position;
-			return Mathf.Abs(camera.x - target.x) < 0.1f && Mathf.Abs(camera.y - target.y) < 0.1f;
-		}
-
-		[Fact]
-		public void DogActionButtonFocusesTheDoghouse()
-		{
-			GameFixture.Start();
-			CloseOpenDialogs();
-			Assert.False(CameraOn("Outskirts/Doghouse"));
-			ActionButton("DogActionIcn");
-			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/Doghouse"), 5));
-		}
-
-		[Fact]
-		public void WaterTowerActionButtonFocusesItAndTapOpensItsDialog()
-		{
-			GameFixture.Start();
-			CloseOpenDialogs();
-			ActionButton("WaterTowerActionIcn");
-			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/WaterTower"), 5));
-			Click("Outskirts/WaterTower");
-			Assert.NotNull(Engine.FindActive(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)"));
-			Click(Dialogs + "WaterTowerDialog(Clone)/closeButton");
-		}
 	}
 }

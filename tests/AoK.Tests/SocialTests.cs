@@ -65,11 +65,11 @@ namespace AoK.Tests
 			Assert.Equal("Bertha", Text(rows + "Rows/Row1/Name"));
 			Assert.Equal("3", Text(rows + "MyRank/Rank"));
 
-			Click(rows + "Rows/Row1");
+			Click(rows + "Rows/Row1"); // the profile waits in the queue until the list closes
+			Click(Ranking + "closeButton");
 			WaitFor(() => Text(Profile + "playerNameTextField") == "Bertha");
 			Assert.Equal("6", Text(Profile + "playerLevelTextfield"));
 			Click(Profile + "closeButton");
-			Click(Ranking + "closeButton");
 		}
 
 		[Fact]
@@ -150,7 +150,9 @@ namespace AoK.Tests
 			Assert.Equal(1, PlayerService.MyPlayerId);
 			Environment.SetEnvironmentVariable("AOK_SIGNIN_USER", null);
 
-			Click(account + "Email");
+			Click(account + "Email"); // the e-mail dialog waits in the queue until settings and profile close
+			Click(Settings + "closeButton");
+			Click(Profile + "closeButton");
 			Assert.StartsWith("typed", Engine.Execute("type " + mail + "emailInputField farmer-at-home"));
 			Engine.Execute("type " + mail + "passwordInputField secret1");
 			Click(mail + "confirmButton");
@@ -158,9 +160,6 @@ namespace AoK.Tests
 			Engine.Execute("type " + mail + "emailInputField farmer@example.org");
 			Click(mail + "confirmButton");
 			WaitFor(EmailService.PlayerIsConnectedWithEmail);
-
-			Click(Settings + "closeButton");
-			Click(Profile + "closeButton");
 			Engine.Step(1);
 			UIService.CloseAllDialogs(); // the queued "connected" confirmations
 		}
@@ -172,8 +171,8 @@ namespace AoK.Tests
 			string game = Settings + "contentParent/SettingsGameContent(Clone)/", gold = Dialogs + "GoldConfirmationSettingDialog(Clone)/";
 			string feedback = Dialogs + "FeedbackDialog(Clone)/";
 			int goldLimit = BalancingDataService.GoldConfirmationValue;
-			Click("UI/HudLayer/HudBottomMenu(Clone)/settingsButton");
-			Click(Settings + "tabsParent/template(Clone)#4");
+			Action openGameSettings = () => { Click("UI/HudLayer/HudBottomMenu(Clone)/settingsButton"); Click(Settings + "tabsParent/template(Clone)#4"); };
+			openGameSettings();
 			foreach (bool accepts in new[] { false, true })
 			{
 				Click(game + "AcceptInvites");
@@ -181,17 +180,19 @@ namespace AoK.Tests
 			}
 			foreach (string choice in new[] { "offButtonArea", "onButtonArea" })
 			{
-				Click(game + "GoldConfirmation");
+				Click(game + "GoldConfirmation"); // waits in the queue until the settings close
+				Click(Settings + "closeButton");
 				Click(gold + choice);
 				Click(gold + "confirmButton");
 				Assert.Equal(choice == "onButtonArea" ? goldLimit : int.MaxValue, BalancingDataService.GoldConfirmationValue);
+				openGameSettings();
 			}
 			Click(game + "Feedback");
+			Click(Settings + "closeButton");
 			Assert.False(Engine.FindActive(feedback + "sendButton").GetComponent<UnityEngine.UI.Button>().interactable); // nothing typed yet
 			Engine.Execute("type " + feedback + "inputText More flowers please");
 			Click(feedback + "sendButton");
 			Assert.Equal(0f, Engine.FindActive(feedback.TrimEnd('/')).GetComponent<CanvasGroup>().alpha); // sent and closed
-			Click(Settings + "closeButton");
 		}
 
 		[Fact]
