@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Opencoding.Console;
 using PELSALIA.AoK;
+using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;
 using Xunit;
 
@@ -46,7 +47,7 @@ namespace AoK.Tests
 		}
 
 		[Fact]
-		public void KickAllMembersLeavesTheLeaderAlone()
+		public void LeaderKicksAllMembersAndDonatesCoopFunds()
 		{
 			GameFixture.Start();
 			JoinCoopServerAction.Send(3, null, null); // the state invites the player to Oak Hollow as its leader
@@ -55,6 +56,9 @@ namespace AoK.Tests
 			WaitFor(() => CoopService.MyCoopRole?.roleId == 0);
 			Console("KickAllMembers");
 			WaitFor(() => CoopService.MyCoop.Members?.Count == 1 && CoopService.MyCoop.MemberCount == 1);
+			long funds = CoopInventoryService.GetValue(ResourcesType.CoopFunds);
+			Console("DonateCoopFunds 2"); // twice the maximum: 10 dollar and 10 gold stacks, 1 fund each
+			WaitFor(() => CoopInventoryService.GetValue(ResourcesType.CoopFunds) == funds + 40);
 			Console("LeaveCoop");
 			WaitFor(() => PlayerService.MyPlayer.CoopId == 0);
 		}

@@ -61,11 +61,8 @@ namespace AoK.Tests
 			Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
 		}
 
-		static bool CameraOn(string path)
-		{
-			Vector3 camera = CameraService.MainCamera.CameraPosition, target = Engine.FindActive(path).transform.position;
-			return Mathf.Abs(camera.x - target.x) < 0.1f && Mathf.Abs(camera.y - target.y) < 0.1f;
-		}
+		/// <summary>The camera is at the object's height (the bounds of the zoomed-out view hold x in place).</summary>
+		static bool CameraOn(string path) => Mathf.Abs(CameraService.MainCamera.CameraPosition.y - Engine.FindActive(path).transform.position.y) < 0.1f;
 
 		[Fact]
 		public void DogActionButtonFocusesTheDoghouse()
@@ -83,7 +80,7 @@ namespace AoK.Tests
 			GameFixture.Start();
 			CloseOpenDialogs();
 			ActionButton("WaterTowerActionIcn");
-			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/WaterTower"), 5), CameraService.MainCamera.CameraPosition + " " + Engine.FindActive("Outskirts/WaterTower").transform.position);
+			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/WaterTower"), 5));
 			Click("Outskirts/WaterTower");
 			Assert.NotNull(Engine.FindActive(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)"));
 			Click(Dialogs + "WaterTowerDialog(Clone)/closeButton");

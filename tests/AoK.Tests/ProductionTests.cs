@@ -166,8 +166,7 @@ namespace AoK.Tests
 			Begin();
 			PlayerInventoryService.IncreaseValue(ResourcesType.Logs, 1);
 			long logs = Have(ResourcesType.Logs);
-			Click("Outskirts/FarmMachinePlayerXp");
-			Click(Menu + "ContextMenuChooseFuelComponent(Clone)/scroller/FuelCell(Clone)#1/clickArea");
+			Click("Outskirts/FarmMachinePlayerXp");   // logs, the first fuel, come preselected
 			Click(Menu + "ContextMenuFuelComponent(Clone)/startButton");
 			Assert.Equal(logs - 1, Have(ResourcesType.Logs));
 			Assert.True(BuffService.GetBuffDataByTypeId(8).RemainingTime > 0);   // the player XP buff runs
@@ -231,6 +230,7 @@ namespace AoK.Tests
 			Click(Contracts + "contentParent/ContractsImprovementsContent(Clone)/buyButton");
 			Assert.Equal(1, MarketService.GetLevelOfImprovement(2));
 			Assert.Equal(coins - 50, Have(ResourcesType.Coins));
+			Click(Contracts + "tabsParent/template(Clone)#1");
 			Click(Contracts + "closeButton");
 		}
 

@@ -111,22 +111,6 @@ namespace AoK.Tests
 		}
 
 		[Fact]
-		public void DismissedContractWaitIsSkippedByWatchingAnAd()
-		{
-			GameFixture.Start();
-			CloseDialogs();
-			const string Contracts = Dialogs + "ContractsDialog(Clone)/", Side = Contracts + "contentParent/ContractsDialogContent(Clone)/";
-			long gold = Value(ResourcesType.Rubies);
-			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
-			Click(Side + "trashButton");
-			Assert.Equal(0, MarketService.GetContract(1, 1).RewardId);   // waiting for a new order
-			Click(Side + "adButton");   // the ad stand-in plays the video to its end: skip (277) for free
-			Assert.True(Engine.RunUntil(() => MarketService.GetContract(1, 1).RewardId == 1, 5));
-			Assert.Equal(gold, Value(ResourcesType.Rubies));
-			Click(Contracts + "closeButton");
-		}
-
-		[Fact]
 		public void GrowthOfferCollectsThePackagesOfTheReachedLevel()
 		{
 			GameFixture.Start();

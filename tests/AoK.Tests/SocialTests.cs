@@ -153,6 +153,8 @@ namespace AoK.Tests
 			Click(account + "Email"); // the e-mail dialog waits in the queue until settings and profile close
 			Click(Settings + "closeButton");
 			Click(Profile + "closeButton");
+			Click(Dialogs + "ConfirmationDialog(Clone)/confirmButton"); // the "connected" note queued before it
+			WaitFor(() => UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.SaveEmailDialogIdentifier));
 			Assert.StartsWith("typed", Engine.Execute("type " + mail + "emailInputField farmer-at-home"));
 			Engine.Execute("type " + mail + "passwordInputField secret1");
 			Click(mail + "confirmButton");
