@@ -214,13 +214,18 @@ using PELSALIA.AoK.Generated.Protobuf;
 
         /// <summary>
         /// Changes the values in place, so bucket membership stays as it was. Context and target
-        /// are not re-indexed.
+        /// are not re-indexed; the timed list follows the new time limit.
         /// </summary>
         public static void UpdateBuffValues(int buffId, int typeId, double factorMultiplication = 1, double factorAddition = 0, double addition = 0, double onTop = 0, bool notifyAboutChange = true, int remainingTime = 0, double factorAdditionMultiplication = 0, double factorAdditionMultiplicationTarget = 0)
         {
             if (allBuffs.TryGetValue(buffId,out BuffData buff))
             {
                 buff.SetValues(factorMultiplication, factorAddition, addition, onTop, remainingTime, factorAdditionMultiplication, factorAdditionMultiplicationTarget);
+                timedBuffs.Remove(buff);
+                if (buff.IsTimeLimitedBuff)
+                {
+                    timedBuffs.Add(buff);
+                }
                 buff.SetTypeId(typeId);
                 if (notifyAboutChange)
                 {

@@ -173,7 +173,7 @@ namespace PELSALIA.AoK
             baseFarmMachineBuff = BuffBuilder.CreateGameBuffFromBuffId(currentBuffType.id);
 
             //Check if active subscription has better buff and use it instead
-            var bonusSubscriptionBuffType = currentFarmMachineData.outsideBuildingStage[OutskirtsService.GetOutskirtLevel(currentFarmMachine)].farmClubBuffId;
+            var bonusSubscriptionBuffType = currentFarmMachineData.outsideBuildingStage[OutskirtsService.GetOutskirtLevel(currentFarmMachine) - 1].farmClubBuffId;
             if (SubscriptionsService.IsBuffIncludedInActiveSubscription(bonusSubscriptionBuffType))
             {
                 subscriptionFarmMachineBuff = BuffBuilder.CreateGameBuffFromBuffId(bonusSubscriptionBuffType);

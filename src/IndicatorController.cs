@@ -165,7 +165,6 @@ namespace PELSALIA.AoK
                 }
             }
 
-            if ((object)activeIndicator == null) Debug.Log("H9DBG null indicator " + indicatorType + " pool=" + GetPool(indicatorType)?.name + " active=" + GetPool(indicatorType)?.ActiveElements.Count + " destroyedActive=" + GetPool(indicatorType)?.ActiveElements.FindAll(e => e == null).Count);
             activeIndicator.IndicatorObject = indicatorObject;
 
             if (activeIndicator is ProgressIconIndicatorComponent progressIcon)

@@ -19,7 +19,7 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
-		static void Type(string path, string text) => Assert.StartsWith("typed", Engine.Execute($"type {path} {text}"));
+		static void Type(string path, string text) => Assert.Matches("^(typed|slid) ", Engine.Execute($"type {path} {text}"));
 
 		static string Text(string path) => Engine.FindActive(path)?.GetComponent<TextMeshProUGUI>()?.text;
 
@@ -194,6 +194,35 @@ namespace AoK.Tests
 			Click(board + "saveButton");
 			WaitFor(() => Text(board + "coopNoticeTextfield") == "Harvest at noon");
 			Assert.Equal("Harvest at noon", CoopService.MyCoop.InternalNotice);
+			LeaveAndClose();
+		}
+
+		[Fact]
+		public void TheVillageGetsFundsAnImprovementAndItsBuff()
+		{
+			Join(3);
+			OpenCoopMenu();
+			Click(Menu + "tabsParent/template(Clone)#7");
+			string village = Content + "CoopVillageContent(Clone)/", donate = "UI/DialogLayer/DonateCoopFundsDialog(Clone)/";
+			string activate = "UI/DialogLayer/ActivateCoopImprovementDialog(Clone)/", advisor = "UI/DialogLayer/AdvisorDialog(Clone)/";
+			Click(village + "donateButton");
+			Type(donate + "dollarSlider", "2");
+			Click(donate + "donateButton");
+			WaitFor(() => Text(village + "fundsDisplay") == "2");
+			Click(village + "fountain");
+			Click(activate + "upgradeImprovementButton");
+			Click("UI/DialogLayer/BuyCoopImprovementDialog(Clone)/confirmBuyButton");
+			WaitFor(() => Text(village + "fountain/level") == "1" && Text(village + "fundsDisplay") == "0");
+			Click(activate + "activateImprovementButton"); // the buff costs 1 fund
+			WaitFor(() => Text(advisor + "advisorWidget/headerText") == "help_notEnoughCoopFunds_title");
+			Click(advisor + "button");
+			Click(activate + "addFundsButton");
+			Type(donate + "dollarSlider", "1");
+			Click(donate + "donateButton");
+			Click(activate + "activateImprovementButton");
+			WaitFor(() => Engine.FindActive(activate + "remainingTimeProgressbar") != null);
+			Assert.Equal("0", Text(village + "fundsDisplay"));
+			Click(activate + "closeButton");
 			LeaveAndClose();
 		}
 

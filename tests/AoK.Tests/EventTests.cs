@@ -226,5 +226,49 @@ namespace AoK.Tests
 			Click(info + "closeButton");
 		}
 
+
+		[Fact]
+		public void LeagueOverviewFreeRewardIsTakenAndAHigherLeaguesIsLocked() => KeepingInventory(() =>
+		{
+			long coins = Coins;
+			Click("Outskirts/League");
+			Click(Dialogs + "LeagueDialog(Clone)/tabsParent/template(Clone)#3");
+			// League level 1 (the player's) holds a free package of 100 coins, level 2 a gold package.
+			const string cell = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueOverviewContent(Clone)/scroller/prefab(Clone)#";
+			const string reward = Dialogs + "LeagueOverviewRewardDialog(Clone)/";
+			Click(cell + "1/button");
+			Click(reward + "button");
+			Assert.True(Engine.RunUntil(() => Coins == coins + 100, 5));
+			Click(cell + "2/button");
+			string tooltip = null;
+			System.Action<string, Vector3, FarmSpaceType, int> dropped = (text, _, __, ___) => tooltip = text;
+			TooltipService.TooltipDroped += dropped;
+			Click(reward + "button");
+			TooltipService.TooltipDroped -= dropped;
+			Assert.Equal("leagueOverviewReward_blockedByLeague", tooltip);
+			Click(reward + "closeButton");
+			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
+		});
+
+		[Fact]
+		public void LeagueLevelChangesShowPromotionThenDemotion()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			// The level the server last reported is the one seen; a new season's level brings the action button.
+			PlayerService.UpdateLeagueLevel(1);
+			const string dialog = Dialogs + "LeaguePromotionDialog(Clone)/";
+			PlayerService.UpdateLeagueLevel(2);
+			ActionButton("LeaguePromoteActionIcn");
+			Assert.Equal("leaguePromotion_playerBody", Text(dialog + "bodyTextfield"));
+			Assert.NotNull(Engine.FindActive(dialog + "showMeLeagueRewardsObject"));
+			Click(dialog + "closeButton");
+			PlayerService.UpdateLeagueLevel(1);
+			ActionButton("LeagueDemoteActionIcn");
+			Assert.Equal("leagueDemotion_playerBody", Text(dialog + "bodyTextfield"));
+			Assert.Null(Engine.FindActive(dialog + "showMeLeagueRewardsObject"));
+			Click(dialog + "closeButton");
+		}
+
 	}
 }

@@ -318,7 +318,9 @@ namespace AoK.Tests
 			string rows = Dialogs + "RankingListDialog(Clone)/contentParent/RankingListDialogContent(Clone)/Rows/";
 			Click("UI/HudLayer/HudBottomMenu(Clone)/rankingButton");
 			Engine.RunUntil(() => Text(rows + "Row1/Name") == "Bertha", 5);
+			// The profile waits in the dialog queue until the ranking closes.
 			Click(rows + "Row1");
+			Click(Dialogs + "RankingListDialog(Clone)/closeButton");
 			Click(Profile + "visitButton");
 			Engine.RunUntil(() => !FarmService.CurrentFarm.IsMyPlayer, 5);
 			Assert.Equal("Bertha", Text("UI/HudLayer/HudOtherPlayerFarmTopPanel(Clone)/playerNameText"));

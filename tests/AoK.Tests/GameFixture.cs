@@ -40,6 +40,8 @@ namespace AoK.Tests
 			PELSALIA.AoK.Example.Scenes.Start();
 			if (!Engine.RunUntil(() => AppStateService.CurrentState() is HomeIsoGameState, 60))
 				throw new InvalidOperationException("The game did not reach the home farm: " + AppStateService.CurrentState());
+			// The start's last step: the offers, then the sale offer check (before a test ends the tutorial).
+			Engine.RunUntil(() => FarmPaymentModel.HasAnyCharacteristicsLoaded, 20);
 			return s;
 		}
 	}
