@@ -82,12 +82,13 @@ using PELSALIA.AoK.Generated.Protobuf;
         }
 
         /// <summary>
-        /// This clears the buckets and caches but not timedBuffs, and it does not bump Version or
-        /// raise BuffChanged.
+        /// This clears the buckets, caches and timedBuffs, and it does not bump Version or raise
+        /// BuffChanged.
         /// </summary>
         public static void Clear()
         {
             allBuffs.Clear();
+            timedBuffs.Clear();
             for (int i = 0; i < filteredBuffs.Length; i++)
             {
                 if (filteredBuffs[i] != null)

@@ -213,6 +213,7 @@ namespace AoK.Tests
 			Click(activate + "upgradeImprovementButton");
 			Click("UI/DialogLayer/BuyCoopImprovementDialog(Clone)/confirmBuyButton");
 			WaitFor(() => Text(village + "fountain/level") == "1" && Text(village + "fundsDisplay") == "0");
+			Click(village + "fountain"); // buying closed the activate dialog
 			Click(activate + "activateImprovementButton"); // the buff costs 1 fund
 			WaitFor(() => Text(advisor + "advisorWidget/headerText") == "help_notEnoughCoopFunds_title");
 			Click(advisor + "button");

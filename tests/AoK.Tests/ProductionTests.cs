@@ -29,6 +29,7 @@ namespace AoK.Tests
 			if (TutorialService.IsTutorialOrTeachingActive) Engine.Execute("console FinishTutorial");
 			Engine.Step(1);
 			CloseDialogs();
+			if (Have(ResourcesType.Coins) < 300) PlayerInventoryService.IncreaseValue(ResourcesType.Coins, 300);   // earlier classes spend them
 		}
 
 		/// <summary>Closes the dialogs on screen (e.g. the sale offer the start opens).</summary>
