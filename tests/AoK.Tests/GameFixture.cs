@@ -29,6 +29,18 @@ namespace AoK.Tests
 			Engine.Step(0.5f);
 		}
 
+		/// <summary>Taps the HUD's action button until it opens this dialog; what the elements before it open is closed.</summary>
+		public static void TapActionButtonUntil(ScreenIdentifier dialog)
+		{
+			for (int i = 0; i < 10 && !UIService.IsDialogVisible(dialog); i++)
+			{
+				UIService.CloseAllDialogs();
+				Engine.Step(0.5f);
+				Engine.Execute("click UI/HudLayer/HudTopPanel(Clone)/mainButton");
+			}
+			Assert.True(UIService.IsDialogVisible(dialog), dialog + " did not open");
+		}
+
 		/// <summary>Starts the game as a new player sees it, with the tutorial where it stands.</summary>
 		public static void StartAsNewPlayer() => _ = server.Value;
 

@@ -45,6 +45,7 @@ namespace AoK.Tests
 		static void StartLogs()
 		{
 			Begin();
+			if (Production != null && Production.RemainingTime.IsComplete) Click(Woodcutter);   // collect what an earlier class left
 			if (Production != null) return;
 			Click(Woodcutter);
 			Click(Menu + "ContextMenuRecipeComponent(Clone)/startButton");

@@ -11,17 +11,17 @@ namespace AoK.Tests
 {
 	public class ShopTests
 	{
-		const string Dialogs = "UI/DialogLayer/";
-		const string Sale = Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogRegularContent(Clone)/";
+		internal const string Dialogs = "UI/DialogLayer/";
+		internal const string Sale = Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogRegularContent(Clone)/";
 
 		/// <summary>Active and not in a hidden (closed, cached) view.</summary>
-		static bool Shown(string path) =>
+		internal static bool Shown(string path) =>
 			Engine.FindActive(path) is GameObject go && go.GetComponentsInParent<CanvasGroup>().All(g => g.alpha > 0);
 
 		static GameObject Wait(string path, float seconds = 5) =>
 			Engine.RunUntil(() => Shown(path), seconds) ? Engine.FindActive(path) : null;
 
-		static void Click(string path)
+		internal static void Click(string path)
 		{
 			Assert.NotNull(Wait(path));
 			Engine.Click(path);
@@ -30,9 +30,9 @@ namespace AoK.Tests
 
 		static bool Gone(string path) => Engine.RunUntil(() => !Shown(path), 5);
 
-		static string Text(string path) => Wait(path).GetComponent<TMP_Text>().text;
+		internal static string Text(string path) => Wait(path).GetComponent<TMP_Text>().text;
 
-		static void CloseDialogs()
+		internal static void CloseDialogs()
 		{
 			foreach (var name in new[] { "PaymentMoreDialog(Clone)", "PaymentDialog(Clone)", "ShopDialog(Clone)" })
 				if (Shown(Dialogs + name)) Click(Dialogs + name + "/closeButton");
@@ -124,19 +124,6 @@ namespace AoK.Tests
 			Click(Cells + "1/collectAvailableButton");   // level 1: 310, then the instant grant (311) of 20 gold
 			Assert.True(Engine.RunUntil(() => Value(ResourcesType.Rubies) == gold + 20, 5));
 			Assert.True(Gone(Cells + "1/collectAvailableButton"));
-			CloseDialogs();
-		}
-
-		[Fact]
-		public void SaleOfferOpensAtLoginOnceTheTutorialIsDone()
-		{
-			GameFixture.Start();
-			CloseDialogs();
-			// A new login runs the start's fetch again: ShiftLevelInfo, OfferCharacteristicsList, ShowSaleOffer.
-			GameFixture.Server.Command("push DisconnectByLogin");
-			Click(Dialogs + "ConfirmationDialog(Clone)/confirmButton");
-			Assert.True(Engine.RunUntil(() => Shown(Sale + "TitleTextField"), 20));
-			Assert.Equal("purchaseOffer_StarterSale_title", Text(Sale + "TitleTextField"));
 			CloseDialogs();
 		}
 	}

@@ -25,18 +25,6 @@ namespace AoK.Tests
 		static void WaitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) =>
 			Assert.True(Engine.RunUntil(condition, 10), "waited in vain at line " + line);
 
-		/// <summary>Taps the HUD's action button until it opens this dialog; what the elements before it open is closed.</summary>
-		static void TapActionButtonUntil(ScreenIdentifier dialog)
-		{
-			for (int i = 0; i < 10 && !UIService.IsDialogVisible(dialog); i++)
-			{
-				UIService.CloseAllDialogs();
-				Engine.Step(0.5f);
-				Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
-			}
-			Assert.True(UIService.IsDialogVisible(dialog), dialog + " did not open");
-		}
-
 		/// <summary>Opens the account tab of the settings and signs out of Facebook when signed in.</summary>
 		static void SignOutOfFacebook()
 		{
@@ -229,7 +217,7 @@ namespace AoK.Tests
 			WaitFor(FacebookService.PlayerIsConnectedToFacebook);
 			Environment.SetEnvironmentVariable("AOK_SIGNIN_USER", null);
 			long rubies = PlayerInventoryService.GetValue(PELSALIA.AoK.Generated.Balancing.ResourcesType.Rubies);
-			TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.FriendRewardDialogIdentifier);
+			GameFixture.TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.FriendRewardDialogIdentifier);
 			Assert.Equal("10", Text(reward + "goldAmountTextfield"));
 			Click(reward + "confirmButton");
 			Assert.Equal(rubies + 10, PlayerInventoryService.GetValue(PELSALIA.AoK.Generated.Balancing.ResourcesType.Rubies));
@@ -244,7 +232,7 @@ namespace AoK.Tests
 			Click(Settings + "closeButton");
 			PlayerPrefs.DeleteKey("SaveAccountReminder"); // as on a device that never saved the account,
 			ActionButtonService.Initialize();             // at its next start
-			TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.SaveAccountDialogIdentifier);
+			GameFixture.TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.SaveAccountDialogIdentifier);
 			Click(Dialogs + "SaveAccountDialog(Clone)/facebookButton");
 			WaitFor(FacebookService.PlayerIsConnectedToFacebook);
 			WaitFor(() => Text(Dialogs + "ConfirmationDialog(Clone)/textFieldShort") == "settings_facebookConnectSuccess");
@@ -256,7 +244,7 @@ namespace AoK.Tests
 		public void UnreadBlogOpensTheSettingsBlogTab()
 		{
 			Start();
-			TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.SettingsDialogIdentifier);
+			GameFixture.TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.SettingsDialogIdentifier);
 			WaitFor(() => Text(Settings + "contentParent/SettingsBlogContent(Clone)/blogTextfield")?.Contains("The harvest festival starts soon.") == true);
 			Assert.False(IngameBlogService.IsBlogUnread());
 			Click(Settings + "closeButton");

@@ -28,5 +28,18 @@ namespace AoK.Tests
 			Assert.Equal("50", HudText("goldText"));
 			Assert.Equal("500", HudText("dollarText"));
 		}
+
+		[Fact]
+		public void SaleOfferOpensAtLoginOnceTheTutorialIsDone()
+		{
+			GameFixture.Start();
+			ShopTests.CloseDialogs();
+			// A new login runs the start's fetch again: ShiftLevelInfo, OfferCharacteristicsList, ShowSaleOffer.
+			GameFixture.Server.Command("push DisconnectByLogin");
+			ShopTests.Click(ShopTests.Dialogs + "ConfirmationDialog(Clone)/confirmButton");
+			Assert.True(Engine.RunUntil(() => ShopTests.Shown(ShopTests.Sale + "TitleTextField"), 20));
+			Assert.Equal("purchaseOffer_StarterSale_title", ShopTests.Text(ShopTests.Sale + "TitleTextField"));
+			ShopTests.CloseDialogs();
+		}
 	}
 }
