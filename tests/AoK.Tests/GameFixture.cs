@@ -36,7 +36,8 @@ namespace AoK.Tests
 			{
 				UIService.CloseAllDialogs();
 				Engine.Step(0.5f);
-				Engine.Execute("click UI/HudLayer/HudTopPanel(Clone)/mainButton");
+				Engine.Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
+				Engine.Step(0.5f);
 			}
 			Assert.True(UIService.IsDialogVisible(dialog), dialog + " did not open");
 		}
