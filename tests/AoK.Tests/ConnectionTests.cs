@@ -1,5 +1,9 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated;
 using UnityEngine;
@@ -113,6 +117,52 @@ namespace AoK.Tests
 			WaitFor(() => Shown(ScreenIdentifierType.UpdateDialogIdentifier));
 			Server.GatewayStatus = "production";
 			ConnectAgainClosing(ScreenIdentifierType.UpdateDialogIdentifier);
+		}
+
+		// A broken install: the game as its own program (example/, a copy of the build output without the
+		// balancing bundle, own PlayerPrefs) stops in InitState behind the lock dialog; with the bundle back,
+		// its retry runs the init again up to the home farm. The shared game only keeps the server running.
+		[Fact]
+		public void FailedInitShowsTheLockDialogAndRetryRunsItAgain()
+		{
+			_ = Server;
+			string from = AppContext.BaseDirectory, app = Directory.CreateTempSubdirectory("aok-app-").FullName;
+			void Copy(bool balancing)
+			{
+				foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+				{
+					string name = Path.GetRelativePath(from, file), to = Path.Combine(app, name);
+					if (name.StartsWith("Assets/StreamingAssets/Bundles/balancing/") != balancing || !name.StartsWith("Assets/") && name.Contains('/')) continue;
+					Directory.CreateDirectory(Path.GetDirectoryName(to));
+					File.Copy(file, to);
+				}
+			}
+			Copy(false);
+			var start = new ProcessStartInfo("dotnet", "Example.dll") { WorkingDirectory = app, RedirectStandardInput = true, RedirectStandardOutput = true };
+			start.Environment["AOK_PERSISTENT_DATA_PATH"] = Path.Combine(app, "prefs");
+			var log = new StringBuilder();
+			using var game = Process.Start(start);
+			game.OutputDataReceived += (_, e) => { lock (log) log.AppendLine(e.Data); };
+			game.BeginOutputReadLine();
+			bool Logged(string text, string command = null)
+			{
+				if (command != null && Time.frameCount % 30 == 0) game.StandardInput.WriteLine(command);
+				lock (log) return log.ToString().Contains(text);
+			}
+			try
+			{
+				Assert.True(Engine.RunUntil(() => Logged("  LockControllerDialog [", "dump Lock"), 60));
+				Copy(true);
+				game.StandardInput.WriteLine("click Lock/LockControllerDialog/retryButton");
+				Assert.True(Engine.RunUntil(() => Logged("Entered HomeIsoGameState"), 60));
+				lock (log) Assert.Equal(2, Regex.Count(log.ToString(), "Entered InitState"));
+			}
+			finally
+			{
+				game.Kill();
+				game.WaitForExit();
+				Directory.Delete(app, true);
+			}
 		}
 	}
 }
