@@ -175,7 +175,7 @@ namespace PELSALIA.AoK
         {
             // Returns without any action while the level is unknown. Nothing here retries, so the
             // content only appears when RefreshContent runs again later.
-            if (PlayerService.LeagueLevel == 0 || !PlayerService.IsCollectionLeagueLevelUpToDate)
+            if (PlayerService.CollectLeagueLevel == 0 || !PlayerService.IsCollectionLeagueLevelUpToDate)
             {
                 return; // wait until level is updated before calling the follow up action
             }

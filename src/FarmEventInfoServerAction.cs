@@ -72,6 +72,8 @@ namespace PELSALIA.AoK
                 localData.Add(data);
             }
             CollectionLeagueService.Initialize(localData);
+            // The running collection league's level and points come with the league info for its event.
+            if (CollectionLeagueService.GetRunningLeagueForPlayer() is {} collectionLeague) PlayerLeagueInfoServerAction.Send(collectionLeague.Id);
         }
 
         private static void HandleLeagueEvent(EventInfoResponse message) {

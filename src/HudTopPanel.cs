@@ -187,6 +187,7 @@ namespace PELSALIA.AoK
 
         private void UpdateLeftBottomButtonsVisibility()
         {
+            collectionLeagueButton.gameObject.SetActive(CollectionLeagueService.GetRunningLeagueForPlayer() != null);
             UpdateRateMeButtonVisibility();
         }
 

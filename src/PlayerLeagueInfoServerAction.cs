@@ -60,6 +60,12 @@ namespace PELSALIA.AoK
             }
 
             var eventData = message.EventProgress;
+            var collectionLeague = CollectionLeagueService.GetRunningLeagueForPlayer();
+            if (eventData != null && collectionLeague?.Id == eventData.EventId)
+            {
+                collectionLeague.Points = eventData.Points;
+                PlayerService.UpdateCollectLeagueLevel(eventData.LeagueId);
+            }
             // A missing progress block for a known event resets that event's points to 0 rather
             // than leaving stale points; with eventId 0 nothing is touched.
             if (eventData != null)

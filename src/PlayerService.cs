@@ -46,7 +46,7 @@ namespace PELSALIA.AoK
             PlayerModel.LeagueLevelChanged           += OnPlayerLeagueLevelChanged;
             PlayerModel.CollectionLeagueLevelChanged += OnPlayerCollectionLeagueLevelChanged;
             
-            LeagueModel.AllLeagueEventsUpdated += OnAllLeagueEventsUpdated;
+            CollectionLeagueModel.AllLeagueEventsUpdated += OnAllLeagueEventsUpdated;
             PlayerModel.LimitedActionDataUpdated += OnLimitedActionDataUpdated;
             PlayerModel.MyPlayerIdChanged += OnMyPlayerIdChanged;
         }

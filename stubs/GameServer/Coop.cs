@@ -11,6 +11,13 @@
 // CoopInventoryInfo and CoopImprovementInfo. A donation adds the stacks times the state's "coopFundsPerStack"
 // (soft, hard). Buying an improvement takes the state's "BuyCoopImprovement" entry for its next level, a buff the
 // "BuyCoopBuff" entry for the improvement; both take their cost from the funds (too few: NotEnoughResources).
+// Projects: StartCoopProject takes the state's "StartCoopProject" entry for the type and difficulty (the project with
+// its remaining time and tasks, "required" task amounts, "coopXp") as the coop's running project; CoopInfo and
+// CoopProjectInfo answer it with the time left (one that ran out or completed is then dropped), StopCoopProject drops
+// it. CoopProjectTypeInfo answers the coop's completions per type, which AddCoopProjectCompletionsCheat raises.
+// A collected product (CollectProductsCheat) adds to the running project's task of that item; it and
+// AdjustCoopProjectTimeCheat push CoopProjectInfo; once every task holds its required amount the project is
+// completed and the coop, given the entry's coopXp, is pushed as CoopInfo.
 // Chat: a WebSocket at /chat on the gateway port. Each binary message is command id, message id, status
 // code (4-byte big-endian each), then the protobuf payload. Answers repeat the message id with status
 // 200; a post is pushed (message id 0) as NewMessageInChatRoomNotice 454 to every client in that room.
@@ -40,6 +47,10 @@ namespace GameServer
             public List<CoopMemberParam> Invited = new List<CoopMemberParam>();
             public long Funds;
             public Dictionary<int, int> Improvements = new Dictionary<int, int>();
+            public List<CoopProjectTypeParam> ProjectTypes = new List<CoopProjectTypeParam>();
+            public CoopProjectParam Project;
+            public DateTime ProjectEnd;
+            public JsonElement ProjectEntry;
         }
 
         private List<Coop> coops;
@@ -110,8 +121,6 @@ namespace GameServer
                     profile.CoopId = home?.Param.Id ?? 0;
                     profile.CoopName = home?.Param.Name ?? "";
                     return profile;
-                case CoopInfoRequest r:
-                    return new CoopInfoResponse { Coop = FindCoop(r.CoopId)?.Param };
                 case CoopMemberInfoRequest r:
                     return WithMembers(new CoopMemberInfoResponse(), FindCoop(r.CoopId));
                 case CreateCoopRequest r:
@@ -195,6 +204,49 @@ namespace GameServer
                     var buffing = FindCoop(r.CoopId);
                     if (buffing == null || buff == null || !Pay(buffing, buff.Cost, ref status)) return new BuyCoopBuffResponse();
                     return buff;
+                case CoopInfoRequest r:
+                    return new CoopInfoResponse { Coop = FindCoop(r.CoopId)?.Param, Project = RunningProject(FindCoop(r.CoopId)) };
+                case CoopProjectTypeInfoRequest r:
+                    var types = new CoopProjectTypeInfoResponse();
+                    types.Type.AddRange(FindCoop(r.CoopId)?.ProjectTypes ?? new List<CoopProjectTypeParam>());
+                    return types;
+                case CoopProjectInfoRequest r:
+                    return new CoopProjectInfoResponse { Project = RunningProject(FindCoop(r.CoopId)) };
+                case StartCoopProjectRequest r:
+                    var starting = FindCoop(r.CoopId);
+                    var entry = state.GetProperty("StartCoopProject").EnumerateArray().FirstOrDefault(e => Matches(e, request));
+                    if (starting == null || entry.ValueKind != JsonValueKind.Object) { status = StatusCode.InvalidData; return new StartCoopProjectResponse(); }
+                    var started = jsonParser.Parse<StartCoopProjectResponse>(entry.GetRawText().Replace("\"$newId\"", Interlocked.Increment(ref lastId).ToString()));
+                    started.Project.TypeId = r.TypeId;
+                    started.Project.Difficulty = r.Difficulty;
+                    starting.Project = started.Project;
+                    starting.ProjectEnd = DateTime.UtcNow.AddSeconds(started.Project.RemainingTime);
+                    starting.ProjectEntry = entry;
+                    return started;
+                case StopCoopProjectRequest r:
+                    if (FindCoop(r.CoopId) is Coop stopping && stopping.Project?.ProjectId == r.ProjectId) stopping.Project = null;
+                    return new StopCoopProjectResponse();
+                case AddCoopProjectCompletionsCheatRequest r:
+                    var completing = FindCoop(r.CoopId);
+                    var type = completing?.ProjectTypes.FirstOrDefault(t => t.TypeId == r.TypeId);
+                    if (completing != null && type == null) completing.ProjectTypes.Add(type = new CoopProjectTypeParam { TypeId = r.TypeId, MaxDifficulty = 1 });
+                    if (type != null) { type.MaxDifficulty = Math.Max(type.MaxDifficulty, r.Difficulty); type.Completions += r.Amount; }
+                    return null;
+                case AdjustCoopProjectTimeCheatRequest r:
+                    if (FindCoop(r.CoopId) is Coop adjusting && adjusting.Project?.ProjectId == r.ProjectId)
+                    {
+                        adjusting.ProjectEnd = DateTime.UtcNow.AddSeconds(r.SecondsLeft);
+                        PushProject(adjusting);
+                    }
+                    return null;
+                case CollectProductsCheatRequest r:
+                    var task = FindCoop(myCoopId)?.Project?.Task.FirstOrDefault(t => t.ItemId == r.ItemId);
+                    if (task != null)
+                    {
+                        task.Amount += (int)r.Amount;
+                        PushProject(FindCoop(myCoopId));
+                    }
+                    return null;
                 case PlayerInviteInfoRequest _:
                     return InviteInfo();
                 case PlayerCancelInviteRequest _:
@@ -215,6 +267,32 @@ namespace GameServer
             if (coop.Funds < amount) { status = StatusCode.NotEnoughResources; return false; }
             coop.Funds -= amount;
             return true;
+        }
+
+        /// <summary>The coop's running project with its remaining time; one that has run out is dropped after this answer.</summary>
+        private static CoopProjectParam RunningProject(Coop coop)
+        {
+            var project = coop?.Project;
+            if (project == null) return null;
+            project.RemainingTime = Math.Max(0, (int)Math.Ceiling((coop.ProjectEnd - DateTime.UtcNow).TotalSeconds));
+            if (project.RemainingTime == 0 || project.Completed) coop.Project = null;
+            return project;
+        }
+
+        /// <summary>
+        /// Pushes the running project (CoopProjectInfo) after a change. When every task holds the amount the state's
+        /// "required" list names, the project is completed: the coop gets the entry's "coopXp" and CoopInfo is pushed too.
+        /// </summary>
+        private void PushProject(Coop coop)
+        {
+            var project = coop.Project;
+            project.Completed = coop.ProjectEntry.GetProperty("required").EnumerateArray()
+                .All(n => project.Task.Any(t => t.ItemId == n.GetProperty("itemId").GetInt32() && t.Amount >= n.GetProperty("amount").GetInt32()));
+            var info = new CoopProjectInfoResponse { Project = RunningProject(coop) };
+            PushResponse((int)CommandCode.CoopProjectInfo, new Response { StatusCode = StatusCode.Ok, Data = info.ToByteString() });
+            if (!project.Completed) return;
+            coop.Param.Xp += coop.ProjectEntry.GetProperty("coopXp").GetInt64();
+            PushResponse((int)CommandCode.CoopInfo, new Response { StatusCode = StatusCode.Ok, Data = new CoopInfoResponse { Coop = coop.Param }.ToByteString() });
         }
 
         private PlayerInviteInfoResponse InviteInfo()

@@ -1,9 +1,10 @@
 // Part of the game server stand-in: event packages. Sending the dog (BuyDogPackage 313) pushes the
 // GrantReward 340 the state's "GrantReward" list holds for that packageId with sourceId PACKAGE;
 // taking the doubled reward (ConsumeDogPackageBonus 314) pushes the ones with sourceId BONUS, buying
-// a balloon offer (ConsumeBalloon 331) those with sourceId BALLOON. The rewards come from the
-// state; the real server's draw is a game rule. Consuming pending items (ConsumePendingInventory
-// 312) answers the totals of the state's entries for those transfer ids.
+// a balloon offer (ConsumeBalloon 331) those with sourceId BALLOON and the balloon's id as packageId.
+// The rewards come from the state; the real server's draw is a game rule. A popped balloon (PopBalloon
+// 332) is the state's, or the one BalloonId names (console: balloon ID). Consuming pending items
+// (ConsumePendingInventory 312) answers the totals of the state's entries for those transfer ids.
 using System;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -14,18 +15,25 @@ namespace GameServer
 {
     public partial class Server
     {
+        /// <summary>The balloon content id a pop hands out; 0: the state's PopBalloon answer as it is.</summary>
+        public int BalloonId { get; set; }
+
         private IMessage EventAnswer(IMessage request)
         {
             switch (request)
             {
+                case PopBalloonRequest _ when BalloonId != 0:
+                    var pop = jsonParser.Parse<PopBalloonResponse>(state.GetProperty("PopBalloon").GetRawText());
+                    pop.Info.BalloonContentId = BalloonId;
+                    return pop;
                 case BuyDogPackageRequest r:
                     PushGrant(r.PackageId, "PACKAGE");
                     return null;
                 case ConsumeDogPackageBonusRequest _:
                     PushGrant(null, "BONUS");
                     return null;
-                case ConsumeBalloonRequest _:
-                    PushGrant(null, "BALLOON");
+                case ConsumeBalloonRequest r:
+                    PushGrant(r.BalloonContentId, "BALLOON");
                     return null;
                 case ConsumePendingInventoryRequest r when state.TryGetProperty("ConsumePendingInventory", out var consumed):
                     // The totals the state's entries give for the consumed transfers.

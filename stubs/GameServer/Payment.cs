@@ -6,6 +6,9 @@
 // Packages: consuming a package (ConsumePackage 311) pushes the GrantReward 340 the state's
 // "GrantReward" list holds for that packageId with sourceId PACKAGE (e.g. a mystery chest's
 // rewards), if any, after the answer.
+// Subscriptions: mapping a store subscription to the player (MapPlayerSubscription 307) pushes the
+// state's "SubscriptionChangeInfo" (71) after the answer, each entry with the mapped receipt's id
+// as its orderId.
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
@@ -48,6 +51,15 @@ namespace GameServer
                     case FinishTransactionRequest r:
                         if (openTransactions.RemoveAll(t => t.id == r.TransactionId) > 0) finishedTransactions++;
                         return new FinishTransactionResponse { NumberOfPaymentsYet = finishedTransactions };
+                    case MapPlayerSubscriptionRequest r:
+                        if (state.TryGetProperty("SubscriptionChangeInfo", out var change))
+                        {
+                            var changed = jsonParser.Parse<SubscriptionChangeInfoResponse>(change.GetRawText());
+                            foreach (var subscription in changed.ChangedSubscription) subscription.OrderId = r.ReceiptId;
+                            var push = new Response { StatusCode = StatusCode.Ok, Data = changed.ToByteString() };
+                            _ = System.Threading.Tasks.Task.Delay(100).ContinueWith(_ => PushResponse((int)CommandCode.SubscriptionChangeInfo, push));
+                        }
+                        return null;
                     case ConsumePackageRequest r:
                         PushGrant(r.PackageId, "PACKAGE");
                         return null;

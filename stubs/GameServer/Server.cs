@@ -117,6 +117,10 @@ namespace GameServer
                     GatewayStatus = parts[1];
                     Log("gateway status " + GatewayStatus);
                     break;
+                case "balloon" when parts.Length > 1 && int.TryParse(parts[1], out int balloon):
+                    BalloonId = balloon;
+                    Log("balloon " + BalloonId);
+                    break;
                 case "assetversion" when parts.Length > 1 && int.TryParse(parts[1], out int version):
                     AssetVersion = version;
                     Log("asset version " + AssetVersion);
@@ -127,7 +131,7 @@ namespace GameServer
                     Push(status, command);
                     break;
                 default:
-                    Log("commands: gateway <status> | assetversion <n> | push <StatusCode> [command] | pushstate <command> | invite <coopId> <hostName> | chat <coopId> <playerId> <text> | quit");
+                    Log("commands: gateway <status> | assetversion <n> | balloon <id> | push <StatusCode> [command] | pushstate <command> | invite <coopId> <hostName> | chat <coopId> <playerId> <text> | quit");
                     break;
             }
             return true;
@@ -185,7 +189,7 @@ namespace GameServer
             Log($"<- {commandId} {name}");
             if (responseType == null) return ByteString.Empty;
             var request = requestType?.Parser.ParseFrom(data);
-            var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
+            var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? TraderAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
             if (request != null) CopyMatchingFields(request, response);
             return response.ToByteString();
         }

@@ -237,7 +237,7 @@ namespace AoK.Tests
 			return tooltip;
 		}
 
-		[Fact(Skip = "passes alone; in the shared game the action button does not switch to the invitation")]
+		[Fact]
 		public void AnInvitationIsRejectedThenAcceptedAndTheLeaderInvitesAPlayer()
 		{
 			Start();
@@ -253,14 +253,19 @@ namespace AoK.Tests
 			}
 			WaitFor(() => CoopId == 3);
 
-			Click("UI/HudLayer/HudBottomMenu(Clone)/rankingButton");
-			string rows = "UI/DialogLayer/RankingListDialog(Clone)/contentParent/RankingListDialogContent(Clone)/Rows/Row", profile = "UI/DialogLayer/PlayerProfileDialog(Clone)/";
-			Click(rows + "2");
-			WaitFor(() => Text(profile + "playerNameTextField") == "Conrad");
+			string ranking = "UI/DialogLayer/RankingListDialog(Clone)/", profile = "UI/DialogLayer/PlayerProfileDialog(Clone)/";
+			Action<string, string> openProfile = (row, name) =>
+			{
+				Click("UI/HudLayer/HudBottomMenu(Clone)/rankingButton");
+				WaitFor(() => Text(ranking + "contentParent/RankingListDialogContent(Clone)/Rows/Row" + row + "/Name") == name);
+				Click(ranking + "contentParent/RankingListDialogContent(Clone)/Rows/Row" + row);
+				Click(ranking + "closeButton"); // the profile waits in the queue until the list closes
+				WaitFor(() => Text(profile + "playerNameTextField") == name);
+			};
+			openProfile("2", "Conrad");
 			Assert.Equal("floatingText_coopInviteDisabled", TooltipOf(profile + "inviteButton"));
 			Click(profile + "closeButton");
-			Click(rows + "1");
-			WaitFor(() => Text(profile + "playerNameTextField") == "Bertha");
+			openProfile("1", "Bertha");
 			Click(profile + "inviteButton");
 			Assert.Equal("floatingText_coopInviteSuccessful", TooltipOf("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton"));
 			LeaveAndClose();

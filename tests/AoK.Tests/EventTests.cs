@@ -141,10 +141,29 @@ namespace AoK.Tests
 			Click("Farm/Balloon");
 			const string offer = Dialogs + "BalloonOfferDialog(Clone)/";
 			Assert.Equal("5", Engine.FindActive(offer + "costsTextfield").GetComponent<TMPro.TMP_Text>().text);
-			Click(offer + "buyButton");
+			Click(offer + "paidButtonArea/buyButton");
 			Assert.Equal(gold - 5, PlayerInventoryService.GetValue(ResourcesType.Rubies));
 			Assert.True(Engine.RunUntil(() => Coins == coins + 100, 5));
 			Assert.False(BalloonService.BalloonShouldBeSpawned());
+		});
+
+		[Fact]
+		public void AdBalloonPlaysTheVideoThenGivesItsReward() => KeepingInventory(() =>
+		{
+			GameFixture.Server.Command("balloon 2"); // the server's next balloon: the ad one
+			try
+			{
+				long coins = Coins;
+				Assert.True(Engine.RunUntil(() => BalloonService.Phase == BalloonPhase.Idle && BalloonService.BalloonShouldBeSpawned(), 20));
+				Click("Farm/Balloon");
+				const string offer = Dialogs + "BalloonOfferDialog(Clone)/";
+				// Claiming shows only after the video has played through.
+				Assert.Null(Engine.FindActive(offer + "freeButtonArea/claimButton"));
+				Click(offer + "videoButton");
+				Click(offer + "freeButtonArea/claimButton");
+				Assert.True(Engine.RunUntil(() => Coins == coins + 50, 5));
+			}
+			finally { GameFixture.Server.Command("balloon 0"); }
 		});
 	
 		static string Text(string path) => Engine.FindActive(path).GetComponent<TMPro.TMP_Text>().text;
@@ -169,14 +188,19 @@ namespace AoK.Tests
 		}
 
 		[Fact]
-		public void CollectionLeagueOpensFromHudWithItsTimer()
+		public void CollectionLeagueOpensFromHudWithItsRewardRows()
 		{
 			GameFixture.Start();
 			CloseOpenDialogs();
 			Click("UI/HudLayer/HudTopPanel(Clone)/collectionLeagueButton");
 			const string dialog = Dialogs + "CollectionLeagueDialog(Clone)/";
-			Assert.NotNull(Engine.FindActive(dialog + "contentParent/CollectionLeagueDialogContent(Clone)"));
 			Assert.Matches(@"^\d\d:\d\d$", Text(dialog + "timerText"));
+			// The league info for the running league brings 40 points: 20 reached, 60 next, 100 locked.
+			const string row = dialog + "contentParent/CollectionLeagueDialogContent(Clone)/rewardComponents";
+			Assert.Equal("50", Text(row + "[0]/attributeWidget/valueText"));
+			Assert.Equal("completedSprite", Engine.FindActive(row + "[0]/progressImage").GetComponent<UnityEngine.UI.Image>().sprite.name);
+			Assert.Null(Engine.FindActive(row + "[1]/progressImage"));
+			Assert.Equal("lockedSprite", Engine.FindActive(row + "[2]/progressImage").GetComponent<UnityEngine.UI.Image>().sprite.name);
 			Click(dialog + "closeButton");
 		}
 
@@ -270,5 +294,41 @@ namespace AoK.Tests
 			Click(dialog + "closeButton");
 		}
 
+		[Fact]
+		public void CoopLeagueOfTheNextSeasonShowsCoopRankingAndTakesPushedPoints()
+		{
+			GameFixture.Start();
+			CloseOpenDialogs();
+			// The coop league season follows the player league's hour (PlayerState.json). The hour passes on the
+			// server; the client asks for the events as its league timer does when a season starts.
+			GameFixture.Server.SeasonsAhead = 3600;
+			FarmEventInfoServerAction.Send(PlayerService.MyPlayerId);
+			Assert.True(Engine.RunUntil(() => LeagueService.GetCurrentFarmEventsType() == FarmEventsType.CoopPoints, 5));
+			try
+			{
+				// Without a coop the coop league is only teased.
+				Click("Outskirts/League");
+				Assert.Equal("leagueTeaser_noCoop", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueTeaserContent(Clone)/bodyTextField"));
+				Click(Dialogs + "LeagueDialog(Clone)/closeButton");
+				JoinCoopServerAction.Send(1, null, null);
+				Assert.True(Engine.RunUntil(() => PlayerService.MyPlayer.CoopId == 1, 5));
+				Click("Outskirts/League");
+				const string mine = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#2/";
+				Assert.True(Engine.RunUntil(() => Engine.FindActive(mine + "name") != null, 5));
+				Assert.Equal("Green Acres", Text(mine + "name"));
+				Assert.Equal("80", Text(mine + "points"));
+				// UpdateCoopLeagueEvent 433 pushed by the server moves the coop event's points.
+				GameFixture.Server.PushFromState("UpdateCoopLeagueEvent");
+				Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(6).Points == 95, 5));
+				Click(Dialogs + "LeagueDialog(Clone)/closeButton");
+			}
+			finally
+			{
+				if (PlayerService.MyPlayer.CoopId != 0) LeaveCoopServerAction.Send();
+				GameFixture.Server.SeasonsAhead = 0;
+				FarmEventInfoServerAction.Send(PlayerService.MyPlayerId);
+				Engine.RunUntil(() => PlayerService.MyPlayer.CoopId == 0 && LeagueService.GetCurrentFarmEventsType() == FarmEventsType.PlayerPoints, 5);
+			}
+		}
 	}
 }

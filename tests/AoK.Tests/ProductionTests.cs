@@ -249,16 +249,26 @@ namespace AoK.Tests
 		}
 
 		[Fact]
-		public void BuyATraderOffer()
+		public void BuyTheTraderOffersAndClaimTheFinalReward()
 		{
 			Begin();
+			const string Trader = "UI/DialogLayer/TraderDialog(Clone)/";
 			PlayerInventoryService.DecreaseValue(ResourcesType.Logs, Have(ResourcesType.Logs));
-			long gold = Have(ResourcesType.Rubies);
+			long gold = Have(ResourcesType.Rubies), planks = Have(ResourcesType.Planks);
 			Click("UI/HudLayer/HudTopPanel(Clone)/rightSidePanel/TraderHudIcon(Clone)/button");
-			Click("UI/DialogLayer/TraderDialog(Clone)/scroller/TraderCell(Clone)/buyButton0");   // 5 logs for 2 gold
+			Click(Trader + "scroller/TraderCell(Clone)/buyButton0");   // 5 logs for 2 gold
 			Assert.Equal(gold - 2, Have(ResourcesType.Rubies));
 			Assert.Equal(5, Have(ResourcesType.Logs));
-			Click("UI/DialogLayer/TraderDialog(Clone)/closeButton");
+			Assert.Null(Engine.FindActive(Trader + "rewardClaimButton"));   // one offer left
+			Click(Trader + "scroller/TraderCell(Clone)/buyButton1");   // 2 planks for 20 coins
+			PlayerInventoryService.SetValue(ResourcesType.Rubies, 50);
+			Click(Trader + "rewardClaimButton");   // the server's total after the final reward: 55 gold
+			Assert.True(Engine.RunUntil(() => Have(ResourcesType.Rubies) == 55, 5));
+			Assert.True(TraderEventService.GetFinalRewardPackage().isPurchased);
+			Assert.Null(Engine.FindActive(Trader + "rewardClaimButton"));
+			Assert.Equal(planks + 2, Have(ResourcesType.Planks));
+			PlayerInventoryService.DecreaseValue(ResourcesType.Planks, 2);   // a later test needs them missing
+			Click(Trader + "closeButton");
 		}
 	}
 }

@@ -111,6 +111,39 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void SubscriptionUnpaidStaysOffAndApprovedIsPushedActive()
+		{
+			GameFixture.Start();
+			CloseDialogs();
+			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
+			Click(Dialogs + "PaymentDialog(Clone)/rightArrow");
+			Click(Dialogs + "PaymentDialog(Clone)/rightArrow");   // sale, gold packages, the subscription
+			const string Info = Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogSubscriptionInfoContent(Clone)/";
+			Click(Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogSubscriptionContent(Clone)/showMeButton");
+			Click(Info + "freeTrialButton");   // the store stand-in answers unpaid
+			Engine.Step(1);
+			Assert.True(Wait(Info + "freeTrialButton").GetComponent<Button>().interactable);
+			Assert.True(SubscriptionsService.CanBuySubscription());
+
+			// Paid: MapPlayerSubscription (307), the server pushes SubscriptionChangeInfo 71 with the order.
+			BillingClient.ApproveNextPurchase();
+			Click(Info + "freeTrialButton");
+			Assert.True(Engine.RunUntil(() => !SubscriptionsService.CanBuySubscription(), 5));
+			Assert.StartsWith("GPA.", SubscriptionsService.GetFirstActiveSubscription().OrderId);
+			Assert.True(Gone(Dialogs + "PaymentDialog(Clone)"));
+			Assert.NotNull(Wait(Dialogs + "ConfirmationDialog(Clone)"));
+			UIService.CloseAllDialogs();
+			Engine.Step(0.5f);
+			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
+			Click(Dialogs + "PaymentDialog(Clone)/rightArrow");
+			Click(Dialogs + "PaymentDialog(Clone)/rightArrow");
+			Click(Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogSubscriptionContent(Clone)/showMeButton");
+			Engine.Step(1);
+			System.Console.WriteLine("DBG free " + Shown(Info + "freeTrialButton") + " buy " + Shown(Info + "buySubscriptionButton") + " info " + Shown(Info + "infoButton"));
+			CloseDialogs();
+		}
+
+		[Fact]
 		public void GrowthOfferCollectsThePackagesOfTheReachedLevel()
 		{
 			GameFixture.Start();

@@ -249,5 +249,27 @@ namespace AoK.Tests
 			Assert.False(IngameBlogService.IsBlogUnread());
 			Click(Settings + "closeButton");
 		}
+
+		[Fact]
+		public void RateButtonReplacesTheEndedCollectionLeagueAndStoresTheRating()
+		{
+			Start();
+			const string hud = "UI/HudLayer/HudTopPanel(Clone)/", rate = Dialogs + "RateMeDialog(Clone)/";
+			var league = CollectionLeagueService.GetRunningLeagueForPlayer();
+			float left = league.RemainingRunningTime.RemainingTime;
+			Assert.Null(Engine.FindActive(hud + "rateButton")); // not while the league runs
+			league.RemainingRunningTime.UpdateRemainingTime(1); // the league's hour is over in a second
+			CollectionLeagueModel.UpdateCurrentCompetitions();
+			WaitFor(() => Engine.FindActive(hud + "collectionLeagueButton") == null);
+			Click(hud + "rateButton");
+			Click(rate + "Star5");
+			Click(rate + "confirmButton"); // five stars open the store link
+			Assert.Equal(5, PlayerPrefs.GetInt("RateMe"));
+			Assert.False(UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.RateMeDialogIdentifier));
+			Assert.Null(Engine.FindActive(hud + "rateButton"));
+			league.RemainingRunningTime.UpdateRemainingTime(left); // the league runs on for the later tests
+			CollectionLeagueModel.UpdateCurrentCompetitions();
+			Assert.NotNull(Engine.FindActive(hud + "collectionLeagueButton"));
+		}
 	}
 }
