@@ -5,7 +5,11 @@
 // The rewards come from the state; the real server's draw is a game rule. A popped balloon (PopBalloon
 // 332) is the state's, or the one BalloonId names (console: balloon ID). Consuming pending items
 // (ConsumePendingInventory 312) answers the totals of the state's entries for those transfer ids.
+// League seasons: the start times of the state's league events (EventInfo) count from the server's
+// start, and EventInfo answers them counted from now, as the real server does; a season that starts
+// later (e.g. the coop league after the player league) is running once its time has come.
 using System;
+using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Google.Protobuf;
@@ -18,10 +22,20 @@ namespace GameServer
         /// <summary>The balloon content id a pop hands out; 0: the state's PopBalloon answer as it is.</summary>
         public int BalloonId { get; set; }
 
+        private readonly DateTime eventClockStart = DateTime.UtcNow;
+
+        /// <summary>Seconds the league seasons run ahead of the server's clock (a test lets a season pass).</summary>
+        public int SeasonsAhead { get; set; }
+
         private IMessage EventAnswer(IMessage request)
         {
             switch (request)
             {
+                case EventInfoRequest _ when state.TryGetProperty("EventInfo", out var events):
+                    var info = jsonParser.Parse<EventInfoResponse>(events.GetRawText());
+                    int now = (int)(DateTime.UtcNow - eventClockStart).TotalSeconds + SeasonsAhead;
+                    foreach (var league in info.LeagueEvent.Concat(info.CoopLeagueEvent).Concat(info.CollectEvent)) league.StartTime -= now;
+                    return info;
                 case PopBalloonRequest _ when BalloonId != 0:
                     var pop = jsonParser.Parse<PopBalloonResponse>(state.GetProperty("PopBalloon").GetRawText());
                     pop.Info.BalloonContentId = BalloonId;

@@ -293,5 +293,92 @@ namespace AoK.Tests
 			Assert.Equal("Farmer", Text(chat + "scroller/prefab(Clone)#3/ownPlayerName"));
 			LeaveAndClose();
 		}
+
+		const string Projects = Content + "CoopProjectsContent(Clone)/";
+
+		// Leads Oak Hollow; with start, its Bakery project (type 1, 30 s: 5 flour, 3 bread) runs.
+		static void LeadOakHollow(bool start)
+		{
+			Join(3);
+			CoopMemberInfoServerAction.Send(3, null);
+			WaitFor(() => CoopService.MyCoopRole?.roleId == 0);
+			if (start) StartCoopProjectServerAction.Send(1, 1);
+			WaitFor(() => CoopProjectsService.HasRunningProject == start);
+		}
+
+		static void EndProjectAndLeave()
+		{
+			if (CoopProjectsService.HasRunningProject) StopCoopProjectServerAction.Send(CoopProjectsService.RunningProjectDataId);
+			WaitFor(() => !CoopProjectsService.HasRunningProject);
+			LeaveAndClose();
+		}
+
+		// The start and cancel confirmations wait in the dialog queue until the coop menu is closed.
+		static void ConfirmAfterClosingTheMenu()
+		{
+			Click(Menu + "closeButton");
+			Click("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton");
+		}
+
+		[Fact]
+		public void TheLeaderStartsAProjectAfterConfirming()
+		{
+			LeadOakHollow(false);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/coopProjectButtonButton");
+			WaitFor(() => Text(Projects + "projectName") == "coopProject_Bakery");
+			Assert.Equal("coopProject_comingSoon", TooltipOf(Projects + "starsButtons[2]")); // two difficulties so far
+			Click(Projects + "startButton");
+			ConfirmAfterClosingTheMenu();
+			WaitFor(() => CoopProjectsService.RunningProjectTypeId == 1 && CoopProjectsService.RunningDifficulty == 1);
+			Assert.Equal("BreadIcn", Engine.FindActive("UI/HudLayer/HudBottomMenu(Clone)/taskImages[1]").GetComponent<UnityEngine.UI.Image>().sprite.name);
+			EndProjectAndLeave();
+		}
+
+		[Fact]
+		public void TheLeaderCancelsTheRunningProject()
+		{
+			LeadOakHollow(true);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/coopProjectButtonButton");
+			WaitFor(() => Engine.FindActive(Projects + "runningAreaContainer") != null);
+			Click(Projects + "cancelButton");
+			ConfirmAfterClosingTheMenu();
+			WaitFor(() => !CoopProjectsService.HasRunningProject);
+			LeaveAndClose();
+		}
+
+		[Fact]
+		public void CompletingTheRunningProjectLevelsUpTheCoop()
+		{
+			LeadOakHollow(true);
+			Engine.Execute("console CompleteRunningProject"); // collects the 5 flour and 3 bread it needs
+			WaitFor(() => !CoopProjectsService.HasRunningProject && CoopService.MyCoop.Level == 2);
+			Assert.Equal(1, CoopProjectsService.GetProject(1).Completions);
+			GameFixture.TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.LevelUpDialogIdentifier);
+			Assert.Equal("2", Text("UI/DialogLayer/LevelUpDialog(Clone)/levelText"));
+			UIService.CloseAllDialogs();
+			LeaveAndClose();
+		}
+
+		[Fact]
+		public void SetRemainingProjectTimeEndsTheProjectSooner()
+		{
+			LeadOakHollow(true);
+			Engine.Execute("console SetRemainingProjectTime 2");
+			WaitFor(() => CoopProjectsService.EndTimestamp - TimeUtil.RealTimeSinceStartup < 3);
+			int completions = CoopProjectsService.GetProject(1).Completions;
+			WaitFor(() => !CoopProjectsService.HasRunningProject);
+			Assert.Equal(completions, CoopProjectsService.GetProject(1).Completions); // ran out, not completed
+			LeaveAndClose();
+		}
+
+		[Fact]
+		public void AddProjectCompletionsUnlocksTheNextDifficulty()
+		{
+			LeadOakHollow(false);
+			Engine.Execute("console AddProjectCompletions 1 2 1");
+			WaitFor(() => CoopProjectsService.GetProject(1).PossibleDifficulty == 2);
+			Assert.Equal(1, CoopProjectsService.GetProject(1).Completions);
+			LeaveAndClose();
+		}
 	}
 }

@@ -313,7 +313,8 @@ namespace AoK.Tests
 				JoinCoopServerAction.Send(1, null, null);
 				Assert.True(Engine.RunUntil(() => PlayerService.MyPlayer.CoopId == 1, 5));
 				Click("Outskirts/League");
-				const string mine = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#2/";
+				// The ranking's first row is the header of the rewarded ranks 1 to 3.
+				const string mine = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#3/";
 				Assert.True(Engine.RunUntil(() => Engine.FindActive(mine + "name") != null, 5));
 				Assert.Equal("Green Acres", Text(mine + "name"));
 				Assert.Equal("80", Text(mine + "points"));

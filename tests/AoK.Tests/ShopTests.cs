@@ -115,11 +115,15 @@ namespace AoK.Tests
 		{
 			GameFixture.Start();
 			CloseDialogs();
-			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
-			Click(Dialogs + "PaymentDialog(Clone)/rightArrow");
-			Click(Dialogs + "PaymentDialog(Clone)/rightArrow");   // sale, gold packages, the subscription
-			const string Info = Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogSubscriptionInfoContent(Clone)/";
-			Click(Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogSubscriptionContent(Clone)/showMeButton");
+			const string Pay = Dialogs + "PaymentDialog(Clone)", Info = Pay + "/contentParent/PaymentDialogSubscriptionInfoContent(Clone)/";
+			void OpenInfo()   // pages: sale, gold packages, the subscription; its details
+			{
+				Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
+				Click(Pay + "/rightArrow");
+				Click(Pay + "/rightArrow");
+				Click(Pay + "/contentParent/PaymentDialogSubscriptionContent(Clone)/showMeButton");
+			}
+			OpenInfo();
 			Click(Info + "freeTrialButton");   // the store stand-in answers unpaid
 			Engine.Step(1);
 			Assert.True(Wait(Info + "freeTrialButton").GetComponent<Button>().interactable);
@@ -130,16 +134,12 @@ namespace AoK.Tests
 			Click(Info + "freeTrialButton");
 			Assert.True(Engine.RunUntil(() => !SubscriptionsService.CanBuySubscription(), 5));
 			Assert.StartsWith("GPA.", SubscriptionsService.GetFirstActiveSubscription().OrderId);
-			Assert.True(Gone(Dialogs + "PaymentDialog(Clone)"));
+			Assert.True(Gone(Pay));
 			Assert.NotNull(Wait(Dialogs + "ConfirmationDialog(Clone)"));
 			UIService.CloseAllDialogs();
 			Engine.Step(0.5f);
-			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
-			Click(Dialogs + "PaymentDialog(Clone)/rightArrow");
-			Click(Dialogs + "PaymentDialog(Clone)/rightArrow");
-			Click(Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogSubscriptionContent(Clone)/showMeButton");
-			Engine.Step(1);
-			System.Console.WriteLine("DBG free " + Shown(Info + "freeTrialButton") + " buy " + Shown(Info + "buySubscriptionButton") + " info " + Shown(Info + "infoButton"));
+			OpenInfo();   // active: neither trial nor buy button
+			Assert.False(Shown(Info + "freeTrialButton") || Shown(Info + "buySubscriptionButton"));
 			CloseDialogs();
 		}
 
