@@ -335,6 +335,19 @@ namespace AoK.Tests
 		}
 
 		[Fact]
+		public void AMemberMayNotStartAProject()
+		{
+			Join(1);
+			CoopMemberInfoServerAction.Send(1, null);
+			WaitFor(() => CoopService.MyCoopRole?.roleId == 2);
+			Click("UI/HudLayer/HudBottomMenu(Clone)/coopProjectButtonButton");
+			WaitFor(() => Text(Projects + "projectName") == "coopProject_Bakery");
+			Assert.Equal("coopProject_noPermission", TooltipOf(Projects + "startButton"));
+			Assert.False(CoopProjectsService.HasRunningProject);
+			LeaveAndClose();
+		}
+
+		[Fact]
 		public void TheLeaderCancelsTheRunningProject()
 		{
 			LeadOakHollow(true);
