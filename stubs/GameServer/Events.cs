@@ -62,12 +62,14 @@ namespace GameServer
 
         /// <summary>
         /// Pushes the state's section named after a command (e.g. "UpdateLeagueEvent") as that
-        /// command's response, as the real server does when league points change. Console: pushstate NAME.
+        /// command's response, as the real server does when league points change; of a list, the
+        /// entry at that index (e.g. a PlayerLeagueInfo with another league). Console: pushstate NAME [INDEX].
         /// </summary>
-        public void PushFromState(string command)
+        public void PushFromState(string command, int entry = 0)
         {
             var code = Enum.Parse<CommandCode>(command, true);
             if (!state.TryGetProperty(code.ToString(), out var section) || !messageTypes.TryGetValue(code + "Response", out var type)) return;
+            if (section.ValueKind == JsonValueKind.Array) section = section[entry];
             var push = new Response { StatusCode = StatusCode.Ok, Data = jsonParser.Parse(section.GetRawText(), type).ToByteString() };
             PushResponse((int)code, push);
         }

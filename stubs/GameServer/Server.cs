@@ -105,7 +105,7 @@ namespace GameServer
                 case "quit":
                     return false;
                 case "pushstate" when parts.Length > 1:
-                    PushFromState(parts[1]);
+                    PushFromState(parts[1], parts.Length > 2 && int.TryParse(parts[2], out int entry) ? entry : 0);
                     break;
                 case "invite" when parts.Length > 2 && long.TryParse(parts[1], out long coopId):
                     Invite(coopId, parts[2]);
@@ -131,7 +131,7 @@ namespace GameServer
                     Push(status, command);
                     break;
                 default:
-                    Log("commands: gateway <status> | assetversion <n> | balloon <id> | push <StatusCode> [command] | pushstate <command> | invite <coopId> <hostName> | chat <coopId> <playerId> <text> | quit");
+                    Log("commands: gateway <status> | assetversion <n> | balloon <id> | push <StatusCode> [command] | pushstate <command> [index] | invite <coopId> <hostName> | chat <coopId> <playerId> <text> | quit");
                     break;
             }
             return true;

@@ -279,15 +279,19 @@ namespace AoK.Tests
 		{
 			GameFixture.Start();
 			CloseOpenDialogs();
-			// The level the server last reported is the one seen; a new season's level brings the action button.
-			PlayerService.UpdateLeagueLevel(1);
+			// The league the server pushes (PlayerLeagueInfo 411, PlayerState.json entries 2: league 2, 3: league 1)
+			// is compared with the one last seen; another one brings the action button.
+			System.Action<int, int> push = (entry, level) => { GameFixture.Server.PushFromState("PlayerLeagueInfo", entry); Assert.True(Engine.RunUntil(() => PlayerService.LeagueLevel == level, 5)); };
+			push(3, 1);
 			const string dialog = Dialogs + "LeaguePromotionDialog(Clone)/";
-			PlayerService.UpdateLeagueLevel(2);
+			push(2, 2);
 			ActionButton("LeaguePromoteActionIcn");
 			Assert.Equal("leaguePromotion_playerBody", Text(dialog + "bodyTextfield"));
-			Assert.NotNull(Engine.FindActive(dialog + "showMeLeagueRewardsObject"));
-			Click(dialog + "closeButton");
-			PlayerService.UpdateLeagueLevel(1);
+			// Its rewards button opens the overview on the player league's rewards.
+			Click(dialog + "showMeLeagueRewardsObject/showMeLeagueRewardsButton");
+			Assert.Equal("category_playerLeague", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueOverviewContent(Clone)/leagueTitle"));
+			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
+			push(3, 1);
 			ActionButton("LeagueDemoteActionIcn");
 			Assert.Equal("leagueDemotion_playerBody", Text(dialog + "bodyTextfield"));
 			Assert.Null(Engine.FindActive(dialog + "showMeLeagueRewardsObject"));

@@ -32,7 +32,7 @@ namespace AoK.Tests
 		/// <summary>Taps the HUD's action button until it opens this dialog; what the elements before it open is closed.</summary>
 		public static void TapActionButtonUntil(ScreenIdentifier dialog)
 		{
-			for (int i = 0; i < 20 && !UIService.IsDialogVisible(dialog); i++)
+			for (int i = 0; i < 10 && !UIService.IsDialogVisible(dialog); i++)
 			{
 				UIService.CloseAllDialogs();
 				Engine.Step(0.5f);
