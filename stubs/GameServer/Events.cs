@@ -80,9 +80,15 @@ namespace GameServer
             foreach (var grant in grants.EnumerateArray())
             {
                 if (packageId != null && grant.GetProperty("packageId").GetInt32() != packageId || grant.GetProperty("sourceId").GetString() != source) continue;
-                var push = new Response { StatusCode = StatusCode.Ok, Data = jsonParser.Parse<GrantRewardResponse>(grant.GetRawText()).ToByteString() };
-                _ = Task.Delay(100).ContinueWith(_ => PushResponse((int)CommandCode.GrantReward, push));
+                PushAfterAnswer(CommandCode.GrantReward, jsonParser.Parse<GrantRewardResponse>(grant.GetRawText()));
             }
+        }
+
+        /// <summary>Pushes the message as that command's response shortly after the answer to the request at hand.</summary>
+        private void PushAfterAnswer(CommandCode code, IMessage message)
+        {
+            var push = new Response { StatusCode = StatusCode.Ok, Data = message.ToByteString() };
+            _ = Task.Delay(100).ContinueWith(_ => PushResponse((int)code, push));
         }
     }
 }

@@ -56,8 +56,7 @@ namespace GameServer
                         {
                             var changed = jsonParser.Parse<SubscriptionChangeInfoResponse>(change.GetRawText());
                             foreach (var subscription in changed.ChangedSubscription) subscription.OrderId = r.ReceiptId;
-                            var push = new Response { StatusCode = StatusCode.Ok, Data = changed.ToByteString() };
-                            _ = System.Threading.Tasks.Task.Delay(100).ContinueWith(_ => PushResponse((int)CommandCode.SubscriptionChangeInfo, push));
+                            PushAfterAnswer(CommandCode.SubscriptionChangeInfo, changed);
                         }
                         return null;
                     case ConsumePackageRequest r:

@@ -5,7 +5,6 @@
 // which answers the state's pending items (with that one) less those consumed (ConsumePendingInventory 312).
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using Google.Protobuf;
 using PELSALIA.AoK.Generated.Protobuf;
 
@@ -27,8 +26,7 @@ namespace GameServer
                         boughtOffers[r.PackageId] = boughtOffers.GetValueOrDefault(r.PackageId) + r.Amount;
                         if (traderFulfilled || Trader().Trade.Any(t => t.BoughtAmount < t.MaxPurchases)) return null;
                         traderFulfilled = true;
-                        var push = new Response { StatusCode = StatusCode.Ok, Data = Pending().ToByteString() };
-                        _ = Task.Delay(100).ContinueWith(_ => PushResponse((int)CommandCode.PendingInventoryInfo, push));
+                        PushAfterAnswer(CommandCode.PendingInventoryInfo, Pending());
                         return null;
                     case TraderInfoRequest _:
                         return Trader();
