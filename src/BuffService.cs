@@ -45,6 +45,14 @@ namespace PELSALIA.AoK
         }
 
 
+        /// <summary>
+        /// Runs the static constructor, so the happiness buff follows the farm from its first info on.
+        /// </summary>
+        public static void Initialize()
+        {
+        }
+
+
         public static bool IsBuffAffectingHappiness(int buffTypeId)
         {
             // Buff type ids 22 through 28 inclusive trigger a happiness recalculation when they

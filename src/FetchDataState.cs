@@ -63,6 +63,7 @@ namespace PELSALIA.AoK
             // Initialize systems before fetching data
             LoadingService.SetCurrentState(InitializationStep.InitializeCoopProjects);
             CoopProjectsService.Initialize();
+            BuffService.Initialize();
 
 
 

@@ -378,6 +378,7 @@ namespace UnityEngine
             s_Context.RunAll();
             ProcessDestroys();
             foreach (var mb in s_Live.ToArray()) if (mb.m_Started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
+            foreach (var mb in s_Live.ToArray()) if (mb.m_Started && mb.isActiveAndEnabled) Call(mb, "OnRenderObject");
             RunCoroutines(true);
             ProcessDestroys();
             s_Live.RemoveAll(m => m.m_Destroyed);
@@ -564,14 +565,15 @@ namespace UnityEngine
 
         static void DeactivateTree(GameObject go)
         {
+            // Every child active when the deactivation began, also one that an OnDisable below sets inactive.
+            var children = go.m_Transform.m_Children.Where(child => child.m_GameObject.m_ActiveSelf).ToArray();
             foreach (var c in go.m_Components.ToArray())
                 if (c is MonoBehaviour mb)
                 {
                     StopCoroutines(mb, _ => true);
                     if (mb.m_OnEnableCalled) { mb.m_OnEnableCalled = false; Call(mb, "OnDisable"); }
                 }
-            foreach (var child in go.m_Transform.m_Children.ToArray())
-                if (child.m_GameObject.m_ActiveSelf) DeactivateTree(child.m_GameObject);
+            foreach (var child in children) DeactivateTree(child.m_GameObject);
         }
 
         internal static void HierarchyActiveChanged(GameObject go, bool nowActive)
