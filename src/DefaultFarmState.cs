@@ -23,6 +23,20 @@ namespace PELSALIA.AoK
 				Properties = null,
 				ScreenId = new ScreenIdentifier("HudTopPanel", "Default")
 			},
+#if DEBUG || TOUCH_CONSOLE_PRO
+			new PanelData
+			{
+				PanelType = PanelLayerType.Hud,
+				Properties = null,
+				ScreenId = new ScreenIdentifier("ConsolePanel", "Default")
+			},
+			new PanelData
+			{
+				PanelType = PanelLayerType.Hud,
+				Properties = null,
+				ScreenId = new ScreenIdentifier("ProfilePanel", "Default")
+			},
+#endif
 		};
 
 		public override IEnumerable<PanelData> UsedPanels

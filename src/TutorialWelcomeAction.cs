@@ -53,6 +53,14 @@ namespace PELSALIA.AoK
         }
 
         /// <summary>
+        /// With the tutorial's auto play on, the step confirms itself while it waits for the tap.
+        /// </summary>
+        public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            if (TutorialService.AutoPlay) OnConfirmButtonPressed();
+        }
+
+        /// <summary>
         /// This is the only way the step advances. Closing the dialog without confirming sets no
         /// trigger.
         /// </summary>

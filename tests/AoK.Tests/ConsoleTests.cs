@@ -79,9 +79,20 @@ namespace AoK.Tests
 		{
 			Console("FinishTutorial");
 			Assert.False(TutorialService.IsTutorialOrTeachingActive);
-			Console("TutorialAutoPlay");
-			Assert.True(TutorialService.AutoPlay);
-			TutorialService.AutoPlay = false;
+		}
+
+		[Fact]
+		public void DebugPanelsToggleTheConsoleAndTheFrameRate()
+		{
+			GameFixture.Start();
+			QuestTests.Click("UI/HudLayer/ConsolePanel(Clone)/consoleButton");
+			Assert.True(DebugConsole.IsVisible);
+			QuestTests.Click("UI/HudLayer/ConsolePanel(Clone)/consoleButton");
+			Assert.False(DebugConsole.IsVisible);
+			QuestTests.Click("UI/HudLayer/ProfilePanel(Clone)/toggleButton");
+			Assert.Equal(30, Application.targetFrameRate);
+			QuestTests.Click("UI/HudLayer/ProfilePanel(Clone)/toggleButton");
+			Assert.Equal(60, Application.targetFrameRate);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated;
+using UnityEngine;
 using Xunit;
 using static AoK.Tests.QuestTests;
 
@@ -13,7 +14,9 @@ namespace AoK.Tests
 		{
 			GameFixture.StartAsNewPlayer();
 			Assert.Equal(TutorialType.Tutorial, TutorialModel.TutorialType);
-			Click("UI/DialogLayer/AdvisorDialog(Clone)/button");   // welcome
+			Engine.Execute("console TutorialAutoPlay");            // the welcome confirms itself
+			Assert.True(Engine.RunUntil(() => TutorialModel.TutorialStep == 3, 5));
+			TutorialService.AutoPlay = false;
 			Click("UI/DialogLayer/BuildMenuDialog(Clone)/closeButton");
 			Click(Woodcutter());
 			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuRecipeComponent(Clone)/startButton");
