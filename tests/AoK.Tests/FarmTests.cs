@@ -107,6 +107,8 @@ namespace AoK.Tests
 			Assert.Equal(192, Building(woodcutter).XmlId);
 			Assert.Equal(gold - 5, Gold);
 			Finish(woodcutter);
+			// The ghost let go of each placed model (GhostBuilding.OnDisable while its parent is deactivated).
+			Assert.Empty(UnityEngine.Object.FindObjectOfType<GhostBuilding>(true).GetComponentsInChildren<BuildingComponent>(true));
 		}
 
 		[Fact]

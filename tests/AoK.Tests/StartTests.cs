@@ -27,6 +27,12 @@ namespace AoK.Tests
 			Assert.Equal("1", HudText("levelText"));
 			Assert.Equal("50", HudText("goldText"));
 			Assert.Equal("500", HudText("dollarText"));
+
+			// The happiness buff counts from the farm's first info on: happiness 5 lowers production cost.
+			Engine.Click("UI/HudLayer/HudTopPanel(Clone)/happinessInteractableButton");
+			Engine.Step(0.5f);
+			Assert.Equal("-7.8%", Engine.FindActive("UI/DialogLayer/HappinessDialog(Clone)/productionCostValueText").GetComponent<TextMeshProUGUI>().text);
+			UIService.CloseAllDialogs();
 		}
 
 		[Fact]
