@@ -91,6 +91,8 @@ namespace AoK.Tests
 			Assert.False(DebugConsole.IsVisible);
 			QuestTests.Click("UI/HudLayer/ProfilePanel(Clone)/toggleButton");
 			Assert.Equal(30, Application.targetFrameRate);
+			Engine.Step(0.5f);
+			Assert.EndsWith("(30)", Engine.FindActive("UI/HudLayer/ProfilePanel(Clone)/fpsDisplay").GetComponent<TMPro.TMP_Text>().text);
 			QuestTests.Click("UI/HudLayer/ProfilePanel(Clone)/toggleButton");
 			Assert.Equal(60, Application.targetFrameRate);
 		}
