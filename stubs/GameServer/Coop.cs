@@ -3,7 +3,7 @@
 // and "chat" as chat Messages). The coop commands read and change it: list, search by name, info,
 // members, found, edit, join, leave, kick, change rank; founding with a name another coop has answers
 // NameInUse. The player's coop id (state "player.coopId") follows found/join/leave; a player the coop's
-// "invited" list names joins with the rank given there (else as member, 2). Player profiles carry the coop.
+// "invited" list names joins with the rank given there (else as member, 2). Player profiles carry the coop and its level.
 // Invitations of the player: none at the start; `invite <coopId> <hostName>` (another player invites now)
 // stores one and pushes PlayerInviteInfo 198; rejecting (PlayerCancelInvite) or joining that coop drops it,
 // a reject pushes the emptied PlayerInviteInfo (the client's only way to learn it is gone).
@@ -18,6 +18,9 @@
 // A collected product (CollectProductsCheat) adds to the running project's task of that item; it and
 // AdjustCoopProjectTimeCheat push CoopProjectInfo; once every task holds its required amount the project is
 // completed and the coop, given the entry's coopXp, is pushed as CoopInfo.
+// Coop XP: kept in the coop. AddCoopXpCheat adds its XP, or for its levels raises the XP to that of as many levels
+// higher (at most the last), and answers the XP and the level. A coop's level is the number of levels whose XP (the
+// state's "coopLevelXp", from level 1 on) it has.
 // Chat: a WebSocket at /chat on the gateway port. Each binary message is command id, message id, status
 // code (4-byte big-endian each), then the protobuf payload. Answers repeat the message id with status
 // 200; a post is pushed (message id 0) as NewMessageInChatRoomNotice 454 to every client in that room.
@@ -120,6 +123,7 @@ namespace GameServer
                     if (profile.Name.Length == 0 && seat != null) { profile.Name = seat.Name; profile.Xp = seat.Xp; }
                     profile.CoopId = home?.Param.Id ?? 0;
                     profile.CoopName = home?.Param.Name ?? "";
+                    profile.CoopLevel = home == null ? 0 : CoopLevel(home.Param.Xp);
                     return profile;
                 case CoopMemberInfoRequest r:
                     return WithMembers(new CoopMemberInfoResponse(), FindCoop(r.CoopId));
@@ -247,6 +251,12 @@ namespace GameServer
                         PushProject(FindCoop(myCoopId));
                     }
                     return null;
+                case AddCoopXpCheatRequest r:
+                    var cheated = FindCoop(r.CoopId)?.Param ?? new CoopParam();
+                    var levelXp = CoopLevelXp;
+                    if (r.Level > 0) cheated.Xp = Math.Max(cheated.Xp, levelXp[Math.Min(CoopLevel(cheated.Xp) + r.Level, levelXp.Length) - 1]);
+                    cheated.Xp += r.Xp;
+                    return new AddCoopXpCheatResponse { Xp = cheated.Xp, Level = CoopLevel(cheated.Xp) };
                 case PlayerInviteInfoRequest _:
                     return InviteInfo();
                 case PlayerCancelInviteRequest _:
@@ -259,6 +269,10 @@ namespace GameServer
         }
 
         private const int CoopFunds = 74;
+
+        private long[] CoopLevelXp => state.GetProperty("coopLevelXp").EnumerateArray().Select(x => x.GetInt64()).ToArray();
+
+        private int CoopLevel(long xp) => CoopLevelXp.Count(x => x <= xp);
 
         /// <summary>Takes the coop funds of the cost from the coop; false (NotEnoughResources) when it has too few.</summary>
         private static bool Pay(Coop coop, IEnumerable<ItemParam> cost, ref StatusCode status)

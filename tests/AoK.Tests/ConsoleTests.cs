@@ -29,13 +29,19 @@ namespace AoK.Tests
 		public void CoopCheatsChangeTheCoopAndLeaveIt()
 		{
 			GameFixture.Start();
-			JoinCoopServerAction.Send(1, null, null);
-			WaitFor(() => CoopService.MyCoop?.Id == 1);
+			JoinCoopServerAction.Send(2, null, null); // Mill Valley: no XP yet, level 1
+			WaitFor(() => CoopService.MyCoop?.Id == 2);
 
-			Console("AddCoopXp 250");
-			WaitFor(() => CoopService.MyCoop.Xp == 250);
-			Console("AddCoopLevel 4");
-			WaitFor(() => CoopService.MyCoop.Level == 4);
+			Console("AddCoopXp 60");
+			WaitFor(() => CoopService.MyCoop.Xp == 60 && CoopService.MyCoop.Level == 1);
+			Console("AddCoopLevel 1"); // up to the 100 XP of level 2
+			WaitFor(() => CoopService.MyCoop.Xp == 100 && CoopService.MyCoop.Level == 2);
+			Console("AddCoopXp 60");
+			WaitFor(() => CoopService.MyCoop.Xp == 160 && CoopService.MyCoop.Level == 2);
+			UIService.CloseAllDialogs();
+			Engine.Click("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton"); // the own profile shows the coop's level
+			WaitFor(() => Engine.FindActive("UI/DialogLayer/PlayerProfileDialog(Clone)/coopLevelTextfield")?.GetComponent<TMPro.TMP_Text>().text == "2");
+			UIService.CloseAllDialogs();
 			float unlock = CoopService.GetSecondsUntilCoopProjectsUnlock();
 			Console("UpdateCoopMemberJoinTime 60");
 			WaitFor(() => CoopService.GetSecondsUntilCoopProjectsUnlock() <= Math.Max(0, unlock - 59));

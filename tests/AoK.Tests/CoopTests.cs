@@ -218,12 +218,23 @@ namespace AoK.Tests
 			WaitFor(() => Text(advisor + "advisorWidget/headerText") == "help_notEnoughCoopFunds_title");
 			Click(advisor + "button");
 			Click(activate + "addFundsButton");
-			Type(donate + "dollarSlider", "1");
+			Type(donate + "dollarSlider", "4");
 			Click(donate + "donateButton");
 			Click(activate + "activateImprovementButton");
 			WaitFor(() => Engine.FindActive(activate + "remainingTimeProgressbar") != null);
-			Assert.Equal("0", Text(village + "fundsDisplay"));
+			Assert.Equal("3", Text(village + "fundsDisplay"));
 			Click(activate + "closeButton");
+			Click(Menu + "tabsParent/template(Clone)#5");
+			Assert.Equal("110", Text(Projects + "projectXp")); // the buff: 10% more project XP
+			Click(Menu + "tabsParent/template(Clone)#7");
+			Click(village + "bank"); // costs 3 funds
+			Click(activate + "upgradeImprovementButton");
+			Click("UI/DialogLayer/BuyCoopImprovementDialog(Clone)/confirmBuyButton");
+			WaitFor(() => Text(village + "bank/level") == "1" && Text(village + "fundsDisplay") == "0");
+			Click(village + "donateButton");
+			Type(donate + "dollarSlider", "1");
+			Assert.Equal("2", Text(donate + "dollarFunds/valueText")); // the bank's buff: 1.5 funds a stack, rounded
+			Click(donate + "closeButton");
 			LeaveAndClose();
 		}
 

@@ -172,6 +172,7 @@ namespace AoK.Tests
 			Click(Menu + "ContextMenuFuelComponent(Clone)/startButton");
 			Assert.Equal(logs - 1, Have(ResourcesType.Logs));
 			Assert.True(BuffService.GetBuffDataByTypeId(8).RemainingTime > 0);   // the player XP buff runs
+			Assert.Equal(1, BuffProvider.GetPlayerXpProductionBonusAmount(10, FarmsType.MainFarm));   // 10% more: 1 XP on 10
 		}
 
 		[Fact]

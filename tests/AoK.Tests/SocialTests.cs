@@ -245,7 +245,7 @@ namespace AoK.Tests
 		{
 			Start();
 			GameFixture.TapActionButtonUntil(PELSALIA.AoK.Generated.ScreenIdentifierType.SettingsDialogIdentifier);
-			WaitFor(() => Text(Settings + "contentParent/SettingsBlogContent(Clone)/blogTextfield")?.Contains("The harvest festival starts soon.") == true);
+			WaitFor(() => Text(Settings + "contentParent/SettingsBlogContent(Clone)/blogTextfield") == "Farm news\nThe harvest festival starts soon."); // no tags
 			Assert.False(IngameBlogService.IsBlogUnread());
 			Click(Settings + "closeButton");
 		}
