@@ -118,6 +118,12 @@ namespace AoK.Tests
 			Assert.Equal(coins + 100, Coins);
 			// The free treat is used up: the next one costs a treat.
 			Assert.NotEqual("Free", Engine.FindActive(Dialogs + "DoghouseMenuDialog(Clone)/contentParent/DoghouseDialogContent(Clone)/treatsText").GetComponent<TMPro.TMP_Text>().text);
+			// Buying treats opens the treat shop on its package: 5 treats for 5 gold.
+			long treats = PlayerInventoryService.GetValue(ResourcesType.Tickets);
+			Click(Dialogs + "DoghouseMenuDialog(Clone)/contentParent/DoghouseDialogContent(Clone)/buyTreatsButton");
+			Click(Dialogs + "ShopDialog(Clone)/contentParent/FarmPackagesContent(Clone)/buyButton");
+			Assert.True(Engine.RunUntil(() => PlayerInventoryService.GetValue(ResourcesType.Tickets) == treats + 5, 5));
+			Click(Dialogs + "ShopDialog(Clone)/closeButton");
 			Click(Dialogs + "DoghouseMenuDialog(Clone)/closeButton");
 		});
 

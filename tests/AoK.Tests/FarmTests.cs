@@ -95,7 +95,12 @@ namespace AoK.Tests
 			Assert.NotNull(Wait(Dialogs + "InsufficientFundsDialog(Clone)/missingResourcesWidgets[0]"));
 			Assert.Equal(coins, Coins);
 			Click(Dialogs + "InsufficientFundsDialog(Clone)/closeButton");
+			// A second storage (5th) is over its limit: the advisor says so once the menu closes.
+			Click(Menu + "scroller/BuildingCell(Clone)#5/clickArea");
+			Click(Menu + "buyWithDollarButton");
 			Click(Dialogs + "BuildMenuDialog(Clone)/closeButton");
+			Assert.True(Engine.RunUntil(() => Text(Dialogs + "AdvisorDialog(Clone)/advisorWidget/headerText") == "Limit reached", 5));
+			Click(Dialogs + "AdvisorDialog(Clone)/closeButton");
 
 			int dwelling = Build(1, false);
 			Assert.Equal(BuildingState.Constructing, Building(dwelling).BuildingState);
@@ -147,6 +152,7 @@ namespace AoK.Tests
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
 			Click(Menu + "scroller/BuildingCell(Clone)#1/clickArea");
 			Click(Menu + "buyWithDollarButton");
+			Assert.NotEqual("", Text(Dialogs + "QuickSkipDialog(Clone)/infoTextBottom"));
 			Click(Dialogs + "QuickSkipDialog(Clone)/button");
 			Engine.RunUntil(() => Building(first).BuildingState == BuildingState.Idle, 3);
 			Assert.Equal(gold - 1, Gold);
@@ -164,6 +170,8 @@ namespace AoK.Tests
 			long coins = Coins;
 			Click(Tap(3));
 			Click(Context + "ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
+			// Stage 2 needs no higher player level: no level hint.
+			Assert.DoesNotContain("unlockLevelText", Engine.Dump(Dialogs + "UpgradeDialog(Clone)"));
 			Click(Dialogs + "UpgradeDialog(Clone)/buyWithDollarsButton");
 			Assert.Equal(BuildingState.Upgrading, Building(3).BuildingState);
 			Assert.Equal(coins - 100, Coins);
@@ -219,6 +227,7 @@ namespace AoK.Tests
 			Finish(id);
 			Engine.Hold(Tap(id), 1.5f);
 			Click(Place + "demolishBtn");
+			Assert.Equal("+2", Text(Dialogs + "DemolishDialog(Clone)/refunds/attributeWidgets[0]/valueText"));   // the wall's refund
 			Click(Dialogs + "DemolishDialog(Clone)/okBtn");
 			Engine.RunUntil(() => Building(id) == null, 3);
 			Assert.Null(Building(id));
@@ -229,6 +238,11 @@ namespace AoK.Tests
 		public void StoreBuildingAndPlaceItFromStorage()
 		{
 			Begin();
+			// The empty storage tab offers nothing to place.
+			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Dialogs + "BuildMenuDialog(Clone)/tabsParent/template(Clone)#3");
+			Assert.DoesNotContain("confirmButton", Engine.Dump(Dialogs + "BuildMenuDialog(Clone)/contentParent/DecoStorageDialogContent(Clone)"));
+			Click(Dialogs + "BuildMenuDialog(Clone)/closeButton");
 			int id = Build(1, false, 2);
 			Finish(id);
 			int stored = BuildingStorageService.GetStorageAmount(2);
@@ -240,7 +254,7 @@ namespace AoK.Tests
 			var before = Buildings.Select(b => b.BuildingId).ToArray();
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
 			Click(Dialogs + "BuildMenuDialog(Clone)/tabsParent/template(Clone)#3");
-			Click(Dialogs + "BuildMenuDialog(Clone)/contentParent/DecoStorageDialogContent(Clone)/confirmButton");
+			Click(Dialogs + "BuildMenuDialog(Clone)/contentParent/DecoStorageDialogContent(Clone)/buildingInfoView/confirmButton");
 			Click(Place + "okBtn");
 			Engine.RunUntil(() => Buildings.Length > before.Length, 3);
 			var garden = Building(Buildings.Select(b => b.BuildingId).Except(before).Single());

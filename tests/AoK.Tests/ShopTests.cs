@@ -80,7 +80,10 @@ namespace AoK.Tests
 			Assert.Equal(gold - 20, Value(ResourcesType.Rubies));
 			Click(chest + "collectButton");
 			Assert.True(Gone(chest));
+			Click(Packages + "showAllButton");   // the possible rewards, listed once the shop closes
 			CloseDialogs();
+			Assert.Equal("Coins", Text(Dialogs + "ScrollListDialog(Clone)/scroller/prefab(Clone)/LeftText"));
+			Click(Dialogs + "ScrollListDialog(Clone)/closeButton");
 		}
 
 		[Fact]
