@@ -57,9 +57,11 @@ namespace GameServer
         {
             statePath ??= Path.Combine(AppContext.BaseDirectory, "PlayerState.json");
             state = JsonDocument.Parse(File.ReadAllText(statePath)).RootElement.Clone();
+            PlayerId = state.GetProperty("player").GetProperty("playerId").GetInt64();
         }
 
-        public long PlayerId => state.GetProperty("player").GetProperty("playerId").GetInt64();
+        /// <summary>The id a login answers: the state's, or the one the console sets (playerid ID; an even id is in the battle intro's test group).</summary>
+        public long PlayerId { get; set; }
 
         /// <summary>Opens the game socket on 127.0.0.1:gamePort and the gateway on 127.0.0.1:gatewayPort.</summary>
         public void Start(int gamePort = 444, int gatewayPort = 8080)
@@ -117,6 +119,10 @@ namespace GameServer
                     GatewayStatus = parts[1];
                     Log("gateway status " + GatewayStatus);
                     break;
+                case "playerid" when parts.Length > 1 && long.TryParse(parts[1], out long id):
+                    PlayerId = id;
+                    Log("player id " + PlayerId);
+                    break;
                 case "balloon" when parts.Length > 1 && int.TryParse(parts[1], out int balloon):
                     BalloonId = balloon;
                     Log("balloon " + BalloonId);
@@ -131,7 +137,7 @@ namespace GameServer
                     Push(status, command);
                     break;
                 default:
-                    Log("commands: gateway <status> | assetversion <n> | balloon <id> | push <StatusCode> [command] | pushstate <command> [index] | invite <coopId> <hostName> | chat <coopId> <playerId> <text> | quit");
+                    Log("commands: gateway <status> | assetversion <n> | balloon <id> | playerid <id> | push <StatusCode> [command] | pushstate <command> [index] | invite <coopId> <hostName> | chat <coopId> <playerId> <text> | quit");
                     break;
             }
             return true;
@@ -189,8 +195,9 @@ namespace GameServer
             Log($"<- {commandId} {name}");
             if (responseType == null) return ByteString.Empty;
             var request = requestType?.Parser.ParseFrom(data);
-            var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? TraderAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
+            var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? TraderAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? QuestAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
             if (request != null) CopyMatchingFields(request, response);
+            AnswerAsMe(request, response);
             return response.ToByteString();
         }
 

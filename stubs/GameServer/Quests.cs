@@ -1,0 +1,66 @@
+// Part of the game server stand-in: the player's quests, name and profile picture as the client
+// changes them. QuestInfo 54 answers the kept quests (at first the state's QuestInfo); collecting a
+// quest (QuestFinish 287) drops it and answers the quests left; skipping a task (SkipQuestTask 288)
+// keeps and answers the quest of the state's SkipQuestTask entry for that quest and task (the task
+// complete). A chosen name (ChoosePlayerName 3) and picture (ChoosePlayerProfilePicture 40) are kept
+// and answered in the player's own PlayerInfo 50 and PlayerProfileInfo 61, with the player's id.
+using System.Collections.Generic;
+using Google.Protobuf;
+using PELSALIA.AoK.Generated.Protobuf;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        private List<QuestParam> quests;
+        private string chosenName;
+        private int chosenPicture;
+
+        private List<QuestParam> Quests => quests ??= new List<QuestParam>(
+            (FromState(CommandCode.QuestInfo, QuestInfoResponse.Descriptor, null) as QuestInfoResponse ?? new QuestInfoResponse()).Quest);
+
+        private IMessage QuestAnswer(IMessage request)
+        {
+            lock (Quests)
+            {
+                switch (request)
+                {
+                    case QuestInfoRequest _:
+                        return new QuestInfoResponse { Quest = { Quests } };
+                    case QuestFinishRequest r:
+                        Quests.RemoveAll(q => q.QuestId == r.QuestId);
+                        return new QuestFinishResponse { Quest = { Quests } };
+                    case SkipQuestTaskRequest r when FromState(CommandCode.SkipQuestTask, SkipQuestTaskResponse.Descriptor, r) is SkipQuestTaskResponse skip:
+                        int i = Quests.FindIndex(q => q.QuestId == r.QuestId);
+                        if (i >= 0) Quests[i] = skip.Quest;
+                        return skip;
+                    case ChoosePlayerNameRequest r:
+                        chosenName = r.Name;
+                        return null;
+                    case ChoosePlayerProfilePictureRequest r:
+                        chosenPicture = r.ProfilePictureId;
+                        return null;
+                    default:
+                        return null;
+                }
+            }
+        }
+
+        /// <summary>The player's own PlayerInfo and PlayerProfileInfo answers: the player's id, the kept name and picture.</summary>
+        private void AnswerAsMe(IMessage request, IMessage response)
+        {
+            if (request is PlayerInfoRequest own && (own.PlayerId == 0 || own.PlayerId == PlayerId) && response is PlayerInfoResponse info)
+            {
+                info.PlayerId = PlayerId;
+                info.Name = chosenName ?? info.Name;
+                info.ProfilePictureId = chosenPicture != 0 ? chosenPicture : info.ProfilePictureId;
+            }
+            else if (request is PlayerProfileInfoRequest asked && asked.PlayerId == PlayerId && response is PlayerProfileInfoResponse profile)
+            {
+                var player = state.GetProperty("player");
+                profile.Name = chosenName ?? player.GetProperty("name").GetString();
+                profile.ProfilePictureId = chosenPicture != 0 ? chosenPicture : player.GetProperty("profilePictureId").GetInt32();
+            }
+        }
+    }
+}
