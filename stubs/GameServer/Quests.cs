@@ -3,8 +3,11 @@
 // quest (QuestFinish 287) drops it and answers the quests left; skipping a task (SkipQuestTask 288)
 // keeps and answers the quest of the state's SkipQuestTask entry for that quest and task (the task
 // complete). A chosen name (ChoosePlayerName 3) and picture (ChoosePlayerProfilePicture 40) are kept
-// and answered in the player's own PlayerInfo 50 and PlayerProfileInfo 61, with the player's id.
+// and answered in the player's own PlayerInfo 50 and PlayerProfileInfo 61 (with the player's id) and
+// in the player's own entry of the player highscores.
 using System.Collections.Generic;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using Google.Protobuf;
 using PELSALIA.AoK.Generated.Protobuf;
 
@@ -61,6 +64,16 @@ namespace GameServer
                 profile.Name = chosenName ?? player.GetProperty("name").GetString();
                 profile.ProfilePictureId = chosenPicture != 0 ? chosenPicture : player.GetProperty("profilePictureId").GetInt32();
             }
+        }
+
+        /// <summary>A player highscore entry; the player's own with the kept name and picture.</summary>
+        private JsonElement AsMe(JsonElement entry)
+        {
+            if (entry.GetProperty("id").GetInt64() != PlayerId) return entry;
+            var me = JsonNode.Parse(entry.GetRawText());
+            if (chosenName != null) me["name"] = chosenName;
+            if (chosenPicture != 0) me["profilePictureId"] = chosenPicture;
+            return JsonDocument.Parse(me.ToJsonString()).RootElement;
         }
     }
 }

@@ -352,7 +352,7 @@ namespace GameServer
             int byName = path.IndexOf("/positionByName/", StringComparison.Ordinal);
             string type = byName < 0 ? path : path.Substring(0, byName);
             if (!state.TryGetProperty("highscore", out var lists) || !lists.TryGetProperty(type, out var list)) return null;
-            var entries = list.EnumerateArray().ToList();
+            var entries = list.EnumerateArray().Select(e => type.StartsWith("player/") ? AsMe(e) : e).ToList();
             if (byName >= 0)
             {
                 string name = Uri.UnescapeDataString(path.Substring(byName + 16));

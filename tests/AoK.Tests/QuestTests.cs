@@ -14,6 +14,7 @@ namespace AoK.Tests
 		const string Task = Quests + "pendingDisplay/taskContainer/container/task(Clone)/";
 		const string Name = "UI/DialogLayer/PlayerNameDialog(Clone)/";
 		const string Donate = "UI/DialogLayer/DonateDialog(Clone)/";
+		const string Profile = "UI/DialogLayer/PlayerProfileDialog(Clone)/";
 
 		static long Have(ResourcesType type) => PlayerInventoryService.GetValue(type);
 		static string Text(string path) => Engine.FindActive(path).GetComponent<TMP_Text>().text;
@@ -56,6 +57,14 @@ namespace AoK.Tests
 			if (entry != null) Click(Quests + entry);
 		}
 
+		/// <summary>Opens the quest menu and taps the list's quests until the one whose advisor says this shows.</summary>
+		static void OpenQuest(string says)
+		{
+			OpenQuests();
+			for (int k = 1; Engine.FindActive(Quests + "pendingDisplay/advisorWidget/textfield")?.GetComponent<TMP_Text>().text != says; k++)
+				Click(Quests + "scroller/QuestCell(Clone)#" + k + "/widgets[0]/button");
+		}
+
 		[Fact]
 		public void CollectFinishedQuestReward()
 		{
@@ -64,16 +73,20 @@ namespace AoK.Tests
 			Click(Quests + "completeDisplay/collectButton");
 			Assert.Equal(coins + 30, Have(ResourcesType.Coins));
 			Assert.Equal(xp + 20, PlayerService.MyPlayer.Xp);
+			Reload();   // the server keeps the other quests, without quest 2
+			Assert.NotNull(QuestService.GetQuest(1));
+			Assert.Null(QuestService.GetQuest(2));
 		}
 
 		[Fact]
 		public void SkipQuestTaskWithGold()
 		{
-			OpenQuests("scroller/QuestCell(Clone)#1/widgets[0]/button");   // quest 1: 1 of 2 dwellings
+			OpenQuest("Build 2 dwellings.");   // quest 1: 1 of 2 dwellings
 			long rubies = Have(ResourcesType.Rubies);
 			Assert.Equal("1/2", Text(Task + "progressText"));
 			Click(Task + "button");   // 5 rubies for the whole task, 3 for the open half
 			Assert.Equal(rubies - 3, Have(ResourcesType.Rubies));
+			Assert.Equal("Complete", QuestService.GetQuest(1).State.ToString());   // its one task done
 		}
 
 		[Fact]
@@ -102,7 +115,7 @@ namespace AoK.Tests
 		[Fact]
 		public void DonateResourcesForQuest()
 		{
-			OpenQuests("scroller/QuestCell(Clone)#2/widgets[0]/button");   // quest 3: donate 2 logs
+			OpenQuest("Donate 2 logs.");   // quest 3
 			Click(Task + "showMeButton");
 			long logs = Have(ResourcesType.Logs);
 			Engine.Execute("type " + Donate + "selectionSlider 5");   // more than the task wants: held at 2
@@ -122,6 +135,9 @@ namespace AoK.Tests
 			Click(Name + "confirmButton");
 			Assert.Equal("Hilda", PlayerService.MyPlayer.PlayerName);
 			Assert.False(UIService.IsDialogVisible(ScreenIdentifierType.PlayerNameDialogIdentifier));
+			Click("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton");   // the own profile, from the server
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(Profile + "infoContainer") != null, 5));
+			Assert.Equal("Hilda", Text(Profile + "playerNameTextField"));
 		}
 
 		[Fact]

@@ -49,7 +49,7 @@ namespace AoK.Tests
 			Start();
 			Click("UI/HudLayer/HudBottomMenu(Clone)/rankingButton");
 			string rows = Ranking + "contentParent/RankingListDialogContent(Clone)/";
-			WaitFor(() => Text(rows + "Rows/Row3/Name") == "Farmer");
+			WaitFor(() => Text(rows + "Rows/Row3/Name") == PlayerService.MyPlayer.PlayerName);
 			Assert.Equal("Bertha", Text(rows + "Rows/Row1/Name"));
 			Assert.Equal("3", Text(rows + "MyRank/Rank"));
 
@@ -64,16 +64,21 @@ namespace AoK.Tests
 		public void OwnProfileChangesItsPicture()
 		{
 			Start();
-			Click("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton");
-			WaitFor(() => Text(Profile + "playerNameTextField") == "Farmer");
-			string cell = Dialogs + "ChooseProfilePictureDialog(Clone)/scroller/ProfilePictureCell(Clone)/";
+			string open = "UI/HudLayer/HudTopPanel(Clone)/playerProfileButton", cell = Dialogs + "ChooseProfilePictureDialog(Clone)/scroller/ProfilePictureCell(Clone)/";
+			Func<string> shown = () => Engine.FindActive(Profile + "playerProfileImage/image").GetComponent<UnityEngine.UI.Image>().sprite.name;
+			Click(open);
+			WaitFor(() => Text(Profile + "playerNameTextField") == PlayerService.MyPlayer.PlayerName);
 			foreach (int picture in new[] { 2, 1 })
 			{
 				Click(Profile + "changeProfilePictureButton");
 				Click(cell + "Picture" + picture);
 				Click(Dialogs + "ChooseProfilePictureDialog(Clone)/confirmButton");
 				WaitFor(() => PlayerService.MyPlayer.PlayerProfilePictureId == picture);
-				Assert.Equal("ProfilePicture" + picture, Engine.FindActive(Profile + "playerProfileImage/image").GetComponent<UnityEngine.UI.Image>().sprite.name);
+				Assert.Equal("ProfilePicture" + picture, shown());
+				Click(Profile + "closeButton");
+				Click(open); // opened again: the server's profile keeps the picture
+				WaitFor(() => Engine.FindActive(Profile + "infoContainer") != null);
+				Assert.Equal("ProfilePicture" + picture, shown());
 			}
 			Click(Profile + "closeButton");
 		}
