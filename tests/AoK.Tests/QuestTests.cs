@@ -73,8 +73,8 @@ namespace AoK.Tests
 			Click(Quests + "completeDisplay/collectButton");
 			Assert.Equal(coins + 30, Have(ResourcesType.Coins));
 			Assert.Equal(xp + 20, PlayerService.MyPlayer.Xp);
-			Reload();   // the server keeps the other quests, without quest 2
-			Assert.NotNull(QuestService.GetQuest(1));
+			Assert.NotNull(QuestService.GetQuest(1));   // the other quests stay
+			Reload();   // and the server keeps them, without quest 2
 			Assert.Null(QuestService.GetQuest(2));
 		}
 
