@@ -1,3 +1,4 @@
+using System.Linq;
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated.Balancing;
 using UnityEngine;
@@ -57,6 +58,29 @@ namespace AoK.Tests
 			StartLogs();
 			Assert.Equal(5000, Production.RecipeId);
 			Assert.False(Engine.FindActive(Menu.TrimEnd('/')).GetComponent<CanvasGroup>().interactable);   // menu closed
+		}
+
+		[Fact]
+		public void StartProductionWithTooFewLogsBuysThemWithGold()
+		{
+			Begin();
+			const string Build = "UI/DialogLayer/BuildMenuDialog(Clone)/contentParent/BuildMenuDialogContent(Clone)/";
+			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Build + "scroller/BuildingCell(Clone)#3/clickArea");   // the saw mill: 1 plank from 2 logs
+			Click(Build + "buyWithDollarButton");
+			Click("UI/HighlanderLayer/PlacementPanel(Clone)/okBtn");
+			var mill = BuildingService.GetAllBuildings(true, FarmsType.MainFarm).Single(b => b.XmlId == 194);
+			string tap = "BaseBuilding(Clone)#" + Enumerable.Range(1, 30).First(k => Engine.FindActive("BaseBuilding(Clone)#" + k)?.GetComponent<IsoBuildingComponent>().BuildingData?.BuildingId == mill.BuildingId);
+			Engine.RunUntil(() => BuildingService.GetConstructionData(true, FarmsType.MainFarm, mill.BuildingId).RemainingTime.IsComplete, 8);
+			Click(tap);   // finishes the construction
+			PlayerInventoryService.DecreaseValue(ResourcesType.Logs, Have(ResourcesType.Logs));
+			long gold = Have(ResourcesType.Rubies);
+			Click(tap);
+			Click(Menu + "ContextMenuRecipeComponent(Clone)/startButton");   // listed though its 2 logs are missing
+			Click("UI/DialogLayer/InsufficientFundsDialog(Clone)/goldButton");
+			Assert.Equal(5160, ProductionService.GetProductionData(true, FarmsType.MainFarm, mill.BuildingId).RecipeId);
+			Assert.Equal(gold - 1, Have(ResourcesType.Rubies));   // 2 logs at half a gold each
+			Assert.Equal(0, Have(ResourcesType.Logs));
 		}
 
 		[Fact]

@@ -72,6 +72,7 @@ namespace AoK.Tests
 			OpenQuests("scroller/QuestCell(Clone)#1/widgets[0]/button");   // quest 1: 1 of 2 dwellings
 			long rubies = Have(ResourcesType.Rubies);
 			Assert.Equal("1/2", Text(Task + "progressText"));
+			Assert.Equal("Have 2 Dwelling", Text(Task + "descriptionText"));
 			Click(Task + "button");   // 5 rubies for the whole task, 3 for the open half
 			Assert.Equal(rubies - 3, Have(ResourcesType.Rubies));
 		}

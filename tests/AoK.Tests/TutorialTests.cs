@@ -1,5 +1,6 @@
 using PELSALIA.AoK;
 using PELSALIA.AoK.Generated;
+using UnityEngine;
 using Xunit;
 using static AoK.Tests.QuestTests;
 
@@ -15,6 +16,12 @@ namespace AoK.Tests
 			Assert.Equal(TutorialType.Tutorial, TutorialModel.TutorialType);
 			Click("UI/DialogLayer/AdvisorDialog(Clone)/button");   // welcome
 			Click("UI/DialogLayer/BuildMenuDialog(Clone)/closeButton");
+			// Quit at step 3 and start again: a fresh state machine gets the saved step and resumes there.
+			Object.FindObjectOfType<TutorialController>().GetComponent<Animator>().Rebind();
+			TutorialService.SetTutorialType(TutorialType.None);
+			TutorialService.SetTutorialType(TutorialType.Tutorial);
+			Engine.Step(0.5f);
+			Assert.Equal(3, TutorialModel.TutorialStep);
 			Click(Woodcutter());
 			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuRecipeComponent(Clone)/startButton");
 			Click("UI/DialogLayer/QuestDialog(Clone)/closeButton");
