@@ -18,6 +18,12 @@ namespace AoK.Tests
 			Assert.True(Engine.RunUntil(() => TutorialModel.TutorialStep == 3, 5));
 			TutorialService.AutoPlay = false;
 			Click("UI/DialogLayer/BuildMenuDialog(Clone)/closeButton");
+			// Quit at step 3 and start again: a fresh state machine gets the saved step and resumes there.
+			Object.FindObjectOfType<TutorialController>().GetComponent<Animator>().Rebind();
+			TutorialService.SetTutorialType(TutorialType.None);
+			TutorialService.SetTutorialType(TutorialType.Tutorial);
+			Engine.Step(0.5f);
+			Assert.Equal(3, TutorialModel.TutorialStep);
 			Click(Woodcutter());
 			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuRecipeComponent(Clone)/startButton");
 			Click("UI/DialogLayer/QuestDialog(Clone)/closeButton");
