@@ -94,6 +94,12 @@ namespace AoK.Tests
 		{
 			LoseConnectionAndRetry(() => Server.GatewayStatus = "prodmaintenance");
 			WaitFor(() => Shown(ScreenIdentifierType.MaintenanceDialogIdentifier));
+			string url = null;
+			Application.LogCallback opened = (line, _, __) => url = line.StartsWith("Application.OpenURL: ") ? line.Substring(21) : url;
+			Application.logMessageReceived += opened;
+			Click(ScreenIdentifierType.MaintenanceDialogIdentifier, "facebookLinkButton");
+			Application.logMessageReceived -= opened;
+			Assert.NotEmpty(url);
 			Click(ScreenIdentifierType.MaintenanceDialogIdentifier, "retryButton");
 			WaitFor(() => Shown(ScreenIdentifierType.MaintenanceDialogIdentifier));
 			Server.GatewayStatus = "production";

@@ -168,9 +168,10 @@ namespace AoK.Tests
 			string help = Content + "CoopHelpContent(Clone)/";
 			WaitFor(() => Text(help + "totalPointsTextfield") == "25");
 			long points = PlayerInventoryService.GetValue(ResourcesType.LoyaltyPoints);
-			Click(help + "sendButton");
+			Assert.NotEmpty(TooltipOf(help + "sendButton"));
 			Click(help + "collectButton");
 			WaitFor(() => Text(help + "totalPointsTextfield") == "0");
+			Assert.NotEmpty(TooltipOf(help + "collectButton"));   // nothing left to collect
 			Engine.Step(1);
 			Assert.Equal(points + 1 + 25, PlayerInventoryService.GetValue(ResourcesType.LoyaltyPoints));
 			LeaveAndClose();

@@ -140,7 +140,7 @@ namespace AoK.Tests
 			Assert.True(Engine.RunUntil(() => BalloonService.BalloonShouldBeSpawned(), 20));
 			Click("Farm/Balloon");
 			const string offer = Dialogs + "BalloonOfferDialog(Clone)/";
-			Assert.Equal("5", Engine.FindActive(offer + "costsTextfield").GetComponent<TMPro.TMP_Text>().text);
+			Assert.Equal("5", Engine.FindActive(offer + "paidButtonArea/costsTextfield").GetComponent<TMPro.TMP_Text>().text);
 			Click(offer + "paidButtonArea/buyButton");
 			Assert.Equal(gold - 5, PlayerInventoryService.GetValue(ResourcesType.Rubies));
 			Assert.True(Engine.RunUntil(() => Coins == coins + 100, 5));
@@ -157,6 +157,7 @@ namespace AoK.Tests
 				Assert.True(Engine.RunUntil(() => BalloonService.Phase == BalloonPhase.Idle && BalloonService.BalloonShouldBeSpawned(), 20));
 				Click("Farm/Balloon");
 				const string offer = Dialogs + "BalloonOfferDialog(Clone)/";
+				Assert.DoesNotMatch("costsTextfield|savingsTextfield", Engine.Dump(offer));   // the pay balloon's cost and savings
 				// Claiming shows only after the video has played through.
 				Assert.Null(Engine.FindActive(offer + "freeButtonArea/claimButton"));
 				Click(offer + "videoButton");

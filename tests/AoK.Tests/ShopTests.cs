@@ -149,8 +149,16 @@ namespace AoK.Tests
 			GameFixture.Start();
 			CloseDialogs();
 			long gold = Value(ResourcesType.Rubies);
-			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
-			Click(Dialogs + "PaymentDialog(Clone)/leftArrow");   // the last page: the growth offer the player owns
+			const string Hud = "UI/HudLayer/HudTopPanel(Clone)/";
+			for (int i = 0; i < 10 && ActionButtonService.GetCurrentActionIcon() != "RubiesIcn"; i++)
+			{
+				Engine.Click(Hud + "mainButton");   // the action button's elements before the growth offer's
+				Engine.Step(0.5f);
+				UIService.CloseAllDialogs();
+				Engine.Step(0.5f);
+			}
+			Assert.Equal("RubiesIcn", Engine.FindActive(Hud + "iconImage").GetComponent<Image>().sprite.name);
+			Click(Hud + "mainButton");   // opens the growth offer the player owns
 			const string Cells = Dialogs + "PaymentDialog(Clone)/contentParent/PaymentDialogGrowthContent(Clone)/scroller/prefab(Clone)#";
 			Click(Cells + "2/collectUnavailableObject");   // level 5 not reached: a hint, nothing sent
 			Assert.Equal(gold, Value(ResourcesType.Rubies));
