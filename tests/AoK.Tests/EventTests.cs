@@ -157,7 +157,7 @@ namespace AoK.Tests
 				Assert.True(Engine.RunUntil(() => BalloonService.Phase == BalloonPhase.Idle && BalloonService.BalloonShouldBeSpawned(), 20));
 				Click("Farm/Balloon");
 				const string offer = Dialogs + "BalloonOfferDialog(Clone)/";
-				Assert.DoesNotMatch("costsTextfield|savingsTextfield", Engine.Dump(offer));   // the pay balloon's cost and savings
+				Assert.DoesNotMatch("not found|costsTextfield|savingsTextfield", Engine.Dump(Dialogs + "BalloonOfferDialog(Clone)"));   // the pay balloon's cost and savings
 				// Claiming shows only after the video has played through.
 				Assert.Null(Engine.FindActive(offer + "freeButtonArea/claimButton"));
 				Click(offer + "videoButton");
