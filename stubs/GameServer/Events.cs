@@ -8,6 +8,9 @@
 // League seasons: the start times of the state's league events (EventInfo) count from the server's
 // start, and EventInfo answers them counted from now, as the real server does; a season that starts
 // later (e.g. the coop league after the player league) is running once its time has come.
+// The doghouse (OutskirtsInfo's outskirt 5) holds its treat points as its amount; collecting free treats
+// (ExchangeFreeTreatPoints 359) spends them, answering the doghouse so and the premium treats (235)
+// InventoryInfo lists plus those collected; OutskirtsInfo then answers the doghouse with the points spent.
 using System;
 using System.Linq;
 using System.Text.Json;
@@ -27,10 +30,20 @@ namespace GameServer
         /// <summary>Seconds the league seasons run ahead of the server's clock (a test lets a season pass).</summary>
         public int SeasonsAhead { get; set; }
 
+        private const int DoghouseOutskirt = 5, PremiumTreats = 235;
+        private bool treatPointsSpent;
+
         private IMessage EventAnswer(IMessage request)
         {
             switch (request)
             {
+                case ExchangeFreeTreatPointsRequest r:
+                    treatPointsSpent = true;
+                    var treats = jsonParser.Parse<InventoryInfoResponse>(state.GetProperty("InventoryInfo").GetRawText()).Resource.FirstOrDefault(i => i.TypeId == PremiumTreats);
+                    return new ExchangeFreeTreatPointsResponse { DogOutSkirt = Outskirts().Outskirt.First(o => o.TypeId == DoghouseOutskirt),
+                        Product = new ItemParam { TypeId = PremiumTreats, Amount = (treats?.Amount ?? 0) + r.Amount } };
+                case OutskirtsInfoRequest _ when treatPointsSpent:
+                    return Outskirts();
                 case EventInfoRequest _ when state.TryGetProperty("EventInfo", out var events):
                     var info = jsonParser.Parse<EventInfoResponse>(events.GetRawText());
                     int now = (int)(DateTime.UtcNow - eventClockStart).TotalSeconds + SeasonsAhead;
@@ -72,6 +85,14 @@ namespace GameServer
             if (section.ValueKind == JsonValueKind.Array) section = section[entry];
             var push = new Response { StatusCode = StatusCode.Ok, Data = jsonParser.Parse(section.GetRawText(), type).ToByteString() };
             PushResponse((int)code, push);
+        }
+
+        /// <summary>The state's OutskirtsInfo, the doghouse's treat points spent once free treats were collected.</summary>
+        private OutskirtsInfoResponse Outskirts()
+        {
+            var info = jsonParser.Parse<OutskirtsInfoResponse>(state.GetProperty("OutskirtsInfo").GetRawText());
+            foreach (var outskirt in info.Outskirt.Where(o => o.TypeId == DoghouseOutskirt && treatPointsSpent)) outskirt.Amount = 0;
+            return info;
         }
 
         private void PushGrant(int? packageId, string source)

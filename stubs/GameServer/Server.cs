@@ -190,7 +190,8 @@ namespace GameServer
             if (responseType == null) return ByteString.Empty;
             var request = requestType?.Parser.ParseFrom(data);
             var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? TraderAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
-            if (request != null) CopyMatchingFields(request, response);
+            // The request fills the answer's empty fields, but not the doghouse a free-treat collect answers (its spent points stay 0).
+            if (request != null && !(response is ExchangeFreeTreatPointsResponse)) CopyMatchingFields(request, response);
             return response.ToByteString();
         }
 

@@ -109,6 +109,9 @@ namespace AoK.Tests
 		{
 			long coins = Coins;
 			Click("Outskirts/Doghouse");
+			// The doghouse's 10 treat points (OutskirtsInfo) are collected as a premium treat: the server's total is 2.
+			Click(Dialogs + "DoghouseMenuDialog(Clone)/collectTreatsButton");
+			Assert.True(Engine.RunUntil(() => PlayerInventoryService.GetValue(ResourcesType.TicketsPremium) == 2 && DogService.GetDogTreatCounter() == 0, 5));
 			Click(Dialogs + "DoghouseMenuDialog(Clone)/contentParent/DoghouseDialogContent(Clone)/giveTreatButton");
 			// The free treat brings 50 coins; the ad doubles them.
 			const string reward = Dialogs + "DogRewardDialog(Clone)/";
@@ -174,16 +177,23 @@ namespace AoK.Tests
 			GameFixture.Start();
 			CloseOpenDialogs();
 			Click("Outskirts/League");
-			// 120 points pass the ranking threshold: the ranking tab opens with the server's rows.
-			const string me = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#2/";
-			Assert.True(Engine.RunUntil(() => Engine.FindActive(me + "name") != null, 5));
-			Assert.Equal("Farmer", Text(me + "name"));
-			Assert.Equal("120", Text(me + "points"));
+			// 120 points pass the ranking threshold: the ranking tab opens with the server's rows after the header of ranks 1 to 3.
+			const string rows = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#";
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(rows + "3/rankEntryGO/name") != null, 5));
+			Assert.Null(Engine.FindActive(rows + "1/rankEntryGO"));
+			Assert.Equal("6", Text(rows + "2/rankEntryGO/level")); // Bertha's 5200 XP
+			Assert.Equal("Farmer", Text(rows + "3/rankEntryGO/name"));
+			Assert.Equal("120", Text(rows + "3/rankEntryGO/points"));
 			Assert.Equal(120, LeagueService.GetLeagueEvent(1).Points);
 
-			// UpdateLeagueEvent 432 pushed by the server moves the event's points.
+			// The league tab shows the points past the last reward and the top ranking reward;
+			// UpdateLeagueEvent 432 pushed by the server moves the points.
+			const string tab = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueDialogContent(Clone)/";
+			Click(Dialogs + "LeagueDialog(Clone)/tabsParent/template(Clone)#1");
+			Assert.Equal("120 league_points", Text(tab + "progressBarText"));
+			Assert.Equal("RubiesIcn", Engine.FindActive(tab + "topRewardImages[0]").GetComponent<UnityEngine.UI.Image>().sprite.name);
 			GameFixture.Server.PushFromState("UpdateLeagueEvent");
-			Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(1).Points == 150, 5));
+			Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(1).Points == 150 && Text(tab + "progressBarText") == "150 league_points", 5));
 			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
 		}
 
@@ -219,6 +229,11 @@ namespace AoK.Tests
 			ActionButton("GiftActionIcn");
 			Click(Dialogs + "ClaimRewardDialog(Clone)/collectButton");
 			Assert.True(Engine.RunUntil(() => Coins == 600, 5));
+			// The player league's points reward 504 opens the league reward dialog; the server's total is 70 gold.
+			ActionButton("RewardActionIcn");
+			Assert.Equal("Congratulations!", Text(Dialogs + "LeagueRewardDialog(Clone)/titleTextfield"));
+			Click(Dialogs + "LeagueRewardDialog(Clone)/collectButton");
+			Assert.True(Engine.RunUntil(() => PlayerInventoryService.GetValue(ResourcesType.Rubies) == 70, 5));
 		});
 
 		[Fact]
@@ -312,14 +327,16 @@ namespace AoK.Tests
 			{
 				// Without a coop the coop league is only teased.
 				Click("Outskirts/League");
+				Assert.Equal("leagueTeaser_coopTitle", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueTeaserContent(Clone)/titleTextField"));
 				Assert.Equal("leagueTeaser_noCoop", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueTeaserContent(Clone)/bodyTextField"));
 				Click(Dialogs + "LeagueDialog(Clone)/closeButton");
 				JoinCoopServerAction.Send(1, null, null);
 				Assert.True(Engine.RunUntil(() => PlayerService.MyPlayer.CoopId == 1, 5));
 				Click("Outskirts/League");
 				// The ranking's first row is the header of the rewarded ranks 1 to 3.
-				const string mine = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#3/";
+				const string rows = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueRankingContent(Clone)/scroller/prefab(Clone)#", mine = rows + "3/rankEntryGO/";
 				Assert.True(Engine.RunUntil(() => Engine.FindActive(mine + "name") != null, 5));
+				Assert.Equal("2", Text(rows + "2/rankEntryGO/level")); // Mill Valley's 500 coop XP
 				Assert.Equal("Green Acres", Text(mine + "name"));
 				Assert.Equal("80", Text(mine + "points"));
 				// UpdateCoopLeagueEvent 433 pushed by the server moves the coop event's points.
