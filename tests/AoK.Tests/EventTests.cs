@@ -197,10 +197,10 @@ namespace AoK.Tests
 			// UpdateLeagueEvent 432 pushed by the server moves the points.
 			const string tab = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueDialogContent(Clone)/";
 			Click(Dialogs + "LeagueDialog(Clone)/tabsParent/template(Clone)#1");
-			Assert.Equal("120 league_points", Text(tab + "progressBarText"));
+			Assert.Equal("120 points", Text(tab + "progressBarText"));
 			Assert.Equal("RubiesIcn", Engine.FindActive(tab + "topRewardImages[0]").GetComponent<UnityEngine.UI.Image>().sprite.name);
 			GameFixture.Server.PushFromState("UpdateLeagueEvent");
-			Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(1).Points == 150 && Text(tab + "progressBarText") == "150 league_points", 5));
+			Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(1).Points == 150 && Text(tab + "progressBarText") == "150 points", 5));
 			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
 		}
 
@@ -334,8 +334,8 @@ namespace AoK.Tests
 			{
 				// Without a coop the coop league is only teased.
 				Click("Outskirts/League");
-				Assert.Equal("leagueTeaser_coopTitle", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueTeaserContent(Clone)/titleTextField"));
-				Assert.Equal("leagueTeaser_noCoop", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueTeaserContent(Clone)/bodyTextField"));
+				Assert.Equal("Coop league", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueTeaserContent(Clone)/titleTextField"));
+				Assert.Equal("Join a coop to take part in the coop league.", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueTeaserContent(Clone)/bodyTextField"));
 				Click(Dialogs + "LeagueDialog(Clone)/closeButton");
 				JoinCoopServerAction.Send(1, null, null);
 				Assert.True(Engine.RunUntil(() => PlayerService.MyPlayer.CoopId == 1, 5));
