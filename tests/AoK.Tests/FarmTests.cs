@@ -13,6 +13,7 @@ namespace AoK.Tests
 		const string Menu = Dialogs + "BuildMenuDialog(Clone)/contentParent/BuildMenuDialogContent(Clone)/";
 		const string Context = "UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/";
 		const string Place = "UI/HighlanderLayer/PlacementPanel(Clone)/";
+		const string Celebration = "Farm/Particles/CelebrationPool/BuildingCelebrationParticle(Clone)";
 
 		static GameObject Wait(string path, float seconds = 5)
 		{
@@ -118,9 +119,25 @@ namespace AoK.Tests
 			int id = Build(1, false);
 			Assert.NotNull(Wait(Tap(id) + "/buildingTransform/Scaffolding2x2(Clone)"));
 			Finish(id);
+			Assert.NotNull(Engine.FindActive(Celebration));
 			Assert.NotNull(Wait(Tap(id) + "/buildingTransform/dwelling1(Clone)"));
 			Assert.Equal(workers + 2, farm.FreeWorkers);
 			Assert.Equal(happiness - 1, farm.Happiness);
+
+			// A wall is drawn as the fence around the farm, which takes it when the farm is entered
+			// again (here back from the exploration map); a tap on the fence finishes it.
+			int wall = Build(2, false, 2);
+			foreach (var scene in new[] { SceneType.ExplorationMap, SceneType.MainFarm })
+			{
+				Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
+				Click(Dialogs + "WatchtowerDialog(Clone)/contentParent/WatchtowerDialogContent(Clone)/VisitButton");
+				Assert.True(Engine.RunUntil(() => LoadingModel.CurrentScene == scene, 20));
+			}
+			Engine.RunUntil(() => BuildingService.GetConstructionData(true, FarmsType.MainFarm, wall).RemainingTime.IsComplete, 8);
+			Click("FenceSegment(Clone)");
+			Assert.NotNull(Engine.FindActive(Celebration));
+			Engine.RunUntil(() => Building(wall).BuildingState == BuildingState.Idle, 5);
+			Assert.Equal(BuildingState.Idle, Building(wall).BuildingState);
 		}
 
 		[Fact]
