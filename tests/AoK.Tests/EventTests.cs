@@ -87,10 +87,8 @@ namespace AoK.Tests
 		}
 
 		[Fact]
-		public void ExplorationMapFromWatchtowerAndBackHome()
+		public void ExplorationMapFromWatchtowerAndBackHome() => KeepingInventory(() =>
 		{
-			GameFixture.Start();
-			CloseOpenDialogs();
 			const string visit = Dialogs + "WatchtowerDialog(Clone)/contentParent/WatchtowerDialogContent(Clone)/VisitButton";
 			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
 			Click(visit);
@@ -102,7 +100,23 @@ namespace AoK.Tests
 			Click(visit);
 			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is HomeIsoGameState && LoadingModel.CurrentScene == SceneType.MainFarm, 20));
 			Assert.NotNull(Engine.FindActive("Outskirts/Doghouse"));
-		}
+
+			// The map's main farm indicator follows the farm's timers from the first visit on: logs
+			// started now are ready while the player is on the map, and a tap on it leads home.
+			const string woodcutter = "BaseBuilding(Clone)/buildingTransform/woodcutter1(Clone)";
+			Engine.RunUntil(() => ProductionService.GetProductionData(true, FarmsType.MainFarm, 4)?.RemainingTime.IsComplete != false, 10);
+			if (ProductionService.GetProductionData(true, FarmsType.MainFarm, 4) != null)
+			{
+				PlayerInventoryService.SetValue(ResourcesType.Logs, 0);   // room for the logs an earlier class left
+				Click(woodcutter);
+			}
+			Click(woodcutter);
+			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuRecipeComponent(Clone)/startButton");
+			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
+			Click(visit);
+			Click("ExplorationMap/Indicators/IconPool/IconIndicator(Clone)");
+			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is HomeIsoGameState && LoadingModel.CurrentScene == SceneType.MainFarm, 20));
+		});
 
 		[Fact]
 		public void DoghouseFreeTreatGivesRewardDoubledByAd() => KeepingInventory(() =>
