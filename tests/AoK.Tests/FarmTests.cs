@@ -131,20 +131,17 @@ namespace AoK.Tests
 			Assert.Equal(workers + 2, farm.FreeWorkers);
 			Assert.Equal(happiness - 1, farm.Happiness);
 
-			// A wall is drawn as the fence around the farm, which takes it when the farm is entered
-			// again (here back from the exploration map); a tap on the fence finishes it.
-			int wall = Build(2, false, 2);
-			foreach (var scene in new[] { SceneType.ExplorationMap, SceneType.MainFarm })
-			{
-				Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
-				Click(Dialogs + "WatchtowerDialog(Clone)/contentParent/WatchtowerDialogContent(Clone)/VisitButton");
-				Assert.True(Engine.RunUntil(() => LoadingModel.CurrentScene == scene, 20));
-			}
-			Engine.RunUntil(() => BuildingService.GetConstructionData(true, FarmsType.MainFarm, wall).RemainingTime.IsComplete, 8);
+			// The farm's wall (building 5 of the player state) is drawn as the fence around it: a tap on
+			// the fence opens its menu to upgrade it; once the timer is done a tap finishes it.
+			Click("FenceSegment(Clone)");
+			Click(Context + "ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
+			Click(Dialogs + "UpgradeDialog(Clone)/buyWithDollarsButton");
+			Assert.Equal(BuildingState.Upgrading, Building(5).BuildingState);
+			Engine.RunUntil(() => BuildingService.GetConstructionData(true, FarmsType.MainFarm, 5).RemainingTime.IsComplete, 8);
 			Click("FenceSegment(Clone)");
 			Assert.NotNull(Engine.FindActive(Celebration));
-			Engine.RunUntil(() => Building(wall).BuildingState == BuildingState.Idle, 5);
-			Assert.Equal(BuildingState.Idle, Building(wall).BuildingState);
+			Assert.Equal(BuildingState.Idle, Building(5).BuildingState);
+			Assert.EndsWith("_2", Engine.FindActive("FenceSegment(Clone)/fenceRenderer").GetComponent<SpriteRenderer>().sprite.name);
 		}
 
 		[Fact]
@@ -242,11 +239,11 @@ namespace AoK.Tests
 		public void DemolishBuilding()
 		{
 			Begin();
-			int id = Build(2, false, 2);
+			int id = Build(1, false, 2);
 			Finish(id);
 			Engine.Hold(Tap(id), 1.5f);
 			Click(Place + "demolishBtn");
-			Assert.Equal("+2", Text(Dialogs + "DemolishDialog(Clone)/refunds/attributeWidgets[0]/valueText"));   // the wall's refund
+			Assert.Equal("+10", Text(Dialogs + "DemolishDialog(Clone)/refunds/attributeWidgets[0]/valueText"));   // the garden's refund
 			Click(Dialogs + "DemolishDialog(Clone)/okBtn");
 			Engine.RunUntil(() => Building(id) == null, 3);
 			Assert.Null(Building(id));

@@ -17,11 +17,11 @@ namespace AoK.Tests
 			GameFixture.Start();
 			Assert.IsType<HomeIsoGameState>(AppStateService.CurrentState());
 
-			// PlayerState.json: buildings 1..4 of types 187, 189, 16, 192.
-			Engine.RunUntil(() => Object.FindObjectsOfType<IsoBuildingComponent>().Length >= 4, 10);
+			// PlayerState.json: buildings 1..5 of types 187, 189, 16, 192, 188 (the wall).
+			Engine.RunUntil(() => Object.FindObjectsOfType<IsoBuildingComponent>().Length >= 5, 10);
 			var buildings = Object.FindObjectsOfType<IsoBuildingComponent>().Select(b => b.BuildingData).ToArray();
-			Assert.Equal(new[] { 1, 2, 3, 4 }, buildings.Select(b => b.BuildingId).OrderBy(x => x));
-			Assert.Equal(new[] { 16, 187, 189, 192 }, buildings.Select(b => b.XmlId).OrderBy(x => x));
+			Assert.Equal(new[] { 1, 2, 3, 4, 5 }, buildings.Select(b => b.BuildingId).OrderBy(x => x));
+			Assert.Equal(new[] { 16, 187, 188, 189, 192 }, buildings.Select(b => b.XmlId).OrderBy(x => x));
 
 			Assert.Equal("Farmer", HudText("playerNameText"));
 			Assert.Equal("1", HudText("levelText"));
