@@ -255,6 +255,18 @@ namespace AoK.Tests
 			Assert.Equal("Congratulations!", Text(Dialogs + "LeagueRewardDialog(Clone)/titleTextfield"));
 			Click(Dialogs + "LeagueRewardDialog(Clone)/collectButton");
 			Assert.True(Engine.RunUntil(() => PlayerInventoryService.GetValue(ResourcesType.Rubies) == 70, 5));
+			// The player league's ranking reward 505 fetches the ranking (second place, not the first reward's rank 3)
+			// and opens the league reward dialog with league 1's balancing; the server's total is 80 gold.
+			ActionButton("RewardActionIcn");
+			const string body = Dialogs + "LeagueRewardDialog(Clone)/textfield";
+			Assert.True(Engine.RunUntil(() => Engine.FindActive(body) != null && Text(body).Contains("player league"), 5));
+			Click(Dialogs + "LeagueRewardDialog(Clone)/collectButton");
+			Assert.True(Engine.RunUntil(() => PlayerInventoryService.GetValue(ResourcesType.Rubies) == 80, 5));
+			// The purchase point event's reward 506 opens the claim dialog its config names; the server's total is 85 gold.
+			ActionButton("GiftActionIcn");
+			Assert.Equal("Bonus reward", Text(Dialogs + "ClaimRewardDialog(Clone)/titleTextfield"));
+			Click(Dialogs + "ClaimRewardDialog(Clone)/collectButton");
+			Assert.True(Engine.RunUntil(() => PlayerInventoryService.GetValue(ResourcesType.Rubies) == 85, 5));
 		});
 
 		[Fact]
