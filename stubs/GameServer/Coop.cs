@@ -10,7 +10,8 @@
 // Village: each coop's "funds" (coop funds, resource 74) and "improvements" (improvement id -> level) answer
 // CoopInventoryInfo and CoopImprovementInfo. A donation adds the stacks times the state's "coopFundsPerStack"
 // (soft, hard). Buying an improvement takes the state's "BuyCoopImprovement" entry for its next level, a buff the
-// "BuyCoopBuff" entry for the improvement; both take their cost from the funds (too few: NotEnoughResources).
+// "BuyCoopBuff" entry for the improvement (none while the coop holds it at level 0: InvalidLevel); both take their cost
+// from the funds (too few: NotEnoughResources).
 // Projects: StartCoopProject takes the state's "StartCoopProject" entry for the type and difficulty (the project with
 // its remaining time and tasks, "required" task amounts, "coopXp") as the coop's running project; CoopInfo and
 // CoopProjectInfo answer it with the time left (one that ran out or completed is then dropped), StopCoopProject drops
@@ -206,6 +207,8 @@ namespace GameServer
                 case BuyCoopBuffRequest r:
                     var buff = FromState(code, BuyCoopBuffResponse.Descriptor, request) as BuyCoopBuffResponse;
                     var buffing = FindCoop(r.CoopId);
+                    // Level 0 of an improvement has no buff to sell.
+                    if (buffing != null && buffing.Improvements.GetValueOrDefault(r.ImprovementId) == 0) { status = StatusCode.InvalidLevel; return new BuyCoopBuffResponse(); }
                     if (buffing == null || buff == null || !Pay(buffing, buff.Cost, ref status)) return new BuyCoopBuffResponse();
                     return buff;
                 case CoopInfoRequest r:

@@ -2,10 +2,13 @@
 // changes them. QuestInfo 54 answers the kept quests (at first the state's QuestInfo); collecting a
 // quest (QuestFinish 287) drops it and answers the quests left; skipping a task (SkipQuestTask 288)
 // keeps and answers the quest of the state's SkipQuestTask entry for that quest and task (the task
-// complete). A chosen name (ChoosePlayerName 3) and picture (ChoosePlayerProfilePicture 40) are kept
-// and answered in the player's own PlayerInfo 50 and PlayerProfileInfo 61 (with the player's id) and
-// in the player's own entry of the player highscores.
+// complete). A donation (DonateResource 257) adds to the task for its item of the kept quest that the
+// state's "DonateResource" entry for the item names, completes the quest once the task holds the entry's
+// "required" amount, and pushes the quest as QuestUpdate 286. A chosen name (ChoosePlayerName 3) and
+// picture (ChoosePlayerProfilePicture 40) are kept and answered in the player's own PlayerInfo 50 and
+// PlayerProfileInfo 61 (with the player's id) and in the player's own entry of the player highscores.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Google.Protobuf;
@@ -37,6 +40,18 @@ namespace GameServer
                         int i = Quests.FindIndex(q => q.QuestId == r.QuestId);
                         if (i >= 0) Quests[i] = skip.Quest;
                         return skip;
+                    case DonateResourceRequest r when state.TryGetProperty("DonateResource", out var donations):
+                        foreach (var entry in donations.EnumerateArray().Where(e => Matches(e, r)))
+                        {
+                            var quest = Quests.Find(q => q.QuestId == entry.GetProperty("questId").GetInt32());
+                            var task = quest?.Task.FirstOrDefault(t => t.ItemId == r.ItemId);
+                            if (task == null) continue;
+                            task.Amount += r.Amount;
+                            if (task.Amount >= entry.GetProperty("required").GetInt32()) quest.State = QuestStateType.Complete;
+                            PushAfterAnswer(CommandCode.QuestUpdate, new QuestUpdateResponse { Quest = { quest } });
+                            break;
+                        }
+                        return null;
                     case ChoosePlayerNameRequest r:
                         chosenName = r.Name;
                         return null;

@@ -195,10 +195,11 @@ namespace GameServer
             Log($"<- {commandId} {name}");
             if (responseType == null) return ByteString.Empty;
             var request = requestType?.Parser.ParseFrom(data);
-            var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? TraderAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? QuestAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
+            var response = CoopAnswer(code, request, ref status) ?? PaymentAnswer(request) ?? TraderAnswer(request) ?? EventAnswer(request) ?? MarketAnswer(request) ?? QuestAnswer(request) ?? BuildingAnswer(request) ?? FromState(code, responseType, request) ?? responseType.Parser.ParseFrom(ByteString.Empty);
             // The request fills the answer's empty fields, but not the doghouse a free-treat collect answers (its spent points stay 0).
             if (request != null && !(response is ExchangeFreeTreatPointsResponse)) CopyMatchingFields(request, response);
             AnswerAsMe(request, response);
+            KeepBuilding(response);
             return response.ToByteString();
         }
 

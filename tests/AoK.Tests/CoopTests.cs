@@ -211,6 +211,10 @@ namespace AoK.Tests
 			Click(donate + "donateButton");
 			WaitFor(() => Text(village + "fundsDisplay") == "2");
 			Click(village + "fountain");
+			Click(activate + "activateImprovementButton"); // level 0 has no buff: refused, nothing taken
+			WaitFor(() => Text("UI/DialogLayer/ConfirmationDialog(Clone)/textFieldShort")?.EndsWith("InvalidLevel") == true);
+			Click("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton");
+			Assert.Equal("2", Text(village + "fundsDisplay"));
 			Click(activate + "upgradeImprovementButton");
 			Click("UI/DialogLayer/BuyCoopImprovementDialog(Clone)/confirmBuyButton");
 			WaitFor(() => Text(village + "fountain/level") == "1" && Text(village + "fundsDisplay") == "0");

@@ -244,9 +244,12 @@ namespace AoK.Tests
 			Engine.Hold(Tap(id), 1.5f);
 			Click(Place + "demolishBtn");
 			Assert.Equal("+10", Text(Dialogs + "DemolishDialog(Clone)/refunds/attributeWidgets[0]/valueText"));   // the garden's refund
+			long coins = Coins;
 			Click(Dialogs + "DemolishDialog(Clone)/okBtn");
 			Engine.RunUntil(() => Building(id) == null, 3);
 			Assert.Null(Building(id));
+			Engine.Step(1);   // the server's answer keeps the refund
+			Assert.InRange(Coins - coins, 10, 11);
 			Assert.Null(Tap(id));
 		}
 

@@ -119,10 +119,13 @@ namespace AoK.Tests
 			OpenQuest("Donate 2 logs.");   // quest 3
 			Click(Task + "showMeButton");
 			long logs = Have(ResourcesType.Logs);
-			Engine.Execute("type " + Donate + "selectionSlider 5");   // more than the task wants: held at 2
+			Engine.Execute("type " + Donate + "selectionSlider 1");
+			Click(Donate + "donateButton");
+			Engine.Execute("type " + Donate + "selectionSlider 5");   // more than the task still wants: held at 1
 			Click(Donate + "donateButton");
 			Assert.Equal(logs - 2, Have(ResourcesType.Logs));
 			Assert.False(UIService.IsDialogVisible(ScreenIdentifierType.DonateDialogIdentifier));   // target reached
+			Assert.True(Engine.RunUntil(() => QuestService.GetQuest(3).State.ToString() == "Complete", 3));   // the server's QuestUpdate
 		}
 
 		[Fact]
