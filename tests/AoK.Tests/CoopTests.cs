@@ -339,6 +339,7 @@ namespace AoK.Tests
 			Click("UI/HudLayer/HudBottomMenu(Clone)/coopProjectButtonButton");
 			WaitFor(() => Text(Projects + "projectName") == "coopProject_Bakery");
 			Assert.Equal("coopProject_comingSoon", TooltipOf(Projects + "starsButtons[2]")); // two difficulties so far
+			Assert.Matches(@"^\d+ XP to the next coop level$", TooltipOf(Projects + "coopXpHitArea"));
 			Click(Projects + "startButton");
 			ConfirmAfterClosingTheMenu();
 			WaitFor(() => CoopProjectsService.RunningProjectTypeId == 1 && CoopProjectsService.RunningDifficulty == 1);

@@ -305,7 +305,7 @@ namespace AoK.Tests
 			TooltipService.TooltipDroped += dropped;
 			Click(reward + "button");
 			TooltipService.TooltipDroped -= dropped;
-			Assert.Equal("leagueOverviewReward_blockedByLeague", tooltip);
+			Assert.Matches(@"^Reach .+ \d to unlock this reward\.$", tooltip);
 			Click(reward + "closeButton");
 			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
 		});
@@ -322,14 +322,14 @@ namespace AoK.Tests
 			const string dialog = Dialogs + "LeaguePromotionDialog(Clone)/";
 			push(2, 2);
 			ActionButton("LeaguePromoteActionIcn");
-			Assert.Equal("leaguePromotion_playerBody", Text(dialog + "bodyTextfield"));
+			Assert.Matches(@"^You moved up to .+ 2!$", Text(dialog + "bodyTextfield"));
 			// Its rewards button opens the overview on the player league's rewards.
 			Click(dialog + "showMeLeagueRewardsObject/showMeLeagueRewardsButton");
 			Assert.Equal("category_playerLeague", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueOverviewContent(Clone)/leagueTitle"));
 			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
 			push(3, 1);
 			ActionButton("LeagueDemoteActionIcn");
-			Assert.Equal("leagueDemotion_playerBody", Text(dialog + "bodyTextfield"));
+			Assert.Matches(@"^You moved down to .+ 1\.$", Text(dialog + "bodyTextfield"));
 			Assert.Null(Engine.FindActive(dialog + "showMeLeagueRewardsObject"));
 			Click(dialog + "closeButton");
 		}

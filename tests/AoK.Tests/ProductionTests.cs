@@ -15,6 +15,7 @@ namespace AoK.Tests
 
 		static ProductionData Production => ProductionService.GetProductionData(true, FarmsType.MainFarm, 4);
 		static long Have(ResourcesType type) => PlayerInventoryService.GetValue(type);
+		static string Text(string path) => Engine.FindActive(path).GetComponent<TMPro.TMP_Text>().text;
 
 		static void Click(string path)
 		{
@@ -49,6 +50,8 @@ namespace AoK.Tests
 			if (Production != null && Production.RemainingTime.IsComplete) Click(Woodcutter);   // collect what an earlier class left
 			if (Production != null) return;
 			Click(Woodcutter);
+			Assert.Matches(@"^Logs \(in storage \d+/\d+\)$", Text(Menu + "ContextMenuRecipeComponent(Clone)/recipeTitle"));
+			Assert.Matches(@"^Level \d+$", Text(Menu + "ContextMenuBuildingNameComponent(Clone)/levelText"));
 			Click(Menu + "ContextMenuRecipeComponent(Clone)/startButton");
 		}
 

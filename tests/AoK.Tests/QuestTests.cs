@@ -84,6 +84,7 @@ namespace AoK.Tests
 			OpenQuest("Build 2 dwellings.");   // quest 1: 1 of 2 dwellings
 			long rubies = Have(ResourcesType.Rubies);
 			Assert.Equal("1/2", Text(Task + "progressText"));
+			Assert.Equal("A home for the workers 1/1", Text(Quests + "pendingDisplay/advisorWidget/headerText"));
 			Assert.Equal("Have 2 Dwelling", Text(Task + "descriptionText"));
 			Click(Task + "button");   // 5 rubies for the whole task, 3 for the open half
 			Assert.Equal(rubies - 3, Have(ResourcesType.Rubies));
