@@ -121,6 +121,7 @@ namespace AoK.Tests
 		{
 			LoseConnectionAndRetry(() => Server.GatewayStatus = "outdated");
 			WaitFor(() => Shown(ScreenIdentifierType.UpdateDialogIdentifier));
+			Assert.Matches("headerText .*text=\"Update available\"(.|\n)*generalDescriptionText .*text=\"A new version", Engine.Dump(Dialogs + "UpdateDialog(Clone)"));
 			Server.GatewayStatus = "production";
 			ConnectAgainClosing(ScreenIdentifierType.UpdateDialogIdentifier);
 		}
