@@ -12,6 +12,15 @@ namespace PELSALIA.AoK
         /// </summary>
         private static readonly bool isListening = StartListening();
 
+        /// <summary>
+        /// Starts the service with the others at the start: it listens from then on, and the
+        /// current shortest time is worked out now.
+        /// </summary>
+        public static void Initialize()
+        {
+            UpdateShortestMainTime();
+        }
+
         private static bool StartListening()
         {
             ProductionService.ProductionAdded += data => UpdateShortestMainTime();

@@ -64,6 +64,7 @@ namespace PELSALIA.AoK
             LoadingService.SetCurrentState(InitializationStep.InitializeCoopProjects);
             CoopProjectsService.Initialize();
             BuffService.Initialize();
+            FarmProgressInfoService.Initialize();
 
 
 

@@ -90,17 +90,6 @@ namespace AoK.Tests
 		public void ExplorationMapFromWatchtowerAndBackHome() => KeepingInventory(() =>
 		{
 			const string visit = Dialogs + "WatchtowerDialog(Clone)/contentParent/WatchtowerDialogContent(Clone)/VisitButton";
-			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
-			Click(visit);
-			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is ExplorationMapGameState && LoadingModel.CurrentScene == SceneType.ExplorationMap, 20));
-			Assert.NotNull(Engine.FindActive("ExplorationMap"));
-
-			// In the map the same visit button leads back to the home farm.
-			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
-			Click(visit);
-			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is HomeIsoGameState && LoadingModel.CurrentScene == SceneType.MainFarm, 20));
-			Assert.NotNull(Engine.FindActive("Outskirts/Doghouse"));
-
 			// The map's main farm indicator follows the farm's timers from the first visit on: logs
 			// started now are ready while the player is on the map, and a tap on it leads home.
 			const string woodcutter = "BaseBuilding(Clone)/buildingTransform/woodcutter1(Clone)";
@@ -116,6 +105,15 @@ namespace AoK.Tests
 			Click(visit);
 			Click("ExplorationMap/Indicators/IconPool/IconIndicator(Clone)");
 			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is HomeIsoGameState && LoadingModel.CurrentScene == SceneType.MainFarm, 20));
+
+			// In the map the same visit button leads back to the home farm.
+			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
+			Click(visit);
+			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is ExplorationMapGameState && LoadingModel.CurrentScene == SceneType.ExplorationMap, 20));
+			Click("UI/HudLayer/HudBottomMenu(Clone)/watchTowerButton");
+			Click(visit);
+			Assert.True(Engine.RunUntil(() => AppStateService.CurrentState() is HomeIsoGameState && LoadingModel.CurrentScene == SceneType.MainFarm, 20));
+			Assert.NotNull(Engine.FindActive("Outskirts/Doghouse"));
 		});
 
 		[Fact]

@@ -133,6 +133,9 @@ namespace AoK.Tests
 
 			// The farm's wall (building 5 of the player state) is drawn as the fence around it: a tap on
 			// the fence opens its menu to upgrade it; once the timer is done a tap finishes it.
+			// It runs once round the unlocked land: no segment is drawn twice.
+			var fence = UnityEngine.Object.FindObjectsOfType<FenceComponent>();
+			Assert.Equal(fence.Length, fence.Select(s => (s.Type, s.Direction, s.position)).Distinct().Count());
 			Click("FenceSegment(Clone)");
 			Click(Context + "ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
 			Click(Dialogs + "UpgradeDialog(Clone)/buyWithDollarsButton");
@@ -283,8 +286,8 @@ namespace AoK.Tests
 		public void ExpandFarmOnALockedPlotWithDollars()
 		{
 			Begin();
-			// The second ground tile borders the unlocked plot of the player state.
-			string tile = "GroundTile(Clone)#2";
+			// The sixth ground tile (plot 5) borders the unlocked plot of the player state.
+			string tile = "GroundTile(Clone)#6";
 			Assert.True(Wait(tile).GetComponent<GroundComponent>().IsLocked);
 			long coins = Coins;
 			int plots = ExpansionService.GetExpansionCount(true, FarmsType.MainFarm);
