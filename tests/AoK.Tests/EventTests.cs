@@ -148,8 +148,9 @@ namespace AoK.Tests
 			Assert.True(Engine.RunUntil(() => OrcHuntService.HasActiveOrcHunt, 20));
 			int plot = OrcHuntService.GetRandomActiveOrcHunt;
 			long coins = Coins;
-			// Ground tiles are spawned in expansion order, so plot n is the (n+1)-th tile.
-			Click($"GroundTile(Clone)#{plot + 1}");
+			// Ground tiles are spawned in expansion order, so plot n is the (n+1)-th tile. Checked at
+			// once: the next spawn (every 5 s) may take the freed plot again.
+			Engine.Click($"GroundTile(Clone)#{plot + 1}");
 			Assert.False(OrcHuntService.IsExpansionOccupiedByOrcHunt(plot));
 			Assert.True(Engine.RunUntil(() => Coins == coins + OrcHuntService.GetCollectionReward, 5));
 		});
