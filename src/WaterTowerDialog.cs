@@ -18,15 +18,9 @@ namespace PELSALIA.AoK
         protected override void PropertiesUpdated(WaterTowerDialogProperties newProperties)
         {
             int tab = (int)newProperties.PreselectedTab;
-            // As in the other tabbed dialogs, a tab already shown keeps its content.
-            if (frame.Tabs.SwitchToTab(tab))
-            {
-                OnTabSelected(tab);
-            }
-            else
-            {
-                contentWidget.ShowCurrentContent();
-            }
+            // The preselected tab is already shown at Load, so its content gets its properties either way.
+            frame.Tabs.SwitchToTab(tab);
+            OnTabSelected(tab);
         }
 
         protected override void OnTabSelected(int tabIndex)

@@ -159,6 +159,9 @@ namespace GameServer
                 case JoinCoopRequest r:
                     var joined = FindCoop(r.CoopId);
                     if (joined == null) { status = StatusCode.InvalidCoopId; return new JoinCoopResponse(); }
+                    // A join takes the player out of the coop it was in.
+                    foreach (var other in Coops.Where(c => c != joined && c.Members.RemoveAll(m => m.PlayerId == r.PlayerId) > 0))
+                        other.Param.MemberCount = other.Members.Count;
                     if (joined.Members.All(m => m.PlayerId != r.PlayerId))
                         joined.Members.Add(Me(joined.Invited.FirstOrDefault(m => m.PlayerId == r.PlayerId)?.Role ?? 2));
                     joined.Param.MemberCount = joined.Members.Count;

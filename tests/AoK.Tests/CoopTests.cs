@@ -256,7 +256,7 @@ namespace AoK.Tests
 		[Fact]
 		public void AnInvitationIsRejectedThenAcceptedAndTheLeaderInvitesAPlayer()
 		{
-			Start();
+			Join(1);
 			string dialog = "UI/DialogLayer/PendingCoopInvitationDialog(Clone)/", icon = "UI/HudLayer/HudTopPanel(Clone)/iconImage";
 			for (int accept = 0; accept < 2; accept++)
 			{
@@ -264,6 +264,7 @@ namespace AoK.Tests
 				WaitFor(() => Engine.FindActive(icon)?.GetComponent<UnityEngine.UI.Image>().sprite?.name == "CoopInvitationActionIcn");
 				Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
 				WaitFor(() => Text(dialog + "coopNameTextfield") == "Oak Hollow");
+				Assert.Equal("You are already in Green Acres. Joining another coop makes you leave it.", Text(dialog + "alreadyInCoopTextfield"));
 				Click(dialog + (accept == 0 ? "rejectButton" : "acceptButton"));
 				WaitFor(() => CoopService.GetPendingCoopInvitation() == null);
 			}
@@ -278,6 +279,10 @@ namespace AoK.Tests
 				Click(ranking + "closeButton"); // the profile waits in the queue until the list closes
 				WaitFor(() => Text(profile + "playerNameTextField") == name);
 			};
+			// The join took the player out of Green Acres.
+			Click("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton");
+			WaitFor(() => Text(profile + "coopNameTextfield") == "Oak Hollow");
+			Click(profile + "closeButton");
 			openProfile("2", "Conrad");
 			Assert.Equal("floatingText_coopInviteDisabled", TooltipOf(profile + "inviteButton"));
 			Click(profile + "closeButton");

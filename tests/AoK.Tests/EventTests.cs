@@ -82,7 +82,8 @@ namespace AoK.Tests
 			ActionButton("WaterTowerActionIcn");
 			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/WaterTower"), 5));
 			Click("Outskirts/WaterTower");
-			Assert.NotNull(Engine.FindActive(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)"));
+			// The first opening already shows the water tower's upgrade.
+			Assert.Equal("Stage 1", Engine.FindActive(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)/levelText").GetComponent<TMPro.TMP_Text>().text);
 			Click(Dialogs + "WaterTowerDialog(Clone)/closeButton");
 		}
 
@@ -211,6 +212,7 @@ namespace AoK.Tests
 			const string tab = Dialogs + "LeagueDialog(Clone)/contentParent/LeagueDialogContent(Clone)/";
 			Click(Dialogs + "LeagueDialog(Clone)/tabsParent/template(Clone)#1");
 			Assert.Equal("120 points", Text(tab + "progressBarText"));
+			Assert.Equal("Collect points to win rewards! Reach 1 rewards to enter the ranking.", Text(tab + "eventBodyTextfield"));
 			Assert.Equal("RubiesIcn", Engine.FindActive(tab + "topRewardImages[0]").GetComponent<UnityEngine.UI.Image>().sprite.name);
 			GameFixture.Server.PushFromState("UpdateLeagueEvent");
 			Assert.True(Engine.RunUntil(() => LeagueService.GetLeagueEvent(1).Points == 150 && Text(tab + "progressBarText") == "150 points", 5));
@@ -333,10 +335,11 @@ namespace AoK.Tests
 			const string dialog = Dialogs + "LeaguePromotionDialog(Clone)/";
 			push(2, 2);
 			ActionButton("LeaguePromoteActionIcn");
-			Assert.Matches(@"^You moved up to .+ 2!$", Text(dialog + "bodyTextfield"));
-			// Its rewards button opens the overview on the player league's rewards.
+			Assert.Equal("You moved up to Wood league 2!", Text(dialog + "bodyTextfield"));
+			// Its rewards button opens the overview on the player league's rewards, where league 2 has the same name.
 			Click(dialog + "showMeLeagueRewardsObject/showMeLeagueRewardsButton");
 			Assert.Equal("category_playerLeague", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueOverviewContent(Clone)/leagueTitle"));
+			Assert.Equal("Wood league", Text(Dialogs + "LeagueDialog(Clone)/contentParent/LeagueOverviewContent(Clone)/scroller/prefab(Clone)#2/leagueNameTextfield"));
 			Click(Dialogs + "LeagueDialog(Clone)/closeButton");
 			push(3, 1);
 			ActionButton("LeagueDemoteActionIcn");

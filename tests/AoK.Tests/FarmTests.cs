@@ -133,9 +133,10 @@ namespace AoK.Tests
 
 			// The farm's wall (building 5 of the player state) is drawn as the fence around it: a tap on
 			// the fence opens its menu to upgrade it; once the timer is done a tap finishes it.
-			// It runs once round the unlocked land: no segment is drawn twice.
+			// It runs once round the unlocked land, gate included: no segment is drawn twice.
 			var fence = UnityEngine.Object.FindObjectsOfType<FenceComponent>();
 			Assert.Equal(fence.Length, fence.Select(s => (s.Type, s.Direction, s.position)).Distinct().Count());
+			Assert.Contains(fence, s => s.Type == FenceType.Gate);
 			Click("FenceSegment(Clone)");
 			Click(Context + "ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
 			Click(Dialogs + "UpgradeDialog(Clone)/buyWithDollarsButton");

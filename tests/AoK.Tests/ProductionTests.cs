@@ -95,6 +95,8 @@ namespace AoK.Tests
 			Click(Woodcutter);
 			Assert.Null(Production);
 			Assert.Equal(logs + 2, Have(ResourcesType.Logs));
+			// The reward pellet "+2" is still on its way.
+			Assert.Equal("+2", Text("Farm/RewardPellets/worldPool/prefab(Clone)/text"));
 		}
 
 		[Fact]
@@ -105,6 +107,7 @@ namespace AoK.Tests
 			long coins = Have(ResourcesType.Coins);
 			Engine.RunUntil(() => Production.RemainingTime.IsComplete, 10);
 			Click(Woodcutter);
+			Assert.Equal("Use your Logs for contracts at the market.", Text("UI/DialogLayer/QuickSellDialog(Clone)/contractsText"));
 			Click("UI/DialogLayer/QuickSellDialog(Clone)/sellButton");   // sells the 2 logs that do not fit
 			Assert.Null(Production);
 			Assert.Equal(20, Have(ResourcesType.Logs));
@@ -196,6 +199,7 @@ namespace AoK.Tests
 			PlayerInventoryService.IncreaseValue(ResourcesType.Logs, 1);
 			long logs = Have(ResourcesType.Logs);
 			Click("Outskirts/FarmMachinePlayerXp");   // logs, the first fuel, come preselected
+			Assert.Equal("+ 2 days", Text(Menu + "ContextMenuFuelComponent(Clone)/timeTextField"));   // a log fuels for 2 days
 			Click(Menu + "ContextMenuFuelComponent(Clone)/startButton");
 			Assert.Equal(logs - 1, Have(ResourcesType.Logs));
 			Assert.True(BuffService.GetBuffDataByTypeId(8).RemainingTime > 0);   // the player XP buff runs
