@@ -40,7 +40,7 @@ namespace AoK.Tests
 			WaitFor(() => CoopService.MyCoop.Xp == 160 && CoopService.MyCoop.Level == 2);
 			UIService.CloseAllDialogs();
 			Engine.Click("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton"); // the own profile shows the coop's level
-			WaitFor(() => Engine.FindActive("UI/DialogLayer/PlayerProfileDialog(Clone)/coopLevelTextfield")?.GetComponent<TMPro.TMP_Text>().text == "2");
+			WaitFor(() => Engine.FindActive("UI/DialogLayer/PlayerProfileDialog(Clone)/coopInfoContainer/coopLevelTextfield")?.GetComponent<TMPro.TMP_Text>().text == "2");
 			UIService.CloseAllDialogs();
 			float unlock = CoopService.GetSecondsUntilCoopProjectsUnlock();
 			Console("UpdateCoopMemberJoinTime 60");

@@ -206,6 +206,7 @@ namespace AoK.Tests
 			Click(Menu + "tabsParent/template(Clone)#7");
 			string village = Content + "CoopVillageContent(Clone)/", donate = "UI/DialogLayer/DonateCoopFundsDialog(Clone)/";
 			string activate = "UI/DialogLayer/ActivateCoopImprovementDialog(Clone)/", advisor = "UI/DialogLayer/AdvisorDialog(Clone)/";
+			string buy = "UI/DialogLayer/BuyCoopImprovementDialog(Clone)/";
 			Click(village + "donateButton");
 			Type(donate + "dollarSlider", "2");
 			Click(donate + "donateButton");
@@ -216,9 +217,13 @@ namespace AoK.Tests
 			Click("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton");
 			Assert.Equal("2", Text(village + "fundsDisplay"));
 			Click(activate + "upgradeImprovementButton");
-			Click("UI/DialogLayer/BuyCoopImprovementDialog(Clone)/confirmBuyButton");
+			Click(buy + "improvementUpgradeableAreaContainer/confirmBuyButton");
 			WaitFor(() => Text(village + "fountain/level") == "1" && Text(village + "fundsDisplay") == "0");
 			Click(village + "fountain"); // buying closed the activate dialog
+			Click(activate + "upgradeImprovementButton"); // level 1 is the fountain's last: nothing more to buy
+			Assert.NotNull(Engine.FindActive(buy + "maxLevelReachedContainer"));
+			Assert.Null(Engine.FindActive(buy + "improvementUpgradeableAreaContainer"));
+			Click(buy + "closeButton");
 			Click(activate + "activateImprovementButton"); // the buff costs 1 fund
 			WaitFor(() => Text(advisor + "advisorWidget/headerText") == "help_notEnoughCoopFunds_title");
 			Click(advisor + "button");
@@ -234,7 +239,7 @@ namespace AoK.Tests
 			Click(Menu + "tabsParent/template(Clone)#7");
 			Click(village + "bank"); // costs 3 funds
 			Click(activate + "upgradeImprovementButton");
-			Click("UI/DialogLayer/BuyCoopImprovementDialog(Clone)/confirmBuyButton");
+			Click(buy + "improvementUpgradeableAreaContainer/confirmBuyButton");
 			WaitFor(() => Text(village + "bank/level") == "1" && Text(village + "fundsDisplay") == "0");
 			Click(village + "donateButton");
 			Type(donate + "dollarSlider", "1");
@@ -281,9 +286,12 @@ namespace AoK.Tests
 			};
 			// The join took the player out of Green Acres.
 			Click("UI/HudLayer/HudTopPanel(Clone)/playerProfileButton");
-			WaitFor(() => Text(profile + "coopNameTextfield") == "Oak Hollow");
+			WaitFor(() => Text(profile + "coopInfoContainer/coopNameTextfield") == "Oak Hollow");
+			Assert.Null(Engine.FindActive(profile + "joinCoopContainer"));
 			Click(profile + "closeButton");
-			openProfile("2", "Conrad");
+			openProfile("2", "Conrad"); // in no coop: nothing of the own coop to leave
+			Assert.Null(Engine.FindActive(profile + "coopInfoContainer"));
+			Assert.Equal("This player is not in a coop.", Text(profile + "joinCoopContainer/noCoopText"));
 			Assert.Equal("floatingText_coopInviteDisabled", TooltipOf(profile + "inviteButton"));
 			Click(profile + "closeButton");
 			openProfile("1", "Bertha");
@@ -349,7 +357,8 @@ namespace AoK.Tests
 			WaitFor(() => Text(Projects + "projectName") == "coopProject_Bakery");
 			Assert.Equal("coopProject_comingSoon", TooltipOf(Projects + "starsButtons[2]")); // two difficulties so far
 			Assert.Matches(@"^\d+ XP to the next coop level$", TooltipOf(Projects + "coopXpHitArea"));
-			Click(Projects + "startButton");
+			Assert.Null(Engine.FindActive(Projects + "runningAreaContainer")); // nothing to cancel
+			Click(Projects + "notRunningAreaContainer/startButton");
 			ConfirmAfterClosingTheMenu();
 			WaitFor(() => CoopProjectsService.RunningProjectTypeId == 1 && CoopProjectsService.RunningDifficulty == 1);
 			Assert.Equal("BreadIcn", Engine.FindActive("UI/HudLayer/HudBottomMenu(Clone)/taskImages[1]").GetComponent<UnityEngine.UI.Image>().sprite.name);
@@ -364,7 +373,7 @@ namespace AoK.Tests
 			WaitFor(() => CoopService.MyCoopRole?.roleId == 2);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/coopProjectButtonButton");
 			WaitFor(() => Text(Projects + "projectName") == "coopProject_Bakery");
-			Assert.Equal("coopProject_noPermission", TooltipOf(Projects + "startButton"));
+			Assert.Equal("coopProject_noPermission", TooltipOf(Projects + "notRunningAreaContainer/startButton"));
 			Assert.False(CoopProjectsService.HasRunningProject);
 			LeaveAndClose();
 		}
@@ -375,7 +384,8 @@ namespace AoK.Tests
 			LeadOakHollow(true);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/coopProjectButtonButton");
 			WaitFor(() => Engine.FindActive(Projects + "runningAreaContainer") != null);
-			Click(Projects + "cancelButton");
+			Assert.Null(Engine.FindActive(Projects + "notRunningAreaContainer")); // no second start
+			Click(Projects + "runningAreaContainer/cancelButton");
 			ConfirmAfterClosingTheMenu();
 			WaitFor(() => !CoopProjectsService.HasRunningProject);
 			LeaveAndClose();

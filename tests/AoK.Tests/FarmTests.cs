@@ -11,6 +11,7 @@ namespace AoK.Tests
 	{
 		const string Dialogs = "UI/DialogLayer/";
 		const string Menu = Dialogs + "BuildMenuDialog(Clone)/contentParent/BuildMenuDialogContent(Clone)/";
+		const string DollarButton = Menu + "buyContainer/buyDollarView/buyWithDollarButton";
 		const string Context = "UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/";
 		const string Place = "UI/HighlanderLayer/PlacementPanel(Clone)/";
 		const string Celebration = "Farm/Particles/CelebrationPool/BuildingCelebrationParticle(Clone)";
@@ -69,7 +70,7 @@ namespace AoK.Tests
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
 			if (tab > 1) Click(Dialogs + "BuildMenuDialog(Clone)/tabsParent/template(Clone)#" + tab);
 			Click(Menu + "scroller/BuildingCell(Clone)#" + cell + "/clickArea");
-			Click(Menu + (gold ? "buyWithGoldButton" : "buyWithDollarButton"));
+			Click(gold ? Menu + "buyContainer/buyGoldView/buyWithGoldButton" : DollarButton);
 			Click(Place + "okBtn");
 			Engine.RunUntil(() => Buildings.Length > before.Length, 5);
 			return Buildings.Select(b => b.BuildingId).Except(before).Single();
@@ -92,16 +93,15 @@ namespace AoK.Tests
 			// The farm (4th) costs 100,000 dollars: the missing amount is offered for gold instead.
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
 			Click(Menu + "scroller/BuildingCell(Clone)#4/clickArea");
-			Click(Menu + "buyWithDollarButton");
+			Click(DollarButton);
 			Assert.NotNull(Wait(Dialogs + "InsufficientFundsDialog(Clone)/missingResourcesWidgets[0]"));
 			Assert.Equal(coins, Coins);
 			Click(Dialogs + "InsufficientFundsDialog(Clone)/closeButton");
-			// A second storage (5th) is over its limit: the advisor says so once the menu closes.
+			// A second storage (5th) is over its limit: the limit panel shows in place of the buy and storage buttons.
 			Click(Menu + "scroller/BuildingCell(Clone)#5/clickArea");
-			Click(Menu + "buyWithDollarButton");
+			Assert.NotNull(Engine.FindActive(Menu + "maxLimitReachedContainer"));
+			Assert.Null(Engine.FindActive(Menu + "buyContainer"));
 			Click(Dialogs + "BuildMenuDialog(Clone)/closeButton");
-			Assert.True(Engine.RunUntil(() => Text(Dialogs + "AdvisorDialog(Clone)/advisorWidget/headerText") == "Limit reached", 5));
-			Click(Dialogs + "AdvisorDialog(Clone)/closeButton");
 
 			int dwelling = Build(1, false);
 			Assert.Equal(BuildingState.Constructing, Building(dwelling).BuildingState);
@@ -171,7 +171,7 @@ namespace AoK.Tests
 			// A second building while the first is under construction: the builder is busy.
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
 			Click(Menu + "scroller/BuildingCell(Clone)#1/clickArea");
-			Click(Menu + "buyWithDollarButton");
+			Click(DollarButton);
 			Assert.NotEqual("", Text(Dialogs + "QuickSkipDialog(Clone)/infoTextBottom"));
 			Click(Dialogs + "QuickSkipDialog(Clone)/button");
 			Engine.RunUntil(() => Building(first).BuildingState == BuildingState.Idle, 3);
@@ -276,6 +276,11 @@ namespace AoK.Tests
 
 			var before = Buildings.Select(b => b.BuildingId).ToArray();
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Menu + "scroller/BuildingCell(Clone)#3/clickArea"); // the saw mill shows its price
+			Click(Dialogs + "BuildMenuDialog(Clone)/tabsParent/template(Clone)#2");
+			Click(Menu + "scroller/BuildingCell(Clone)#1/clickArea"); // the stored garden: placed from storage, not bought
+			Assert.NotNull(Engine.FindActive(Menu + "buyContainer/storageButton"));
+			Assert.Null(Engine.FindActive(DollarButton));
 			Click(Dialogs + "BuildMenuDialog(Clone)/tabsParent/template(Clone)#3");
 			Click(Dialogs + "BuildMenuDialog(Clone)/contentParent/DecoStorageDialogContent(Clone)/buildingInfoView/confirmButton");
 			Click(Place + "okBtn");

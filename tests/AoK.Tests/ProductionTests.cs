@@ -70,7 +70,7 @@ namespace AoK.Tests
 			const string Build = "UI/DialogLayer/BuildMenuDialog(Clone)/contentParent/BuildMenuDialogContent(Clone)/";
 			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
 			Click(Build + "scroller/BuildingCell(Clone)#3/clickArea");   // the saw mill: 1 plank from 2 logs
-			Click(Build + "buyWithDollarButton");
+			Click(Build + "buyContainer/buyDollarView/buyWithDollarButton");
 			Click("UI/HighlanderLayer/PlacementPanel(Clone)/okBtn");
 			var mill = BuildingService.GetAllBuildings(true, FarmsType.MainFarm).Single(b => b.XmlId == 194);
 			string tap = "BaseBuilding(Clone)#" + Enumerable.Range(1, 30).First(k => Engine.FindActive("BaseBuilding(Clone)#" + k)?.GetComponent<IsoBuildingComponent>().BuildingData?.BuildingId == mill.BuildingId);
@@ -169,7 +169,7 @@ namespace AoK.Tests
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
 			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/scroller/ContractCell(Clone)/slot1");   // 2 planks for 2 coins
 			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/sendButton");
-			Assert.Equal("2", Engine.FindActive("UI/DialogLayer/InsufficientFundsDialog(Clone)/goldCostText").GetComponent<TMPro.TMP_Text>().text);
+			Assert.Equal("2", Engine.FindActive("UI/DialogLayer/InsufficientFundsDialog(Clone)/costContainer/goldCostText").GetComponent<TMPro.TMP_Text>().text);
 			Click("UI/DialogLayer/InsufficientFundsDialog(Clone)/goldButton");   // buys the planks, then sends
 			Engine.Step(1);
 			Assert.Equal(gold - 2, Have(ResourcesType.Rubies));

@@ -57,6 +57,7 @@ namespace AoK.Tests
 			Click(Packages + "scroller/prefab(Clone)#2/clickArea");
 			Click(Packages + "buyButton");
 			Assert.NotNull(Wait(Dialogs + "InsufficientFundsDialog(Clone)"));
+			Assert.DoesNotContain("goldCostText", Engine.Dump(Dialogs + "InsufficientFundsDialog(Clone)")); // gold itself is missing: no gold price
 			Assert.Equal(gold - 5, Value(ResourcesType.Rubies));
 			Click(Dialogs + "InsufficientFundsDialog(Clone)/closeButton");
 			CloseDialogs();
