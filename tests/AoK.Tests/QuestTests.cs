@@ -110,7 +110,7 @@ namespace AoK.Tests
 			Click("UI/WorldAnchoredLayer/ContextMenuMainPanel(Clone)/ContextMenuUpgradeInfoComponent(Clone)/upgradeButton");
 			Click("UI/DialogLayer/UpgradeDialog(Clone)/buyWithDollarsButton");
 			Click("UI/DialogLayer/UpgradeDialog(Clone)/closeButton");
-			Click("UI/DialogLayer/AdvisorDialog(Clone)/showMeButton");
+			Click("UI/DialogLayer/AdvisorDialog(Clone)/showMeArea/showMeButton");
 			Assert.True(UIService.IsDialogVisible(ScreenIdentifierType.QuestDialogIdentifier));   // level help
 		}
 

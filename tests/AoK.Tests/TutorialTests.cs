@@ -14,6 +14,9 @@ namespace AoK.Tests
 		{
 			GameFixture.StartAsNewPlayer();
 			Assert.Equal(TutorialType.Tutorial, TutorialModel.TutorialType);
+			string welcome = Engine.Dump("UI/DialogLayer/AdvisorDialog(Clone)");   // no show-me target: no show-me button
+			Assert.Contains("tutorial_welcome_desc", welcome);
+			Assert.DoesNotContain("showMeButton", welcome);
 			Engine.Execute("console TutorialAutoPlay");            // the welcome confirms itself
 			Assert.True(Engine.RunUntil(() => TutorialModel.TutorialStep == 3, 5));
 			TutorialService.AutoPlay = false;
