@@ -261,8 +261,9 @@ namespace AoK.Tests
 			long coins = Have(ResourcesType.Coins);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
 			Click(Contracts + "tabsParent/template(Clone)#2");
-			Click(Contracts + "contentParent/ContractsImprovementsContent(Clone)/buyButton");
+			Click(Contracts + "contentParent/ContractsImprovementsContent(Clone)/buyButtonGameObject/buyButton");
 			Assert.Equal(1, MarketService.GetLevelOfImprovement(2));
+			Assert.DoesNotContain("requirementAttributes", Engine.Dump(Contracts + "contentParent/ContractsImprovementsContent(Clone)"));   // level 2 needs a market upgrade: no cost shown
 			Assert.Equal(coins - 50, Have(ResourcesType.Coins));
 			Click(Contracts + "tabsParent/template(Clone)#1");
 			Click(Contracts + "closeButton");
@@ -274,8 +275,9 @@ namespace AoK.Tests
 			Begin();
 			long coins = Have(ResourcesType.Coins);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/boosterButton");
-			Click("UI/DialogLayer/LibraryDialog(Clone)/buyButton");
+			Click("UI/DialogLayer/LibraryDialog(Clone)/buyButtonGameObject/buyButton");
 			Assert.Equal(1, LibraryService.GetLevelOfBook(1));
+			Assert.DoesNotContain("requirementAttributes", Engine.Dump("UI/DialogLayer/LibraryDialog(Clone)"));   // level 2 needs an academy upgrade: no cost shown
 			Assert.Equal(coins - 30, Have(ResourcesType.Coins));
 			Click("UI/DialogLayer/LibraryDialog(Clone)/closeButton");
 		}
