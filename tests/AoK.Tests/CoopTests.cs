@@ -75,7 +75,7 @@ namespace AoK.Tests
 		{
 			OpenCoopMenu();
 			string search = Content + "SearchCoopContent(Clone)/";
-			WaitFor(() => Text(search + "scroller/prefab(Clone)#2/nameTextfield") == "Mill Valley");
+			WaitFor(() => Text(search + "searchResultListGO/scroller/prefab(Clone)#2/nameTextfield") == "Mill Valley");
 			string tooltip = null;
 			Action<string, Vector3, FarmSpaceType, int> dropped = (text, _, __, ___) => tooltip = text;
 			TooltipService.TooltipDroped += dropped;
@@ -171,6 +171,7 @@ namespace AoK.Tests
 			Assert.NotEmpty(TooltipOf(help + "sendButton"));
 			Click(help + "collectButton");
 			WaitFor(() => Text(help + "totalPointsTextfield") == "0");
+			Assert.DoesNotContain("Alice", Engine.Dump(Content + "CoopHelpContent(Clone)")); // the collected helpers' rows go with their list
 			Assert.NotEmpty(TooltipOf(help + "collectButton"));   // nothing left to collect
 			Engine.Step(1);
 			Assert.Equal(points + 1 + 25, PlayerInventoryService.GetValue(ResourcesType.LoyaltyPoints));
@@ -268,9 +269,9 @@ namespace AoK.Tests
 				GameFixture.Server.Command("invite 3 Dora");
 				WaitFor(() => Engine.FindActive(icon)?.GetComponent<UnityEngine.UI.Image>().sprite?.name == "CoopInvitationActionIcn");
 				Click("UI/HudLayer/HudTopPanel(Clone)/mainButton");
-				WaitFor(() => Text(dialog + "coopNameTextfield") == "Oak Hollow");
-				Assert.Equal("You are already in Green Acres. Joining another coop makes you leave it.", Text(dialog + "alreadyInCoopTextfield"));
-				Click(dialog + (accept == 0 ? "rejectButton" : "acceptButton"));
+				WaitFor(() => Text(dialog + "dataArea/coopNameTextfield") == "Oak Hollow");
+				Assert.Equal("You are already in Green Acres. Joining another coop makes you leave it.", Text(dialog + "dataArea/alreadyInCoopContainer/alreadyInCoopTextfield"));
+				Click(dialog + (accept == 0 ? "dataArea/rejectButton" : "dataArea/acceptButton"));
 				WaitFor(() => CoopService.GetPendingCoopInvitation() == null);
 			}
 			WaitFor(() => CoopId == 3);
