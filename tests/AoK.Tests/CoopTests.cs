@@ -76,6 +76,11 @@ namespace AoK.Tests
 			OpenCoopMenu();
 			string search = Content + "SearchCoopContent(Clone)/";
 			WaitFor(() => Text(search + "searchResultListGO/scroller/prefab(Clone)#2/nameTextfield") == "Mill Valley");
+			Click(search + "languageFilterButton");
+			Click(Menu + "closeButton"); // the language list opens once the menu is closed
+			Assert.Equal("English", Text("UI/DialogLayer/SelectionDialog(Clone)/option0/textfield"));
+			Click("UI/DialogLayer/SelectionDialog(Clone)/confirmationButton");
+			Click("UI/HudLayer/HudBottomMenu(Clone)/coopButton");
 			string tooltip = null;
 			Action<string, Vector3, FarmSpaceType, int> dropped = (text, _, __, ___) => tooltip = text;
 			TooltipService.TooltipDroped += dropped;
