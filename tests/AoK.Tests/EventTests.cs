@@ -83,7 +83,8 @@ namespace AoK.Tests
 			Assert.True(Engine.RunUntil(() => CameraOn("Outskirts/WaterTower"), 5));
 			Click("Outskirts/WaterTower");
 			// The first opening already shows the water tower's upgrade.
-			Assert.Equal("Stage 1", Engine.FindActive(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)/levelText").GetComponent<TMPro.TMP_Text>().text);
+			Assert.Equal("Stage 1", Engine.FindActive(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)/maxLevelReachedHolder/levelText").GetComponent<TMPro.TMP_Text>().text);
+			Assert.DoesNotContain("upgradeButton", Engine.Dump(Dialogs + "WaterTowerDialog(Clone)/contentParent/UpgradeOutskirtBuildingDialogContent(Clone)"));   // at its last stage: nothing to upgrade
 			Click(Dialogs + "WaterTowerDialog(Clone)/closeButton");
 		}
 

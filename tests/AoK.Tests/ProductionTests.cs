@@ -137,7 +137,7 @@ namespace AoK.Tests
 			PlayerInventoryService.IncreaseValue(ResourcesType.Logs, 4);
 			long logs = Have(ResourcesType.Logs), coins = Have(ResourcesType.Coins);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
-			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/sendButton");   // 4 logs for 1 coin
+			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/fulfillContractHolder/sendButton");   // 4 logs for 1 coin
 			Engine.Step(1);
 			Assert.Equal(logs - 4, Have(ResourcesType.Logs));
 			Assert.Equal(coins + 1, Have(ResourcesType.Coins));
@@ -151,10 +151,11 @@ namespace AoK.Tests
 			const string Side = Contracts + "contentParent/ContractsDialogContent(Clone)/";
 			long gold = Have(ResourcesType.Rubies);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
-			Click(Side + "trashButton");
+			Click(Side + "fulfillContractHolder/trashButton");
 			Assert.Equal(0, MarketService.GetContract(1, 1).RewardId);   // waiting for a new order
 			Assert.NotNull(Engine.FindActive(Side + "dismissContractHolder"));
-			Click(Side + "skipButton");
+			Assert.DoesNotContain("sendButton", Engine.Dump(Side.TrimEnd('/')));   // nothing to send on the waiting slot
+			Click(Side + "dismissContractHolder/skipButton");
 			Assert.Equal(1, MarketService.GetContract(1, 1).RewardId);
 			Assert.Equal(gold - 1, Have(ResourcesType.Rubies));
 			Click(Contracts + "closeButton");
@@ -168,7 +169,7 @@ namespace AoK.Tests
 			long gold = Have(ResourcesType.Rubies), coins = Have(ResourcesType.Coins), planks = Have(ResourcesType.Planks);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
 			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/scroller/ContractCell(Clone)/slot1");   // 2 planks for 2 coins
-			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/sendButton");
+			Click(Contracts + "contentParent/ContractsDialogContent(Clone)/fulfillContractHolder/sendButton");
 			Assert.Equal("2", Engine.FindActive("UI/DialogLayer/InsufficientFundsDialog(Clone)/costContainer/goldCostText").GetComponent<TMPro.TMP_Text>().text);
 			Click("UI/DialogLayer/InsufficientFundsDialog(Clone)/goldButton");   // buys the planks, then sends
 			Engine.Step(1);
@@ -185,8 +186,8 @@ namespace AoK.Tests
 			const string Side = Contracts + "contentParent/ContractsDialogContent(Clone)/";
 			long gold = Have(ResourcesType.Rubies);
 			Click("UI/HudLayer/HudBottomMenu(Clone)/contractsButton");
-			Click(Side + "trashButton");
-			Click(Side + "adButton");   // the ad stand-in reports the video watched
+			Click(Side + "fulfillContractHolder/trashButton");
+			Click(Side + "dismissContractHolder/adButton");   // the ad stand-in reports the video watched
 			Assert.Equal(1, MarketService.GetContract(1, 1).RewardId);
 			Assert.Equal(gold, Have(ResourcesType.Rubies));
 			Click(Contracts + "closeButton");
@@ -249,7 +250,7 @@ namespace AoK.Tests
 			Click(Upgrade + "infoButton");
 			Assert.True(UIService.IsDialogVisible(PELSALIA.AoK.Generated.ScreenIdentifierType.FarmMachineInfoDialogIdentifier));
 			Click("UI/DialogLayer/FarmMachineInfoDialog(Clone)/closeButton");
-			Click(Upgrade + "upgradeButton");
+			Click(Upgrade + "upgradeInfoHolder/upgradeButton");
 			Assert.Equal(2, OutskirtsModel.GetLevel(true, OutskirtsType.FarmMachinePlayerXp));
 			Assert.Equal(coins - 100, Have(ResourcesType.Coins));
 		}
