@@ -289,6 +289,10 @@ namespace AoK.Tests
 			Assert.Equal(2, garden.XmlId);
 			Assert.Equal(BuildingState.Idle, garden.BuildingState);
 			Assert.Equal(stored, BuildingStorageService.GetStorageAmount(2));
+			// The storage, empty again, shows nothing of the placed garden.
+			Click("UI/HudLayer/HudBottomMenu(Clone)/buildMenuButton");
+			Click(Dialogs + "BuildMenuDialog(Clone)/tabsParent/template(Clone)#3");
+			Assert.DoesNotContain("infoBtn", Engine.Dump(Dialogs + "BuildMenuDialog(Clone)/contentParent/DecoStorageDialogContent(Clone)"));
 		}
 	
 		[Fact]

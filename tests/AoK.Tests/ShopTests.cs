@@ -85,6 +85,9 @@ namespace AoK.Tests
 			CloseDialogs();
 			Assert.Equal("Coins", Text(Dialogs + "ScrollListDialog(Clone)/scroller/prefab(Clone)/LeftText"));
 			Click(Dialogs + "ScrollListDialog(Clone)/closeButton");
+			Click("UI/HudLayer/HudBottomMenu(Clone)/shopMenuButton");   // the coins tab: no keys amount left from the chests tab
+			Assert.DoesNotContain("KeysIcn", Engine.Dump(Dialogs + "ShopDialog(Clone)"));
+			CloseDialogs();
 		}
 
 		[Fact]
