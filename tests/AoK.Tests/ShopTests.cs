@@ -97,6 +97,7 @@ namespace AoK.Tests
 			long gold = Value(ResourcesType.Rubies);
 			Click("UI/HudLayer/HudTopPanel(Clone)/buyGoldButton");
 			Assert.Equal("$0.99", Text(Sale + "BuyButtonValueTextField"));
+			Assert.DoesNotContain("saleTime", Engine.Dump("UI/HudLayer/HudTopPanel(Clone)"));   // the HUD's sale button hides behind the full-screen dialog
 
 			// The store stand-in answers unpaid: the cancel path enables the button again.
 			Click(Sale + "BuyButton");
@@ -114,6 +115,9 @@ namespace AoK.Tests
 			Assert.True(Gone(Dialogs + "PaymentDialog(Clone)"));
 			Click(payout + "confirmButton");
 			Assert.True(Gone(Dialogs + "PaymentMoreDialog(Clone)"));
+			CloseDialogs();
+			Click("UI/HudLayer/HudTopPanel(Clone)/saleButtonGameObject/saleButton");   // back on the HUD, it opens the sale again
+			Assert.Equal("$0.99", Text(Sale + "BuyButtonValueTextField"));
 			CloseDialogs();
 		}
 
