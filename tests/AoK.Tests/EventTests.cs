@@ -140,6 +140,13 @@ namespace AoK.Tests
 			Click(Dialogs + "ShopDialog(Clone)/contentParent/FarmPackagesContent(Clone)/buyButton");
 			Assert.True(Engine.RunUntil(() => PlayerInventoryService.GetValue(ResourcesType.Tickets) == treats + 5, 5));
 			Click(Dialogs + "ShopDialog(Clone)/closeButton");
+			// The possible rewards: the dog package lists two, the premium dog package one, with nothing left of the two.
+			Click(Dialogs + "DoghouseMenuDialog(Clone)/contentParent/DoghouseDialogContent(Clone)/showMoreRewardsButton");
+			Click(Dialogs + "ScrollListDialog(Clone)/closeButton");
+			Click(Dialogs + "DoghouseMenuDialog(Clone)/tabsParent/template(Clone)#2");
+			Click(Dialogs + "DoghouseMenuDialog(Clone)/contentParent/DoghouseDialogContent(Clone)/showMoreRewardsButton");
+			Assert.DoesNotContain("RightText", Engine.Dump(Dialogs + "ScrollListDialog(Clone)/scroller"));
+			Click(Dialogs + "ScrollListDialog(Clone)/closeButton");
 			Click(Dialogs + "DoghouseMenuDialog(Clone)/closeButton");
 		});
 

@@ -83,7 +83,7 @@ namespace AoK.Tests
 			Assert.True(Gone(chest));
 			Click(Packages + "showAllButton");   // the possible rewards, listed once the shop closes
 			CloseDialogs();
-			Assert.Equal("Coins", Text(Dialogs + "ScrollListDialog(Clone)/scroller/prefab(Clone)/LeftText"));
+			Assert.Equal("Coins", Text(Dialogs + "ScrollListDialog(Clone)/scroller/prefab(Clone)/LeftItemHolder/LeftText"));
 			Click(Dialogs + "ScrollListDialog(Clone)/closeButton");
 			Click("UI/HudLayer/HudBottomMenu(Clone)/shopMenuButton");   // the coins tab: no keys amount left from the chests tab
 			Assert.DoesNotContain("KeysIcn", Engine.Dump(Dialogs + "ShopDialog(Clone)"));
