@@ -60,13 +60,6 @@ namespace PELSALIA.AoK
                 // in cell 2.
                 var dataIndex = indexToFocus / this.dataPerCell;
 
-                // Only bumps the cell when the remainder is non-zero and the cell index already
-                // exceeds dataPerCell, so small indices are never shifted.
-                if ((indexToFocus % this.dataPerCell) > 0 && dataIndex > this.dataPerCell)
-                {
-                    dataIndex += 1;
-                }
-
                 indexToFocus = dataIndex;
                 // Reloading at position 0 before the jump makes the jump start from the top of
                 // freshly built cells.
