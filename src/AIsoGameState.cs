@@ -102,8 +102,8 @@ namespace PELSALIA.AoK
 
         {
 
-            // Loading switches to high priority and forced-sync bundles. Only LoadingComplete
-            // resets these, so on failure they stay raised.
+            // Loading switches to high priority and forced-sync bundles. LoadingComplete, the
+            // failure handler and the already-loaded branch reset these.
             Application.backgroundLoadingPriority = ThreadPriority.High;
 
             LoadedAssetBundle.ForceSync           = true;
@@ -148,9 +148,11 @@ namespace PELSALIA.AoK
 
                 {
 
-                    // On failure only the state promise rejects. The asyncToSync promise is never
-                    // resolved in that case.
+                    // On failure the loading settings are reset and both promises reject.
+                    Application.backgroundLoadingPriority = ThreadPriority.Normal;
+                    LoadedAssetBundle.ForceSync           = false;
                     stateChangePromise.Reject(exception);
+                    asyncToSync.Reject(exception);
 
                     NetworkService.EndConnectProcess(false);
 
@@ -164,6 +166,8 @@ namespace PELSALIA.AoK
 
             {
 
+                Application.backgroundLoadingPriority = ThreadPriority.Normal;
+                LoadedAssetBundle.ForceSync           = false;
                 LoadingService.SetCurrentState(InitializationStep.Done);
 
                 NetworkService.EndConnectProcess(true);
