@@ -258,6 +258,7 @@ namespace PELSALIA.AoK
 			// Events for other coops or other improvements are ignored.
 			if (coopId == CoopService.MyCoopId && improvementId == currentImprovementId)
 			{
+				UpdateCurrentBuffData();
 				UpdateAttributes();
 				UpdateActivateButtonState();
 			}
