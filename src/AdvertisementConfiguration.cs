@@ -45,9 +45,9 @@ namespace PELSALIA.AoK
         public string InEditorUnityVideoAdPlacementId { get { return inEditorUnityVideoAdPlacementId; } }
 
         /// <summary>
-        /// Only the Android app id is read, so the iOS id is stored but never used by this getter.
+        /// Returns the iOS app id when running on iOS and the Android app id otherwise.
         /// </summary>
-        public string UnityAppId { get { return unityAndroidAppId; } }
+        public string UnityAppId { get { return Application.platform == RuntimePlatform.IPhonePlayer ? unityiOSAppId : unityAndroidAppId; } }
 
         public AdvertisementService.MediationAdsToForce ForceAdService { get { return forceAdService; } }
     }
