@@ -400,7 +400,7 @@ namespace PELSALIA.AoK
                 yield return request;
 
                 // asset bundle from streaming assets requires extra steps to check if loaded correctly compared to www
-                if (request.isDone)
+                if (request.isDone && request.assetBundle != null)
                 {
                     var bundle = request.assetBundle;
                     var loadedAssetBundle = new LoadedAssetBundle(bundle, startCoroutine, version); 
