@@ -196,9 +196,8 @@ namespace PELSALIA.AoK
 
             if (firstPositonShouldBeCurrentPosition)
             {
-                // Uses the controller's own transform, not ballonTransform, as the new first
-                // point.
-                result[0] = transform.position;
+                // Uses ballonTransform's current position as the new first point.
+                result[0] = ballonTransform.position;
             }
 
             return result;
