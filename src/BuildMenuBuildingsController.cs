@@ -67,6 +67,7 @@ namespace PELSALIA.AoK
                 }
              
                 SelectedBuilding.IsSelected = false;
+                SelectedBuilding.WasUpdated = true;
                 UpdateEntry(SelectedBuilding);
             }
 
