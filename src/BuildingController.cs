@@ -178,8 +178,8 @@ namespace PELSALIA.AoK
 		}
 
 		/// <summary>
-		/// Destroys all views and drops their event handlers; the tracked production and
-		/// construction references are left as they are.
+		/// Destroys all views, drops their event handlers and empties the half-time list; the
+		/// tracked shortest production and construction references are left as they are.
 		/// </summary>
 		private void Clear()
 		{
@@ -194,6 +194,7 @@ namespace PELSALIA.AoK
 				}
 			}
 			buildings.Clear();
+			halfTimeProductionBuildings.Clear();
 		}
 
 		private void UpdateNeededBuildings()
@@ -398,6 +399,7 @@ namespace PELSALIA.AoK
 				// Removed from the dictionary before destroying so no later event finds the dying
 				// view.
 				buildings.Remove(buildingData.BuildingId);
+				halfTimeProductionBuildings.Remove(foundBuilding);
 				
 				foundBuilding.BuildingTapped -= OnBuildingTapped;
 				foundBuilding.BuildingLoaded -= OnBuildingLoaded;
