@@ -236,11 +236,11 @@ namespace PELSALIA.AoK
         /// </summary>
         public bool GetFreeSpace(IntVector2 dimension, out IntVector2 position, out bool rotated)
         {
-            // maxX and maxY subtract the origin from the size and then add it back to the
+            // maxX and maxY are the size relative to the origin, which is added back to the
             // position, so with origin (0,0) and size 40x40 the first candidate for edge 2 is
             // (38,38).
-            int maxX = this.sizeX - this.originX;
-            int maxY = this.sizeY - this.originY;
+            int maxX = this.sizeX;
+            int maxY = this.sizeY;
 
             int edge = dimension.x < dimension.y ? dimension.x : dimension.y;
             int offsetMax = maxX > maxY ? maxX : maxY;
