@@ -154,9 +154,11 @@ namespace PELSALIA.AoK {
         static BuildingCheckerResult CheckPlayerAndAdventureLevel(buildingType buildingType) {
             if (buildingType.reqLevelPerInstance != null && buildingType.reqLevelPerInstance.Length > 0) {
                 int currentBuildingAmount = BuildingGroundModel.GetBuildingAmount(true, FarmModel.CurrentFarmData.FarmType, buildingType.id);
-                // At or above maxAmount the last entry (maxAmount - 1) is used, so the index stays
-                // in range. Below it, the entry at the current count is used.
-                int requiredLevel = currentBuildingAmount >= buildingType.maxAmount ?  buildingType.reqLevelPerInstance[buildingType.maxAmount - 1].requiredPlayerLevel  : buildingType.reqLevelPerInstance[currentBuildingAmount].requiredPlayerLevel;
+                // At or above the limit (maxAmount, or the entry count when no maximum is set) the
+                // entry at limit - 1 is used, so the index stays in range. Below it, the entry at
+                // the current count is used.
+                int instanceLimit = buildingType.maxAmountSpecified ? buildingType.maxAmount : buildingType.reqLevelPerInstance.Length;
+                int requiredLevel = currentBuildingAmount >= instanceLimit ?  buildingType.reqLevelPerInstance[instanceLimit - 1].requiredPlayerLevel  : buildingType.reqLevelPerInstance[currentBuildingAmount].requiredPlayerLevel;
                 if (requiredLevel > PlayerModel.MyPlayer.Level) {
                     Hashtable adventureLevel = new Hashtable() { { "{amount}", requiredLevel - PlayerModel.MyPlayer.Level } };
                     return new BuildingCheckerResult(Localize.Text("help_missingPlayerlevel_title"), Localize.Text("help_missingPlayerlevel_desc", adventureLevel), AdvisorShowMeType.Level);
