@@ -68,7 +68,7 @@ namespace PELSALIA.AoK
       }
 
       return otherVO == this
-             && Id == otherVO.Id
+             || Id == otherVO.Id
              && Level == otherVO.Level
              && Name == otherVO.Name
              && LocaKey == otherVO.LocaKey
@@ -106,6 +106,7 @@ namespace PELSALIA.AoK
       StorageCapacity = otherVO.StorageCapacity;
       IsSelected = otherVO.IsSelected;
       MaxAmount = otherVO.MaxAmount;
+      MinAmount = otherVO.MinAmount;
       BackgroundColorName = otherVO.BackgroundColorName;
       IsBackgroundColorDefined = otherVO.IsBackgroundColorDefined;
       BadgeName = otherVO.BadgeName;
