@@ -11,6 +11,7 @@ namespace PELSALIA.AoK
         private readonly packageType packageType;
         private readonly int amount;
         private readonly int eventId;
+        private bool costTaken;
 
         private const int kNoEventId = 0;
 
@@ -27,7 +28,8 @@ namespace PELSALIA.AoK
         {
             // Package 34 is free until the daily doghouse limit is reached; after that its cost is
             // taken like any other.
-            if (packageType.Id != 34 || PlayerService.IsActionLimitReached(LimitedActionType.Doghouse))
+            costTaken = packageType.Id != 34 || PlayerService.IsActionLimitReached(LimitedActionType.Doghouse);
+            if (costTaken)
             {
                 for (var i = 0; i < packageType.cost.Length; i++)
                 {
@@ -45,7 +47,8 @@ namespace PELSALIA.AoK
 
         protected override void RollbackPrediction()
         {
-            // Refunds the full cost even when package 34 was free in PredictClient.
+            // Refunds the cost only when PredictClient took it.
+            if (costTaken)
             for (var i = 0; i < packageType.cost.Length; i++)
             {
                 var cost = packageType.cost[i];
