@@ -79,9 +79,10 @@ namespace PELSALIA.AoK
 
             this.validPosition = targetPosition;
             bool positionIsValid = true;
+            this.collisions.x = 0;
+            this.collisions.y = 0;
 
-            // Collision flags are only set here, never reset to zero, so a past collision stays
-            // reported.
+            // Collision flags are reset to zero above and set here for each bound that is hit.
             if (this.validPosition.x < this.testRectMin.x)
             {
                 this.validPosition.x = this.testRectMin.x;
