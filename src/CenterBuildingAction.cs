@@ -33,8 +33,8 @@ namespace PELSALIA.AoK
 
 		private void MainCameraOnFocused()
 		{
-			// Unsubscribes itself on the first focus, so only one Focus trigger fires. Exit does
-			// not remove this handler.
+			// Unsubscribes itself on the first focus, so only one Focus trigger fires. Exit also
+			// removes this handler.
 			CameraService.MainCamera.Focused -= MainCameraOnFocused;
 			Tutorial.SetTrigger(TutorialConstant.Focus);
 		}
@@ -66,6 +66,7 @@ namespace PELSALIA.AoK
 		{
 			BuildingService.BuildingAdded -= OnBuildingAdded;
 			BuildingService.BuildingsOverwritten -= OnBuildingOverwritten;
+			CameraService.MainCamera.Focused -= MainCameraOnFocused;
 		}
 	}
 }
