@@ -194,11 +194,11 @@ namespace PELSALIA.AoK
             int currentBuildingLevel = currentBuilding.BuildingData.Level;
 
             stageType[] stages = building.stage;
-            // The loop stops short of the last two stages; with stages at levels 1..5, maxLevel is
-            // 4 and only levels above the current one and below 4 are checked.
+            // The loop stops short of the last stage; with stages at levels 1..5, maxLevel is
+            // 4 and only levels above the current one up to 4 are checked.
             int maxLevel = stages.Length > 2 ? stages[stages.Length - 2].level : 0;
 
-            for (int i = currentBuildingLevel + 1; i < maxLevel; i++)
+            for (int i = currentBuildingLevel + 1; i <= maxLevel; i++)
             {
                 stageType stage = building.GetStageType(i);
 
