@@ -90,9 +90,13 @@ namespace PELSALIA.AoK
 
         private void OnConfirmButtonClicked()
         {
-            // Reads SelectedCellData without a null check, so confirming assumes some picture has
-            // been selected.
-            oldProperties.PictureChosenCallback.Dispatch(scrollerController.SelectedCellData.PictureId);
+            // When no picture has been selected, confirming closes the dialog without dispatching
+            // the callback.
+            var selectedCellData = scrollerController.SelectedCellData;
+            if (selectedCellData != null)
+            {
+                oldProperties.PictureChosenCallback.Dispatch(selectedCellData.PictureId);
+            }
             CloseDialog();
         }
     }
