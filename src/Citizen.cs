@@ -172,9 +172,9 @@ namespace PELSALIA.AoK
         {
             _jParam = newJParam;
 
-            // _targetWayPointIndex - 1 is the start waypoint of the current leg, so this leg is
+            // _targetWayPointIndex is the target waypoint of the current leg, so this leg is
             // searched again from the current step start to that waypoint with the new grid.
-            if (StartNewPath(_startPosition, _wayPoints[_targetWayPointIndex - 1]) == false)
+            if (StartNewPath(_startPosition, _wayPoints[_targetWayPointIndex]) == false)
             {
                 Completed?.Invoke(this);
             }
