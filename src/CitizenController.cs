@@ -470,7 +470,10 @@ namespace PELSALIA.AoK
             // is pooled and spawned again.
             citizen.Completed -= OnCitizenCompleted;
             await citizen.Despawn();
-            _spawnedCitizen.Remove(citizen);
+            if (!_spawnedCitizen.Remove(citizen))
+            {
+                return;
+            }
 
             // If the pool dos not exist yet, create it already
             if (!_citizenPools.TryGetValue(citizen.UsedSkin, out Stack<Citizen> citizenStack))
