@@ -214,7 +214,7 @@ namespace PELSALIA.AoK
         private void RequestTargetServer()
         {
             // Runs as a coroutine. Both network and server errors fall back to production on port
-            // 444.
+            // 444; a server error's text is parsed first, and as Unknown it selects production there.
             UnityEventHook.StartCoroutine(new ClientGatewayConnectionBuilder()
                 .SetOnNetworkError(errorCode =>
                 {
@@ -224,14 +224,14 @@ namespace PELSALIA.AoK
                 .SetOnServerError((errorCode, messageText) =>
                 {
                     GGLog.LogWarning(string.Format("Request failed (status: {0} -- {1})", errorCode, messageText), LogMessageType.ClientGateway);
-                    OnServerSelected(prod, portNumber);
                 })
                 .SetOnResponse(serverStatus =>
                 {
                     switch (serverStatus)
                     {
                         case ServerStatusEnum.Unknown:
-                            // Unknown selects no server, so no connection is started.
+                            // Unknown falls back to production, like the error paths.
+                            OnServerSelected(prod, ConnectState.portNumber);
                             break;
                         case ServerStatusEnum.ShouldGoToProduction:
                             OnServerSelected(prod, ConnectState.portNumber);
