@@ -74,9 +74,8 @@ namespace PELSALIA.AoK
             {
                 var reward = packageType.buildingReward[i];
                 var building = BalancingDataService.GetBalancingData<buildingType>(reward.buildingId);
-                // Removes reward.amount, without multiplying by the package count that
-                // PredictClient added.
-                BuildingStorageService.RemoveBuildingFromStorage(building.id, building.stage[0].level, reward.amount);
+                // Removes reward.amount multiplied by the package count, as PredictClient added.
+                BuildingStorageService.RemoveBuildingFromStorage(building.id, building.stage[0].level, reward.amount * amount);
             }
 
             for (var i = 0; i < packageType.pictureReward.Length; i++)
