@@ -217,11 +217,11 @@ namespace PELSALIA.AoK {
                 foreach (ChooseProductCellData data in products) {
                     // find the right data
                     if (data.ID == (int) chosenRecipe) {
-                        // A locked chosen recipe is still selected and the flag ends true, since
-                        // the lines after this run anyway.
+                        // A locked chosen recipe is not selected and the flag is cleared.
                         if (data.LockStatus != ChooseProductCellData.LockReason.Unlocked) {
                             scrollController.DeSelectCurrentData();
                             ContextMenuService.SetChooseRecipeFlag(false);
+                            return;
                         }
 
                         scrollController.SelectData(data);
