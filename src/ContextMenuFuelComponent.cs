@@ -174,6 +174,8 @@ namespace PELSALIA.AoK
 
             //Check if active subscription has better buff and use it instead
             var bonusSubscriptionBuffType = currentFarmMachineData.outsideBuildingStage[OutskirtsService.GetOutskirtLevel(currentFarmMachine) - 1].farmClubBuffId;
+            subscriptionFarmMachineBuff = null;
+            combinedFarmMachineBuff = null;
             if (SubscriptionsService.IsBuffIncludedInActiveSubscription(bonusSubscriptionBuffType))
             {
                 subscriptionFarmMachineBuff = BuffBuilder.CreateGameBuffFromBuffId(bonusSubscriptionBuffType);
