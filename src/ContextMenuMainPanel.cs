@@ -173,9 +173,10 @@ namespace PELSALIA.AoK
         {
             proxy.Hide();
             
-            // Removes by the proxy's own position, so if a different proxy has since taken that
-            // slot, that other proxy is removed from the set instead.
-            if (activeComponentProxies.TryGetValue(proxy.ContextMenuPosition, out _))
+            // Removes by the proxy's own position, but only while that slot still holds this proxy;
+            // a different proxy that has since taken the slot stays active.
+            if (activeComponentProxies.TryGetValue(proxy.ContextMenuPosition, out AContextMenuComponentProxy activeProxy) &&
+                activeProxy == proxy)
             {
                 activeComponentProxies.Remove(proxy.ContextMenuPosition);
             }
