@@ -103,6 +103,10 @@ namespace PELSALIA.AoK
                 {
                     UpdateProgress(construction.RemainingTime);
                 }
+                else
+                {
+                    UpdateProgress(null);
+                }
 
                 if (Production != null)
                 {
@@ -422,8 +426,9 @@ namespace PELSALIA.AoK
         private void OnProductionUpdated(ProductionData production)
         {
             // Accepts updates only from the same side, own or other player, as the shown farm, and
-            // assumes Building is set by an earlier Show.
-            if (production != null && production.IsMyPlayer == FarmService.CurrentFarm.IsMyPlayer)
+            // only for the building whose production is currently shown.
+            if (production != null && production.IsMyPlayer == FarmService.CurrentFarm.IsMyPlayer &&
+                Production != null && Building != null && production.BuildingId == Building.BuildingId)
             {
                 Production = production;
                 UpdateAmount(Building);
