@@ -21,9 +21,9 @@ namespace PELSALIA.AoK
         public void NewContractAfterDismiss(Boolean newContract) {
             if (indicatorImage != null)
             {
-                // The new-contract icon is set only when the indicator is inactive, so it never
+                // The new-contract icon is set only when the indicator is inactive or hidden, so it never
                 // replaces a checkmark.
-                if (!indicatorImage.gameObject.activeInHierarchy && newContract) {
+                if ((!indicatorImage.gameObject.activeInHierarchy || !indicatorImage.enabled) && newContract) {
                     SpriteService.ApplySprite("QuestUpdateIcn", ref indicatorImage);
                 }
                 else if (!showingCheckmark && !newContract && indicatorImage.gameObject.activeInHierarchy) {
