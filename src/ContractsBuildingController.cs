@@ -15,6 +15,8 @@ namespace PELSALIA.AoK
 		[Header("Market Cart")]
 		[SerializeField] private ContractsCartController ContractsCartController;
 
+		private bool hasStarted;
+
 		protected override void TapBehaviour()
 		{
 			base.TapBehaviour();
@@ -26,8 +28,14 @@ namespace PELSALIA.AoK
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			// The cart stays hidden until Start or the unrestriction event shows it.
+			// The cart stays hidden until Start, a later enable or the unrestriction event shows it.
 			ContractsCartController.Hide();
+
+			if (hasStarted && !FeatureRestrictionService.IsFeatureRestricted(RestrictedFeature.Contracts))
+			{
+				ContractsCartController.Show();
+				ContractsCartController.SetState(ContractsCartState.IdleForward);
+			}
 		}
 
 		protected override void OnDisable()
@@ -39,6 +47,7 @@ namespace PELSALIA.AoK
 		protected override void Start()
 		{
 			base.Start();
+			hasStarted = true;
 
 			if (FeatureRestrictionService.IsFeatureRestricted(RestrictedFeature.Contracts))
 			{
