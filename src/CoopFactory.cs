@@ -67,9 +67,16 @@ namespace PELSALIA.AoK
             if (members != null && members.Count > 0)
             {
                 long myPlayerId = PlayerService.MyPlayerId;
-                // myRole is only known once our own entry is reached, so members listed before us
-                // are built with a null role.
+                // myRole is looked up from our own entry before any member is built.
                 coopRoleType myRole = null;
+                for (int myIndex = 0; myIndex < members.Count; myIndex++)
+                {
+                    if (members[myIndex].PlayerId == myPlayerId)
+                    {
+                        myRole = CoopService.GetRoleById(members[myIndex].Role);
+                        break;
+                    }
+                }
                 for (int currentMemberIndex = 0; currentMemberIndex < members.Count; currentMemberIndex++)
                 {
                     if (members[currentMemberIndex].PlayerId == myPlayerId)
