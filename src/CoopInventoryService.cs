@@ -224,8 +224,11 @@ namespace PELSALIA.AoK
 
         private static void OnBuildingRemoved(BuildingData buildingData)
         {
-            // Removal always subtracts, whatever the building's state.
-            ApplyBuildingCapacity(buildingData, true);
+            // Removal subtracts only for idle or upgrading buildings, the states that were counted.
+            if (buildingData.BuildingState == BuildingState.Idle || buildingData.BuildingState == BuildingState.Upgrading)
+            {
+                ApplyBuildingCapacity(buildingData, true);
+            }
         }
 
         private static void OnBuildingStateChanged(BuildingData buildingData, BuildingState oldState)
@@ -285,6 +288,11 @@ namespace PELSALIA.AoK
 
                     for (int j = 0; j < allBuildings.Length; j++)
                     {
+                        if (allBuildings[j].BuildingState != BuildingState.Idle && allBuildings[j].BuildingState != BuildingState.Upgrading)
+                        {
+                            continue;
+                        }
+
                         var buildingType = BalancingDataService.GetBalancingData<buildingType>(allBuildings[j].XmlId);
                         stageType stageType = buildingType.GetStageType(allBuildings[j].Level);
                         storageFromBuildings += stageType.storageCapacity;
