@@ -283,15 +283,17 @@ namespace PELSALIA.AoK
                 return false;
             }
 
-            // Targets with role 0 are checked against canPromoteLeader; all ids other than 0, 1
-            // and 2, including candidates, return false.
+            // Each target is checked against the permission for the next rank up; role 0 and
+            // unknown ids return false.
             switch (target.Role.roleId)
             {
                 case 0:
-                    return HasPermission(role, coopPermissionType.canPromoteLeader) && CanPromoteLeader(target);
+                    return false;
                 case 1:
-                    return HasPermission(role, coopPermissionType.canPromoteDeputy) && CanPromoteDeputy(target);
+                    return HasPermission(role, coopPermissionType.canPromoteLeader) && CanPromoteLeader(target);
                 case 2:
+                    return HasPermission(role, coopPermissionType.canPromoteDeputy) && CanPromoteDeputy(target);
+                case 3:
                     return HasPermission(role, coopPermissionType.canPromoteMember) && CanPromoteMember(target);
                 default:
                     return false;
