@@ -122,6 +122,10 @@ namespace PELSALIA.AoK
                 },
                 ex =>
                 {
+                    if (currentId == screenId)
+                    {
+                        currentId = default(ScreenIdentifier);
+                    }
                     GGLog.LogError(
                         "Could not load the prefab with the following name: " + screenId.AssetId, LogMessageType.Assets);
                 });
@@ -178,6 +182,10 @@ namespace PELSALIA.AoK
                 },
                 exception =>
                 {
+                    if (currentId == screenId)
+                    {
+                        currentId = default(ScreenIdentifier);
+                    }
                     GGLog.LogError("Can't load dialog definition " + newContent.DefinitionReference + " [" + exception + "]", LogMessageType.Assets);
                 });
         }
