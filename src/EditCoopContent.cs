@@ -370,7 +370,7 @@ namespace PELSALIA.AoK
                 selectedJoinPolicy,
                 selectedLanguageCode,
                 selectedMinLevel,
-                CoopService.MyCoop.InternalNotice,
+                CoopService.MyCoop?.InternalNotice ?? string.Empty,
                 OnSendSuccessful,
                 OnSendError);
         }
