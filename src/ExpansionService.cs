@@ -196,6 +196,7 @@ namespace PELSALIA.AoK
             // Both the buff duration and the value passed to SetValues are the event end time
             // minus the time since startup. This assumes EndTimestamp is on the same clock as
             // TimeUtil.RealTimeSinceStartup.
+            if (eventData.buffTypes != null)
             foreach (buffType buffType in eventData.buffTypes)
             {
                 // We need an invalid buff model id, so local event buff model id starts right after server balancing buff model ids
