@@ -63,7 +63,9 @@ namespace PELSALIA.AoK {
 			}
 		}
 
-		protected override void HandleError(FacebookFriendInfoResponse message, StatusCode statusType) { }
+		protected override void HandleError(FacebookFriendInfoResponse message, StatusCode statusType) {
+			ResetQueue();
+		}
 
 		public override void HandleLostRequest() { }
 
