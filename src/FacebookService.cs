@@ -515,7 +515,7 @@ namespace PELSALIA.AoK
                     FB.LogInWithReadPermissions(new[] {kPermissionKeyPublicProfile, kPermissionKeyEmail, kPermissionKeyFriends},
                         result =>
                         {
-                            if (string.IsNullOrEmpty(result.AccessToken.TokenString))
+                            if (result.AccessToken == null || string.IsNullOrEmpty(result.AccessToken.TokenString))
                             {
                                 GGLog.LogWarning(new AccountLogVO(3006,
                                     "Can not receive an access token on second connect after already connected!"),
