@@ -52,9 +52,9 @@ namespace PELSALIA.AoK
 
             }
 
-            // The single animation is handled after the list, so it also works when the list is
-            // empty.
-            if (singleAnimation!= null)
+            // The single animation is handled after the list unless the loop has already started
+            // it, so it also works when the list is empty.
+            if (singleAnimation!= null && (count == 0 || !WaitForCompletion))
             {
                 if (WaitForCompletion)
                 {
