@@ -45,7 +45,7 @@ namespace PELSALIA.AoK
             }
 
             // Runs even for an empty list, so a lone unit can be faded in without a list.
-            if (singleUnit!= null)
+            if (singleUnit!= null && !(WaitForCompletion && count > 0))
             {
                 if (WaitForCompletion)
                 {
