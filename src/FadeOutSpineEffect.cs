@@ -35,6 +35,7 @@ namespace PELSALIA.AoK
                     if (singleAnimation!= null)
                     {
                         HideAnimation(singleAnimation);
+                        singleAnimation = null;
                     }
                     await HideAnimationAsync(animation);
                     
