@@ -24,9 +24,9 @@ namespace PELSALIA.AoK
 
             if (dataEntry.LocalizedValueTexts.Length > 0)
             {
-                // Value texts beyond the widget count are dropped, but because the level already
-                // uses widget 0, a text count equal to the widget count would index past the end.
-                int length = Mathf.Min(widgets.Length, dataEntry.LocalizedValueTexts.Length);
+                // Value texts beyond the widget count are dropped; because the level already
+                // uses widget 0, only the remaining widgets are available for value texts.
+                int length = Mathf.Min(widgets.Length - 1, dataEntry.LocalizedValueTexts.Length);
                 for (int i = 0; i < length; ++i)
                 {
                     string localizedValueText = dataEntry.LocalizedValueTexts[i];
