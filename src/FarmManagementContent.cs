@@ -48,8 +48,9 @@ namespace PELSALIA.AoK
 
         protected override void PropertiesUpdated(FarmManagementDialogProperties newProperties)
         {
-            // Current means keep the tab already shown, so no rebuild happens.
-            if (newProperties.Tab != FarmManagementTabType.Current)
+            // Current means keep the tab already shown, so no rebuild happens unless Hide dropped
+            // its cached list.
+            if (newProperties.Tab != FarmManagementTabType.Current || !cachedData.ContainsKey((int) currentTab))
             {
                 SwitchToTab(newProperties.Tab);
             }
@@ -85,7 +86,7 @@ namespace PELSALIA.AoK
         {
             PlayerInventoryService.ResourceValueChanged -= OnResourceValueChanged;
             // Amounts in cached VOs are only kept current while subscribed, so the cache is
-            // dropped on Hide. The next Show rebuilds it from the inventory.
+            // dropped on Hide. The next properties update rebuilds it from the inventory.
             cachedData.Clear();
         }
 
