@@ -221,6 +221,7 @@ namespace PELSALIA.AoK
 				Localize.Text("value_proportional_value", Localize.Number(PlayerInventoryService.GetValue(resourcesType)), Localize.Number(storageCapacity));
 		    // Slot 0 always shows storage; resource stats fill the slots after it.
 		    packageAttributes[0].Setup("StorageIcn", storageText);
+		    packageAttributes[0].SetActive(true);
 		    if (resourceData.shownStat != null && resourceData.shownStat.Length > 0)
 		    {
 			    shownStatType[] resourceStats = resourceData.shownStat;
@@ -231,6 +232,7 @@ namespace PELSALIA.AoK
 			    {
 				    var resourceStat = resourceStats[i];
 				    packageAttributes[i+1].Setup(resourceStat.icon, ValueTypeTypes.GetLocalizedText(resourceStat.valueType, resourceStat.bonusValue, true));
+				    packageAttributes[i+1].SetActive(true);
 			    }
 		    }
 
