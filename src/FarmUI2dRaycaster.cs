@@ -50,7 +50,7 @@ namespace PELSALIA.AoK
             // not hit.
             float distanceToClipPlane = cameraEv.farClipPlane - cameraEv.nearClipPlane;
 
-            RaycastHit2D[] hits = Physics2D.RaycastAll(ray.origin, ray.direction, distanceToClipPlane, finalEventMask);
+            RaycastHit2D[] hits = Physics2D.GetRayIntersectionAll(ray, distanceToClipPlane, finalEventMask);
 
             if (hits.Length != 0)
             {

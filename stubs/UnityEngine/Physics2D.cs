@@ -61,6 +61,6 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -5) => new RaycastHit2D[0];
+        public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = -5) => new RaycastHit2D[0];
     }
 }
