@@ -308,6 +308,9 @@ namespace PELSALIA.AoK {
         private void OnFenceClicked(IntVector2 gridPosition) {
             if (FarmStateService.IsFenceClicksActive()) {
                 var buildingData = FakeBuildingData(new IntVector2(positioner.GateFocusPosition));
+                if (buildingData == null) {
+                    return;
+                }
                 var construction = BuildingService.GetConstructionData(buildingData.IsMyPlayer, buildingData.FarmType, buildingData.BuildingId);
                 // RemainingTime at or below zero means the timer has run out and only the finish
                 // request is left.
