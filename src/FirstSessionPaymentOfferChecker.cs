@@ -99,6 +99,7 @@ namespace PELSALIA.AoK
       if (UIService.IsAnyDialogVisbile())
       {
         // The dialog is deferred until every visible dialog has closed.
+        UIService.AllDialogClosed -= OnAllDialogClosed;
         UIService.AllDialogClosed += OnAllDialogClosed;
       }
       else
