@@ -130,9 +130,8 @@ namespace PELSALIA.AoK
 
             if (buildingComponent != null)
             {
-                // Destroys the component only; the instantiated child object stays under this
-                // transform while the new asset loads.
-                Destroy(buildingComponent);
+                // Destroys the instantiated child object before the new asset loads.
+                Destroy(buildingComponent.gameObject);
             }
 
             currentLoadedBuildingTypeId = buildingType.id;
