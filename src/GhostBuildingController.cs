@@ -27,6 +27,8 @@ namespace PELSALIA.AoK
                 }
                 else
                 {
+                    if (ghostService != value)
+                        gameObject.SetActive(false);
                     ghostService = value;
                     gameObject.SetActive(true);
                 }
