@@ -41,13 +41,15 @@ namespace PELSALIA.AoK {
 			bool isAuthenticated = PlayGamesPlatform.Instance.IsAuthenticated();
 
 			if (wasConnectedToGPG && !isAuthenticated) {
-				GooglePlayGamesService.Login(true, callback);
+				GooglePlayGamesService.Login(true, callback, callback);
+			} else {
+				callback.Dispatch();
 			}
 		}
 
 		/// <summary>
-		/// Before Init has run, the call is replayed from Init's callback; Init only fires that
-		/// callback when it starts a silent login itself.
+		/// Before Init has run, the call is replayed from Init's callback; Init fires that
+		/// callback after its own silent login settles, or at once when it starts none.
 		/// </summary>
 		public static void Login(bool silent = false, System.Action successCallback = null, System.Action failCallback = null) {
 			if (!isInitialized) {
