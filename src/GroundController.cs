@@ -82,7 +82,7 @@ namespace PELSALIA.AoK {
             if(groundComponentPrefab == null) {
                 return;
             }
-            isExpansionDiscountRunning = ExpansionService.GetActiveEventData() != null;
+            isExpansionDiscountRunning = ExpansionService.GetActiveEventData() != null && FarmService.CurrentFarmType == FarmsType.MainFarm;
             for (var y = 0; y < farmData.ExpansionY; y++) {
                 for (var x = 0; x < farmData.ExpansionX; x++) {
                     var scale = new Vector3(farmData.ExpansionSizeX, farmData.ExpansionSizeY, 1);
@@ -223,7 +223,7 @@ namespace PELSALIA.AoK {
         private void OnFarmSwitched(FarmData farmData)
         {
             // A discount counts as running only on the main farm. This flag is set before Clear
-            // and Init, but Init then sets it again from the active event alone.
+            // and Init, and Init then sets it again by the same rule.
             isExpansionDiscountRunning = ExpansionService.GetActiveEventData() != null && FarmService.CurrentFarmType == FarmsType.MainFarm;
             Clear();
             Init();
