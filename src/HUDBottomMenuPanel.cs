@@ -232,6 +232,9 @@ namespace PELSALIA.AoK
             PlayerService.MyPlayerLevelChanged -= OnMyLevelChanged;
             FacebookService.PointSendCooldownTimestampChanged -= OnFacebookPointSendCooldownChanged;
             FacebookService.FacebookConnectStatusChanged -= OnFacebookConnectionStatusChanged;
+            PlayerService.MyPlayerLevelChanged -= CheckQuestBookHintOnLevelUp;
+            UIService.DialogOpened -= StopQuestBookHint;
+            UIService.AllDialogClosed -= StartQuestBookHint;
         }
 
         public override void Show()
