@@ -20,7 +20,7 @@ namespace PELSALIA.AoK
             {
                 // For example, with HideFactor 2 and five units, indices 0, 2 and 4 are hidden.
                 // With HideFactor 1, every unit is hidden.
-                if (i % HideFactor == 0)
+                if (HideFactor != 0 && i % HideFactor == 0)
                 {
                     units[i].HideUnit(HideDuration);
                 }
