@@ -489,6 +489,7 @@ namespace PELSALIA.AoK
             if (firstOffer == null)
             {
                 previousOfferCharacteristicId = kNoOfferCharacteristicId;
+                currentShownOffer = null;
                 this.saleButtonGameObject.SetActive(false);
                 isPaymentAvailable = false;
                 return;
@@ -497,7 +498,7 @@ namespace PELSALIA.AoK
             purchaseOfferGroupType group = firstOffer.GroupType;
             int offerCharacteristicId = group.Id;
             // Sprites are reloaded only when the offer group changes; a new offer of the same
-            // group keeps the images and does not update currentShownOffer.
+            // group keeps the images and only replaces currentShownOffer.
             if (currentShownOffer == null || currentShownOffer.GroupType.Id != offerCharacteristicId)
             {
                 // Images and timer stay hidden until the new sprites arrive, so an old group's art
@@ -538,6 +539,10 @@ namespace PELSALIA.AoK
 
                 // Called after currentShownOffer is set, so the hint check sees the new group.
                 TryDisplayNewOfferHint(firstOffer);
+            }
+            else
+            {
+                currentShownOffer = firstOffer;
             }
         }
 
@@ -615,7 +620,7 @@ namespace PELSALIA.AoK
             if (currentShownOffer != null)
             {
                 // Once the shown offer expires the offer is looked up again; if it returns an
-                // offer of the same group, currentShownOffer is not replaced.
+                // offer of the same group, currentShownOffer is replaced without reloading sprites.
                 if (currentShownOffer.ExpirationTimestamp <= currentTime)
                 {
                     OnOffersUpdated();
