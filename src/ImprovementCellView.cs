@@ -32,6 +32,10 @@ namespace PELSALIA.AoK
 
         #endregion
         public Action<ImprovementCellVO> ItemClicked;
+
+        // Icon names last requested per slot, so loads for earlier entries can be told apart.
+        private string[] pendingIconNames;
+        private string[] pendingEffectIconNames;
         
         #region UnityCallbacks
 
@@ -78,8 +82,16 @@ namespace PELSALIA.AoK
 
         protected override void ApplyDataEntry(ImprovementCellVO dataEntry, int index)
         {
+            if (pendingIconNames == null)
+            {
+                pendingIconNames = new string[improvementIconImages.Length];
+                pendingEffectIconNames = new string[improvementIconImages.Length];
+            }
+
             if (dataEntry == null)
             {
+                pendingIconNames[index] = null;
+                pendingEffectIconNames[index] = null;
                 // A null entry means an empty slot in a partly filled last cell, and the slot is
                 // hidden.
                 SetCellVisibility(index, false);
@@ -95,12 +107,14 @@ namespace PELSALIA.AoK
             // state just computed.
             SetCellVisibility(index, true);
 
+            pendingIconNames[index] = dataEntry.IconName;
+            pendingEffectIconNames[index] = dataEntry.EffectIconName;
             AssetBundleService.Get<Sprite>(dataEntry.IconName).Then(
                 (sprite) =>
                 {
                     // Loads finish asynchronously; the name check drops a sprite that arrives
                     // after the cell was reused for another entry.
-                    if (sprite.name == dataEntry.IconName)
+                    if (sprite.name == pendingIconNames[index])
                     {
                         improvementIconImages[index].sprite = sprite;
                         improvementIconImages[index].enabled = true;
@@ -109,14 +123,17 @@ namespace PELSALIA.AoK
                 },
                 (exception) =>
                 {
-                    improvementIconImages[index].enabled = false;
+                    if (pendingIconNames[index] == dataEntry.IconName)
+                    {
+                        improvementIconImages[index].enabled = false;
+                    }
                 });
             if (!string.IsNullOrEmpty(dataEntry.EffectIconName))
             {
                 AssetBundleService.Get<Sprite>(dataEntry.EffectIconName).Then(
                 (sprite) =>
                 {
-                    if (sprite.name == dataEntry.EffectIconName)
+                    if (sprite.name == pendingEffectIconNames[index])
                     {
                         plusIconImages[index].sprite = sprite;
                         plusIconImages[index].enabled = true;
@@ -125,7 +142,10 @@ namespace PELSALIA.AoK
                 },
                 (exception) =>
                 {
-                    plusIconImages[index].enabled = false;
+                    if (pendingEffectIconNames[index] == dataEntry.EffectIconName)
+                    {
+                        plusIconImages[index].enabled = false;
+                    }
                 });
             }
             else
