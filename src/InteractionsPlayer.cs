@@ -37,6 +37,8 @@ namespace PELSALIA.AoK
                 return;
             }
 
+            loopChannel.DOKill();
+
             if (withFade)
             {
                 // Fades toward full volume over one second while the clip starts after delay
