@@ -33,7 +33,7 @@ namespace PELSALIA.AoK
 
         public override IMessage CreateRequestMessage()
         {
-            PlayerInfoRequest request = new PlayerInfoRequest { PlayerId = playerId };
+            InventoryInfoRequest request = new InventoryInfoRequest { PlayerId = playerId };
             return request;
         }
 

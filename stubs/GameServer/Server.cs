@@ -38,7 +38,6 @@ namespace GameServer
         // server actions send these types under these ids).
         private static readonly Dictionary<CommandCode, (string request, string response)> renamed = new Dictionary<CommandCode, (string, string)>
         {
-            { CommandCode.InventoryInfo, ("PlayerInfo", "InventoryInfo") },
             { CommandCode.SubscriptionChangeInfo, ("SubscriptionInfo", "SubscriptionChangeInfo") },
             { CommandCode.ExpandFarmResource, ("ExpandFarmResource", "ExpandFarmGold") },
             { CommandCode.StartUpgradeGold, ("StartUpgradeGold", "StartUpgradeResource") },
