@@ -59,13 +59,12 @@ namespace PELSALIA.AoK
 
                     if (!leagueEvent.HasPlayerSeenThisEvent)
                     {
-                        // An unseen co-op event only counts when the player is in a co-op. The
-                        // loop stops at the first unseen event, so when that event is co-op and
-                        // the player has no co-op, later unseen events are not checked.
-                        if (leagueEvent.Type == FarmEventsType.CoopPoints)
+                        // An unseen co-op event only counts when the player is in a co-op. When
+                        // the player has no co-op, such an event is skipped and later unseen
+                        // events are still checked.
+                        if (leagueEvent.Type == FarmEventsType.CoopPoints && !CoopService.PlayerHasCoop())
                         {
-                            shouldShowIndicator = CoopService.PlayerHasCoop();
-                            break;
+                            continue;
                         }
 
                         shouldShowIndicator = true;
