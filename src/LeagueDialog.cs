@@ -179,8 +179,11 @@ namespace PELSALIA.AoK
             if (!rankingTabSettup.IsHidden && !isRankingUnlocked)
             {
                 rankingTabSettup.IsInactive = true;
-                var rankingIndex = LeagueService.GetRewardIndexByPoints(currentLeagueEvent.Type, currentLeagueEvent.Level.minPointsForRanking);
-                rankingTabSettup.IsInactiveText = Localize.Text(rankingTabLockedTextId, rankingIndex);
+                if (currentLeagueEvent.Level != null)
+                {
+                    var rankingIndex = LeagueService.GetRewardIndexByPoints(currentLeagueEvent.Type, currentLeagueEvent.Level.minPointsForRanking);
+                    rankingTabSettup.IsInactiveText = Localize.Text(rankingTabLockedTextId, rankingIndex);
+                }
             }
             else
                 rankingTabSettup.IsInactive = false;
