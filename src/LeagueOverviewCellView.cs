@@ -88,8 +88,8 @@ namespace PELSALIA.AoK
         }
 
         /// <summary>
-        /// Adding on every locked apply could stack listeners; removal when unlocked drops all of
-        /// them because the same method is passed.
+        /// Each locked apply removes before adding so listeners do not stack; removal when unlocked
+        /// drops all of them because the same method is passed.
         /// </summary>
         private void SetStarLocks(bool looked)
         {
@@ -99,6 +99,7 @@ namespace PELSALIA.AoK
 
                 if (looked)
                 {
+                    star.onClick.RemoveListener(OnLockedStarClicked);
                     star.onClick.AddListener(OnLockedStarClicked);
                 }
                 else
