@@ -101,6 +101,7 @@ namespace PELSALIA.AoK
             for (int i = 0; i < keysRemoveLater.Count; i++)
             {
                 loadedAssetsCache.Remove(keysRemoveLater[i]);
+                assetReferences.Remove(keysRemoveLater[i]);
             }
         }
 
@@ -128,8 +129,8 @@ namespace PELSALIA.AoK
             }
 
             // If RemoveAllRequests or UnloadAll dropped this entry while loading, the promise is
-            // left unsettled.
-            if (loadedAssetsCache.ContainsKey(assetName))
+            // left unsettled, also when a later Get cached a new promise under the same name.
+            if (loadedAssetsCache.TryGetValue(assetName, out var cachedPromise) && ReferenceEquals(cachedPromise, resultPromise))
             {
                 if (result != null)
                 {
