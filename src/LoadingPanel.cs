@@ -62,13 +62,14 @@ namespace PELSALIA.AoK
         /// <param name="newProperties">Is the new properties object with the new properties data.</param>
         protected override void PropertiesUpdated(LoadingPanelProperties newProperties)
         {
+            // Killing an earlier fade-in with completion makes its OnComplete fire, so its
+            // LoadingPromise is resolved. An earlier fade-out is killed without completing, since
+            // its resolved promise would close the panel this new fade runs on.
+            if(tween != null && tween.IsPlaying())
+                tween.Kill(oldProperties.EndValue > oldProperties.StartValue);
             // The container takes the start alpha at once, so a new fade always begins from
             // StartValue rather than from wherever an earlier fade stopped.
             fadeContainer.alpha = newProperties.StartValue;
-            // Killing without completing means the earlier tween's OnComplete never fires, so its
-            // LoadingPromise stays unresolved.
-            if(tween != null && tween.IsPlaying())
-                tween.Kill(false);
 
             // Setting colours on the material affects every image sharing that material, not only
             // this background.
