@@ -471,7 +471,8 @@ namespace PELSALIA.AoK
             }
 
             // store current material and its name
-            string currentMaterialName = instance.fontSharedMaterial.name;
+            Material currentMaterial = instance.fontSharedMaterial;
+            string currentMaterialName = currentMaterial.name;
 
             // Replacement glyphs may be wider than the originals, so auto-sizing is turned on,
             // shrinking down to at most 18. For example, a size of 30 becomes a range of 18 to 30,
@@ -488,10 +489,10 @@ namespace PELSALIA.AoK
             // apply current font asset as map lookup
             instance.font = loadedFonts[mappedFontNames[instance.font.name]];
             // apply now matching material, either via regular approach or via generated shared instances
-            instance.fontSharedMaterial = loadedMaterials[instance.font.name + mappedFontMaterialNames[currentMaterialName]];
+            instance.fontSharedMaterial = GetMaterialReplacement(instance.font.name, currentMaterial);
             
             // set render to dirty (well to the set)
-            instance.renderer.sharedMaterial = loadedMaterials[instance.font.name + mappedFontMaterialNames[currentMaterialName]];
+            instance.renderer.sharedMaterial = instance.fontSharedMaterial;
             
             // return true in any case
             return true;
