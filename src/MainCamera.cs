@@ -185,6 +185,7 @@ namespace PELSALIA.AoK
 		{
 			base.OnDestroy();
 
+			TryStopInitialZoom();
 			OrtographicSizeChanged -= bounds.OnOrthoSizeAdjusted;
 		}
 
@@ -278,6 +279,7 @@ namespace PELSALIA.AoK
 						pinnedWorldSpace = cam.ScreenToWorldPoint(pos);
 						lastVelocity.x = 0;
 						lastVelocity.y = 0;
+						lastDeltaPos = Vector3.zero;
 
 						dragStarted = true;
 					}
