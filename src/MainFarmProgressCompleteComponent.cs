@@ -36,10 +36,10 @@ namespace PELSALIA.AoK
 
         public void OnDisable()
         {
-            // The check also runs on disable, to re-evaluate the indicator after unsubscribing.
+            // The indicator is removed on disable, after unsubscribing.
             FarmProgressInfoService.MainFarmShortestProgressTimeChanged -= this.OnTimerChanged;
 
-            CheckIndicator();
+            IndicatorService.DeactivateIndicator(this);
         }
 
         public void OnIndicatorTapped()
