@@ -23,14 +23,15 @@ namespace PELSALIA.AoK
             
             var randomPoolRewards = newProperties.Package.randomPoolReward;
             var result = new List<MysteryChestOverviewVO>();
-            // totalWeight is never reset between pools, so each pool's percentages are computed
-            // against the weights of all pools summed so far. Example: pools with weights [1,1]
-            // and then [2] give 50%, 50% for the first pool and then 2/4 = 50% for the second.
+            // totalWeight is reset for each pool, so each pool's percentages are computed
+            // against the weights of that pool only. Example: pools with weights [1,1]
+            // and then [2] give 50%, 50% for the first pool and then 2/2 = 100% for the second.
             float totalWeight = 0;
 
             for (var i = 0; i < randomPoolRewards.Length; i++)
             {
                 var randomPoolReward = randomPoolRewards[i];
+                totalWeight = 0;
                 var randomPool = BalancingDataService.GetBalancingData<randomPoolType>(randomPoolReward.randomPoolId);
 
                 for (var j = 0; j < randomPool.poolContent.Length; j++)
