@@ -109,9 +109,8 @@ namespace PELSALIA.AoK
             var totalRewardCount = newProperties.Rewards.Count;
             var totalConvertedCount = newProperties.ConvertedRewards.Count;
             
-            // Each widget slot i shows Rewards[i] first. A converted reward at the same index is
-            // shown only where Rewards has no entry at i, so converted entries below Rewards.Count
-            // are never displayed.
+            // Each widget slot i shows Rewards[i] first. Converted rewards fill the slots after
+            // the last entry of Rewards, in their own order.
             for (var i = 0; i < rewardWidgets.Length; i++)
             {
                 var widget = rewardWidgets[i];
@@ -119,9 +118,9 @@ namespace PELSALIA.AoK
                 {
                     var reward = newProperties.Rewards[i];
                     widget.Setup(reward.PicName, null, reward.Description);
-                }else if (totalConvertedCount > i)
+                }else if (totalConvertedCount > i - totalRewardCount)
                 {
-                    var converted = newProperties.ConvertedRewards[i];
+                    var converted = newProperties.ConvertedRewards[i - totalRewardCount];
                     var data = BalancingDataService.GetBalancingData<profilePictureType>(converted.TypeId);
                     widget.Setup(converted.PicName, Localize.Text(duplicatedPictureText, data.snippetsValue * converted.Amount), converted.Description);
                 }
