@@ -143,9 +143,8 @@ namespace PELSALIA.AoK
                 OutskirtAnimationData data = outskirtAnimationList[i];
                 if(data.outskirtBuildingController != null)
                 {
-                    // The reset moves the controller's own transform, whereas Update moves the
-                    // BuildingHolder's.
-                    data.outskirtBuildingController.gameObject.transform.position = data.startPosition;
+                    // The reset moves the BuildingHolder's transform, the same one Update moves.
+                    data.outskirtBuildingController.BuildingHolder.transform.position = data.startPosition;
                 }
             }
         }
