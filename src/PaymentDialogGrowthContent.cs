@@ -373,7 +373,7 @@ namespace PELSALIA.AoK
             int bonusValueForGold = offer.OfferType.bonusGoldValue;
 
             string goldBonusText = Localize.Text("purchaseOffer_bonusPercentage", percentageValueBonusToGold, bonusValueForGold);
-            TooltipService.ShowInfoBox(Localize.Text(goldBonusText), tooltipButton.transform.position, TooltipService.TopRightInfoBoxOffset, 500);
+            TooltipService.ShowInfoBox(goldBonusText, tooltipButton.transform.position, TooltipService.TopRightInfoBoxOffset, 500);
         }
 
         private void ShowCoinAnimations()
