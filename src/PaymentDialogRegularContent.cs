@@ -190,6 +190,7 @@ namespace PELSALIA.AoK
             {
                 OfferImageOverlay.enabled = false;
                 OfferImageOverlay.sprite = null;
+                RequestedOfferOverlay = null;
 
                 // The overlay is requested only when a badge name is set. Without a badge it stays
                 // disabled.
@@ -506,7 +507,7 @@ namespace PELSALIA.AoK
             int bonusGold = offer.OfferType.bonusGoldValue;
 
             string tooltipText = Localize.Text("purchaseOffer_bonusPercentage", Localize.Number(bonus, 0), Localize.Number(bonusGold, 0));
-			TooltipService.ShowInfoBox(Localize.Text(tooltipText), TooltipButton.transform.position, TooltipService.TopRightInfoBoxOffset, 500f);
+			TooltipService.ShowInfoBox(tooltipText, TooltipButton.transform.position, TooltipService.TopRightInfoBoxOffset, 500f);
         }
     }
 }
