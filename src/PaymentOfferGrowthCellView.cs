@@ -83,6 +83,10 @@ namespace PELSALIA.AoK
                 BuyPackageServerAction.Send(currentPackageData.PackageId, kAmountOfPackagesToBuy, () =>
                 {
                     var currentPackageDataRefetch = GetCurrentPackageVo();
+                    if (currentPackageDataRefetch == null)
+                    {
+                        return;
+                    }
                     currentPackageDataRefetch.Status = GoldGrowthCollectPackageVO.CollectedStatus.Collected;
                     currentPackageDataRefetch.WasUpdated = true;
                     RefreshCellView();
