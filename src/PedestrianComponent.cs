@@ -65,6 +65,7 @@ namespace PELSALIA.AoK
             }
 
             SetAnimation(PedestrianAnimationType.Idle);
+            scale.x = scale.y = waypoint.Scale;
             t.localPosition = waypoint.Position;
             t.localScale = scale;
             SetSortingOrder(waypoint.SortingOrder);
@@ -72,10 +73,10 @@ namespace PELSALIA.AoK
             // Create a sequence that has all waypoints as it's movements and a delay before starting.
             Sequence sequence = DOTween.Sequence();
 
-            float spawnDelay = pedestrian.SpawnDelay;
-            if (spawnDelay > 0)
+            float spawnDelay = 0;
+            if (pedestrian.SpawnDelay > 0)
             {
-                sequence.SetDelay(spawnDelay);
+                sequence.SetDelay(pedestrian.SpawnDelay);
             }
 
             if (pedestrian.FadeDuration > 0)
@@ -84,7 +85,7 @@ namespace PELSALIA.AoK
                 SetActive(0, 0);
                 // The fade reads CurrentSkeleton at run time, so it targets whichever side is
                 // facing when it plays.
-                sequence.Insert(spawnDelay, DOTween.ToAlpha(() => CurrentSkeleton.GetColor(), c => CurrentSkeleton.SetColor(c), 1, pedestrian.FadeDuration));
+                sequence.Insert(spawnDelay, DOTween.ToAlpha(() => CurrentSkeleton.GetColor(), c => SetCurrentAlpha(c.a), 1, pedestrian.FadeDuration));
             }
 
             // Create a tween for every waypoint.
@@ -248,6 +249,12 @@ namespace PELSALIA.AoK
             }
 
             currentDirection = direction;
+        }
+
+        private void SetCurrentAlpha(float alpha)
+        {
+            bool back = currentDirection == PedestrianDirectionType.BackLeft || currentDirection == PedestrianDirectionType.BackRight;
+            SetActive(back ? 0 : alpha, back ? alpha : 0);
         }
 
         private void SetActive(float front, float back)
