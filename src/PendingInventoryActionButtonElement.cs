@@ -271,6 +271,10 @@ namespace PELSALIA.AoK
 					title = Localize.Text("congratulations");
 					text = Localize.Text("tournamentReward_coop_summedThresholds");
 					break;
+				case ActionButtonType.PI_CollectLeagueReward:
+					title = Localize.Text("congratulations");
+					text = Localize.Text("tournamentReward_collect_summedThresholds");
+					break;
 				case ActionButtonType.PI_PlayerLeagueRanking:
 					title = Localize.Text("congratulations");
 
