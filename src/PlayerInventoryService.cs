@@ -269,9 +269,14 @@ namespace PELSALIA.AoK
         }
 
         /// <summary>
-        /// Removal subtracts the building's current-stage capacity regardless of its state.
+        /// Removal subtracts the building's current-stage capacity when it is Idle or Upgrading.
         /// </summary>
-        private static void OnBuildingRemoved(BuildingData buildingData) => ApplyBuildingCapacity(buildingData, true);
+        private static void OnBuildingRemoved(BuildingData buildingData)
+        {
+            if (buildingData.BuildingState == BuildingState.Idle ||
+                buildingData.BuildingState == BuildingState.Upgrading)
+                ApplyBuildingCapacity(buildingData, true);
+        }
 
         private static void OnBuildingStateChanged(BuildingData buildingData, BuildingState oldState)
         {
@@ -346,6 +351,12 @@ namespace PELSALIA.AoK
 
                 for (int i = 0; i < buildings.Length; i++)
                 {
+                    if (buildings[i].BuildingState != BuildingState.Idle &&
+                        buildings[i].BuildingState != BuildingState.Upgrading)
+                    {
+                        continue;
+                    }
+
                     buildingType buildingType = BalancingDataService.GetBalancingData<buildingType>(buildings[i].XmlId);
                     stageType stageType = buildingType.GetStageType(buildings[i].Level);
 
