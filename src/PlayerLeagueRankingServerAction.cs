@@ -113,10 +113,11 @@ namespace PELSALIA.AoK
         /// <summary>
         /// Level is the index of the first player level whose required XP exceeds the entry's XP.
         /// With thresholds 0, 50, 200 and XP 60, level is 2. XP at or above the top threshold
-        /// leaves Level unchanged.
+        /// gives the top level, the number of player levels.
         /// </summary>
         private static void SetPlayerLevel(IReadOnlyList<playerlevelType> playerLevels, LeagueRankingVO vo)
         {
+            vo.Level = playerLevels.Count;
             for (var i = 0; i < playerLevels.Count; i++)
             {
                 if (playerLevels[i].requiredXp > vo.Xp)
