@@ -102,16 +102,16 @@ namespace PELSALIA.AoK
                 PlayerPreferencesStorageModel.ClearStorage();
                 additionsNotSent.Clear();
                 removalsNotSent.Clear();
-                foreach (RequestedPromises requestedPromise in unresolvedPromises)
+                List<RequestedPromises> rejectedPromises = new List<RequestedPromises>(unresolvedPromises);
+                unresolvedPromises.Clear();
+                
+                lastKnownPlayerId = playerId;
+                foreach (RequestedPromises requestedPromise in rejectedPromises)
                 {
                     // Waiting reads are rejected, not resolved, so callers never get a value from
                     // the previous player.
                     requestedPromise.Promise.Reject(changedPlayerException);
                 }
-
-                unresolvedPromises.Clear();
-                
-                lastKnownPlayerId = playerId;
             }
         }
         
@@ -288,12 +288,21 @@ namespace PELSALIA.AoK
         }
         
         /// <summary>
-        /// An error also clears the lock and sends the queue, but waiting reads stay unresolved
-        /// until some later reply arrives.
+        /// An error also clears the lock and sends the queue; reads still waiting are rejected.
         /// </summary>
         private static void HandleError(StatusCode errorCode)
         {
             isCurrentlyRequesting = false;
+            if (unresolvedPromises.Count > 0)
+            {
+                Exception requestFailedException = new Exception($"Player preferences request failed: {errorCode}");
+                List<RequestedPromises> failedPromises = new List<RequestedPromises>(unresolvedPromises);
+                unresolvedPromises.Clear();
+                foreach (RequestedPromises failedPromise in failedPromises)
+                {
+                    failedPromise.Promise.Reject(requestFailedException);
+                }
+            }
             TrySendPreferenceChanges();
         }
 
