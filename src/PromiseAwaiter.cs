@@ -9,6 +9,7 @@ namespace PELSALIA.AoK
 	public class PromiseAwaiter : INotifyCompletion
 	{
 		private readonly IPromise _promise;
+		private Exception _exception;
 
 		public PromiseAwaiter(IPromise promise)
 		{
@@ -16,14 +17,14 @@ namespace PELSALIA.AoK
 				throw new ArgumentNullException("promise");
 			
 			_promise = promise;
-			// A rejection is rethrown from the awaiter's callback and never reaches GetResult.
+			// A rejection is stored by the awaiter's callback and rethrown from GetResult.
 			_promise.Then(HandleResolved, HandleException);
 		}
 
 		void HandleResolved() { }
 		void HandleException(Exception ex)
 		{
-			throw ex;
+			_exception = ex;
 		}
 
 		public PromiseAwaiter GetAwaiter()
@@ -35,16 +36,21 @@ namespace PELSALIA.AoK
 
 		public void OnCompleted(Action continuation)
 		{
-			// The continuation resumes the awaiting method after the promise resolves.
-			_promise.Then(continuation);
+			// The continuation resumes the awaiting method after the promise settles.
+			_promise.Then(continuation, ex => continuation());
 		}
 
-		public void GetResult() { }
+		public void GetResult()
+		{
+			if(_exception != null)
+				throw _exception;
+		}
 	}
 	
 	public class PromiseAwaiter<T> : INotifyCompletion
 	{
 		private readonly IPromise<T> _promise;
+		private Exception _exception;
 
 		public PromiseAwaiter(IPromise<T> promise)
 		{
@@ -58,7 +64,7 @@ namespace PELSALIA.AoK
 		void HandleResolved(T result) { }
 		void HandleException(Exception ex)
 		{
-			throw ex;
+			_exception = ex;
 		}
 
 		public PromiseAwaiter<T> GetAwaiter()
@@ -71,7 +77,7 @@ namespace PELSALIA.AoK
 		public void OnCompleted(Action continuation)
 		{
 			// The continuation is passed through Dispatch instead of being called directly.
-			_promise.Then(_ => continuation.Dispatch());
+			_promise.Then(_ => continuation.Dispatch(), ex => continuation.Dispatch());
 		}
 
 		/// <summary>
@@ -79,6 +85,8 @@ namespace PELSALIA.AoK
 		/// </summary>
 		public T GetResult()
 		{
+			if(_exception != null)
+				throw _exception;
 			return _promise.Result;
 		}
 	}
