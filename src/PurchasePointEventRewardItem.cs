@@ -46,8 +46,9 @@ namespace PELSALIA.AoK
                     rewardComponents.Add(Instantiate(rewardAttributePrefab, rewardAttributesArea.transform));
                 }
 
-                // Reused components are set up again here, but this method never re-enables one
-                // that was hidden for an earlier, shorter reward list.
+                // Reused components are set up again here and re-enabled in case one
+                // was hidden for an earlier, shorter reward list.
+                rewardComponents[currentRewardIndex].gameObject.Enable(true);
                 rewardComponents[currentRewardIndex].AttributeWidget.Setup(rewardVO.PicName, rewardVO.Description, null, rewardVO.TooltipText);
             }
 
