@@ -37,10 +37,10 @@ namespace PELSALIA.AoK
                     var oldTask = oldData.Tasks[i];
                     if (task.CurrentAmount >= task.TargetAmount)
                     {
-                        // A task whose indicator is Inactive keeps that state here even when it is
-                        // now complete. Any other state is set to Active once the current amount
-                        // reaches the target.
-                        if (oldTask.UpdateIndicatorState != QuestUpdateIndicatorState.Inactive)
+                        // A task that was incomplete before this update is set to Active once the
+                        // current amount reaches the target. A task that was already complete keeps
+                        // its state.
+                        if (oldTask.CurrentAmount < oldTask.TargetAmount)
                             oldTask.UpdateIndicatorState = QuestUpdateIndicatorState.Active;
                     }
                     // SkipCost is overwritten as well. Task types whose creator sets no skip cost
