@@ -499,6 +499,8 @@ namespace PELSALIA.AoK
                             CurrentHighlightedQuestData = currentOverViewData[index];
                             currentOverViewData.RemoveAt(index);
                             highlightedQuestData[oldProperties.TabIndex] = CurrentHighlightedQuestData;
+                            overviewScroller.SetData(currentOverViewData, -1);
+                            highlightedQuestItem.SetViewData(CurrentHighlightedQuestData);
                         }
                         else
                         {
@@ -507,10 +509,9 @@ namespace PELSALIA.AoK
                         }
                     }
                 }
-                else
                 {
-                    // Runs only when the tab has no highlight entry. A collected list item is
-                    // removed here, but not when the tab still has a highlighted quest.
+                    // A collected list item is removed here, whether or not the tab has a
+                    // highlighted quest.
                     for (int i = 0; i < currentOverViewData.Count; i++)
                     {
                         if (currentOverViewData[i].IsSameDataSet(selectedOverviewItem))
@@ -570,8 +571,8 @@ namespace PELSALIA.AoK
             if (questData.State != QuestStateType.Complete)
             {
                 // && binds tighter than ||, so this reads as two separate mismatch cases.
-                if (questData.IsEventQuest && currentCategoryType.eventItem.Length == 0 ||
-                    !questData.IsEventQuest && currentCategoryType.eventItem.Length > 0)
+                if (questData.IsEventQuest && (currentCategoryType.eventItem == null || currentCategoryType.eventItem.Length == 0) ||
+                    !questData.IsEventQuest && currentCategoryType.eventItem != null && currentCategoryType.eventItem.Length > 0)
                 {
                     return;
                 }
