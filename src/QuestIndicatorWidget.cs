@@ -244,8 +244,7 @@ namespace PELSALIA.AoK
         }
 
         /// <summary>
-        /// Loop step: resets the transform, then restarts if the config still allows it. Also used
-        /// by IsEnabled(false) to stop the loop.
+        /// Loop step: resets the transform, then restarts if the config still allows it.
         /// </summary>
         private void EndIndicatorTween()
         {
@@ -294,10 +293,10 @@ namespace PELSALIA.AoK
                     }
                     else
                     {
-                        // When disabling, this restarts the tween if the config is still active
-                        // and not playing; StopQuestHint then also resets the hint animation and
+                        // When disabling, this kills the tween and resets the transform;
+                        // StopQuestHint then also resets the hint animation and
                         // button rotation.
-                        EndIndicatorTween();
+                        StopIndicatorTween();
                         StopQuestHint();
                     }
                 }
