@@ -106,12 +106,12 @@ namespace PELSALIA.AoK
 		private static string GetRankUrl(string name, RankType rankType, string languageCode)
 		{
 			string highScoreType = RankingUrlByType[rankType];
-			// The name is appended to the URL unescaped, so reserved characters in it change the
-			// URL.
+			// The name is escaped before it is appended to the URL, so reserved characters in it
+			// do not change the URL.
 			string searchByName = $"/{Config.RankByNameUrl}/";
 			// This uses "?" here because it is the only query parameter in this URL.
 			string languageParameter = languageCode != string.Empty ? $"?{Config.RankLanguageParameterName}={languageCode}" : string.Empty;
-			return $"{Config.HighscoreUrl}{highScoreType}{searchByName}{name}{languageParameter}";
+			return $"{Config.HighscoreUrl}{highScoreType}{searchByName}{Uri.EscapeDataString(name ?? string.Empty)}{languageParameter}";
 		}
 
 		/// <summary>
