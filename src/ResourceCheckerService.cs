@@ -98,6 +98,8 @@ namespace PELSALIA.AoK {
 
             ResourceCheckerResult missingResources = null;
             int paidAmount = 0;
+            // Amounts already required per resource by earlier entries of the cost list.
+            Dictionary<int, long> requiredSoFar = new Dictionary<int, long>();
 
             // Dialog ids need an id; empty or null falls back to "Default" to match CloseMenu.
             if (string.IsNullOrEmpty(uniqueId)) {
@@ -117,8 +119,13 @@ namespace PELSALIA.AoK {
                 }
 
                 long inventoryAmount = inventoryProvider.GetValue((ResourcesType)cost.resourceId);
+                long alreadyRequired;
+                requiredSoFar.TryGetValue(cost.resourceId, out alreadyRequired);
+                // Stock already claimed by earlier entries of the same resource is not available again.
+                inventoryAmount -= alreadyRequired;
                 // E.g. a cost of 40 with a multiplier of 3 requires 120.
                 int requiredAmount = cost.amount * multiplier;
+                requiredSoFar[cost.resourceId] = alreadyRequired + requiredAmount;
 
                 if (cost.resourceId == (int)ResourcesType.Rubies) {
                     // All gold costs are added up, paid or not, for the confirmation limit.
