@@ -20,12 +20,12 @@ namespace PELSALIA.AoK
         public override void Setup(float minValue, float maxValue, float selectedValue)
         {
             base.Setup(minValue, maxValue, selectedValue);
-            // Min is set before value and max after value; the slider clamps the value to its
-            // current range, so a new max above the old one can cut the value until ValueChanged
-            // syncs it again.
+            // The range is set before the value; the slider clamps the value to its current
+            // range, so the selected value is kept aside and applied once the range is in place.
+            float value = SelectedValue;
             slider.minValue = MinValue;
-            slider.value = SelectedValue;
             slider.maxValue = MaxValue;
+            slider.value = value;
             
             CheckEnabled();
         }
