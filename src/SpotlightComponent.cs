@@ -13,8 +13,8 @@ namespace PELSALIA.AoK
     public class SpotlightComponent : Image, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     {
         /// <summary>
-        /// Hits are appended on every pointer event and never cleared while enabled, so earlier
-        /// hits stay in the list.
+        /// Hits are cleared and gathered again on every pointer event, so only current hits stay
+        /// in the list.
         /// </summary>
         private List<GameObject> hits;
         private Transform        parent;
@@ -92,6 +92,9 @@ namespace PELSALIA.AoK
 
         private void UpdateHits(PointerEventData eventData)
         {
+            if (hits != null)
+                hits.Clear();
+
             // While the tween plays no hits are gathered, so a press during the animation forwards
             // nothing.
             if (Tween != null && Tween.IsInitialized() && Tween.IsPlaying())
