@@ -45,6 +45,8 @@ namespace PELSALIA.AoK
             StringBuilder message = new StringBuilder("SpritePreloadDefinition could not be loaded! Exception: ");
             message.Append(ex.Message).Append("; StackTrace: ").Append(ex.StackTrace);
             GGLog.LogWarning(message.ToString(), LogMessageType.Assets);
+            preloadedSprites = new Dictionary<string, Sprite>();
+            initPromise.Resolve();
         }
 
         private static void OnDefinitionLoaded(SpritePreloadDefinition definition)
@@ -115,6 +117,7 @@ namespace PELSALIA.AoK
 
             if (preloadedSprites.TryGetValue(spriteName, out Sprite sprite))
             {
+                lookup.Remove(image);
                 image.sprite = sprite;
                 image.Enable(shouldBeEnabledAfterLoad);
                 doneCallback.Dispatch();
