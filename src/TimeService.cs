@@ -258,20 +258,25 @@ namespace PELSALIA.AoK
             {
                 if (nextTimerObject.EndTimeStamp <= TimeUtil.RealTimeSinceStartup)
                 {
-                    // The timer leaves the list before its callback runs, so the callback can
-                    // schedule or cancel timers. Re-sorting then restores the head invariant, and
-                    // the recursion fires every other timer that is already due.
+                    // The timer leaves the list and re-sorting restores the head invariant before
+                    // its callback runs, so the callback can schedule or cancel timers. The
+                    // recursion then fires every other timer that is already due.
+                    var firedTimer = nextTimerObject;
                     timers.RemoveAt(0);
-                    nextTimerObject.TimerCall();
                     if (timers.Count > 0)
                     {
                         timers.Sort(TimerComparer);
                         nextTimerObject = timers[0];
-                        CheckTimer();
                     }
                     else
                     {
                         nextTimerObject = null;
+                    }
+
+                    firedTimer.TimerCall();
+                    if (nextTimerObject != null)
+                    {
+                        CheckTimer();
                     }
                 }
             }
