@@ -153,7 +153,7 @@ namespace PELSALIA.AoK
         {
             if (IsPlaying && tween.fullPosition < time)
             {
-                tween.Goto(time);
+                tween.Goto(time, true);
             }
         }
 
