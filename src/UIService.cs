@@ -404,6 +404,7 @@ namespace PELSALIA.AoK
         static void OnVisualDialogStackChanged(DialogData[] stack)
         {
             // The layer updates first so the IsAnyDialogShown check below reflects the new stack.
+            if (dialogLayer == null) return;
             dialogLayer.ShowVisibleStack(stack);
             if (!dialogLayer.IsAnyDialogShown)
             {
