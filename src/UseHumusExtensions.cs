@@ -50,10 +50,10 @@ namespace PELSALIA.AoK {
 
                 //default to food production menu
                 BuildingController buildingControllerProduce = SceneInfoService.Get<BuildingController>();
-                if (buildingControllerProduce != null && buildingControllerProduce.TryGetIsoBuilding(buildings[0].BuildingId, out IsoBuildingComponent buildingComponentProduce)) {
-                    // The menu opens on the recipe that makes flour on the top acre, or
+                if (buildingControllerProduce != null && buildingControllerProduce.TryGetIsoBuilding(idleBuildings[0].BuildingId, out IsoBuildingComponent buildingComponentProduce)) {
+                    // The menu opens on the recipe that makes flour on the top idle acre, or
                     // RecipesType.None when none does.
-                    ContextMenuService.OpenContextMenu(buildingComponentProduce, GetRecipeByResource(buildings[0].AvailableRecipes, ResourcesType.Flour));
+                    ContextMenuService.OpenContextMenu(buildingComponentProduce, GetRecipeByResource(idleBuildings[0].AvailableRecipes, ResourcesType.Flour));
                 }
                 return;
             }
