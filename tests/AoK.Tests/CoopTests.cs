@@ -157,6 +157,7 @@ namespace AoK.Tests
 
 			Click(members + "3/playerProfileButton");
 			WaitFor(() => Text(profile + "playerNameTextField") == "Finn");
+			Assert.NotNull(Engine.FindActive(profile + "changeRankButton")); // a candidate may be promoted
 			Click(profile + "kickPlayerButton");
 			Click("UI/DialogLayer/ConfirmationDialog(Clone)/confirmButton");
 			WaitFor(() => CoopService.GetMemberById(11) == null);
