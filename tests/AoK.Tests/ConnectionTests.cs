@@ -85,8 +85,10 @@ namespace AoK.Tests
 			Server.Command("push DisconnectByLogin");
 			WaitFor(() => Shown(Disconnected));
 			Assert.NotEqual(Core.Net.NetworkStatus.CONNECTED, NetworkService.Status);
+			Server.GatewayStatus = "unlisted"; // an unknown gateway status connects to production
 			Click(Disconnected, "confirmButton");
 			WaitFor(BackOnFarm);
+			Server.GatewayStatus = "production";
 		}
 
 		[Fact]
