@@ -32,6 +32,7 @@ namespace PELSALIA.AoK
                     if (singleUnit!= null)
                     {
                         singleUnit.HideUnit(FadeDuration);
+                        singleUnit = null;
                     }
                     await unit.HideUnitAsync(FadeDuration);
                     
