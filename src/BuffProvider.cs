@@ -111,6 +111,7 @@ namespace PELSALIA.AoK
                 }
 
                 // Apply all the buff types, this should be only RESOURCECOST but we don't want to restrict this at the time.
+                if (eventData.BuffTypes != null)
                 foreach (var buffType in eventData.BuffTypes)
                 {
                     // Each event buff is applied in turn to the running amount, so several buffs
