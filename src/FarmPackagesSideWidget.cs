@@ -48,13 +48,13 @@ namespace PELSALIA.AoK
 	    {
 		    get
 		    {
-			    if (CurrentPackage.resourceReward.Length > 0)
+			    if (CurrentPackage.resourceReward != null && CurrentPackage.resourceReward.Length > 0)
 			    {
 				    return CurrentPackage.resourceReward[0].amount;
 			    }
 			    // With no resource or building reward, one unit is assumed, so the output shows
 			    // the slider count.
-			    return CurrentPackage.buildingReward.Length > 0 ? CurrentPackage.buildingReward[0].amount : 1;
+			    return CurrentPackage.buildingReward != null && CurrentPackage.buildingReward.Length > 0 ? CurrentPackage.buildingReward[0].amount : 1;
 		    }
 	    }
 
