@@ -88,11 +88,12 @@ namespace PELSALIA.AoK
 
         /// <summary>
         /// Level is the index of the first co-op level whose required XP exceeds the entry's XP.
-        /// With thresholds 0, 100, 250 and XP 120, level is 2. If no threshold exceeds the XP,
-        /// Level keeps its default.
+        /// With thresholds 0, 100, 250 and XP 120, level is 2. XP at or above the top threshold
+        /// gives the top level, the number of co-op levels.
         /// </summary>
         private static void SetUpLeagueRankingLevel(IReadOnlyList<cooplevelType> coopLevels, LeagueRankingVO vo)
         {
+            vo.Level = coopLevels.Count;
             for (var i = 0; i < coopLevels.Count; i++)
             {
                 if (coopLevels[i].requiredCoopXp > vo.Xp)
