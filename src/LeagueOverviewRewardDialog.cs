@@ -465,7 +465,7 @@ namespace PELSALIA.AoK
 				Localize.Number(sand, 0));
 
 			TooltipService.ShowInfoBox(
-				Localize.Text(s),
+				s,
 				this.bonusBadgeTooltipButton.transform.position,
 				TooltipService.TopRightInfoBoxOffset);
 		}
