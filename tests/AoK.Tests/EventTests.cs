@@ -213,6 +213,7 @@ namespace AoK.Tests
 			Assert.Equal("6", Text(rows + "2/rankEntryGO/level")); // Bertha's 5200 XP
 			Assert.Equal("Farmer", Text(rows + "3/rankEntryGO/name"));
 			Assert.Equal("120", Text(rows + "3/rankEntryGO/points"));
+			Assert.Equal("7", Text(rows + "5/rankEntryGO/level")); // Dora's 6000 XP: the top level
 			Assert.Equal(120, LeagueService.GetLeagueEvent(1).Points);
 
 			// The league tab shows the points past the last reward and the top ranking reward;
