@@ -169,7 +169,7 @@ namespace PELSALIA.AoK
             // 2.
             if (resumeProgression > 0f)
             {
-                tween.Goto(resumeProgression - delay);
+                tween.Goto(resumeProgression - delay, true);
             }
         }
         
