@@ -179,6 +179,8 @@ namespace AoK.Tests
 			WaitFor(() => Text(help + "totalPointsTextfield") == "0");
 			Assert.DoesNotContain("Alice", Engine.Dump(Content + "CoopHelpContent(Clone)")); // the collected helpers' rows go with their list
 			Assert.NotEmpty(TooltipOf(help + "collectButton"));   // nothing left to collect
+			Engine.Step(4);   // an overlapped tooltip is cut short and goes too, not frozen on screen
+			Assert.DoesNotContain("prefab(Clone)", Engine.Dump("Farm/Tooltips/screenPool"));
 			Engine.Step(1);
 			Assert.Equal(points + 1 + 25, PlayerInventoryService.GetValue(ResourcesType.LoyaltyPoints));
 			LeaveAndClose();
