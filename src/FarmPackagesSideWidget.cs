@@ -48,13 +48,13 @@ namespace PELSALIA.AoK
 	    {
 		    get
 		    {
-			    if (CurrentPackage.resourceReward.Length > 0)
+			    if (CurrentPackage.resourceReward != null && CurrentPackage.resourceReward.Length > 0)
 			    {
 				    return CurrentPackage.resourceReward[0].amount;
 			    }
 			    // With no resource or building reward, one unit is assumed, so the output shows
 			    // the slider count.
-			    return CurrentPackage.buildingReward.Length > 0 ? CurrentPackage.buildingReward[0].amount : 1;
+			    return CurrentPackage.buildingReward != null && CurrentPackage.buildingReward.Length > 0 ? CurrentPackage.buildingReward[0].amount : 1;
 		    }
 	    }
 
@@ -221,6 +221,7 @@ namespace PELSALIA.AoK
 				Localize.Text("value_proportional_value", Localize.Number(PlayerInventoryService.GetValue(resourcesType)), Localize.Number(storageCapacity));
 		    // Slot 0 always shows storage; resource stats fill the slots after it.
 		    packageAttributes[0].Setup("StorageIcn", storageText);
+		    packageAttributes[0].SetActive(true);
 		    if (resourceData.shownStat != null && resourceData.shownStat.Length > 0)
 		    {
 			    shownStatType[] resourceStats = resourceData.shownStat;
@@ -231,6 +232,7 @@ namespace PELSALIA.AoK
 			    {
 				    var resourceStat = resourceStats[i];
 				    packageAttributes[i+1].Setup(resourceStat.icon, ValueTypeTypes.GetLocalizedText(resourceStat.valueType, resourceStat.bonusValue, true));
+				    packageAttributes[i+1].SetActive(true);
 			    }
 		    }
 
