@@ -1,71 +1,17 @@
+using UnityEngine;
+
 namespace PELSALIA.AoK.Generated.Balancing
 {
     /// <summary>
-    /// Balancing entry for one library improvement, looked up through IBalancingID by its id. The
-    /// per-level data sits in the level array, whose element type is declared elsewhere. Each value
-    /// field has a companion Specified flag.
+    /// Editor asset holding the library improvement list. Create it from the Xsd2So menu; the
+    /// default file name is the class name.
     /// </summary>
-    [System.Serializable]
-    public class libraryImprovementType : IBalancingID
-    {   
+    [CreateAssetMenu(fileName = "libraryImprovementsTypeSO", menuName = "Xsd2So/Create libraryImprovementsTypeSO", order = 1)]
+    public class libraryImprovementsTypeSO : ScriptableObject
+    {
         /// <summary>
-        /// unique id
+        /// Serialized by Unity; null or empty until filled in the editor.
         /// </summary>
-        public int id;
-        
-        /// <remarks/>
-        public bool idSpecified;
-        
-        /// <summary>
-        /// display name
-        /// </summary>
-        public string name;
-        
-        /// <summary>
-        /// corresponding resourceId
-        /// </summary>
-        public int resourceId;
-        
-        /// <remarks/>
-        public bool resourceIdSpecified;
-        
-        /// <remarks/>
-        public string locaKeyTitle;
-        
-        /// <remarks/>
-        public string locaKeyDesc;
-        
-        /// <remarks/>
-        public libraryImprovementLevelType[] level;
-
-
-
-
-
-
-
-
-
-        #region IBalancingID implementation
-        /// <summary>
-        /// Returns the raw id even when idSpecified is false, so an entry without an id reads as 0
-        /// and can collide with other such entries.
-        /// </summary>
-        public int Id
-        {
-            get
-            {
-                return id;
-            }
-        }
-        #endregion
-    }
-    
-    /// <remarks/>
-    [System.Serializable()]
-    public class listTypeLibraryImprovements
-    {       
-        /// <remarks/>
-        public libraryImprovementType[] libraryImprovement;
+        public listTypeLibraryImprovements list;
     }
 }
