@@ -1,5 +1,0 @@
-using UnityEngine;
-
-namespace PELSALIA.AoK.Generated.Balancing
-{
-}
