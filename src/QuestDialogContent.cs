@@ -509,17 +509,15 @@ namespace PELSALIA.AoK
                         }
                     }
                 }
+                // A collected list item is removed here, whether or not the tab has a
+                // highlighted quest.
+                for (int i = 0; i < currentOverViewData.Count; i++)
                 {
-                    // A collected list item is removed here, whether or not the tab has a
-                    // highlighted quest.
-                    for (int i = 0; i < currentOverViewData.Count; i++)
+                    if (currentOverViewData[i].IsSameDataSet(selectedOverviewItem))
                     {
-                        if (currentOverViewData[i].IsSameDataSet(selectedOverviewItem))
-                        {
-                            currentOverViewData.RemoveAt(i);
-                            overviewScroller.SetData(currentOverViewData, -1);
-                            break;
-                        }
+                        currentOverViewData.RemoveAt(i);
+                        overviewScroller.SetData(currentOverViewData, -1);
+                        break;
                     }
                 }
 
