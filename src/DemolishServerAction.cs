@@ -17,9 +17,9 @@ namespace PELSALIA.AoK
 
         private readonly int buildingId;
 
-        private ResourcesType[] predictedRefundResources;
+        private ResourcesType[] predictedRefundResources = new ResourcesType[0];
 
-        private int[] predictedRefundAmounts;
+        private int[] predictedRefundAmounts = new int[0];
 
         private int predictedWorkers;
 
@@ -46,8 +46,7 @@ namespace PELSALIA.AoK
         };
 
         /// <summary>
-        /// If the building is not found, nothing is predicted and the arrays stay null, which later
-        /// steps that read them do not guard against.
+        /// If the building is not found, nothing is predicted and the arrays stay empty.
         /// </summary>
         protected override void PredictClient()
         {
@@ -88,8 +87,9 @@ namespace PELSALIA.AoK
                     building);
             }
 
-            // Demolishing reverses the stage's worker effect: a stage with 3 workers gives -3, so
-            // UseWorkers(3) is called.
+            // Demolishing reverses the stage's worker effect: a stage that gives 3 workers yields -3,
+            // so AddWorkers(-3) takes them away; one that uses 3 (-3) yields 3, so UseWorkers(-3)
+            // frees them.
             predictedWorkers = -stageType.workers;
             if (predictedWorkers != 0)
             {
