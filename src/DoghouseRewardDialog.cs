@@ -198,8 +198,8 @@ namespace PELSALIA.AoK
         }
 
         /// <summary>
-        /// The button stays disabled until the buy request succeeds or fails, which blocks
-        /// duplicate sends.
+        /// The button stays disabled until the buy request succeeds or fails, or treats are found
+        /// missing, which blocks duplicate sends.
         /// </summary>
         private void OnCollectAndSend()
         {
@@ -364,15 +364,16 @@ namespace PELSALIA.AoK
             {
                 SendDogForSearch();
             }
-            else
-            {
-                ResourceCheckerService.CheckResourceRequirements(new ResourceRequirementsParameters(new costType
+            else if (ResourceCheckerService.CheckResourceRequirements(new ResourceRequirementsParameters(new costType
                 {
                     resourceId = CurrentPackage.cost[0].resourceId,
                     resourceIdSpecified = true,
                     amount = treats,
                     amountSpecified = true,
-                }, PlayerInventoryService.InventoryProvider).WithSuccessCallback(SendDogForSearch));
+                }, PlayerInventoryService.InventoryProvider).WithSuccessCallback(SendDogForSearch)) != null)
+            {
+                // Missing treats send nothing, so the button is enabled again at once.
+                collectAndSendButton.interactable = true;
             }
         }
 
@@ -382,13 +383,12 @@ namespace PELSALIA.AoK
         }
 
         /// <summary>
-        /// Both outcomes re-enable the button and clear RewardCollected, so the next properties
-        /// update can pay out again.
+        /// Both outcomes re-enable the button; RewardCollected stays set after a failure, as the
+        /// rewards shown were paid out already.
         /// </summary>
         private void OnSendFail(Protobuf.StatusCode obj)
         {
             collectAndSendButton.interactable = true;
-            RewardCollected = false;
         }
 
         private void OnSendSuccess()

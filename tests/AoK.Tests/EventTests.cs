@@ -131,6 +131,11 @@ namespace AoK.Tests
 			const string reward = Dialogs + "DogRewardDialog(Clone)/";
 			Click(reward + "doubleRewardButton");
 			Assert.True(Engine.RunUntil(() => Engine.FindActive(reward + "singleRewardText").GetComponent<TMPro.TMP_Text>().text == "50+50", 5));
+			// With no treat left, collecting and sending pays once and leaves the send button usable.
+			PlayerInventoryService.SetValue(ResourcesType.Tickets, 0);
+			Click(reward + "collectAndSendButton");
+			Assert.True(Engine.FindActive(reward + "collectAndSendButton").GetComponent<UnityEngine.UI.Button>().interactable);
+			CloseOpenDialogs();
 			Click(reward + "collectButton");
 			Assert.Equal(coins + 100, Coins);
 			// The free treat is used up: the next one costs a treat.
