@@ -166,7 +166,8 @@ namespace PELSALIA.AoK
         /// <summary>
         /// Empties the queue and the unanswered requests and returns what the caller must fail.
         /// With clearAlsoResendables everything is returned, unanswered first; otherwise requests
-        /// marked RetryOnReconnect are stashed and the rest returned, queued first.
+        /// marked RetryOnReconnect are stashed and the rest returned, both in the order they were
+        /// sent, unanswered first.
         /// </summary>
         public static List<IServerAction> ClearRequests(bool clearAlsoResendables)
         {
@@ -184,7 +185,7 @@ namespace PELSALIA.AoK
                 return openRequests;
             }
 
-            foreach (var request in requestQueue) {
+            foreach (var request in unansweredRequests.Values) {
                 if (request.RetryOnReconnect) {
                     // The stash is not cleared here, so repeated disconnects before a requeue keep
                     // adding to it.
@@ -195,7 +196,7 @@ namespace PELSALIA.AoK
                 }
             }
 
-            foreach (var request in unansweredRequests.Values) {
+            foreach (var request in requestQueue) {
                 if (request.RetryOnReconnect) {
                     stashedServerActions.Add(request);
                 }
