@@ -29,9 +29,9 @@ namespace PELSALIA.AoK
         public int ExpansionId { get; set; }
         
         /// <summary>
-        /// Reads the component's transform, so it needs a loaded asset.
+        /// Reads the component's transform; before the asset has loaded, the plot's centre.
         /// </summary>
-        public Vector3 WorldPosition => IsoCharacterComponent.transform.position;
+        public Vector3 WorldPosition => IsoCharacterComponent != null ? IsoCharacterComponent.transform.position : IsoTools.IsoWorld.Instance.IsoToScreen(new Vector3(Position.x + 4.5f, Position.y + 4.5f));
 
         public void Spawn(IntVector2 position, string skin)
         {
