@@ -157,20 +157,25 @@ namespace PELSALIA.AoK
             // rank -3 from the previous-page button becomes 1.
             startRank = Mathf.Clamp(startRank, 1, Mathf.Max(RankData.TotalEntryCount, 1));
 
-            RankingServerRest.RankList rankList = await RankingServerRest.FetchRankList(startRank, rankType, languageCode, PageSize);
-
-            for (int i = 0; i < rankList.Entries.Count; i++)
+            try
             {
-                UpdateRankLevel(rankList.Entries[i]);
+                RankingServerRest.RankList rankList = await RankingServerRest.FetchRankList(startRank, rankType, languageCode, PageSize);
+
+                for (int i = 0; i < rankList.Entries.Count; i++)
+                {
+                    UpdateRankLevel(rankList.Entries[i]);
+                }
+
+                RankData.ListEntries = rankList.Entries;
+                RankData.TotalEntryCount = rankList.TotalEntryCount;
+
+                UpdateRankingListItemViews(RankData);
             }
-
-            RankData.ListEntries = rankList.Entries;
-            RankData.TotalEntryCount = rankList.TotalEntryCount;
-
-            UpdateRankingListItemViews(RankData);
-            // If the fetch throws, this line is never reached and the flag stays set, which blocks
-            // every later page request.
-            IsFetchingRankList = false;
+            finally
+            {
+                // Also when the fetch throws, so later page requests are not blocked.
+                IsFetchingRankList = false;
+            }
         }
 
         private void UpdateRankLevel(RankingEntryVO rankingEntry)
