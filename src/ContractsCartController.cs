@@ -219,8 +219,8 @@ namespace PELSALIA.AoK
                 }
                 AudioService.PlayLoopSfx(InteractionSoundType.ContractsCartLoop, delay, true);
 
-                // Only the outbound trip stops the loop on a timer; the loop is stopped on return
-                // when the cart goes idle backward.
+                // Only the outbound trip stops the loop on a timer; otherwise the loop is stopped
+                // when the cart goes idle.
                 if (isForward)
                 {
                     var timeout = ApplySpeedBuff(AudioLoopStopDelay, cartMove.MoveSpeedBuffRatio);
@@ -232,11 +232,11 @@ namespace PELSALIA.AoK
             }
             else
             {
-                // Arriving home (idle forward after a backward run) stops the loop and plays the
-                // return sound.
+                // Going idle at either end stops the loop; reaching the far end (idle backward)
+                // plays the return sound.
+                AudioService.StopLoopSfx();
                 if (!isForward)
                 {
-                    AudioService.StopLoopSfx();
                     AudioService.PlayInteractionSound(InteractionSoundType.ContractsCartReturn);
                 }
             }
@@ -300,11 +300,11 @@ namespace PELSALIA.AoK
 
             ContractsCartState newState;
             float newProgress;
-            // Past the full round trip the cart ends idle; otherwise the remaining leg resumes
-            // with its elapsed time as progression.
+            // Past the full round trip the cart ends idle at home, as a finished backward leg
+            // leaves it; otherwise the remaining leg resumes with its elapsed time as progression.
             if (now > start + forwardDuration + backwardDuration)
             {
-                newState = ContractsCartState.IdleBackward;
+                newState = ContractsCartState.IdleForward;
                 newProgress = 0f;
             }
             else if (now > start + forwardDuration)
