@@ -54,10 +54,10 @@ namespace PELSALIA.AoK {
             }
             
             // Removing before adding keeps a single once-per-second registration when properties
-            // are updated more than once. Without a ProgressTime no timer is registered and the
+            // are updated more than once. Without a ProgressTime no timer stays registered and the
             // time text is left untouched.
+            TimeService.RemoveUpdateCall(this, UpdateIntervall.EverySecond);
             if (progressTime != null) {
-                TimeService.RemoveUpdateCall(this, UpdateIntervall.EverySecond);
                 TimeService.AddUpdateCall(this, UpdateIntervall.EverySecond);
             }
         }
