@@ -246,7 +246,19 @@ namespace PELSALIA.AoK
             }
 
             // An empty list is passed as null, and the server action turns it into an empty array.
-            PlayerPreferencesStorageServerAction.Send(addOrReplaceCopy, removalsCopy, HandleResponse, HandleError);
+            PlayerPreferencesStorageServerAction.Send(addOrReplaceCopy, removalsCopy, HandleResponse, errorCode =>
+            {
+                HandleError(errorCode);
+                // The failed changes go back before any newer ones and are sent with the next change.
+                if (addOrReplaceCopy != null)
+                {
+                    additionsNotSent.InsertRange(0, addOrReplaceCopy);
+                }
+                if (removalsCopy != null)
+                {
+                    removalsNotSent.InsertRange(0, removalsCopy);
+                }
+            });
         }
 
         private static IPromise<string> GetPlatformValueForKey(PlayerPreferencesPlatformType platformType, string key)
