@@ -115,14 +115,15 @@ namespace PELSALIA.AoK {
                 var serverData = message.Type[i];
                 var localData = CoopProjectsService.GetProject(serverData.TypeId);
                 if(localData == null) {
-                    // A type missing locally is built from balancing data; a record built this way
-                    // is not registered with CoopProjectsService here.
+                    // A type missing locally is built from balancing data and stored with the
+                    // others.
                     if(!CoopProjectsFactory.TryToCreateBalancingRaw(serverData.TypeId, out localData)) {
                         GGLog.LogWarning("Got server data for unknown project: " + serverData.TypeId, LogMessageType.Balancing);
                         // An unknown type stops the loop, so any server entries after it are not
                         // merged.
                         break;
                     }
+                    CoopProjectsModel.SetProject(localData, false);
                 }
                 
                 CoopProjectsFactory.AddData(localData, serverData);
